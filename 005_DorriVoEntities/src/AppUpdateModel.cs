@@ -1,0 +1,9 @@
+namespace DorriVo.Entities
+{
+    /// <summary>
+    /// Message type with no data.
+    /// </summary>
+    public class AppUpdateModel
+    {
+    }
+}

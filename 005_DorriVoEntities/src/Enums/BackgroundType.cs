@@ -1,0 +1,12 @@
+namespace DorriVo.Entities.Enums
+{
+    /// <summary>
+    /// Virtual background mode.
+    /// </summary>
+    public enum BackgroundType
+    {
+        None,
+        Blur,
+        Image
+    }
+}

@@ -1,0 +1,12 @@
+namespace DorriVo.Entities.Enums
+{
+    /// <summary>
+    /// Action offered by a button bar.
+    /// </summary>
+    public enum ButtonBarAction
+    {
+        None,
+        TryAgain,
+        Rejoin
+    }
+}

@@ -1,0 +1,20 @@
+namespace DorriVo.Entities.Enums
+{
+    /// <summary>
+    /// Visual themes for the calendar.
+    /// </summary>
+    public enum CalendarThemes
+    {
+        OfficeBlack,
+        OfficeBlue,
+        OfficeSilver,
+        AeroNormal,
+        Classic,
+        LunaHomestead,
+        LunaNormal,
+        LunaMetallic,
+        Royale,
+        Zune,
+        SCI
+    }
+}

@@ -1,0 +1,10 @@
+namespace DorriVo.Entities.Enums
+{
+    /// <summary>
+    /// Media connector implementations available.
+    /// </summary>
+    public enum ConnectorType
+    {
+        AgoraConnector
+    }
+}

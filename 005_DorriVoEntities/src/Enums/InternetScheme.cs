@@ -1,0 +1,13 @@
+namespace DorriVo.Entities.Enums
+{
+    /// <summary>
+    /// Values must match the native WinInet scheme numbers.
+    /// </summary>
+    public enum InternetScheme
+    {
+        INTERNET_SCHEME_HTTP = 1,
+        INTERNET_SCHEME_HTTPS = 2,
+        INTERNET_SCHEME_FTP = 3,
+        INTERNET_SCHEME_SOCKS = 4
+    }
+}

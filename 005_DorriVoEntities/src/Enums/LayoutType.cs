@@ -1,0 +1,14 @@
+namespace DorriVo.Entities.Enums
+{
+    /// <summary>
+    /// Video layouts; None means no layout is selected.
+    /// </summary>
+    public enum LayoutType
+    {
+        BigTileView,
+        GalleryView,
+        ActiveSpeakerView,
+        PiPView,
+        None
+    }
+}

@@ -1,0 +1,15 @@
+using DorriVo.Constants;
+
+namespace DorriVo.Entities.Enums
+{
+    /// <summary>
+    /// Live stream destinations.
+    /// </summary>
+    public enum LiveStreamOption
+    {
+        Youtube,
+        Facebook,
+        Custom,
+        None
+    }
+}

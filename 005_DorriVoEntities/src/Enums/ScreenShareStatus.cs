@@ -1,0 +1,11 @@
+namespace DorriVo.Entities.Enums
+{
+    /// <summary>
+    /// Current screen share state.
+    /// </summary>
+    public enum ScreenShareStatus
+    {
+        Started,
+        Stopped
+    }
+}

@@ -1,0 +1,11 @@
+namespace DorriVo.Entities.Enums
+{
+    /// <summary>
+    /// Kinds of share.
+    /// </summary>
+    public enum ShareType
+    {
+        Share,
+        AudioShare
+    }
+}

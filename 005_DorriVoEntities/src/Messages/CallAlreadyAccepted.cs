@@ -1,0 +1,11 @@
+using System.Web.UI;
+
+namespace DorriVo.Entities.Messages
+{
+    /// <summary>
+    /// Carries no data; the type alone is the signal.
+    /// </summary>
+    public class CallAlreadyAccepted
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DorriVo.Entities.Messages
+{
+   /// <summary>
+   /// Carries no data; the type alone is the signal.
+   /// </summary>
+   public class DtmfClose
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DorriVo.Entities.Messages
+{
+    public class UnSignedInRestrictedMeetingMessage
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DorriVo.Entities.Ui.Conference
+{
+    public class ReRenderSettingsModel
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace DorriVo.Entities.Ui {
+  /// <summary>
+  /// Message with no fields, sent only as a signal.
+  /// </summary>
+  public class DownloadFrameworkModel {
+    // Region : Constructor
+    public DownloadFrameworkModel() {
+
+    }
+  }
+}

@@ -1,0 +1,11 @@
+namespace DorriVo.Entities.Ui.Login
+{
+    /// <summary>
+    /// Lower-case name follows the JSON field name.
+    /// </summary>
+    public class EmailLoginModel
+    {
+        public string userName { get; set; }
+
+    }
+}

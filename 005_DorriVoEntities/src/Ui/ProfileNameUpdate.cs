@@ -1,0 +1,9 @@
+namespace DorriVo.Entities.Ui {
+  /// <summary>
+  /// Message with no fields, sent only as a signal.
+  /// </summary>
+  public class ProfileNameUpdate {
+    // Region : Constructor
+    public ProfileNameUpdate(){ }
+  }
+}

@@ -1,0 +1,16 @@
+namespace DorriVo.MediaEngine.Interfaces
+{
+    /// <summary>
+    /// Volume is given in percent, as for the microphone.
+    /// </summary>
+    public interface IDorriVoLocalSpeaker
+    {
+        string GetId();
+
+        string GetName();
+
+        void SetVolume(uint volumePercent);
+
+        object GetNativeObject();
+    }
+}

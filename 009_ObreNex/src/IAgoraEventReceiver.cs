@@ -1,0 +1,16 @@
+namespace ObreNex
+{
+    /// <summary>
+    /// Callbacks this process acts on. NotifyShareScreen receives true when capture hits a failure
+    /// error.
+    /// </summary>
+    public interface IAgoraEventReceiver
+    {
+        void OnJoinChannelSuccessEvent();
+        void OnLeaveChannelSuccessEvent();
+        void OnScreenShareStartSuccessEvent();
+        void OnJoinChannelFailureEvent();
+        void OnScreenShareStateChangedEvent(int errorType);
+        void NotifyShareScreen(bool isError);
+    }
+}
