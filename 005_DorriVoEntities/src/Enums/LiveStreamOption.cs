@@ -1,4 +1,4 @@
-using DorriVo.Constants;
+using DorriVo.Constant;
 
 namespace DorriVo.Entities.Enums
 {

@@ -1,4 +1,4 @@
-using DorriVo.Constants;
+using DorriVo.Constant;
 using Newtonsoft.Json;
 using DorriVo.Entities.Ui;
 

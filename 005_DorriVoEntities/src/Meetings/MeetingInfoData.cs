@@ -1,7 +1,6 @@
 using System;
 using GalaSoft.MvvmLight;
-using DorriVo.Constants;
-using DorriVo.Entities.Requests;
+using DorriVo.Constant;
 using DorriVo.Entities.Ui.Login;
 using DorriVo.Entities.Ui.Meetings;
 

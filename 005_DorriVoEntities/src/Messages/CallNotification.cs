@@ -1,4 +1,4 @@
-using DorriVo.Constants;
+using DorriVo.Constant;
 using System;
 using System.Web.UI;
 

@@ -1,4 +1,3 @@
-using DorriVo.Constants.Frameworks;
 
 namespace DorriVo.Entities.Messages
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DorriVo.Entities.Ui.UserEmail;
 
 namespace DorriVo.Entities.RequestModels
 {

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using DorriVo.Entities.DTOs.Chat;
 using DorriVo.Entities.ResponseModels;
-using DorriVo.Entities.Ui.Chat;
 
 namespace DorriVo.Entities.RequestModels
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DorriVo.Entities.Managers;
 
 namespace DorriVo.Entities.RequestModels
 {

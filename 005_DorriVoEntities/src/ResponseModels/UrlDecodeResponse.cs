@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DorriVo.Entities.Constants;
-using DorriVo.Entities.Ui.Adduser;
 using DorriVo.Entities.Ui.Meetings;
-using DorriVo.Entities.Ui.Presenter;
-using DorriVo.Entities.Ui.UserEmail;
-using BreakoutRoom = DorriVo.Entities.Ui.Meetings.BreakoutRoom;
 
 namespace DorriVo.Entities.ResponseModels
 {

@@ -20,6 +20,6 @@ namespace DorriVo.Entities.Ui {
 
     public string Pin { get; set; }
     public string MeetingID { get; set; }
-    public Meetings.BindableMeetingDto SelectedMeetingItem { get; set; }
+    public Entities.Meetings.BindableMeetingDto SelectedMeetingItem { get; set; }
   }
 }
