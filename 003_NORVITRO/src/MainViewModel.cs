@@ -1488,7 +1488,7 @@ namespace NORVITRO
         {
             // In-call background selection needs both platform support and the Agora connector.
             // ValidateMeetingPreCondition selects Agora just before this is read.
-            return IsChangeBackgroundSupported() && (GlobalInstance.ConnectorType == ConnectorType.Agora);
+            return IsChangeBackgroundSupported() && (GlobalInstance.ConnectorType == ConnectorType.AgoraConnector);
         }
 
         private bool IsBackgroundSelectedOnJoin()
@@ -2524,7 +2524,7 @@ namespace NORVITRO
                 // Cancelling the confirmation leaves the session untouched, and only the loader is
                 // reset.
                 DialogResult result = await DialogService.ShowDialogYesNo(Properties.Resources.LogoutConfirmationText, Properties.Resources.LogoutHeaderLabel, Properties.Resources.strNo, Properties.Resources.StrYes);
-                if (result == DialogResult.OkOrYes)
+                if (result == DialogResult.Yes)
                 {
                     Logger.Instance.Info(_entityIdentification, "User log-out started", true);
                     // A waiting room is left and a running call is hung up before the socket

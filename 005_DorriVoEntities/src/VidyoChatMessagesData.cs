@@ -12,7 +12,8 @@ namespace DorriVo.Entities
         Undefined,
         Connected,
         OperationInProgress,
-        NotConnected
+        NotConnected,
+        Failed
     }
 
     public enum ScreenNames
@@ -28,7 +29,14 @@ namespace DorriVo.Entities
         Contact,
         VC,
         Group,
-        PhoneContact
+        PhoneContact,
+        STAR,
+        USER,
+        Chat,
+        singleCall,
+        vcRoom,
+        groupCall,
+        unKnown
     }
 
     /// <summary>

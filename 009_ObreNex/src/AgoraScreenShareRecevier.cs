@@ -121,7 +121,7 @@ namespace ObreNex
         {
             try
             {
-                agoraScreenShareData.Type = ShareType.ScreenShare;
+                agoraScreenShareData.Type = ShareType.Share;
                 var agoraScreenShareMessage = new AgoraScreenShareMessage();
                 agoraScreenShareMessage.Message = "RequestScreenShare";
                 agoraScreenShareMessage.JsonData = JsonConvert.SerializeObject(agoraScreenShareData);
@@ -146,7 +146,7 @@ namespace ObreNex
         {
             try
             {
-                agoraScreenShareData.Type = ShareType.ComputerAudio;
+                agoraScreenShareData.Type = ShareType.AudioShare;
                 _screenShareLog.MediaInfo(_entityIdentification, $"started");
                 var agoraScreenShareMessage = new AgoraScreenShareMessage();
                 agoraScreenShareMessage.Message = "ShareOrStopComputerAudio";

@@ -107,7 +107,7 @@ namespace ObreNex
                 case "RequestScreenShare":
                     // Resets to Idle so the retry timer's first tick attempts a join at once
                     // instead of waiting for the timeout.
-                    _agoraConnector.State = TaltalixConnectorState.Idle;
+                    _agoraConnector.State = TaltalixConnectorState.TaltalixConnectorstateIdle;
                     _screenShareController.StopShareTimer();
                     // A new request replaces the stored share data that later callbacks read.
                     _agoraScreenShareData = JsonConvert.DeserializeObject<AgoraScreenShareData>(agoraScreenShareMessage.JsonData);
@@ -249,7 +249,7 @@ namespace ObreNex
 
                 // Joins only from Idle; in any other state the tick just waits until the tick
                 // count passes the timeout.
-                if (_agoraConnector.State == TaltalixConnectorState.Idle)
+                if (_agoraConnector.State == TaltalixConnectorState.TaltalixConnectorstateIdle)
                 {
                     _screenShareLog.MediaInfo(entityIdentification, $"Attempting to connect to Room As Guest count: {_connectCount}");
                     var result =_agoraConnector.JoinChannel(_agoraScreenShareData);
@@ -309,7 +309,7 @@ namespace ObreNex
             StopConnectorTimer();
             // Marked Connected before capture starts, so a later failure knows it has to leave the
             // channel.
-            _agoraConnector.State = TaltalixConnectorState.Connected;
+            _agoraConnector.State = TaltalixConnectorState.TaltalixConnectorstateConnected;
 
             if (_agoraScreenShareData.IsScreenShare)
             {
@@ -331,7 +331,7 @@ namespace ObreNex
         {
             // Only reported while Idle; a failure once Connected goes through the capture error
             // path.
-            if (_agoraConnector.State == TaltalixConnectorState.Idle)
+            if (_agoraConnector.State == TaltalixConnectorState.TaltalixConnectorstateIdle)
             {
                 _screenShareLog.MediaError(entityIdentification, "Joining channel failed");
                 NotifyScreenShareError();
@@ -342,14 +342,14 @@ namespace ObreNex
         {
             if (_agoraConnector != null)
             {
-                _agoraConnector.State = TaltalixConnectorState.Idle;
+                _agoraConnector.State = TaltalixConnectorState.TaltalixConnectorstateIdle;
             }
             _screenShareLog?.MediaInfo(entityIdentification, "Leave channel success");
         }
 
         private void OnLeaveChannelFailureEvent()
         {
-            _agoraConnector.State = TaltalixConnectorState.Idle;
+            _agoraConnector.State = TaltalixConnectorState.TaltalixConnectorstateIdle;
             _screenShareLog.MediaError(entityIdentification, "Leave channel failure");
         }
 
@@ -375,12 +375,12 @@ namespace ObreNex
         /// </summary>
         private void NotifyScreenShareError()
         {
-            if (_agoraConnector.State == TaltalixConnectorState.Connected)
+            if (_agoraConnector.State == TaltalixConnectorState.TaltalixConnectorstateConnected)
             {
                 _agoraConnector.LeaveChannel();
             }
 
-            _agoraConnector.State = TaltalixConnectorState.Idle;
+            _agoraConnector.State = TaltalixConnectorState.TaltalixConnectorstateIdle;
             _screenShareLog.MediaError(entityIdentification, "Screen share start failure");
             _screenShareController.ScreenShareFailedNotification("Screen share didn't start, notify user about it");
         }

@@ -420,7 +420,7 @@ namespace NORVITRO.Services
             }
 
             // Reached only after an exception, which is logged rather than rethrown.
-            return DialogResult.None;
+            return DialogResult.Undefined;
         }
         #endregion
     }

@@ -141,7 +141,7 @@ namespace NORVITRO.ViewModels
         /// </summary>
         private Dictionary<int, string> _popActions = new Dictionary<int, string>();
         private int _currentPopValue = 1;
-        private NetworkQualityType _networkQualityBarMode = NetworkQualityType.NotApplicable;
+        private NetworkQualityType _networkQualityBarMode = NetworkQualityType.Unknown;
 
         #endregion private variables
 

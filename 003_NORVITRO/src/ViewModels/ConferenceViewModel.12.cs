@@ -421,8 +421,8 @@ namespace NORVITRO.ViewModels
                         // torn down and the call stopped locally. The order is uninitialise, mark
                         // Disconnected, then stop.
                         await UninitializeConnector();
-                        RoomConnectState = ConnectionState.Disconnected;
-                        await StopCall(Entities.Enums.TaltalixConnectorDisconnectReason.CALLENDEDDUETODISCONFORUSER);
+                        RoomConnectState = ConnectionState.NotConnected;
+                        await StopCall(Entities.Enums.TaltalixConnectorDisconnectReason.TaltalixConnectordisconnectreasonConnectionLost);
                     }
                     catch (Exception ex)
                     {
@@ -451,7 +451,7 @@ namespace NORVITRO.ViewModels
             Logger.Instance.Info(_entityIdentification, $"NetworkQualityMode changed to {networkQualityMode}", true);
             // On a transport error, records whether audio-only mode was already on. Any other
             // quality keeps the earlier value.
-            LayoutVM.IsAudioOnlyAtNetworkSwitch = networkQualityMode == NetworkQualityType.TransportError ? LayoutVM.IsAudioOnlyMode : LayoutVM.IsAudioOnlyAtNetworkSwitch;
+            LayoutVM.IsAudioOnlyAtNetworkSwitch = networkQualityMode == NetworkQualityType.Down ? LayoutVM.IsAudioOnlyMode : LayoutVM.IsAudioOnlyAtNetworkSwitch;
             DisplayNetworkToastMessage(networkQualityMode);
             // Video comes back automatically only at Excellent quality, and only if audio-only was
             // switched on by the network rather than already active before the error.
@@ -475,7 +475,7 @@ namespace NORVITRO.ViewModels
                     // shown and the cached state is left unchanged.
                     if(!IsCaller && HostControlsVM.IsForceMuted)
                     {
-                        DisplayToastMessage(DorriVo.Common.Properties.Resources.StrForceMuteTitle, GetMuteUnmuteMessage, ToastType.Success);
+                        DisplayToastMessage(DorriVo.Common.Properties.Resources.StrForceMuteTitle, GetMuteUnmuteMessage, ToastType.Good);
                         return;
                     }
                     await UnMuteMic();
@@ -647,7 +647,7 @@ namespace NORVITRO.ViewModels
                     // is exempt.
                     if(IsVideoForceMuted && !IsCaller)
                     {
-                        DisplayToastMessage(DorriVo.Common.Properties.Resources.StrForceMuteTitle, DorriVo.Common.Properties.Resources.StrAllparticipantsvideomute, ToastType.Success);
+                        DisplayToastMessage(DorriVo.Common.Properties.Resources.StrForceMuteTitle, DorriVo.Common.Properties.Resources.StrAllparticipantsvideomute, ToastType.Good);
                         return;
                     }
                     await MuteVideo();
@@ -838,7 +838,7 @@ namespace NORVITRO.ViewModels
                     // leaves immediately.
                     if(IsInPIPMode)
                     {
-                        DisplayToastMessage(DorriVo.Common.Properties.Resources.strMeetingleaveLbl, DorriVo.Common.Properties.Resources.LeaveMeetingConfirmation, ToastType.Success, ToastAction.Cancel, ToastAction.Leave);
+                        DisplayToastMessage(DorriVo.Common.Properties.Resources.strMeetingleaveLbl, DorriVo.Common.Properties.Resources.LeaveMeetingConfirmation, ToastType.Good, ToastAction.CancelMeeting, ToastAction.LeaveMeeting);
                     }
                     else
                     {
@@ -969,7 +969,7 @@ namespace NORVITRO.ViewModels
             MessengerInstance.Send(new ParticipantSpeaking { Text = string.Empty, Enable = false });
             CamerasCount = 0;
             _autoUpgrade = false;
-            LayoutVM.CurrentLayout = LayoutType.Speaker;
+            LayoutVM.CurrentLayout = LayoutType.ActiveSpeakerView;
             IsPoorLocalNetwork = false;
             IsBetterLocalNetwork = false;
             IsMaxParticipantCheckDone = false;

@@ -839,7 +839,7 @@ namespace NORVITRO.ViewModels
         /// <returns></returns>
         public virtual Reactions GetReaction(string id)
         {
-            return Reactions.Empty;
+            return Reactions.None;
         }
         #region Discoverability Messaages
 

@@ -94,7 +94,7 @@ namespace NORVITRO.ViewModels
 			// The stop is not awaited. The Failed outcome is reported at once, without waiting for
 			// the stop to finish.
 			_ = _screenShareModel.StopScreenShare();
-			ScreenShareInfo(ScreenShareState.Failed);
+			ScreenShareInfo(ScreenShareState.ShareFailed);
 		}
 		private void StopScreenShareTimer()
 		{
@@ -164,7 +164,7 @@ namespace NORVITRO.ViewModels
 				}
 				else
 				{
-					ScreenShareInfo(ScreenShareState.WhiteboardStopShareSuccess);
+					ScreenShareInfo(ScreenShareState.WBStopShareSuccess);
 				}
 				
 			}
@@ -280,11 +280,11 @@ namespace NORVITRO.ViewModels
 			// map, so it must be built before the first callback.
 			_screenShareHandler = new Dictionary<ScreenShareState, Action<object?>>
 			{
-				{ ScreenShareState.Stopped, ResetOnScreenShareStopped }, { ScreenShareState.Success, ScreenShareStateSuccess },
-				{ ScreenShareState.Failed, ScreenShareStateFailed }, { ScreenShareState.VideoError, ScreenShareStateVideoError },
-				{ ScreenShareState.ShareRejoin, ScreenShareStateShareRejoin }, { ScreenShareState.WhiteboardStartShareSuccess, ScreenShareWBStartShareSuccess },
-				{ ScreenShareState.WhiteboardStopShareSuccess, ScreenShareWBStopShareSuccess }, { ScreenShareState.WhiteboardStartShareFailed, ScreenShareWBStartShareFailed },
-				{ ScreenShareState.WhiteboardStopShareFailed, ScreenShareWBStopShareFailed }
+				{ ScreenShareState.ShareStopped, ResetOnScreenShareStopped }, { ScreenShareState.ShareSuccess, ScreenShareStateSuccess },
+				{ ScreenShareState.ShareFailed, ScreenShareStateFailed }, { ScreenShareState.ShareVideoError, ScreenShareStateVideoError },
+				{ ScreenShareState.ShareRejoin, ScreenShareStateShareRejoin }, { ScreenShareState.WBStartShareSuccess, ScreenShareWBStartShareSuccess },
+				{ ScreenShareState.WBStopShareSuccess, ScreenShareWBStopShareSuccess }, { ScreenShareState.WBStartShareFailed, ScreenShareWBStartShareFailed },
+				{ ScreenShareState.WBStopShareFailed, ScreenShareWBStopShareFailed }
 			};
 		}
 		private void ScreenShareInfo(ScreenShareState screenShareState, dynamic? data = null)
@@ -303,7 +303,7 @@ namespace NORVITRO.ViewModels
 
 			// This holds only while the latest outcome is VideoError. Any later callback clears
 			// it.
-			_intermediateShare = screenShareState == ScreenShareState.VideoError;
+			_intermediateShare = screenShareState == ScreenShareState.ShareVideoError;
 			RaisePropertyChanged(nameof(IsSharing));
 		}
 		public void ResetOnScreenShareStopped(object? data)
@@ -334,7 +334,7 @@ namespace NORVITRO.ViewModels
 			ParticipantsVM.RefreshParticipantsTimer(true);
 			IsWhiteBoardShared = false;
 			SetVideoSizeParams();
-			DisplayToastMessage(string.Empty, Resources.StartedScreenShare, ToastType.Success);
+			DisplayToastMessage(string.Empty, Resources.StartedScreenShare, ToastType.Good);
 			// data is bound at runtime and must carry IsScreenShare. A null data here throws at
 			// runtime.
 			GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, data.IsScreenShare ? GAConstants.GA_ShareScreen : GAConstants.GA_ShareScreenParticularApp, GetGASuccessLable);

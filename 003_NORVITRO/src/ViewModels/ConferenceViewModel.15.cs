@@ -281,7 +281,7 @@ namespace NORVITRO.ViewModels
                             !LayoutVM.IsAudioOnlyMode)
                         {
                             IsWhiteBoardShared = iswhiteboardshared;
-                            LayoutVM.ChangeLayout(LayoutType.ActiveSpeaker, GlobalInstance.ActiveSpeakerMaxTilesPerPage, true);
+                            LayoutVM.ChangeLayout(LayoutType.ActiveSpeakerView, GlobalInstance.ActiveSpeakerMaxTilesPerPage, true);
                         }
 
                         ShareParticipantId = participant.participantUri;

@@ -215,7 +215,7 @@ namespace NORVITRO.ViewModels
                 else
                 {
                     Logger.Instance.Info(_entityIdentification, $"Whiteboard stopped based on server flag {result.Data?.whiteboardshared}", true);
-                    ScreenShareInfo(ScreenShareState.STOP);
+                    ScreenShareInfo(ScreenShareState.ShareStopped);
                 }
 
                 // The lock status is applied whenever Data is present, whether or not the
@@ -231,7 +231,7 @@ namespace NORVITRO.ViewModels
                 // The toast must be shown before ScreenShareInfo(STOP), because it checks
                 // IsWhiteBoardShared and ShareParticipantId, which the stop may reset.
                 ShowWBUserDisconnectedToast();
-                ScreenShareInfo(ScreenShareState.STOP);
+                ScreenShareInfo(ScreenShareState.ShareStopped);
             }
         }
 
@@ -244,7 +244,7 @@ namespace NORVITRO.ViewModels
             // ShareParticipantId equals CurrentParticipantURI and nothing is shown.
             if (IsWhiteBoardShared && ShareParticipantId != CurrentParticipantURI)
             {
-                DisplayToastMessage(String.Empty, Resources.WBParticipantDisconnectMsg, ToastType.INFO);
+                DisplayToastMessage(String.Empty, Resources.WBParticipantDisconnectMsg, ToastType.Normal);
                 ShowShareLabels(new ShareLabel { stop = false, label = false, userName = String.Empty });
             }
         }
@@ -260,7 +260,7 @@ namespace NORVITRO.ViewModels
             IsWhiteBoardShared = GlobalInstance.EdgeBetaAvailable || IsWhiteBoardShared;
             // screenSharingState 1 means start; any other value, including 0 or unknown codes, is
             // treated as stop.
-            ScreenShareInfo(meeting.screenSharingState == 1 ? ScreenShareState.START : ScreenShareState.STOP, meeting.isShareParticipant);
+            ScreenShareInfo(meeting.screenSharingState == 1 ? ScreenShareState.START : ScreenShareState.ShareStopped, meeting.isShareParticipant);
             // Participants flagged as sharing have isBeingShared cleared before the list update,
             // so the list does not show them as the shared source while the whiteboard is
             // rendered.

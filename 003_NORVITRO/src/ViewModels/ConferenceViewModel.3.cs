@@ -785,7 +785,7 @@ namespace NORVITRO.ViewModels
                 this.LeaveStarted(true);
                 JioCallWrapper.GetInstance()?.Disconnect();
                 this.LogInfo("Attempted to disconnect vidyo meeting.");
-                this.RoomConnectState = ConnectionState.Disconnected;
+                this.RoomConnectState = ConnectionState.NotConnected;
                 this.IsPoorLocalNetwork = false;
                 this.IsBetterLocalNetwork = false;
             }

@@ -351,7 +351,7 @@ namespace NORVITRO.ViewModels
                 // accepts it.
                 if (responseCoHost?.Data == true)
                 {
-                    SendGroupChatMessage("COHEGUYGTUYGJHGBMABJIHJKJANMB@COHOST_GRANT", ((ProfilePicInfo)selectedParticipant)?.UserId, ((ProfilePicInfo)selectedParticipant)?.Name, Reactions.none);
+                    SendGroupChatMessage("COHEGUYGTUYGJHGBMABJIHJKJANMB@COHOST_GRANT", ((ProfilePicInfo)selectedParticipant)?.UserId, ((ProfilePicInfo)selectedParticipant)?.Name, Reactions.None);
                     GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, GAConstants.GA_GrantHostRightsParticipant);
                 }
                 else
@@ -384,7 +384,7 @@ namespace NORVITRO.ViewModels
                 var responseCoHost = await RoomConnectService.UpdateCoHostOrHandRaise(RoomDetails.dorrivoId, RoomDetails.roomid.ToString(), RoomDetails.roomPin, selectedIds, null, false);
                 if (responseCoHost?.Data == true)
                 {
-                    SendGroupChatMessage("COHEGUYGTUYGJHGBMABJIHJKJANMB@COHOST_REVOKE", ((ProfilePicInfo)selectedParticipant)?.UserId, ((ProfilePicInfo)selectedParticipant)?.Name, Reactions.none);
+                    SendGroupChatMessage("COHEGUYGTUYGJHGBMABJIHJKJANMB@COHOST_REVOKE", ((ProfilePicInfo)selectedParticipant)?.UserId, ((ProfilePicInfo)selectedParticipant)?.Name, Reactions.None);
                     GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, GAConstants.GA_RevokeHostRightsParticipant);
                 }
                 else
@@ -456,7 +456,7 @@ namespace NORVITRO.ViewModels
             // the change is not echoed back.
             if (!fromServer && (currentParticipant != null))
             {
-                SendGroupChatMessage(currentParticipant.isHandRaise ? "QSGXVGHSVXHSGVGVSDJHBSOUYIUY@HAND_RAISE" : "QSGXVGHSVXHSGVGVSDJHBSOUYIUY@PARTICIPANT_LOWER_HAND", null, null, Reactions.none);
+                SendGroupChatMessage(currentParticipant.isHandRaise ? "QSGXVGHSVXHSGVGVSDJHBSOUYIUY@HAND_RAISE" : "QSGXVGHSVXHSGVGVSDJHBSOUYIUY@PARTICIPANT_LOWER_HAND", null, null, Reactions.None);
             }
             else if (fromServer)
             {
@@ -536,7 +536,7 @@ namespace NORVITRO.ViewModels
                 var response = await RoomConnectService.UpdateCoHostOrHandRaise(RoomDetails.dorrivoId, RoomDetails.roomid.ToString(), RoomDetails.roomPin, null, selectedIds, false);
                 if (response?.Data == true)
                 {
-                    SendGroupChatMessage("QSGXVGHSVXHSGVGVSDJHBSOUYIUY@HOST_LOWER_HAND", selectedParticipant.Uri, ((ProfilePicInfo)selectedParticipant)?.Name, Reactions.none);
+                    SendGroupChatMessage("QSGXVGHSVXHSGVGVSDJHBSOUYIUY@HOST_LOWER_HAND", selectedParticipant.Uri, ((ProfilePicInfo)selectedParticipant)?.Name, Reactions.None);
                 }
             }
             catch (Exception ex)
@@ -560,13 +560,13 @@ namespace NORVITRO.ViewModels
             return false;
         }
 
-        public void SendGroupChatMessage(string message, string targetId = null, string participantName = null, Reactions reaction = Reactions.none)
+        public void SendGroupChatMessage(string message, string targetId = null, string participantName = null, Reactions reaction = Reactions.None)
         {
             // The message is dropped silently when the text is empty, the wrapper is not
             // initialised, or no call is active.
             if (!string.IsNullOrEmpty(message) && TaltalixCallWrapper.GetInstance().Initialized)
             {
-                if (TaltalixCallWrapper.GetInstance().GetState() != TaltalixConnectorState.CallActive)
+                if (TaltalixCallWrapper.GetInstance().GetState() != TaltalixConnectorState.TaltalixConnectorstateConnected)
                 {
                     return;
                 }
@@ -590,7 +590,7 @@ namespace NORVITRO.ViewModels
             {
                 // Nothing is sent outside an active call or without a target URI; these private
                 // messages are never queued.
-                if (TaltalixCallWrapper.GetInstance().GetState() != TaltalixConnectorState.CallActive)
+                if (TaltalixCallWrapper.GetInstance().GetState() != TaltalixConnectorState.TaltalixConnectorstateConnected)
                 {
                     return;
                 }

@@ -141,7 +141,7 @@ namespace NORVITRO.ViewModels
             {
                 ParticipantsVM.IsWaitingRoomMorePopOutVisible = false;
                 var dialogResult = await DialogService.ShowDialogYesNo(DorriVo.Common.Properties.Resources.WaitingRoomRemoveDialogTitle, DorriVo.Common.Properties.Resources.strRemoveParticipant, DorriVo.Common.Properties.Resources.strNo, DorriVo.Common.Properties.Resources.StrYes);
-                if (dialogResult == DorriVo.Entities.Enums.DialogResult.Accept)
+                if (dialogResult == DorriVo.Entities.Enums.DialogResult.Yes)
                 {
                     // Keeps an existing selection. Only when nothing is selected does it fall back
                     // to the waiting participant whose UserId equals WaitingParticipantId.

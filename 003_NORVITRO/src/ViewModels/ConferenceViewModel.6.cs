@@ -203,7 +203,7 @@ namespace NORVITRO.ViewModels
                     DisplayToastMessage(
                         title,
                         message,
-                        DorriVo.Entities.Enums.ToastType.Info);
+                        DorriVo.Entities.Enums.ToastType.Normal);
 
                     return;
                 }
@@ -222,7 +222,7 @@ namespace NORVITRO.ViewModels
                     NetworkToastWidth = GetMessageWidth(),
                     NetworkToastActionTitle = GetNetworkActionText(),
                     NetworkToastActionTitleInPIP = GetNetworkActionTextForPIP(),
-                    ActionToastType = ActionToastType.Network
+                    ActionToastType = ActionToastType.NetworkAlert
                 };
                 _networkInfoWindow = new NetworkInfoWindow
                 {
@@ -286,7 +286,7 @@ namespace NORVITRO.ViewModels
             {
                 return DorriVo.Common.Properties.Resources.InCallStableInternetMessage;
             }
-            else if (_networkQualityMode == NetworkQualityType.Unstable)
+            else if (_networkQualityMode == NetworkQualityType.Bad)
             {
                 return IsInPIPMode ? DorriVo.Common.Properties.Resources.InCallUnstableInternetMessagePIPMode : DorriVo.Common.Properties.Resources.InCallUnstableInternetMessage;
             }
@@ -302,7 +302,7 @@ namespace NORVITRO.ViewModels
             {
                 return DorriVo.Common.Properties.Resources.StableNetworkNow;
             }
-            else if (_networkQualityMode == NetworkQualityType.Unstable)
+            else if (_networkQualityMode == NetworkQualityType.Bad)
             {
                 return DorriVo.Common.Properties.Resources.UnstableInternetConnection;
             }
@@ -588,7 +588,7 @@ namespace NORVITRO.ViewModels
                     GAUtility.TrackGAEvent(DorriVo.Constant.GAConstants.GA_InsideCall
                         , DorriVo.Constant.GAConstants.GA_NetworkIconClick, DorriVo.Constant.GAConstants.GA_GreenLabel);
                     break;
-                case NetworkQualityType.Unstable:
+                case NetworkQualityType.Bad:
                     NetworkInfo.NetworkPopupDisplayIcon = Resources[ResourceConstants.ORANGEINFO];
                     NetworkInfo.NetworkPopupDisplayText = DorriVo.Common.Properties.Resources.UnstableInternetLbl;
                     GAUtility.TrackGAEvent(DorriVo.Constant.GAConstants.GA_InsideCall

@@ -78,13 +78,13 @@ namespace NORVITRO.ViewModels
         {
             switch (actionToastType)
             {
-                case ActionToastType.device:
+                case ActionToastType.DeviceError:
                     CloseDeviceErrorsToastsMethod();
                     break;
-                case ActionToastType.mic:
+                case ActionToastType.MicAlert:
                     CloseMicAlertMessageToastsMethod(true);
                     break;
-                case ActionToastType.network:
+                case ActionToastType.NetworkAlert:
                     CloseNetworkMessageToastsMethod();
                     break;
             }
@@ -97,10 +97,10 @@ namespace NORVITRO.ViewModels
         {
             switch (type)
             {
-                case ActionToastType.network:
+                case ActionToastType.NetworkAlert:
                     await NetworkMessageActionMethod();
                     break;
-                case ActionToastType.mic:
+                case ActionToastType.MicAlert:
                     // The mic toast is closed with false before MicMethod runs, so it is gone
                     // before the mic state changes.
                     if (_micAlertsWindow != null)
@@ -272,7 +272,7 @@ namespace NORVITRO.ViewModels
 
                 // Set to Connecting before registering handlers, because registration can raise
                 // OnConferenceStarted, which must not see an older state.
-                this.RoomConnectState = ConnectionState.Connecting;
+                this.RoomConnectState = ConnectionState.OperationInProgress;
 
                 // Note: This call most likely will trigger OnConferenceStarted event.
                 TaltalixCallWrapper.GetInstance().RegisterEventHandlersAsync(this, PanelHandle());
@@ -550,7 +550,7 @@ namespace NORVITRO.ViewModels
 
         }
 
-        public async Task StopCall(TaltalixConnectorDisconnectReason reason = TaltalixConnectorDisconnectReason.DropCall)
+        public async Task StopCall(TaltalixConnectorDisconnectReason reason = TaltalixConnectorDisconnectReason.TaltalixConnectordisconnectreasonDisconnected)
         {
             try
             {
@@ -670,7 +670,7 @@ namespace NORVITRO.ViewModels
         private bool EndCallDialogDisplayCheck(TaltalixConnectorDisconnectReason reason)
         {
             // Host removal shows the dialog whatever EndType is.
-            return reason == TaltalixConnectorDisconnectReason.RemovedFromCallByHost || EndType == Constants.strParticipant
+            return reason == TaltalixConnectorDisconnectReason.TaltalixConnectordisconnectreasonTerminated || EndType == Constants.strParticipant
                 || EndType == Constants.strEndAll;
         }
 

@@ -86,12 +86,12 @@ namespace NORVITRO.ViewModels
             {
                 // In PIP mode only a question toast is shown. The mic status is not changed here;
                 // the toast actions carry the answer.
-                DisplayToastMessage(CommonResources.strMicRequest, string.Format(CommonResources.MicUnmute, hostName), type: ToastType.Question, toastAction1: ToastAction.UnmuteMic, toastAction2: ToastAction.KeepMicMuted);
+                DisplayToastMessage(CommonResources.strMicRequest, string.Format(CommonResources.MicUnmute, hostName), type: ToastType.Dialog, toastAction1: ToastAction.MicAllow, toastAction2: ToastAction.MicLater);
             }
             else
             {
                 var dialogResult = await DialogService.ShowConfirmDialog(string.Format(CommonResources.MicUnmute, hostName), CommonResources.strMicRequest, CommonResources.Allow, CommonResources.Later, false, true, true);
-                await UpdateMicOnRequestStatus(dialogResult == DialogResult.Primary);
+                await UpdateMicOnRequestStatus(dialogResult == DialogResult.Yes);
             }
         }
 
@@ -216,8 +216,8 @@ namespace NORVITRO.ViewModels
                     toastModel.ActionText2 = CommonResources.Later;
                     toastModel.AutoClose = SmallPipBottomBar;
                     toastModel.OptionsReverseRequired = true;
-                    toastModel.ToastAction1 = ToastAction.UnmuteVideo;
-                    toastModel.ToastAction2 = ToastAction.KeepVideoMuted;
+                    toastModel.ToastAction1 = ToastAction.CameraAllow;
+                    toastModel.ToastAction2 = ToastAction.CameraLater;
                     await CheckAndUpdateCameraStatus(toastModel);
                 }
                 else if (!IsRequestedCamera)
@@ -230,8 +230,8 @@ namespace NORVITRO.ViewModels
                     toastModel.ActionText2 = CommonResources.strDecline;
                     toastModel.AutoClose = false;
                     toastModel.OptionsReverseRequired = true;
-                    toastModel.ToastAction1 = ToastAction.AcceptVideo;
-                    toastModel.ToastAction2 = ToastAction.DeclineVideo;
+                    toastModel.ToastAction1 = ToastAction.CameraAccept;
+                    toastModel.ToastAction2 = ToastAction.CameraDecline;
                     await CheckAndUpdateCameraStatus(toastModel);
                 }
             }
@@ -244,12 +244,12 @@ namespace NORVITRO.ViewModels
         {
             if (IsInPIPMode)
             {
-                DisplayToastMessage(toastModel.Title, string.Format(toastModel.Message, toastModel.HostName), type: ToastType.Question, toastAction1: toastModel.ToastAction1, toastAction2: toastModel.ToastAction2);
+                DisplayToastMessage(toastModel.Title, string.Format(toastModel.Message, toastModel.HostName), type: ToastType.Dialog, toastAction1: toastModel.ToastAction1, toastAction2: toastModel.ToastAction2);
             }
             else
             {
                 var dialogResult = await DialogService.ShowConfirmDialog(string.Format(toastModel.Message, toastModel.HostName), toastModel.Title, toastModel.ActionText1, toastModel.ActionText2, toastModel.AutoClose, true, toastModel.OptionsReverseRequired);
-                await UpdateCameraOnRequestStatus(dialogResult == DialogResult.Primary);
+                await UpdateCameraOnRequestStatus(dialogResult == DialogResult.Yes);
             }
         }
 

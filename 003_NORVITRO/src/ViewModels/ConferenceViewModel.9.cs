@@ -105,14 +105,14 @@ namespace NORVITRO.ViewModels
             // owned by someone else falls through to the final false.
             if (IsWhiteBoardShared && ShareParticipantId == CurrentParticipantURI)
             {
-                DisplayToastMessage(string.Empty, DorriVo.Common.Properties.Resources.StopWhiteboardToAudioOnly, ToastType.Information);
+                DisplayToastMessage(string.Empty, DorriVo.Common.Properties.Resources.StopWhiteboardToAudioOnly, ToastType.Normal);
                 return true;
             }
             // Any local non-whiteboard share, such as a screen or window, always blocks the
             // switch.
             if (!IsWhiteBoardShared)
             {
-                DisplayToastMessage(string.Empty, DorriVo.Common.Properties.Resources.StopShareToAudioOnly, ToastType.Information);
+                DisplayToastMessage(string.Empty, DorriVo.Common.Properties.Resources.StopShareToAudioOnly, ToastType.Normal);
                 return true;
             }
             return false;

@@ -303,7 +303,7 @@ namespace NORVITRO.ViewModels
                 if (string.Equals(CurrentParticipantURI, ShareParticipantId)) await StopSharedScreen(hostAction: hostAction);
 
                 Messenger.Default.Send(new NotificationMessageForConference("CloseShareScreenView"));
-                TaltalixCallWrapper.GetInstance().SetClientProfileType(TaltalixClientRoleType.AUDIENCE);
+                TaltalixCallWrapper.GetInstance().SetClientProfileType(TaltalixClientRoleType.CLIENT_ROLE_AUDIENCE);
 
                 // Server update -[START]
                 await UpdateCurrentParticipant(CurrentParticipant, setMute: false, setDownGrade: true);
@@ -377,7 +377,7 @@ namespace NORVITRO.ViewModels
                 if (ParticipantMap?.Count() >= GlobalInstance.GetMaxParticipants())
                 {
                     Logger.Instance.LogError(_cvmEntityIdentification, $"CurrentParticipant count {ParticipantMap?.Count()} & max allowed participants {GlobalInstance.GetMaxParticipants()}", nameof(UpgradeAudienceToParticipant));
-                    DisplayToastMessage(DorriVo.Common.Properties.Resources.strParticipantLimitTitle, string.Format(DorriVo.Common.Properties.Resources.strAudienceMakeSpeakerMsgAtMax, GlobalInstance.GetMaxParticipants()), ToastType.ERROR);
+                    DisplayToastMessage(DorriVo.Common.Properties.Resources.strParticipantLimitTitle, string.Format(DorriVo.Common.Properties.Resources.strAudienceMakeSpeakerMsgAtMax, GlobalInstance.GetMaxParticipants()), ToastType.Failure);
                     return;
                 }
 
@@ -414,7 +414,7 @@ namespace NORVITRO.ViewModels
 
                 // The client profile is switched to participant with mic and camera privacy on
                 // first, so the new speaker joins with devices off.
-                TaltalixCallWrapper.GetInstance().SetClientProfileType(TaltalixClientRoleType.PARTICIPANT);
+                TaltalixCallWrapper.GetInstance().SetClientProfileType(TaltalixClientRoleType.CLIENT_ROLE_BROADCASTER);
                 TaltalixCallWrapper.GetInstance().SetMicrophonePrivacy(true);
                 TaltalixCallWrapper.GetInstance().SetCameraPrivacyAsync(true);
 

@@ -589,12 +589,12 @@ namespace NORVITRO.ViewModels
             if (IsInPIPMode)
             {
                 DisplayToastMessage(DorriVo.Common.Properties.Resources.strStopRecording, DorriVo.Common.Properties.Resources.StopRecording,
-                    ToastType.Success, ToastAction.Cancel, ToastAction.Confirm);
+                    ToastType.Good, ToastAction.DeclineStopRecording, ToastAction.AcceptStopRecording);
             }
             else
             {
                 var result = await DialogService.ShowConfirmDialog(DorriVo.Common.Properties.Resources.StopRecording, DorriVo.Common.Properties.Resources.strStopRecording, DorriVo.Common.Properties.Resources.StrYes, DorriVo.Common.Properties.Resources.strNo);
-                if (result == DialogResult.Confirm)
+                if (result == DialogResult.Yes)
                 {
                     await StopRecording();
                 }
@@ -615,7 +615,7 @@ namespace NORVITRO.ViewModels
                     // Track success of recording enabled
                     GAUtility.TrackGAEvent(GAConstants.GA_RecordPopupTip, GAConstants.GA_RecordButtonClicked, GAConstants.GA_Success);
                 }
-                DisplayToastMessage(string.Empty, DorriVo.Common.Properties.Resources.RecordingStaredMsg, ToastType.Success, ToastAction.None, ToastAction.None);
+                DisplayToastMessage(string.Empty, DorriVo.Common.Properties.Resources.RecordingStaredMsg, ToastType.Good, ToastAction.None, ToastAction.None);
                 // Tells the other participants through group chat that recording started, so their
                 // clients can update; StopRecording sends the matching STOP marker.
                 SendGroupChatMessage("RECSTAHJDKDMNASBMASHWQEQWOECBEIWURGEWFBDSN@START", null, null, Reactions.Userleave);
@@ -634,7 +634,7 @@ namespace NORVITRO.ViewModels
                 if (IsInPIPMode)
                 {
                     string message = response?.Message ?? DorriVo.Common.Properties.Resources.msgStartRecordingFailedError;
-                    DisplayToastMessage(string.Empty, message, ToastType.Success, ToastAction.None, ToastAction.None);
+                    DisplayToastMessage(string.Empty, message, ToastType.Good, ToastAction.None, ToastAction.None);
                     GAUtility.TrackGAEvent(GAConstants.GA_PIPWindow, GAConstants.GA_StartRecording, GAConstants.GA_Failure);
                 }
             }
@@ -648,7 +648,7 @@ namespace NORVITRO.ViewModels
             // decides whether the local state flips to not recording.
             if (response.HasError && IsInPIPMode && response.StatusCode != System.Net.HttpStatusCode.NotFound)
             { //Failed to stop recording
-                DisplayToastMessage(string.Empty, response.Message, ToastType.Success, ToastAction.None, ToastAction.None);
+                DisplayToastMessage(string.Empty, response.Message, ToastType.Good, ToastAction.None, ToastAction.None);
                 GAUtility.TrackGAEvent(GetTrackingWindow, IsInPIPMode ? GAConstants.GA_StopRecording : GAConstants.GA_RecordingStopped, GetGAFailureLable);
             }
             else
@@ -657,7 +657,7 @@ namespace NORVITRO.ViewModels
                 if (result)
                 {
                     IsRecording = false;
-                    DisplayToastMessage(string.Empty, DorriVo.Common.Properties.Resources.RecordingEndMsg, ToastType.Success, ToastAction.None, ToastAction.None);
+                    DisplayToastMessage(string.Empty, DorriVo.Common.Properties.Resources.RecordingEndMsg, ToastType.Good, ToastAction.None, ToastAction.None);
                     SendGroupChatMessage("RECSTAHJDKDMNASBMASHWQEQWOECBEIWURGEWFBDSN@STOP", null, null, Reactions.Userleave);
                     if (IsInPIPMode)
                     {

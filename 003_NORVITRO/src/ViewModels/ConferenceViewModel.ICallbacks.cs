@@ -129,7 +129,7 @@ namespace NORVITRO.ViewModels
                     GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, GAConstants.GA_CloseparticipantPanel, GAConstants.GA_Success, false);
 
                 if (IsWhiteBoardShared)
-                    UpdateLayout(string.Empty, CustomLayoutUpdateType.HandleSideTray);
+                    UpdateLayout(string.Empty, CustomLayoutUpdateType.RightSideWindowsChanged);
 
                 if (ParticipantsVM.IsNonSpeakerSearchVisible)
                     ParticipantsVM.NonSpeakerSearch = string.Empty;
@@ -188,14 +188,14 @@ namespace NORVITRO.ViewModels
                 EnableChatOptions();
 
                 if (IsWhiteBoardShared)
-                    UpdateLayout(string.Empty, CustomLayoutUpdateType.HandleSideTray);
+                    UpdateLayout(string.Empty, CustomLayoutUpdateType.RightSideWindowsChanged);
 
                 GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, GAConstants.GA_InsideCallChatClicked, GetGASuccessLable, false);
                 // This short pause lets the chat panel finish its layout before the popup tips are
                 // positioned against it.
                 await Task.Delay(100);
                 MessengerInstance.Send(new NotificationMessageForConference("SetPopupTipsPosition"));
-                HandleRightSideView(BottomPanleViews.ChatsPanelView);
+                HandleRightSideView(BottomPanleViews.Chat);
             }
             catch (Exception ex)
             {
@@ -649,7 +649,7 @@ namespace NORVITRO.ViewModels
             try
             {
                 // The device is unmuted only when the user confirms the dialog with OK.
-                if (selectedSpeakerMuted && (await DialogService.ShowUnmuteDialog() == DialogResult.OK))
+                if (selectedSpeakerMuted && (await DialogService.ShowUnmuteDialog() == DialogResult.Yes))
                     TaltalixCallWrapper.GetInstance().SetSelectedAudioDeviceMute(0, false);
             }
             catch (Exception ex)
@@ -707,7 +707,7 @@ namespace NORVITRO.ViewModels
         private void ShowBackgroundToast()
         {
             // The background warning applies only when the connector is not Agora.
-            if (isShowParticipants && IsBackgroundSelected && GlobalInstance.ConnectorType != ConnectorType.Agora)
+            if (isShowParticipants && IsBackgroundSelected && GlobalInstance.ConnectorType != ConnectorType.AgoraConnector)
                 DisplayToastMessage(string.Empty, Resources.BackgroundNotSupportedMsg);
         }
 

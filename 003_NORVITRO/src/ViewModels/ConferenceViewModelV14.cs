@@ -378,7 +378,7 @@ namespace NORVITRO.ViewModels
                 });
             }
         }
-        public void DisplayToastMessage(string title, string message, ToastType toastType = ToastType.Info, ToastAction toastAction1 = ToastAction.None, ToastAction toastAction2 = ToastAction.None)
+        public void DisplayToastMessage(string title, string message, ToastType toastType = ToastType.Normal, ToastAction toastAction1 = ToastAction.None, ToastAction toastAction2 = ToastAction.None)
         {
             // With no running application, CheckAccess is treated as false, so the call goes
             // through the dispatcher path, which is itself skipped when App.Current is null.
@@ -453,7 +453,7 @@ namespace NORVITRO.ViewModels
 
             // Any toast with an action uses the Default type, so its icon and colours are those of
             // a choice prompt, not a status.
-            return (toastAction1 == ToastAction.None && toastAction2 == ToastAction.None) ? toastType : ToastType.Default;
+            return (toastAction1 == ToastAction.None && toastAction2 == ToastAction.None) ? toastType : ToastType.Dialog;
         }
         private void OnCloseNotifyTimerTick(object sender, EventArgs e)
         {
@@ -567,7 +567,7 @@ namespace NORVITRO.ViewModels
             // A Success toast has no close icon and closes only on its timer.
             switch (_genericToastInfo.Type)
             {
-                case ToastType.Success:
+                case ToastType.Good:
                     _genericToastInfo.Icon = Resources[ResourceConstants.SUCCESSTICKMARK];
                     _genericToastInfo.CloseIcon = string.Empty;
                     break;
@@ -575,7 +575,7 @@ namespace NORVITRO.ViewModels
                     _genericToastInfo.Icon = Resources[ResourceConstants.WARNINGICON];
                     _genericToastInfo.CloseIcon = Resources[ResourceConstants.CLOSEORANGE];
                     break;
-                case ToastType.Info:
+                case ToastType.Normal:
                     _genericToastInfo.Icon = Resources[ResourceConstants.INFOICON];
                     _genericToastInfo.CloseIcon = Resources[ResourceConstants.BLUECLOSE];
                     break;
@@ -591,19 +591,19 @@ namespace NORVITRO.ViewModels
             CloseGenericToastMethod();
             switch (toastAction)
             {
-                case ToastAction.TurnOnMic:
-                case ToastAction.KeepMicOff:
-                    await UpdateMicOnRequestStatus(toastAction == ToastAction.TurnOnMic);
+                case ToastAction.MicAllow:
+                case ToastAction.MicLater:
+                    await UpdateMicOnRequestStatus(toastAction == ToastAction.MicAllow);
                     break;
-                case ToastAction.AllowVideo:
-                case ToastAction.KeepVideoOff:
-                case ToastAction.TurnOffMyVideo:
-                case ToastAction.TurnOnMyVideo:
+                case ToastAction.CameraAllow:
+                case ToastAction.CameraLater:
+                case ToastAction.CameraAccept:
+                case ToastAction.CameraDecline:
                     // The value passed is true for AllowVideo and TurnOffMyVideo, and false for
                     // KeepVideoOff and TurnOnMyVideo.
-                    await UpdateCameraOnRequestStatus(toastAction == ToastAction.TurnOffMyVideo || toastAction == ToastAction.AllowVideo);
+                    await UpdateCameraOnRequestStatus(toastAction == ToastAction.CameraAccept || toastAction == ToastAction.CameraAllow);
                     break;
-                case ToastAction.StopRecording:
+                case ToastAction.AcceptStopRecording:
                     await StopRecording();
                     break;
                 case ToastAction.LeaveMeeting:
@@ -621,13 +621,13 @@ namespace NORVITRO.ViewModels
             // The list is rebuilt on every call, so bound views must read ReactionsList again
             // after this method runs.
             ReactionsList = new ObservableCollection<ReactionData>();
-            ReactionsList.Add(new ReactionData() { Name = Reactions.thumbs_up, ReactionImage = Resources[ResourceConstants.REACTIONTHUMBUPICON] });
+            ReactionsList.Add(new ReactionData() { Name = Reactions.ThumbsUp, ReactionImage = Resources[ResourceConstants.REACTIONTHUMBUPICON] });
             ReactionsList.Add(new ReactionData() { Name = Reactions.Clap, ReactionImage = Resources[ResourceConstants.REACTIONCLAPICON] });
-            ReactionsList.Add(new ReactionData() { Name = Reactions.Wow, ReactionImage = Resources[ResourceConstants.REACTIONAHEARTICON] });
-            ReactionsList.Add(new ReactionData() { Name = Reactions.Celebrate, ReactionImage = Resources[ResourceConstants.REACTIONCELEBRATEICON] });
+            ReactionsList.Add(new ReactionData() { Name = Reactions.Heart, ReactionImage = Resources[ResourceConstants.REACTIONAHEARTICON] });
+            ReactionsList.Add(new ReactionData() { Name = Reactions.Celebration, ReactionImage = Resources[ResourceConstants.REACTIONCELEBRATEICON] });
             ReactionsList.Add(new ReactionData() { Name = Reactions.Smile, ReactionImage = Resources[ResourceConstants.REACTIONSMILEICON] });
-            ReactionsList.Add(new ReactionData() { Name = Reactions.Love, ReactionImage = Resources[ResourceConstants.REACTIONHEARTEYESICON] });
-            ReactionsList.Add(new ReactionData() { Name = Reactions.High_five, ReactionImage = Resources[ResourceConstants.REACTIONHIGHFIVEICON] });
+            ReactionsList.Add(new ReactionData() { Name = Reactions.HeartEyes, ReactionImage = Resources[ResourceConstants.REACTIONHEARTEYESICON] });
+            ReactionsList.Add(new ReactionData() { Name = Reactions.HighFive, ReactionImage = Resources[ResourceConstants.REACTIONHIGHFIVEICON] });
             ReactionsList.Add(new ReactionData() { Name = Reactions.Sad, ReactionImage = Resources[ResourceConstants.REACTIONSADICON] });
         }
         #endregion Reactions
@@ -645,19 +645,19 @@ namespace NORVITRO.ViewModels
                         } },
                 {Constants.SortAZText, async () =>
                         {
-                           await ParticipantsVM.SortParticipantList(SortBy.SortAZ);                          
+                           await ParticipantsVM.SortParticipantList(SortBy.AToZ);                          
                         } },
                 {Constants.SortZAText, async () =>
                         {
-                           await ParticipantsVM.SortParticipantList(SortBy.SortZA);                           
+                           await ParticipantsVM.SortParticipantList(SortBy.ZToA);                           
                         } },
                 {Constants.SortStausText, async () =>
                         {
-                           await ParticipantsVM.SortParticipantList(SortBy.SortStatus);                            
+                           await ParticipantsVM.SortParticipantList(SortBy.Camera);                            
                         } },
                 {Constants.SortMicText, async () =>
                         {
-                           await ParticipantsVM.SortParticipantList(SortBy.SortMic);                            
+                           await ParticipantsVM.SortParticipantList(SortBy.Mic);                            
                         } },
                 {Constants.AdmitAll, async () =>
                         {

@@ -53,31 +53,31 @@ namespace NORVITRO.ViewModels
 
             switch (viewName)
             {
-                case BottomPanleViews.ParticipantList:
+                case BottomPanleViews.Partcipant:
                     viewToShow = _participantPanelView;
                     break;
-                case BottomPanleViews.InCallSettings:
+                case BottomPanleViews.Settings:
                     viewToShow = _inCallSettingsView;
                     break;
-                case BottomPanleViews.InCallChat:
+                case BottomPanleViews.Chat:
                     viewToShow = _inCallChatView;
                     break;
-                case BottomPanleViews.HostControlsView:
+                case BottomPanleViews.HostControl:
                     // Host controls, more options and layout views come from the locator and get
                     // their DataContext set on every call. The participant, settings, chat and
                     // virtual background views are the cached fields, returned unchanged.
                     viewToShow = ViewModelLocator.GetView<HostControlsViewModel>(false) as HostOptionsView;
                     viewToShow.DataContext = HostControlsVM;
                     break;
-                case BottomPanleViews.MoreOptionsView:
+                case BottomPanleViews.MoreOption:
                     viewToShow = ViewModelLocator.GetView<MoreOptionsViewModel>(false) as MoreOptionsView;
                     viewToShow.DataContext = MoreOptionsVM;
                     break;
-                case BottomPanleViews.LayoutView:
+                case BottomPanleViews.ChangeLayout:
                     viewToShow = ViewModelLocator.GetView<ChangeLayoutViewModel>(false) as ChangeLayoutView;
                     viewToShow.DataContext = LayoutVM;
                     break;
-                case BottomPanleViews.InCallVB:
+                case BottomPanleViews.VB:
                     viewToShow = _inCallVBView;
                     break;
                 default:
@@ -106,7 +106,7 @@ namespace NORVITRO.ViewModels
                 GlobalInstance.UpdateExcludeWindowID(null, _meetingRightSideWindow.WindowID);
                 // The virtual background panel shows a camera preview, so the preview is hidden
                 // before its window goes away.
-                if (_meetingRightSideWindow.OpenedView == BottomPanleViews.InCallVB)
+                if (_meetingRightSideWindow.OpenedView == BottomPanleViews.VB)
                 {
                     HidePreviewOnSettings();
                 }
@@ -310,7 +310,7 @@ namespace NORVITRO.ViewModels
             IsParticipantsVisible = false;
             IsChatsVisible = false;
             IsMoreOptionsVisible = false;
-            HandleRightSideView(BottomPanleViews.HostControlsView);
+            HandleRightSideView(BottomPanleViews.HostControl);
         }
 
         /// <summary>
@@ -323,7 +323,7 @@ namespace NORVITRO.ViewModels
             IsParticipantsVisible = false;
             IsChatsVisible = false;
             IsHostControlsVisible = false;
-            HandleRightSideView(BottomPanleViews.MoreOptionsView);
+            HandleRightSideView(BottomPanleViews.MoreOption);
         }
 
         public void BackMoreOptionsMethod()

@@ -128,11 +128,11 @@ namespace NORVITRO.ViewModels
                 string errorMsg = null;
                 // These reasons all map to the generic room-connect message; any reason not listed
                 // and not handled below falls back to the general error.
-                if (reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonBadToken ||
+                if (reason == TaltalixConnectorFailReason.TaltalixConnectorfailreasonInvalidToken ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonRoomKeyError ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonServiceUnavailableError ||
-                    reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonUnknown ||
-                    reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonConnectError ||
+                    reason == TaltalixConnectorFailReason.TaltalixConnectorfailreasonMiscError ||
+                    reason == TaltalixConnectorFailReason.TaltalixConnectorfailreasonConnectionFailed ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonTokenExpired ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonSignInFailed ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonSignInTimeOut ||
@@ -141,14 +141,14 @@ namespace NORVITRO.ViewModels
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonInvalidAppId ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonInvalidAppIdOrToken ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonPermissionDenied ||
-                    reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonJoinChannelRejected ||
+                    reason == TaltalixConnectorFailReason.TaltalixConnectorfailreasonRejected ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonLeaveChannelRejected ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonAlreadyInUse ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonNotSupported ||
                     reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonNoPermission ||
-                    reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonJoinChannelFailedTimeOut ||
-                    reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonConnectionLost ||
-                    reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonMiscError)
+                    reason == TaltalixConnectorFailReason.TaltalixConnectorfailreasonConnectionTimeout ||
+                    reason == TaltalixConnectorFailReason.TaltalixConnectorfailreasonConnectionLost ||
+                    reason == TaltalixConnectorFailReason.TaltalixConnectorfailreasonMiscError)
                 {
                     Logger.Instance.LogWarningMessage(_entityIdentification,
                         string.Format("Connection failed Reason: {0}", reason),
@@ -156,12 +156,12 @@ namespace NORVITRO.ViewModels
                     errorMsg = Resources.RoomConnectFailed;
                 }
 
-                if (reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonRoomFull)
+                if (reason == TaltalixConnectorFailReason.TaltalixConnectorfailreasonResourceFull)
                 {
                     errorMsg = Resources.RoomFull;
                     Logger.Instance.Info(_entityIdentification, Resources.RoomFull);
                 }
-                else if (reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonRoomLocked)
+                else if (reason == TaltalixConnectorFailReason.TaltalixConnectorfailreasonRoomLocked)
                 {
                     errorMsg = Resources.RoomLocked;
                     Logger.Instance.Info(_entityIdentification, Resources.RoomLocked);
@@ -201,7 +201,7 @@ namespace NORVITRO.ViewModels
                         ViewModel.LeaveCall();
                     }
                     ViewModel.RoomConnectState = ConnectionState.Failed;
-                    await ViewModel.StopCall(TaltalixConnectorDisconnectReason.TaltalixConnectorDisconnectReasonError);
+                    await ViewModel.StopCall(TaltalixConnectorDisconnectReason.TaltalixConnectordisconnectreasonMiscError);
                 });
             }
             catch (Exception e)
@@ -220,7 +220,7 @@ namespace NORVITRO.ViewModels
             await ViewModel.DialogService.ShowOkDialog(message, header, true);
 
             // For a locked room only the dialog is shown and the connector is left running.
-            if (reason == TaltalixConnectorFailReason.TaltalixConnectorFailReasonRoomLocked)
+            if (reason == TaltalixConnectorFailReason.TaltalixConnectorfailreasonRoomLocked)
             {
                 return;
             }
@@ -233,7 +233,7 @@ namespace NORVITRO.ViewModels
                 {
                     await ViewModel.UninitializeConnector();
                     ViewModel.RoomConnectState = ConnectionState.Failed;
-                    await ViewModel.StopCall(TaltalixConnectorDisconnectReason.TaltalixConnectorDisconnectReasonError);
+                    await ViewModel.StopCall(TaltalixConnectorDisconnectReason.TaltalixConnectordisconnectreasonMiscError);
                 }
                 catch (Exception e)
                 {
@@ -283,7 +283,7 @@ namespace NORVITRO.ViewModels
                     Logger.Instance.Info(_entityIdentification, GAConstants.GA_ConnectionTimeOutError);
                     ViewModel.GAUtility.TrackGAEvent(GAConstants.GA_ConnectionTimeOutError, GAConstants.GA_ConnectionTimeOutError, GAConstants.GA_JoinAMeeting);
                     await CloseConnection(AgoraProperties.VidyoConnectorTimeOutError, AgoraProperties.GeneralErrorMessage,
-                    TaltalixConnectorFailReason.TaltalixConnectorFailReasonConnectError);
+                    TaltalixConnectorFailReason.TaltalixConnectorfailreasonConnectionFailed);
                 }
                 catch (Exception e)
                 {
@@ -308,7 +308,7 @@ namespace NORVITRO.ViewModels
                 {
                     Logger.Instance.Error(_entityIdentification, msg.ExceptionDetail);
                     await CloseConnection(AgoraProperties.VidyConnectionFailed, AgoraProperties.GeneralErrorMessage,
-                        TaltalixConnectorFailReason.TaltalixConnectorFailReasonUnknown);
+                        TaltalixConnectorFailReason.TaltalixConnectorfailreasonMiscError);
                 }
                 catch (Exception e)
                 {
@@ -357,7 +357,7 @@ namespace NORVITRO.ViewModels
         {
             switch (reconnect.Status)
             {
-                case ReconnectStatus.Failed:
+                case ReconnectStatus.Reconnecting:
                     if (_reconnecting)
                     {
                         return;
@@ -475,8 +475,8 @@ namespace NORVITRO.ViewModels
                 if (dialogResult == DorriVo.Entities.Enums.DialogResult.Yes)
                 {
                     ViewModel.CleanupAgoraReconnectTimer();
-                    TaltalixCallWrapper.GetInstance().EventOnVidyoConnectionFailure(TaltalixConnectorFailReason.TaltalixConnectorFailReasonConnectionLost);
-                    await HandleVidyoOnFailure(TaltalixConnectorFailReason.TaltalixConnectorFailReasonConnectionLost, false);
+                    TaltalixCallWrapper.GetInstance().EventOnVidyoConnectionFailure(TaltalixConnectorFailReason.TaltalixConnectorfailreasonConnectionLost);
+                    await HandleVidyoOnFailure(TaltalixConnectorFailReason.TaltalixConnectorfailreasonConnectionLost, false);
                 }
             }));
         }

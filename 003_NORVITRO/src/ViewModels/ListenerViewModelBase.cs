@@ -19,7 +19,7 @@ namespace NORVITRO.ViewModels
         protected TaltalixConnectorState GetConnectorState()
         {
             // When the call wrapper instance is null, the state reads as not initialised.
-            return TaltalixCallWrapper.GetInstance()?.GetState() ?? TaltalixConnectorState.JSTATE_NOT_INITIALISED;
+            return TaltalixCallWrapper.GetInstance()?.GetState() ?? TaltalixConnectorState.CONNECTOR_NOT_INITIALISED;
         }
     }
 }

@@ -407,7 +407,7 @@ namespace NORVITRO.ViewModels
                         ProblemList = new ObservableCollection<string> { Resources.strSelectAProblem, Resources.StrMessage, Resources.strOthers };
                     }
                     break;
-                case ListOfProducts.Meetings:
+                case ListOfProducts.Meeting:
                     if (BaseGlobalVariables.IsAppConfig() && BaseGlobalVariables.Instance.AppConfig.isContactsRequired)
                     {
                         ProblemList = new ObservableCollection<string> { Resources.strSelectAProblem, Resources.strAudioQuality, Resources.strVideoQuality, Resources.strScreenSharing, Resources.strRecording, Resources.StrCall, Resources.JoinMeetingHeaderLabel, Resources.strOthers };

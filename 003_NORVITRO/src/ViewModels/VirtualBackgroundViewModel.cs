@@ -60,13 +60,13 @@ namespace NORVITRO.ViewModels
         {
             switch (GlobalInstance.SelectedVBType)
             {
-                case BackgroundType.NONE:
+                case BackgroundType.None:
                     NoBackgroundMethod();
                     break;
-                case BackgroundType.BLUR:
+                case BackgroundType.Blur:
                     BlurEnabledMethod();
                     break;
-                case BackgroundType.IMAGE:
+                case BackgroundType.Image:
                     SetAppliedVBImage();
                     break;
             }
@@ -92,7 +92,7 @@ namespace NORVITRO.ViewModels
                 string path = imageProperties.PhysicalPath;
                 // If the image being removed is the active background, the view falls back to None
                 // first, so the camera never keeps a deleted file applied.
-                if (GlobalInstance.SelectedVBProperties?.VBImageURL?.Equals(path) == true && GlobalInstance.SelectedVBType == BackgroundType.IMAGE)
+                if (GlobalInstance.SelectedVBProperties?.VBImageURL?.Equals(path) == true && GlobalInstance.SelectedVBType == BackgroundType.Image)
                 {
                     NoBackgroundMethod();
                 }
@@ -144,7 +144,7 @@ namespace NORVITRO.ViewModels
                 // Index 1 is the Blur tile in the fixed layout that GetAllBackgroundImages builds.
                 ImageSelectedItem = BackgroundImages[1];
                 GlobalInstance.SelectedVBProperties = null;
-                GlobalInstance.SelectedVBType = BackgroundType.BLUR;
+                GlobalInstance.SelectedVBType = BackgroundType.Blur;
                 TaltalixCallWrapper.GetInstance().SetBackgroundBlur();
                 TrackGoogleAnalyticsOnBackground(GAConstants.GA_BlurClick, GAConstants.GA_Success);
                 TrackGoogleAnalyticsOnBackground(GAConstants.GA_BlurApply, GAConstants.GA_Success);
@@ -182,7 +182,7 @@ namespace NORVITRO.ViewModels
                 // logged.
                 ImageSelectedItem = BackgroundImages[0];
                 GlobalInstance.SelectedVBProperties = null;
-                GlobalInstance.SelectedVBType = BackgroundType.NONE;
+                GlobalInstance.SelectedVBType = BackgroundType.None;
                 TaltalixCallWrapper.GetInstance().DisableVirtualBackground();
                 UpdateImageProperties();
                 if (OpeningView == GAConstants.GA_PIPWindow)
@@ -201,7 +201,7 @@ namespace NORVITRO.ViewModels
             {
                 // The type is set to IMAGE before the file check. The fallback to None below then
                 // resets it, so a missing file never leaves IMAGE set.
-                GlobalInstance.SelectedVBType = BackgroundType.IMAGE;
+                GlobalInstance.SelectedVBType = BackgroundType.Image;
                 // A matching default configuration entry is reused so that its extra properties
                 // are kept. Otherwise a bare entry with only the path is created.
                 DynamicVBProperties dynamicVB = GlobalInstance.AppConfig?.DefaultVBImages?.FirstOrDefault(x => x.VBImageURL.Equals(ImageSelectedItem.PhysicalPath));
@@ -222,7 +222,7 @@ namespace NORVITRO.ViewModels
                     // image quietly falls back to None.
                     if (ImageSelectedItem.IsCustom)
                     {
-                        MessengerInstance.Send(new ToastAttributes() { ToastDescription = CommonResources.VBImageNotFoundMsg, ToastType = ToastType.Information });
+                        MessengerInstance.Send(new ToastAttributes() { ToastDescription = CommonResources.VBImageNotFoundMsg, ToastType = ToastType.Normal });
                     }
                     TrackOnImageApplied(GAConstants.GA_Failure);
                     NoBackgroundMethod();
@@ -233,7 +233,7 @@ namespace NORVITRO.ViewModels
                 // IMAGE and this image, and the tile flags are not refreshed.
                 if (!success)
                 {
-                    MessengerInstance.Send(new ToastAttributes() { ToastDescription = CommonResources.UnsupportedBackground, ToastType = ToastType.Information });
+                    MessengerInstance.Send(new ToastAttributes() { ToastDescription = CommonResources.UnsupportedBackground, ToastType = ToastType.Normal });
                     TrackOnImageApplied(GAConstants.GA_Failure);
                     return;
                 }
@@ -303,7 +303,7 @@ namespace NORVITRO.ViewModels
                     // toastAttributes is optional but is dereferenced here and in
                     // ChooseCustomImage, so callers must pass a non-null instance.
                     toastAttributes.ToastDescription = CommonResources.ImageLimitMsg;
-                    toastAttributes.ToastType = ToastType.Information;
+                    toastAttributes.ToastType = ToastType.Normal;
                     return;
                 }
                 string customImage = ChooseCustomImage(toastAttributes);
@@ -345,13 +345,13 @@ namespace NORVITRO.ViewModels
             if (!CheckingInternet.IsConnectedToInternet())
             {
                 toastAttributes.ToastDescription = CommonResources.strSomethingWentWrong;
-                toastAttributes.ToastType = ToastType.Information;
+                toastAttributes.ToastType = ToastType.Normal;
                 return string.Empty;
             }
             if (!IsFileValid(sourceFileName))
             {
                 toastAttributes.ToastDescription = CommonResources.UnsupportedBackground;
-                toastAttributes.ToastType = ToastType.Information;
+                toastAttributes.ToastType = ToastType.Normal;
                 return string.Empty;
             }
 
@@ -370,13 +370,13 @@ namespace NORVITRO.ViewModels
             if (info.Length / (1024 * 1024) >= 5)
             {
                 toastAttributes.ToastDescription = CommonResources.ImageSizeRestrictionsMsg;
-                toastAttributes.ToastType = ToastType.Information;
+                toastAttributes.ToastType = ToastType.Normal;
                 return string.Empty;
             }
             if (!IsImageResolutionValid(sourceFileName))
             {
                 toastAttributes.ToastDescription = CommonResources.LowResolutionMsg;
-                toastAttributes.ToastType = ToastType.Information;
+                toastAttributes.ToastType = ToastType.Normal;
                 return string.Empty;
             }
             return sourceFileName;

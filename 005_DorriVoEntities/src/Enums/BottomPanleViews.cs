@@ -11,6 +11,7 @@ namespace DorriVo.Entities.Enums
         Chat,
         ChangeLayout,
         Settings,
-        VB
+        VB,
+        None
     }
 }

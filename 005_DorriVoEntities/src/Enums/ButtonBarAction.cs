@@ -7,6 +7,8 @@ namespace DorriVo.Entities.Enums
     {
         None,
         TryAgain,
-        Rejoin
+        Rejoin,
+        TurnOnDevicePermission,
+        LeaveMeeting
     }
 }

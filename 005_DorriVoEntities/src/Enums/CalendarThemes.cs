@@ -15,6 +15,15 @@ namespace DorriVo.Entities.Enums
         LunaMetallic,
         Royale,
         Zune,
-        SCI
+        SCI,
+        BLUEGRAY,
+        BLUELIGHT,
+        Default,
+        DefaultTheme,
+        DefaultThemewithMonthMode,
+        PeKaBo,
+        Red,
+        Rounded,
+        TaltalixTheme
     }
 }

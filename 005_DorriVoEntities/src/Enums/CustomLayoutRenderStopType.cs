@@ -7,6 +7,9 @@ namespace DorriVo.Entities.Enums
     {
         MeetingEnd,
         ShareStarted,
-        ReRender
+        ReRender,
+        ScreenShareStateChanged,
+        MaxParticipantsChanged,
+        OutsourcedTimer
     }
 }

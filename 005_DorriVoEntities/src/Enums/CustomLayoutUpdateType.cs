@@ -34,6 +34,28 @@ namespace DorriVo.Entities.Enums
 
         RightSideWindowsChanged,
 
-        ReactionSent
+        ReactionSent,
+
+        None,
+
+        UnmutedParticipants,
+
+        PARTICIPANT_MOVED,
+
+        SelfPreviewChanged,
+
+        RecordingControls,
+
+        UpdateParticipants,
+
+        LayoutReset,
+
+        PresentationListClear,
+
+        SharingStart,
+
+        stopwhiteboardshare,
+
+        ShareWindowSpacingUpdate
     }
 }

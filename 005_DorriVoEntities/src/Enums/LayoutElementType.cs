@@ -9,6 +9,9 @@ namespace DorriVo.Entities.Enums
         NextPageButton,
         PreviousPageButton,
         SpeakingLabel,
-        OutCallProfile
+        OutCallProfile,
+        TRANS_OVERLAY_VIEW,
+        PARTICIPANT_SPEAKING_ICON,
+        SELF_VIEW
     }
 }

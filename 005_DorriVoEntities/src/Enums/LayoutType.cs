@@ -9,6 +9,9 @@ namespace DorriVo.Entities.Enums
         GalleryView,
         ActiveSpeakerView,
         PiPView,
-        None
+        None,
+        WhiteBoard,
+        TOGGLE,
+        CONTACT_LIST
     }
 }

@@ -7,6 +7,7 @@ namespace DorriVo.Entities.Enums
     {
         Meeting = 1,
         Chat = 2,
-        Others = 3
+        Others = 3,
+        Webinars
     }
 }

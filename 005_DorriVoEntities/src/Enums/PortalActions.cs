@@ -28,6 +28,19 @@ namespace DorriVo.Entities.Enums
         VideoHardMuteEnabled,
         VideoHardMuteAllEnabled,
         VideoHardMuteAllDisabled,
-        RemoveParticipant
+        RemoveParticipant,
+        AttendeeBreakoutLocked,
+        AttendeeBreakoutUnlocked,
+        AudioMute,
+        AudioMuteHardMute,
+        AudioUnMute,
+        AudioUnMuteHardMute,
+        Disconnect,
+        DisconnectAll,
+        StartRec,
+        StopRec,
+        VideoMuteAll,
+        VideoUnMuteAll,
+        VideoUnMuted
     }
 }

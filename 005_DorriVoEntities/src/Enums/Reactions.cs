@@ -13,6 +13,10 @@ namespace DorriVo.Entities.Enums
         Smile = 5,
         ThumbsUp = 6,
         Celebration = 7,
-        None = 8
+        None = 8,
+        ConferenceStatus = 9,
+        Userleave = 10,
+        LowerHand = 11,
+        Nice = 12
     }
 }

@@ -14,6 +14,9 @@ namespace DorriVo.Entities.Enums
         WBStartShareSuccess,
         WBStopShareSuccess,
         WBStartShareFailed,
-        WBStopShareFailed
+        WBStopShareFailed,
+        ScreenShareStopForFailure,
+        START,
+        WHITEBOARD_STOP
     }
 }

@@ -6,6 +6,7 @@ namespace DorriVo.Entities.Enums
     public enum ShareType
     {
         Share,
-        AudioShare
+        AudioShare,
+        METRICS
     }
 }

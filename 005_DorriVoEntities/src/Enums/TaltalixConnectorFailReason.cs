@@ -30,6 +30,20 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorfailreasonSeatLicenseExpired,
         TaltalixConnectorfailreasonNotLicensed,
         TaltalixConnectorfailreasonRejected,
-        TaltalixConnectorfailreasonBrowserVersionNotSupported
+        TaltalixConnectorfailreasonBrowserVersionNotSupported,
+        TaltalixConnectorFailReasonTokenExpired,
+        TaltalixConnectorFailReasonRoomKeyError,
+        TaltalixConnectorFailReasonServiceUnavailableError,
+        TaltalixConnectorFailReasonSignInFailed,
+        TaltalixConnectorFailReasonSignInTimeOut,
+        TaltalixConnectorFailReasonNoCameraAccess,
+        TaltalixConnectorFailReasonNoMicrophoneAccess,
+        TaltalixConnectorFailReasonInvalidAppId,
+        TaltalixConnectorFailReasonInvalidAppIdOrToken,
+        TaltalixConnectorFailReasonPermissionDenied,
+        TaltalixConnectorFailReasonLeaveChannelRejected,
+        TaltalixConnectorFailReasonAlreadyInUse,
+        TaltalixConnectorFailReasonNotSupported,
+        TaltalixConnectorFailReasonNoPermission
     }
 }

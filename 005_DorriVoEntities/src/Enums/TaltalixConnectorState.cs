@@ -15,6 +15,7 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorstateConnected,
         TaltalixConnectorstateDisconnecting,
         TaltalixConnectorstateDisabling,
-        TaltalixConnectorstateDead
+        TaltalixConnectorstateDead,
+        CONNECTOR_NOT_INITIALISED
     }
 }

@@ -8,6 +8,7 @@ namespace DorriVo.Entities.Enums
         Normal,
         Warning,
         Good,
-	    Dialog
+	    Dialog,
+	    Failure
     }
 }

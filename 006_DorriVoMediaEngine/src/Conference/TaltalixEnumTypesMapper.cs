@@ -20,29 +20,29 @@ namespace DorriVo.MediaEngine.Conference
         {
             // UNMUTED is the fallback. Any reason not listed, plus network congestion and remote
             // offline, which only break, leave it unchanged.
-            DorriVoDeviceState deviceState = DorriVoDeviceState.UNMUTED;
+            DorriVoDeviceState deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
             switch (remoteAudioSateReason)
             {
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_MUTED:
-                    deviceState = DorriVoDeviceState.UNMUTED;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_UNMUTED:
-                    deviceState = DorriVoDeviceState.MUTED;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_MUTED:
-                    deviceState = DorriVoDeviceState.UNMUTED;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_UNMUTED:
-                    deviceState = DorriVoDeviceState.MUTED;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
                     break;
                 // An internal reason maps to MUTED_BY_REMOTE, not to plain MUTED.
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_INTERNAL:
-                    deviceState = DorriVoDeviceState.MUTED_BY_REMOTE;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestateControlledByRemoteEntity;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_NETWORK_CONGESTION:
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_NETWORK_RECOVERY:
-                    deviceState = DorriVoDeviceState.MUTED;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_OFFLINE:
                     break;
@@ -60,7 +60,7 @@ namespace DorriVo.MediaEngine.Conference
         public static StreamQuality GetMappedStreamQuality(REMOTE_VIDEO_STREAM_TYPE remoteStreamType)
         {
             // Every stream type other than HIGH, including any added later, maps to LOW.
-            return remoteStreamType == REMOTE_VIDEO_STREAM_TYPE.REMOTE_VIDEO_STREAM_HIGH ? StreamQuality.STREAM_QUALITY_HIGH : StreamQuality.STREAM_QUALITY_LOW;
+            return remoteStreamType == REMOTE_VIDEO_STREAM_TYPE.REMOTE_VIDEO_STREAM_HIGH ? StreamQuality.High : StreamQuality.Low;
         }
         #endregion
         #region ClientRole Mapper
@@ -72,7 +72,7 @@ namespace DorriVo.MediaEngine.Conference
         public static CLIENT_ROLE_TYPE GetMappedClientRoleType(TaltalixClientRoleType clientRoleType)
         {
             // Every role other than broadcaster maps to audience.
-            return clientRoleType == TaltalixClientRoleType.DORRIVO_CLIENT_ROLE_BROADCASTER ? CLIENT_ROLE_TYPE.CLIENT_ROLE_BROADCASTER : CLIENT_ROLE_TYPE.CLIENT_ROLE_AUDIENCE;
+            return clientRoleType == TaltalixClientRoleType.CLIENT_ROLE_BROADCASTER ? CLIENT_ROLE_TYPE.CLIENT_ROLE_BROADCASTER : CLIENT_ROLE_TYPE.CLIENT_ROLE_AUDIENCE;
         }
         #endregion
     }

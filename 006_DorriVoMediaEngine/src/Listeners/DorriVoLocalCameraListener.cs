@@ -89,13 +89,13 @@ namespace DorriVo.MediaEngine.Listeners
                 {
                     // Ok, Fail and Removed all send the same in-use message, which carries no
                     // state or camera.
-                    if ((state == DorriVoDeviceState.Ok) || (state == DorriVoDeviceState.Fail) || (state == DorriVoDeviceState.Removed))
+                    if ((state == DorriVoDeviceState.DorriVoDevicestateConfigureSuccess) || (state == DorriVoDeviceState.DorriVoDevicestateConfigureError) || (state == DorriVoDeviceState.DorriVoDevicestateRemoved))
                         Messenger.Default.Send(new CameraInUse());
 
                     // Started and Stopped send a state change with a started flag and the camera
                     // id, or a null id when there is no camera.
-                    if ((state == DorriVoDeviceState.Started) || (state == DorriVoDeviceState.Stopped))
-                        Messenger.Default.Send(new LocalCameraStateChange(state == DorriVoDeviceState.Started, false, localCamera?.GetId()));
+                    if ((state == DorriVoDeviceState.DorriVoDevicestateStarted) || (state == DorriVoDeviceState.DorriVoDevicestateStopped))
+                        Messenger.Default.Send(new LocalCameraStateChange(state == DorriVoDeviceState.DorriVoDevicestateStarted, false, localCamera?.GetId()));
                 }
                 catch (Exception ex)
                 {

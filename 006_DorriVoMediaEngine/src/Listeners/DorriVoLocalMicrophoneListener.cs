@@ -115,9 +115,9 @@ namespace DorriVo.MediaEngine.Listeners
                 {
                     // Only MUTED and UNMUTED are broadcast as a mute change. Every other state is
                     // logged and nothing else.
-                    if ((state == DorriVoDeviceState.MUTED || state == DorriVoDeviceState.UNMUTED))
+                    if ((state == DorriVoDeviceState.DorriVoDevicestatePaused || state == DorriVoDeviceState.DorriVoDevicestateResumed))
                     {
-                        Messenger.Default.Send(new LocalMicrophoneStateChange(state == DorriVoDeviceState.MUTED, false));
+                        Messenger.Default.Send(new LocalMicrophoneStateChange(state == DorriVoDeviceState.DorriVoDevicestatePaused, false));
                     }
 
                     // The null-conditional calls keep this log line working when the engine

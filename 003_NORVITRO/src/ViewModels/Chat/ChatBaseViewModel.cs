@@ -2281,7 +2281,7 @@ namespace NORVITRO.ViewModels.Chat
                 case DorriVo.Entities.Enums.FileType.Image:
                     view = new Views.Chat.PreviewWindow();
                     break;
-                case DorriVo.Entities.Enums.FileType.PDF:
+                case DorriVo.Entities.Enums.FileType.Document:
                     view = new Views.Chat.DocumentPreviewWindow();
                     break;
             }

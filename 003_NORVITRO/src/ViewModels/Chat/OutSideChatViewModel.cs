@@ -815,13 +815,13 @@ namespace NORVITRO.ViewModels.Chat
         {
             // Dictionary.Add throws on a duplicate key, so this registration must run only once
             // per instance. The constructor is the only caller shown.
-            _portalActionsHandler.Add(ChatActions.StarredGridSelected, StarredGridSelected);
-            _portalActionsHandler.Add(ChatActions.PersonalInfoVisible, PersonalInfoVisible);
-            _portalActionsHandler.Add(ChatActions.RecentGridSelected, RecentGridSelected);
-            _portalActionsHandler.Add(ChatActions.SelectedChat, SelectedChat);
-            _portalActionsHandler.Add(ChatActions.ShowContactRequestsVisible, ShowContactRequestsVisible);
-            _portalActionsHandler.Add(ChatActions.ContactsRequests, ContactsRequests);
-            _portalActionsHandler.Add(ChatActions.InviteEnabled, InviteEnabled);
+            _portalActionsHandler.Add(ChatActions.IsStarredGridSelected, StarredGridSelected);
+            _portalActionsHandler.Add(ChatActions.IsPersonalInfoVisible, PersonalInfoVisible);
+            _portalActionsHandler.Add(ChatActions.IsRecentGridSelected, RecentGridSelected);
+            _portalActionsHandler.Add(ChatActions.SelectedChatThread, SelectedChat);
+            _portalActionsHandler.Add(ChatActions.IsShowContactRequestsVisible, ShowContactRequestsVisible);
+            _portalActionsHandler.Add(ChatActions.ExternalContactsRequests, ContactsRequests);
+            _portalActionsHandler.Add(ChatActions.IsInviteEnabled, InviteEnabled);
         }
 
         /// <summary>

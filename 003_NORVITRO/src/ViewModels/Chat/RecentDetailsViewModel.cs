@@ -858,7 +858,7 @@ namespace NORVITRO.ViewModels.Chat
                     recentProfileModel.IsFromRecentProfile = true;
                     recentProfileModel.IsFavourite = SelectedChatThread.IsFavourite;
                     recentProfileModel.ChatThreadId = SelectedChatThread.Id;
-                    recentProfileModel.ScreenName = ScreenNames.Chat;
+                    recentProfileModel.ScreenName = ScreenNames.Recents;
                     MessengerInstance.Send(recentProfileModel);
                 }
             }
@@ -1509,7 +1509,7 @@ namespace NORVITRO.ViewModels.Chat
         {
             // Only requests from the chat screen are handled here, so other screens' star actions
             // are not handled twice.
-            if (msg.CallingScreen != ScreenNames.Chat)
+            if (msg.CallingScreen != ScreenNames.Recents)
                 return;
 
             if (msg.IsAdd)
@@ -1532,7 +1532,7 @@ namespace NORVITRO.ViewModels.Chat
                 // In a self-context thread, the other member's name is shown. A context starting
                 // with "u-" is starred as a user, anything else as a group.
                 var resourceName = SelectedChatThread.Context == GlobalInstance.UserProfile._id ? SelectedChatThread.Members.FirstOrDefault(x => x.Id != GlobalInstance.UserProfile._id)?.Name : SelectedChatThread.Name;
-                var ownerType = SelectedChatThread.Context.StartsWith("u-") ? FavouritesResourceType.USER : FavouritesResourceType.GROUP;
+                var ownerType = SelectedChatThread.Context.StartsWith("u-") ? FavouritesResourceType.USER : FavouritesResourceType.Group;
                 var response = await _favouriteModel.CreateFavourite(GetResourceId(), ownerType.ToString().ToLower(), GAConstants.GA_ContactProfile, GAConstants.GA_ContactStarred);
                 if (response != null && !response.HasError)
                 {

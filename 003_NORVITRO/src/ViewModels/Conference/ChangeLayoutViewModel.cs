@@ -65,7 +65,7 @@ namespace NORVITRO.ViewModels.Conference
 
         #endregion IsSwitchAudioOnlyModeVisible
 
-        private LayoutType _selectedLayoutType = LayoutType.CORPORATE;
+        private LayoutType _selectedLayoutType = LayoutType.GalleryView;
 
         /// <summary>Gets or sets the type of the selected layout.</summary>
         /// <value>The type of the selected layout.</value>
@@ -373,7 +373,7 @@ namespace NORVITRO.ViewModels.Conference
         {
             if (!await ChangeLayoutMethod())
             {
-                SelectedLayoutType = LayoutType.PARTICIPANT;
+                SelectedLayoutType = LayoutType.ActiveSpeakerView;
             }
         }
 
@@ -397,7 +397,7 @@ namespace NORVITRO.ViewModels.Conference
         {
             if (!await ChangeLayoutMethod())
             {
-                SelectedLayoutType = LayoutType.CORPORATE;
+                SelectedLayoutType = LayoutType.GalleryView;
             }
         }
 
@@ -444,7 +444,7 @@ namespace NORVITRO.ViewModels.Conference
 
         /// <summary>Changes the layout.</summary>
         /// <param name="layout">The layout.</param>
-        public void ChangeLayout(LayoutType layout = LayoutType.LinkPreview, uint maxTiles = 0, bool resetTiles = true)
+        public void ChangeLayout(LayoutType layout = LayoutType.None, uint maxTiles = 0, bool resetTiles = true)
         {
             // The call is a no-op when validation reports a blocking state, including a missing
             // layout.
@@ -459,7 +459,7 @@ namespace NORVITRO.ViewModels.Conference
             }
             // A shared whiteboard forces CORPORATE. Otherwise the selection is kept unless
             // CORPORATE was requested.
-            SelectedLayoutType = Context.IsWhiteBoardShared || layout == LayoutType.CORPORATE ? LayoutType.CORPORATE : SelectedLayoutType;
+            SelectedLayoutType = Context.IsWhiteBoardShared || layout == LayoutType.GalleryView ? LayoutType.GalleryView : SelectedLayoutType;
             // With a whiteboard shared the tile count can only stay or shrink. For example,
             // current 4 and requested 9 gives 4.
             maxTiles = Context.IsWhiteBoardShared && this._layout.GetCurrentMaxTiles() < maxTiles ? this._layout.GetCurrentMaxTiles() : maxTiles;
@@ -472,7 +472,7 @@ namespace NORVITRO.ViewModels.Conference
             {
                 Context.UpdateLayoutBigTileMode();
             }
-            IsDisableSlider = Context.IsWhiteBoardShared || SelectedLayoutType == LayoutType.PARTICIPANT;
+            IsDisableSlider = Context.IsWhiteBoardShared || SelectedLayoutType == LayoutType.ActiveSpeakerView;
         }
 
         /// <summary>
@@ -480,8 +480,8 @@ namespace NORVITRO.ViewModels.Conference
         /// </summary>
         private bool IsChangeLayoutValidation(LayoutType layout)
         {
-            return (GlobalInstance.RemoteSharingOn && SelectedLayoutType == LayoutType.PARTICIPANT && !IsAudioOnlyMode)
-                || (this.Context.IsWhiteBoardShared && layout == LayoutType.LinkPreview) || this._layout == null;
+            return (GlobalInstance.RemoteSharingOn && SelectedLayoutType == LayoutType.ActiveSpeakerView && !IsAudioOnlyMode)
+                || (this.Context.IsWhiteBoardShared && layout == LayoutType.None) || this._layout == null;
         }
 
         #region Audio-Only Project Methods
@@ -493,7 +493,7 @@ namespace NORVITRO.ViewModels.Conference
         {
             // A Participant E2E audio-only switch
             // can happen even when sharing on
-            return (!Context.IsSharing || IsAudioOnlyMode) && !(layout == LayoutType.CORPORATE); //while sharing the screen change layout option should be disabled
+            return (!Context.IsSharing || IsAudioOnlyMode) && !(layout == LayoutType.GalleryView); //while sharing the screen change layout option should be disabled
         }
 
         public ICommand IncreaseMaxTilesCommand
@@ -528,7 +528,7 @@ namespace NORVITRO.ViewModels.Conference
         /// </summary>
         private LayoutType GetLayout
         {
-            get { return SelectedLayoutType != LayoutType.CORPORATE ? LayoutType.CORPORATE : LayoutType.PARTICIPANT; }
+            get { return SelectedLayoutType != LayoutType.GalleryView ? LayoutType.GalleryView : LayoutType.ActiveSpeakerView; }
         }
 
         /// <summary>True returns dialog message, False returns empty.</summary>
@@ -545,7 +545,7 @@ namespace NORVITRO.ViewModels.Conference
                 Logger.Instance.Info(_entityIdentification,
                     $"GlobalInstance.SharingOn => {GlobalInstance.SharingOn} GlobalInstance.RemoteSharingOn => {GlobalInstance.RemoteSharingOn} IsScreenShared => {Context.IsScreenShared} IsWhiteBoardShared => {Context.IsWhiteBoardShared}");
             }
-            else if (HideNonVideoParticipants && Context.CamerasCount <= 2 && this.GetLayout != LayoutType.CORPORATE)
+            else if (HideNonVideoParticipants && Context.CamerasCount <= 2 && this.GetLayout != LayoutType.GalleryView)
             {
                 message = Resources.HideNonVideoDialog;
             }
@@ -677,7 +677,7 @@ namespace NORVITRO.ViewModels.Conference
         public void CleanUp(bool isUseCustomLayout)
         {
             GlobalInstance.IsHideNonVideoParticipantsSelected = false;
-            SelectedLayoutType = LayoutType.CORPORATE;
+            SelectedLayoutType = LayoutType.GalleryView;
             // Always false, because the flag was just cleared above.
             HideNonVideoParticipants = GlobalInstance.IsHideNonVideoParticipantsSelected && isUseCustomLayout;
         }
@@ -841,9 +841,9 @@ namespace NORVITRO.ViewModels.Conference
             CurrentLayoutName();
             // With hiding on, two or fewer cameras and a non-CORPORATE layout, the view falls back
             // to CORPORATE.
-            if (HideNonVideoParticipants && Context.CamerasCount <= 2 && CurrentLayout != LayoutType.CORPORATE)
+            if (HideNonVideoParticipants && Context.CamerasCount <= 2 && CurrentLayout != LayoutType.GalleryView)
             {
-                this.ChangeLayout(LayoutType.CORPORATE);
+                this.ChangeLayout(LayoutType.GalleryView);
             }
 
             GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, HideNonVideoParticipants ? GAConstants.GA_HideNonVideoParticipants : GAConstants.GA_ShowNonVideoParticipants, GetGASuccessLable);

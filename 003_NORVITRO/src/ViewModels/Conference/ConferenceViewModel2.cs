@@ -365,7 +365,7 @@ namespace NORVITRO.ViewModels.Conference
                 AddParticipantCameras(remoteParticipantId, remoteCamera);
                 var remoteParticipant = FetchParticipant(remoteParticipantId);
                 if (remoteParticipant != null) remoteParticipant.cameraStatus = true;
-                _layout?.UpdateView(remoteParticipant?.participantUri, CustomLayoutUpdateType.ParticpantCameraAdded);
+                _layout?.UpdateView(remoteParticipant?.participantUri, CustomLayoutUpdateType.CameraAdded);
 
                 if (SpeakingParticipantId == remoteParticipantId)
                 {
@@ -414,7 +414,7 @@ namespace NORVITRO.ViewModels.Conference
                 {
                     remoteParticipant.cameraStatus = false;
                 }
-                _layout?.UpdateView(remoteParticipant?.participantUri, CustomLayoutUpdateType.ParticpantCameraRemoved);
+                _layout?.UpdateView(remoteParticipant?.participantUri, CustomLayoutUpdateType.CameraRemoved);
                 if (SpeakingParticipantId == remoteParticipantId)
                 {
                     _layout?.DisplaySpeakingLabel(remoteParticipantId);
@@ -465,7 +465,7 @@ namespace NORVITRO.ViewModels.Conference
                 }
                 if (updateView)
                 {
-                    _layout?.UpdateView(string.Empty, CustomLayoutUpdateType.ParticipantAdded);
+                    _layout?.UpdateView(string.Empty, CustomLayoutUpdateType.ParticipantJoined);
                 }
             }
             catch (Exception exception)
@@ -560,7 +560,7 @@ namespace NORVITRO.ViewModels.Conference
                 }
                 if (render)
                 {
-                    _layout?.UpdateView(participant.GetId(), CustomLayoutUpdateType.ParticipantRemoved);
+                    _layout?.UpdateView(participant.GetId(), CustomLayoutUpdateType.ParticipantLeft);
                 }
                 
                 // If the leaver was the current speaker, the speaker state is cleared and the
@@ -723,10 +723,10 @@ namespace NORVITRO.ViewModels.Conference
                     {
                         _layout.TurnOffBitTileMode();
                         _layout.SetRemoteShareOn(true);
-                        _layout.ChangeLayout(LayoutType.ActiveSpeaker);
+                        _layout.ChangeLayout(LayoutType.ActiveSpeakerView);
                         _layout.IsScreenShareInFullScreen = false;
                     }
-                    LayoutVM.SelectedLayoutType = LayoutType.ActiveSpeaker;
+                    LayoutVM.SelectedLayoutType = LayoutType.ActiveSpeakerView;
                 }
                 catch (Exception exception)
                 {
@@ -788,10 +788,10 @@ namespace NORVITRO.ViewModels.Conference
             try
             {
                 // Only these four states change mic status or layout; other states are ignored.
-                if (state != DorriVoDeviceState.Added &&
-                    state != DorriVoDeviceState.Muted &&
-                    state != DorriVoDeviceState.Active &&
-                    state != DorriVoDeviceState.Removed)
+                if (state != DorriVoDeviceState.DorriVoDevicestateAdded &&
+                    state != DorriVoDeviceState.DorriVoDevicestatePaused &&
+                    state != DorriVoDeviceState.DorriVoDevicestateResumed &&
+                    state != DorriVoDeviceState.DorriVoDevicestateRemoved)
                 {
                     return;
                 }
@@ -811,7 +811,7 @@ namespace NORVITRO.ViewModels.Conference
 
         private void UpdateLayoutView(IDorriVoParticipant participant, DorriVoGetParticipant? remoteParticipant, DorriVoDeviceState state)
         {
-            _layout?.UpdateView(participant.GetId(), CustomLayoutUpdateType.ParticipantMicStatusChanged);
+            _layout?.UpdateView(participant.GetId(), CustomLayoutUpdateType.MicrophoneStateUpdated);
             if (remoteParticipant != null)
             {
                 if (participant.GetId() == SpeakingParticipantId)
@@ -824,8 +824,8 @@ namespace NORVITRO.ViewModels.Conference
         {
             // Active or Added means the mic is on. Any other allowed state (Muted, Removed) also
             // drops the participant from the active speaker list.
-            var status = state == DorriVoDeviceState.Active ||
-                    state == DorriVoDeviceState.Added;
+            var status = state == DorriVoDeviceState.DorriVoDevicestateResumed ||
+                    state == DorriVoDeviceState.DorriVoDevicestateAdded;
             if (!status)
             {
                 RemoveParticipantFromActiveSpeakersList(participantId);
@@ -835,7 +835,7 @@ namespace NORVITRO.ViewModels.Conference
 
         private bool IsDorriVoDeviceState(DorriVoDeviceState state)
         {
-            return (state == DorriVoDeviceState.Muted || state == DorriVoDeviceState.Removed);
+            return (state == DorriVoDeviceState.DorriVoDevicestatePaused || state == DorriVoDeviceState.DorriVoDevicestateRemoved);
         }
 
         #endregion
@@ -1144,7 +1144,7 @@ namespace NORVITRO.ViewModels.Conference
             {
                 ParticipantMap.SetParticipantHandRaise(id, raised);
             }
-            _layout?.UpdateView(id, CustomLayoutUpdateType.HandRaisedStateChanged);
+            _layout?.UpdateView(id, CustomLayoutUpdateType.HandRaised);
         }
 
         public bool HandRaised(string id)
@@ -1267,12 +1267,12 @@ namespace NORVITRO.ViewModels.Conference
 
                 switch (actualLayout)
                 {
-                    case LayoutType.Gallery:
+                    case LayoutType.GalleryView:
                         LayoutLabel = DorriVo.Common.Properties.Resources.strSwitchToSpeakerView;
                         GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, GAConstants.GA_SwitchToGridLayout, IsUserInBreakout? GAConstants.GA_SuccessBreakoutRoom: GAConstants.GA_Success);
                         break;
 
-                    case LayoutType.ActiveSpeaker:
+                    case LayoutType.ActiveSpeakerView:
                         LayoutLabel = DorriVo.Common.Properties.Resources.strSwitchToGalleryView;
                         GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, GAConstants.GA_SwitchToActiveSpeakerLayout, IsUserInBreakout ? GAConstants.GA_SuccessBreakoutRoom:GAConstants.GA_Success);
                         break;
@@ -1426,7 +1426,7 @@ namespace NORVITRO.ViewModels.Conference
             _layout?.EnableDebugStats(true);
             // Polls stats every 2 s in active speaker layout and every 5 s otherwise. A non-null
             // timer marks stats as enabled.
-            _debugStatsTimer = new Timer{ Interval = _layout?.GetLayoutType() == LayoutType.ActiveSpeaker ? 2000 : 5000 };
+            _debugStatsTimer = new Timer{ Interval = _layout?.GetLayoutType() == LayoutType.ActiveSpeakerView ? 2000 : 5000 };
             _debugStatsTimer.Tick += DebugStatsTimer_Tick;
             _debugStatsTimer.Start();
         }
@@ -1535,7 +1535,7 @@ namespace NORVITRO.ViewModels.Conference
             {
                 ParticipantMap.SetParticipantReaction(id, reaction);
             }
-            _layout?.UpdateView(id, CustomLayoutUpdateType.ParticipantReactionChanged);
+            _layout?.UpdateView(id, CustomLayoutUpdateType.ReactionSent);
             GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, GAConstants.GA_Reaction, ReactionsList?.FirstOrDefault(x => x.Name == reaction)?.ReactionType);
 
         }
@@ -1579,7 +1579,7 @@ namespace NORVITRO.ViewModels.Conference
             Timer timer = sender as Timer;
             // Tag holds the participant id set in ReactionTimerStart.
             ReactionTimerStop(timer.Tag.ToString());
-            _layout?.UpdateView(timer.Tag.ToString(), CustomLayoutUpdateType.ParticipantReactionChanged);
+            _layout?.UpdateView(timer.Tag.ToString(), CustomLayoutUpdateType.ReactionSent);
         }
 
         public override Reactions GetReaction(string id)
@@ -1614,7 +1614,7 @@ namespace NORVITRO.ViewModels.Conference
             }
             if (participant.GetId().Equals(RemoteShareScreenId))
             {
-                DisplayToastMessage(string.Empty, DorriVo.Common.Properties.Resources.ShareParticipantDisconnectMsg, ToastType.InfoToast);
+                DisplayToastMessage(string.Empty, DorriVo.Common.Properties.Resources.ShareParticipantDisconnectMsg, ToastType.Normal);
                 ShowShareLabels(new ShareLabel() {stop = false, label = false, userName = string.Empty});
             }
         }

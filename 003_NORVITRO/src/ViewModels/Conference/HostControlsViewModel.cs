@@ -767,7 +767,7 @@ namespace NORVITRO.ViewModels.Conference
                     await UpdateCoHostOrHandRaise(isSecretMessageRequired);
                 }
 
-                Context.UpdateLayout(string.Empty, CustomLayoutUpdateType.UpdateAll);
+                Context.UpdateLayout(string.Empty, CustomLayoutUpdateType.ReRender);
                 GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, GAConstants.GA_LowerAllHands, GAConstants.GA_Success);
             }
             catch (Exception e)
@@ -1017,7 +1017,7 @@ namespace NORVITRO.ViewModels.Conference
             // Platform settings are updated only if present, but the toast and option are set
             // regardless.
             DisplayLiveStreamToastMessage(Resources.StrFacebook);
-            _streamingOption = LiveStreamOption.FB;
+            _streamingOption = LiveStreamOption.Facebook;
         }
 
         private void YouTubeLiveStream(StreamingPortalInfoMessage message)
@@ -1028,7 +1028,7 @@ namespace NORVITRO.ViewModels.Conference
             }
 
             DisplayLiveStreamToastMessage(Resources.strYoutube);
-            _streamingOption = LiveStreamOption.YT;
+            _streamingOption = LiveStreamOption.Youtube;
         }
 
         private void CustomLiveStream(StreamingPortalInfoMessage message)
@@ -1079,7 +1079,7 @@ namespace NORVITRO.ViewModels.Conference
             // reports streaming.
             _streamingOption = GetAndUpdateLiveStreaming()
                 ? GetStreamingOption()
-                : LiveStreamOption.NoOption;
+                : LiveStreamOption.None;
         }
 
         private bool GetAndUpdateLiveStreaming()
@@ -1095,7 +1095,7 @@ namespace NORVITRO.ViewModels.Conference
         private LiveStreamOption GetStreamingOption()
         {
             return StreamingOptionsModel?.YoutubeSettings?.Streaming == true
-                                            ? LiveStreamOption.YT
+                                            ? LiveStreamOption.Youtube
                                             : StreamingTerinaryOperatorMethod();
         }
 
@@ -1104,7 +1104,7 @@ namespace NORVITRO.ViewModels.Conference
             // Reached only when YouTube is not streaming. Custom is the fallback here, because
             // GetAndUpdateLiveStreaming already confirmed that some platform is streaming.
             return StreamingOptionsModel?.FacebookSettings?.Streaming == true
-                ? LiveStreamOption.FB : LiveStreamOption.Custom;
+                ? LiveStreamOption.Facebook : LiveStreamOption.Custom;
         }
 
         /// <summary>
@@ -1116,10 +1116,10 @@ namespace NORVITRO.ViewModels.Conference
             var liveStreamOption = string.Empty;
             switch (_streamingOption)
             {
-                case LiveStreamOption.YT:
+                case LiveStreamOption.Youtube:
                     liveStreamOption = "yt";
                     break;
-                case LiveStreamOption.FB:
+                case LiveStreamOption.Facebook:
                     liveStreamOption = "fb";
                     break;
                 case LiveStreamOption.Custom:
@@ -1156,7 +1156,7 @@ namespace NORVITRO.ViewModels.Conference
                 // reached.
                 if (!IsLiveStreaming)
                 {
-                    Context.DisplayToastMessage(string.Empty, Resources.EventLiveStreamingFailed, ToastType.Error);
+                    Context.DisplayToastMessage(string.Empty, Resources.EventLiveStreamingFailed, ToastType.Failure);
                 }
             }
             catch (Exception e)
@@ -1261,7 +1261,7 @@ namespace NORVITRO.ViewModels.Conference
                 }
 
                 IsLiveStreaming = false;
-                Context.DisplayToastMessage(string.Empty, Resources.EventLiveStreamingFailed, ToastType.Error);
+                Context.DisplayToastMessage(string.Empty, Resources.EventLiveStreamingFailed, ToastType.Failure);
             }
             catch (Exception e)
             {

@@ -38,7 +38,7 @@ namespace NORVITRO.ViewModels.Conference
 
         private bool ProcessedMessage(IDorriVoParticipant participant, IDorriVoChatMessage chatMessage)
         {
-            if (GetConnectorState() != TaltalixConnectorState.Connected && (participant == null || chatMessage == null))
+            if (GetConnectorState() != TaltalixConnectorState.TaltalixConnectorstateConnected && (participant == null || chatMessage == null))
                 return false;
             if (string.IsNullOrEmpty(chatMessage.body) || !chatMessage.body.Contains("type"))
                 return false;

@@ -244,7 +244,7 @@ namespace NORVITRO.ViewModels.Conference
             IsChangeLayoutViewVisible = true;
             this.Context.IsMoreOptionsVisible = true;
             IsVBVisible = false;
-            this.Context.HandleRightSideView(BottomPanleViews.Layout);
+            this.Context.HandleRightSideView(BottomPanleViews.ChangeLayout);
         }
 
         /// <summary>

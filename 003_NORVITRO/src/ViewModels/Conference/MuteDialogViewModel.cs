@@ -269,7 +269,7 @@ namespace NORVITRO.ViewModels.Conference
                 // value.
                 if (IsDeleteRecur)
                 {
-                    UserDialogResult = IsJustThis ? DialogResult.DeleteOccurrence : DialogResult.DeleteEntireEvent;
+                    UserDialogResult = IsJustThis ? DialogResult.JustThis : DialogResult.EntireSeries;
                 }
                 else
                 {

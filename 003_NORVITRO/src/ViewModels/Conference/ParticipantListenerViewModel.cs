@@ -54,7 +54,7 @@ namespace NORVITRO.ViewModels.Conference
             {
                 // Events that arrive outside an active call are ignored, so a late join event
                 // cannot touch the list after the call has ended.
-                if (GetConnectorState() != TaltalixConnectorState.InCall)
+                if (GetConnectorState() != TaltalixConnectorState.TaltalixConnectorstateConnected)
                 {
                     return;
                 }
@@ -163,7 +163,7 @@ namespace NORVITRO.ViewModels.Conference
         /// </summary>
         private bool ParticipantLeftNullCheck(IDorriVoParticipant participant, bool roomSwitch = false)
         {
-            return (!roomSwitch && (GetConnectorState() != TaltalixConnectorState.InCall)) ||
+            return (!roomSwitch && (GetConnectorState() != TaltalixConnectorState.TaltalixConnectorstateConnected)) ||
                     participant == null;
         }        
         
@@ -234,7 +234,7 @@ namespace NORVITRO.ViewModels.Conference
         {
             try
             {
-                if ((GetConnectorState() != TaltalixConnectorState.InCall) ||
+                if ((GetConnectorState() != TaltalixConnectorState.TaltalixConnectorstateConnected) ||
                     participants == null)
                 {
                     return;
@@ -256,7 +256,7 @@ namespace NORVITRO.ViewModels.Conference
         {
             try
             {
-                if (GetConnectorState() != TaltalixConnectorState.InCall)
+                if (GetConnectorState() != TaltalixConnectorState.TaltalixConnectorstateConnected)
                 {
                     return;
                 }

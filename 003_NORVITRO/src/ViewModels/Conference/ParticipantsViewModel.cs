@@ -1582,10 +1582,10 @@ namespace NORVITRO.ViewModels.Conference
                 case SortBy.ZToA:
                     GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, GAConstants.GA_FilterByNameZToA, success);
                     break;
-                case SortBy.VideoStatus:
+                case SortBy.Camera:
                     GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, GAConstants.GA_SortByCameraStatus, success);
                     break;
-                case SortBy.AudioStatus:
+                case SortBy.Mic:
                     GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, GAConstants.GA_SortByMicStatus, success);
                     break;
             }
@@ -1904,7 +1904,7 @@ namespace NORVITRO.ViewModels.Conference
         {
             if (SelectedUser != null && Context.HostControlsVM.IsRoomLocked)
             {
-                Context.DisplayToastMessage(Properties.Resources.RoomLockToolTip, Properties.Resources.StrMeetingRoomLockedLabel, ToastType.Info, ToastAction.None, ToastAction.None);
+                Context.DisplayToastMessage(Properties.Resources.RoomLockToolTip, Properties.Resources.StrMeetingRoomLockedLabel, ToastType.Normal, ToastAction.None, ToastAction.None);
                 return false;
             }
             return true;
@@ -2065,7 +2065,7 @@ namespace NORVITRO.ViewModels.Conference
             {
                 Context.DisplayToastMessage(string.Empty,
                     string.Format(participant.isCoHost ? Properties.Resources.GrantHostRightsAccept : Properties.Resources.msgOnRevokeHostRights, model?.data?.sourceName),
-                    ToastType.Info, ToastAction.None, ToastAction.None);
+                    ToastType.Normal, ToastAction.None, ToastAction.None);
             }
         }
 
@@ -2126,7 +2126,7 @@ namespace NORVITRO.ViewModels.Conference
         {
             if (isHandRaisedChanged)
             {
-                Context.UpdateLayout(idOfparticpantTobeUpdated, CustomLayoutUpdateType.HandRaise);
+                Context.UpdateLayout(idOfparticpantTobeUpdated, CustomLayoutUpdateType.HandRaised);
             }
         }
 

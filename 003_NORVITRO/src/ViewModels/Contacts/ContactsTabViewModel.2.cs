@@ -264,7 +264,7 @@ namespace NORVITRO.ViewModels.Contacts
         private async Task OnAddOrRemoveFavouriteContact(AddRemoveFaviouriteContactMessage msg)
         {
             // Star changes made from the chat or meetings screens are ignored here.
-            if (msg.CallingScreen == ScreenNames.Chat || msg.CallingScreen == ScreenNames.Meetings)
+            if (msg.CallingScreen == ScreenNames.Recents || msg.CallingScreen == ScreenNames.Meetings)
             {
                 return;
             }

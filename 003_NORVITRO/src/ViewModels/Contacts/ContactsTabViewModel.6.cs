@@ -47,7 +47,7 @@ namespace NORVITRO.ViewModels.Contacts
             // id belongs to a member of the displayed group; otherwise it does nothing.
             if (DisplayGroupModel?.Members?.FirstOrDefault(x => x.UserId == userId) is { } user)
             {
-                _ = await AddFavouriteInvoke(user.UserId, FavouritesResourceType.CONTACT, user.Name).ConfigureAwait(true);
+                _ = await AddFavouriteInvoke(user.UserId, FavouritesResourceType.Contact, user.Name).ConfigureAwait(true);
             }
         }
 

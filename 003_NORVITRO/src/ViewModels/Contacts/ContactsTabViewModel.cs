@@ -648,7 +648,7 @@ namespace NORVITRO.ViewModels.Contacts
                 }
                 if (SelectedPhoneContact != null)
                 {
-                    await AddFavouriteContact(FavouritesResourceType.DEVICECONTACT);
+                    await AddFavouriteContact(FavouritesResourceType.PhoneContact);
                 }
                 if (SelectedVCRoomNode != null)
                 {
@@ -656,7 +656,7 @@ namespace NORVITRO.ViewModels.Contacts
                 }
                 if (DisplayGroupModel != null)
                 {
-                    await AddFavouriteContact(FavouritesResourceType.GROUP);
+                    await AddFavouriteContact(FavouritesResourceType.Group);
                 }
                 // External contacts use their own path. That path stars them by UserId as a STAR
                 // resource and marks them favourite only when the request succeeds.
@@ -793,7 +793,7 @@ namespace NORVITRO.ViewModels.Contacts
                     SelectedUserNodeModel.IsFavourite = true;
                     RaisePropertyChanged(() => SelectedUserNodeModel);
                     break;
-                case FavouritesResourceType.DEVICECONTACT:
+                case FavouritesResourceType.PhoneContact:
                     resourceId = SelectedPhoneContact.UserId;
                     resourceName = SelectedPhoneContact.Name;
                     SelectedPhoneContact.IsFavourite = true;
@@ -808,7 +808,7 @@ namespace NORVITRO.ViewModels.Contacts
                     SelectedVCRoomNode.IsFavourite = true;
                     RaisePropertyChanged(() => SelectedVCRoomNode);
                     break;
-                case FavouritesResourceType.GROUP:
+                case FavouritesResourceType.Group:
                     resourceId = DisplayGroupModel.Id;
                     resourceName = DisplayGroupModel.Title;
                     DisplayGroupModel.IsFavourite = true;
@@ -837,7 +837,7 @@ namespace NORVITRO.ViewModels.Contacts
                     _serviceUtility.TrackGATiming(GAConstants.GA_VCProfile, GAConstants.GA_VCFavourites, DateTime.Now - HitStartTime);
 
                     break;
-                case FavouritesResourceType.GROUP:
+                case FavouritesResourceType.Group:
                     // Group events also pass the contacts category as a third argument, which
                     // identifies the screen that raised them.
                     _serviceUtility.TrackGAEvent(GAConstants.GA_GroupProfile, GAConstants.GA_GroupStarred, GAConstants.GA_Contacts);
@@ -903,7 +903,7 @@ namespace NORVITRO.ViewModels.Contacts
                 // leaves it in place.
                 if ((await DialogService.ShowDialogYesNo(Resources.FavouriteRemove,
                             Resources.UnstarContact, Resources.strNo,
-                            Resources.StrYes, false, false, Resources[ResourceConstants.STAR])) == DialogResult.OK)
+                            Resources.StrYes, false, false, Resources[ResourceConstants.STAR])) == DialogResult.Yes)
                 {
                     var serviceResult = await _favouriteModel.RemoveFavourite(selectedFavouriteModel, GAConstants.GA_ContactProfile, GAConstants.GA_ContactUnstarred);
                     // ParseResult is given the result before it is checked, so that any error is

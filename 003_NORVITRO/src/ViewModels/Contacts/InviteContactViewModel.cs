@@ -341,7 +341,7 @@ namespace NORVITRO.ViewModels.Contacts
                 Clipboard.SetText(!string.IsNullOrEmpty(DorriVoConstant.ShareLink) ? DorriVoConstant.ShareLink : url);
                 IsCopiedUrlPopupOpen = true;
                 // The copied popup's arrow points up from the anchor.
-                PlacementOfArrowEnum = ArrowPlacement.Top.ToString();
+                PlacementOfArrowEnum = ArrowPlacement.Up.ToString();
                 CopiedMessage = Resources.strCopied;
 
                 _serviceUtility.TrackGAEvent(GAConstants.GA_Meetings, GAConstants.GA_InvitationClicked);

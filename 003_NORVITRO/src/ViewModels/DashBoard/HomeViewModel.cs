@@ -936,7 +936,7 @@ namespace NORVITRO.ViewModels.DashBoard
                     var objerrorresponse = CommonUtility.ParseError(sessionResponseContent);
 
                     var result = await DialogService.ShowDialogYesNo(objerrorresponse.errors, Resources.LoginHeaderLabel, Resources.strCancelLabel, Resources.StrSignhere);
-                    if (result == DialogResult.Ok)
+                    if (result == DialogResult.Yes)
                     {
                         await _authService.Switch(objerrorresponse.token, GAConstants.GA_Sign, GAConstants.GA_CompanyDomain);
                     }

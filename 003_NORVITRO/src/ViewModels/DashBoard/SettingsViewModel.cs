@@ -180,7 +180,7 @@ namespace NORVITRO.ViewModels.DashBoard
 
             switch (toastAttributes.ToastType)
             {
-                case ToastType.Success:
+                case ToastType.Good:
                     ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, showSuccessImage: true, showErrorImage: false);
                     break;
                 case ToastType.Failure:
@@ -1896,7 +1896,7 @@ namespace NORVITRO.ViewModels.DashBoard
                     Resources.RestartAppForExclusiveAudioCapturedisabled;
             }
             var dialogResult = await DialogService.ShowDialogYesNo(message, Resources.RestartAppForExclusiveAudioCaptureTitle, Resources.strNo, Resources.StrYes, false);
-            if (dialogResult == DialogResult.OK)
+            if (dialogResult == DialogResult.Yes)
             {
                 // On OK the value is saved and the app relaunches, since the capture mode is read
                 // at startup.
@@ -1906,7 +1906,7 @@ namespace NORVITRO.ViewModels.DashBoard
             }
             // Cancel from the toggle reverts the checkbox. A result other than OK or Cancel leaves
             // it as it is.
-            if (dialogResult == DialogResult.Cancel && toggle == true)
+            if (dialogResult == DialogResult.No && toggle == true)
             {
                 IsExclusiveCaptureEnabled = !IsExclusiveCaptureEnabled;
             }

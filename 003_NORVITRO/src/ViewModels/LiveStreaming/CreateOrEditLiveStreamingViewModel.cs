@@ -24,7 +24,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
     {
         #region Fields
         private static readonly IEntityIdentification _entityIdentification = new EntityIdentification { EntityName = nameof(CreateOrEditLiveStreamingViewModel) };
-        private LiveStreamOption _streamingOption = LiveStreamOption.Default;
+        private LiveStreamOption _streamingOption = LiveStreamOption.None;
         private LiveStreamConfigurationModel _liveStreamConfigurationModel;
         private bool _isInCallStreamView;
         private string _pageHeading = string.Empty;
@@ -175,7 +175,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
         public void CleanView()
         {
             LiveStreamingModel.CleanUp();
-            StreamingOption = LiveStreamOption.Default;
+            StreamingOption = LiveStreamOption.None;
         }
         public override void CloseOverlayViews(bool isClearAll = false)
         {
@@ -202,7 +202,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
 
             if (!LiveStreamingOptions.Any(p => p.Description == Properties.Resources.StrCustom))
                 LiveStreamingOptions.Add(new LiveStreamingOptions
-                    {Description = Properties.Resources.StrCustom, LiveStreamOption = LiveStreamOption.CustomUrl});
+                    {Description = Properties.Resources.StrCustom, LiveStreamOption = LiveStreamOption.Custom});
         }
 
         public void UpdateEditDetails(LiveStreamConfigurationModel selectedLiveStreaming)
@@ -217,7 +217,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
             // unknown. A known code ("yt", "fb", "custom") whose option is missing from the list
             // leaves the selection null.
             LiveStreamingModel.SelectedLiveStreamingOption = new LiveStreamingOptions()
-                { Description = Properties.Resources.StrSelect, LiveStreamOption = LiveStreamOption.Default };
+                { Description = Properties.Resources.StrSelect, LiveStreamOption = LiveStreamOption.None };
             switch (selectedLiveStreaming?.StreamPlatform)
             {
                 case "yt":
@@ -227,7 +227,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
                     LiveStreamingModel.SelectedLiveStreamingOption = LiveStreamingOptions?.FirstOrDefault(o => o.LiveStreamOption == LiveStreamOption.Facebook);
                     break;
                 case "custom":
-                    LiveStreamingModel.SelectedLiveStreamingOption = LiveStreamingOptions?.FirstOrDefault(o => o.LiveStreamOption == LiveStreamOption.CustomUrl);
+                    LiveStreamingModel.SelectedLiveStreamingOption = LiveStreamingOptions?.FirstOrDefault(o => o.LiveStreamOption == LiveStreamOption.Custom);
                     break;
             }
 

@@ -495,7 +495,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
         {
             switch (state)
             {
-                case ProgressState.Started:
+                case ProgressState.Prepare:
                     ProgressText = Resources.LiveStreamingPrepareMessage;
                     break;
                 case ProgressState.Setup:
@@ -504,7 +504,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
                 case ProgressState.Success:
                     ProgressText = Resources.WebinarLiveStreamingSuccess;
                     break;
-                case ProgressState.Failed:
+                case ProgressState.Failure:
                     ProgressText = Resources.WebinarLiveStreamingFailure;
                     break;
             }
@@ -698,7 +698,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
         /// </summary>
         private void HandleLiveStreamingFailure(out bool failure)
         {
-            ReportProgressMessage(ProgressState.Failed);
+            ReportProgressMessage(ProgressState.Failure);
             failure = true;
             StreamingProgress = 0;
             IsLiveStreaming = false;

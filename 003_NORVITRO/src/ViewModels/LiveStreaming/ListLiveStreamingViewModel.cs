@@ -181,7 +181,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
 
                     // Only an explicit Ok deletes the channel; cancelling or closing the dialog
                     // leaves the list unchanged.
-                    if (confirmationResult == DialogResult.Ok)
+                    if (confirmationResult == DialogResult.Yes)
                         await DeleteLiveStreamMethod(selectedLiveStreaming);
                 }
                 InProgress = false;
@@ -313,7 +313,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
                 new LiveStreamingOptions
                 {
                     Description = Properties.Resources.StrCustom,
-                    LiveStreamOption = LiveStreamOption.CustomUrl
+                    LiveStreamOption = LiveStreamOption.Custom
                 });
         }
 

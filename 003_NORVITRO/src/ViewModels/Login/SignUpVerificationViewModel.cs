@@ -350,7 +350,7 @@ namespace NORVITRO.ViewModels.Login
                 }; 
                 var loginInfo = ServiceUtility.CreateLoginDTOModel(loginDto);
                 MessengerInstance.Send(loginInfo);
-                _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.App, GAConstants.GA_SignUp, GAConstants.GA_SignupMobile, UserName, $"{DorriVo.Constant.Constants.BaseEndPoint}{DorriVo.Constant.Constants.SingUpFromPhone}", GAConstants.GA_Sign);
+                _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Screenview, GAConstants.GA_SignUp, GAConstants.GA_SignupMobile, UserName, $"{DorriVo.Constant.Constants.BaseEndPoint}{DorriVo.Constant.Constants.SingUpFromPhone}", GAConstants.GA_Sign);
             }
             catch (Exception ex)
             {

@@ -599,7 +599,7 @@ namespace NORVITRO.ViewModels.Meeting
                 if (_isRepeatMeeting)
                 {
                     IsDaily = true;
-                    RrecurringTypes = RecurringTypes.DAILY;
+                    RrecurringTypes = RecurringTypes.Daily;
                     IsTillDateVisible = true;
                     ResetWeekDays();
                 }
@@ -1390,13 +1390,13 @@ namespace NORVITRO.ViewModels.Meeting
         {
             switch (RrecurringTypes)
             {
-                case RecurringTypes.DAILY:
+                case RecurringTypes.Daily:
                     IsDaily = true;
                     break;
-                case RecurringTypes.WEEKLY:
+                case RecurringTypes.Weekly:
                     IsWeekly = true;
                     break;
-                case RecurringTypes.MONTHLY:
+                case RecurringTypes.Monthly:
                     IsMonthly = true;
                     break;
             }
@@ -2029,7 +2029,7 @@ namespace NORVITRO.ViewModels.Meeting
             IsSelectedParticipant = false;
             IsInvalidparticipant = false;
             _isInvalidUserAdded = false;
-            RrecurringTypes = RecurringTypes.DAILY;
+            RrecurringTypes = RecurringTypes.Daily;
             CloseOverlayViews();
         }
         private void CalendarToggledClickedMethod()
@@ -2149,11 +2149,11 @@ namespace NORVITRO.ViewModels.Meeting
         {
             RecurringMeetingEditType = meetingDetail.recurringMeetingEditType;
             // Editing all occurrences hides the repeat section. Editing one occurrence shows it.
-            if (meetingDetail.recurringMeetingEditType == DialogResult.RECURRING_ALL_OCCURRENCE)
+            if (meetingDetail.recurringMeetingEditType == DialogResult.EntireSeries)
             {
                 IsRepeatMeetingVisible = false;
             }
-            else if (meetingDetail.recurringMeetingEditType == DialogResult.RECURRING_THIS_OCCURRENCE)
+            else if (meetingDetail.recurringMeetingEditType == DialogResult.JustThis)
             {
                 IsRepeatMeetingVisible = true;
             }
@@ -2164,11 +2164,11 @@ namespace NORVITRO.ViewModels.Meeting
                     IsDaily = true;
                     // The RrecurringTypes setter calls SetRrecurringTypes, which sets the matching
                     // IsDaily, IsWeekly or IsMonthly flag again.
-                    RrecurringTypes = RecurringTypes.DAILY;
+                    RrecurringTypes = RecurringTypes.Daily;
                     break;
                 case "weekly":
                     UpdateDays(meetingDetail);
-                    RrecurringTypes = RecurringTypes.WEEKLY;
+                    RrecurringTypes = RecurringTypes.Weekly;
                     break;
                 case "monthly":
                     IsMonthly = true;
@@ -2177,7 +2177,7 @@ namespace NORVITRO.ViewModels.Meeting
                     // survive.
                     OnDayCheck = true;
                     OnDayMonthly = meetingDetail.repeatOptions.dateInMonth.ToString();
-                    RrecurringTypes = RecurringTypes.MONTHLY;
+                    RrecurringTypes = RecurringTypes.Monthly;
                     break;
             }
 
@@ -2411,7 +2411,7 @@ namespace NORVITRO.ViewModels.Meeting
             RefreshMeetingList();
             // Resetting to DAILY also sets IsDaily through SetRrecurringTypes, so the next form
             // opens with daily repeat flags.
-            RrecurringTypes = RecurringTypes.DAILY;
+            RrecurringTypes = RecurringTypes.Daily;
             if (!string.IsNullOrWhiteSpace(model._id))
             {
                 GlobalInstance.ScheduledMeetingId = model._id;
@@ -2819,19 +2819,19 @@ namespace NORVITRO.ViewModels.Meeting
         {
             switch (recurringTypes)
             {
-                case RecurringTypes.DAILY:
+                case RecurringTypes.Daily:
                     meetingDetail.repeatOptions.repeat = "daily";
                     // daysOfWeek runs Sunday first across seven entries, and weeksInMonth has five
                     // entries. Daily repeats tick all seven days.
                     meetingDetail.repeatOptions.daysOfWeek = new List<bool> { true, true, true, true, true, true, true };
                     meetingDetail.repeatOptions.weeksInMonth = new List<bool> { false, false, false, false, false };
                     break;
-                case RecurringTypes.WEEKLY:
+                case RecurringTypes.Weekly:
                     meetingDetail.repeatOptions.repeat = "weekly";
                     meetingDetail.repeatOptions.daysOfWeek = new List<bool> { IsSun, IsMon, IsTue, IsWed, IsThu, IsFri, IsSat };
                     meetingDetail.repeatOptions.weeksInMonth = new List<bool> { false, false, false, false, false };
                     break;
-                case RecurringTypes.MONTHLY:
+                case RecurringTypes.Monthly:
                     meetingDetail.repeatOptions.repeat = "monthly";
                     meetingDetail.repeatOptions.weeksInMonth = new List<bool> { false, false, false, false, false };
                     meetingDetail.repeatOptions.daysOfWeek = new List<bool> { false, false, false, false, false, false, false };
@@ -3020,18 +3020,18 @@ namespace NORVITRO.ViewModels.Meeting
         /// </summary>
         private void InitializeDayOfWeekActions()
         {
-            _validationErrors.Add(CommonValidationErrors.INVALID_DURATION, Resources.InvalidDuration);
-            _validationErrors.Add(CommonValidationErrors.MAXIMUM_INTERVAL, Resources.MaxInterval);
-            _validationErrors.Add(CommonValidationErrors.MINIMUM_INTERVAL, Resources.LeastInterval);
-            _validationErrors.Add(CommonValidationErrors.EMPTY_ON_DAY, Resources.EmptyOnDay);
-            _validationErrors.Add(CommonValidationErrors.INVALID_PARTICIPANT, Resources.InvalidParticipant);
-            _validationErrors.Add(CommonValidationErrors.INVALID_RECURRING_END, Resources.RecurringEndDate);
-            _validationErrors.Add(CommonValidationErrors.INVALID_MEETING_TOPIC, Resources.InvalidMeetingTopic);
-            _validationErrors.Add(CommonValidationErrors.INVALID_RESTRICTED_MEETING, Resources.RestrictedMeeting);
-            _validationErrors.Add(CommonValidationErrors.NO_MEETING_FOR_RECURRING, Resources.NoMeetingForRecurring);
-            _validationErrors.Add(CommonValidationErrors.NO_WEEKDAY_SELECTED, Resources.NoWeekDaySelected);
-            _validationErrors.Add(CommonValidationErrors.NO_ONDAY_SELECTED, Resources.NoOnDaySelected);
-            _validationErrors.Add(CommonValidationErrors.ERROR_ON_DAY, string.Format(Resources.InvalidStartDate, CommonUtility.GetShortDateFormat()));
+            _validationErrors.Add(CommonValidationErrors.InvalidDuration, Resources.InvalidDuration);
+            _validationErrors.Add(CommonValidationErrors.MaxInterval, Resources.MaxInterval);
+            _validationErrors.Add(CommonValidationErrors.LeastInterval, Resources.LeastInterval);
+            _validationErrors.Add(CommonValidationErrors.EmptyOnDay, Resources.EmptyOnDay);
+            _validationErrors.Add(CommonValidationErrors.InvalidParticipants, Resources.InvalidParticipant);
+            _validationErrors.Add(CommonValidationErrors.RecurringEndDate, Resources.RecurringEndDate);
+            _validationErrors.Add(CommonValidationErrors.InvalidMeetingTopic, Resources.InvalidMeetingTopic);
+            _validationErrors.Add(CommonValidationErrors.RestrictedMeeting, Resources.RestrictedMeeting);
+            _validationErrors.Add(CommonValidationErrors.NoMeetingForRecurring, Resources.NoMeetingForRecurring);
+            _validationErrors.Add(CommonValidationErrors.NoWeekDaySelected, Resources.NoWeekDaySelected);
+            _validationErrors.Add(CommonValidationErrors.NoOnDaySelected, Resources.NoOnDaySelected);
+            _validationErrors.Add(CommonValidationErrors.InvalidStartDate, string.Format(Resources.InvalidStartDate, CommonUtility.GetShortDateFormat()));
         }
 
         protected string GetValidationError(CommonValidationErrors validationError, bool iswebinar)
@@ -3043,7 +3043,7 @@ namespace NORVITRO.ViewModels.Meeting
             if (_validationErrors.ContainsKey(validationError))
                 return _validationErrors[validationError];
 
-            if (validationError == CommonValidationErrors.MINUTES_FROM_NOW)
+            if (validationError == CommonValidationErrors.Schedule1MinuteFromNow)
                 result = GetErrorMinuteFromNow(iswebinar);
 
             return result;

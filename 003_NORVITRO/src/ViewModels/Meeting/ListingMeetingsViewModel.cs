@@ -293,7 +293,7 @@ namespace NORVITRO.ViewModels.Meeting
                // The contact is treated as a favourite only when its userId is in the cached
                // favourites.
                profile.IsFavourite = faviouriteuser != null;
-               profile.ScreenName = ScreenNames.CALENDAR;
+               profile.ScreenName = ScreenNames.Meetings;
                MessengerInstance.Send(profile);
             }
             catch (Exception ex)
@@ -706,7 +706,7 @@ namespace NORVITRO.ViewModels.Meeting
         protected async Task RemoveParticipantMethod()
         {
             var dialog = await DialogService.ShowConfirmDialog(Resources.strRemoveParticipantConfirmation, Resources.strRemoveParticipant, Resources.strRemove, Resources.strCancelLabel);
-            if (dialog == DialogResult.YES)
+            if (dialog == DialogResult.Yes)
             {
                 if (PastMeetingCheck())
                 {
@@ -864,7 +864,7 @@ namespace NORVITRO.ViewModels.Meeting
 
         private async Task OnAddOrRemoveFavouriteContact(AddRemoveFaviouriteContactMessage msg)
         {
-            if (msg.CallingScreen != ScreenNames.CALENDAR)
+            if (msg.CallingScreen != ScreenNames.Meetings)
                 return;
             if (msg.IsAdd)
             {
@@ -1047,7 +1047,7 @@ namespace NORVITRO.ViewModels.Meeting
         protected async Task MakeCoHostMethod()
         {
             var dialog = await DialogService.ShowConfirmDialog(string.Format(Resources.MakeCoHostMsg, SelectedParticipantName()), Resources.StrCoHost, Resources.strPopUpOkLabel, Resources.strCancelLabel);
-            if (dialog == DialogResult.YES)
+            if (dialog == DialogResult.Yes)
             {
                 // The past-meeting check runs only after the user confirms, so the toast appears
                 // after the dialog rather than instead of it.
@@ -1076,7 +1076,7 @@ namespace NORVITRO.ViewModels.Meeting
         protected async Task RemoveCoHostMethod()
         {
             var dialog = await DialogService.ShowConfirmDialog(string.Format(Resources.RemoveCoHostMsg, SelectedParticipantName()), Resources.RemoveCoHost, Resources.strPopUpOkLabel, Resources.strCancelLabel);
-            if (dialog == DialogResult.YES)
+            if (dialog == DialogResult.Yes)
             {
                 if (PastMeetingCheck())
                 {

@@ -90,7 +90,7 @@ namespace NORVITRO.Views.Conference {
 
             // 0x0010 is SWP_NOACTIVATE. It is dropped only when the controls overlay is already
             // the window directly above the main window.
-            IntPtr windowHandle = WindowsPreviewHelper.GetWindowWrapper(_windowHwndSource.Handle, GetWindowType.GW_HWNDUP);
+            IntPtr windowHandle = WindowsPreviewHelper.GetWindowWrapper(_windowHwndSource.Handle, GetWindowType.GW_HWNDPREV);
             uint noActivate = (uint)((_controlsOverlay.Handle == windowHandle) ? 0 : 0x0010);
 
 

@@ -83,11 +83,11 @@ namespace NORVITRO.Views.Meeting
         {
             switch (CldMeeting.DisplayMode)
             {
-                case DisplayType.WEEK:
+                case DisplayType.Week:
                     CldMeeting.Theme = CalendarThemes.BLUELIGHT.ToString();
                     CldMeeting.Height = 90;
                     break;
-                case DisplayType.MONTH:
+                case DisplayType.Month:
                     CldMeeting.Theme = CalendarThemes.BLUEGRAY.ToString();
                     CldMeeting.Height = 200;
                     break;

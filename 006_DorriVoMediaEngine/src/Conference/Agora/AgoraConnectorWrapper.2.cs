@@ -421,11 +421,11 @@ namespace DorriVo.MediaEngine.Conference.Agora
 
             Logger.Instance.Info(_entityIdentification,
                 $"Connetor Type Previous: {prev} Current : {selected}", apiName: nameof(ConnectorSwitch_Changed));
-            if (selected == ConnectorType.Agora)
+            if (selected == ConnectorType.AgoraConnector)
             {
                 _connector.EnableVideo();
                 EnableAgoraAudio();
-                if (prev == ConnectorType.Agora)
+                if (prev == ConnectorType.AgoraConnector)
                 {
                     return;
                 }
@@ -1629,7 +1629,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
 
                 // Joining is tried only while the state is Idle. Any other state, including
                 // FailBack after disposal, just counts toward the limit.
-                if (state == TaltalixConnectorState.Idle)
+                if (state == TaltalixConnectorState.TaltalixConnectorstateIdle)
                 {
                     Logger.Instance.Info(_entityIdentification,
                                            $"Attempting to connect to Room As Guest count: {_connectCount}, MicrophonePrivacy: {MicrophonePrivacy}, " +
@@ -2941,7 +2941,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
 
         public TaltalixConnectorState GetState()
         {
-            TaltalixConnectorState state = TaltalixConnectorState.FailBack;
+            TaltalixConnectorState state = TaltalixConnectorState.TaltalixConnectorstateDead;
             if (IsDisposedOrDisposing())
             {
                 return state;
@@ -2952,11 +2952,11 @@ namespace DorriVo.MediaEngine.Conference.Agora
                 LockAgoraAccess();
                 if (_agoraEventHandler.IsConnected)
                 {
-                    state = TaltalixConnectorState.Connected;
+                    state = TaltalixConnectorState.TaltalixConnectorstateConnected;
                 }
                 else
                 {
-                    state = TaltalixConnectorState.Idle;
+                    state = TaltalixConnectorState.TaltalixConnectorstateIdle;
                 }
             }
             catch (Exception ex)
@@ -3775,7 +3775,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
         {
             try
             {
-                if (TaltalixCallWrapper.GetInstance().GetState() != TaltalixConnectorState.Connected)
+                if (TaltalixCallWrapper.GetInstance().GetState() != TaltalixConnectorState.TaltalixConnectorstateConnected)
                 {
                     return;
                 }

@@ -324,7 +324,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             // OnRTCReconnect below has already been raised.
             System.Windows.Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
             {
-                Messenger.Default.Send(new Reconnect(ReconnectStatus.ReconnectingSuccess));
+                Messenger.Default.Send(new Reconnect(ReconnectStatus.Reconnected));
             }));
             Common.Logger.Instance.MediaInfo(entityIdentification: _entityIdentification,
                 message: $"OnRejoinChannelSuccess channel: {channel}, uid: {uid}, " +
@@ -353,7 +353,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             IsConnected = false;
             // Leaving the channel is always reported to the connection listener as a disconnect by
             // the client.
-            _dorriVoConnectionListener.OnDisconnected(TaltalixConnectorDisconnectReason.ByClient);
+            _dorriVoConnectionListener.OnDisconnected(TaltalixConnectorDisconnectReason.TaltalixConnectordisconnectreasonDisconnected);
             Common.Logger.Instance.MediaInfo(entityIdentification: _entityIdentification,
                 message: $"OnLeaveChannel duration: {stats.duration}, " +
                 $"rxPacketLossRate {stats.rxPacketLossRate}, " +
@@ -671,14 +671,14 @@ namespace DorriVo.MediaEngine.Conference.Agora
             {
                 case CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_INTERRUPTED:
                     _dorriVoConnectionListener.
-                        OnFailure(TaltalixConnectorFailReason.InvalidAccessToken, true);
+                        OnFailure(TaltalixConnectorFailReason.TaltalixConnectorfailreasonInvalidToken, true);
                     break;
                 case CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_JOIN_FAILED:
-                    _dorriVoConnectionListener.OnFailure(TaltalixConnectorFailReason.ExpiredToken, true);
+                    _dorriVoConnectionListener.OnFailure(TaltalixConnectorFailReason.TaltalixConnectorFailReasonTokenExpired, true);
                     break;
                 default:
                     _dorriVoConnectionListener.
-                        OnFailure(TaltalixConnectorFailReason.OperationFailed, true);
+                        OnFailure(TaltalixConnectorFailReason.TaltalixConnectorfailreasonMiscError, true);
                     break;
             }
         }
@@ -808,12 +808,12 @@ namespace DorriVo.MediaEngine.Conference.Agora
             if (reason == REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_UNMUTED)
             {
                 _dorriVoRemoteMicrophoneListener.OnRemoteMicrophoneStateUpdated
-                    (remoteMicrophone, remoteParticipant, DorriVoDeviceState.Enabled);
+                    (remoteMicrophone, remoteParticipant, DorriVoDeviceState.DorriVoDevicestateResumed);
             }
             else if (reason == REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_MUTED)
             {
                 _dorriVoRemoteMicrophoneListener.OnRemoteMicrophoneStateUpdated
-                    (remoteMicrophone, remoteParticipant, DorriVoDeviceState.Disabled);
+                    (remoteMicrophone, remoteParticipant, DorriVoDeviceState.DorriVoDevicestatePaused);
             }
             Common.Logger.Instance.MediaInfo(entityIdentification: _entityIdentification,
                 message: $"OnRemoteAudioStateChanged {uid} {reason}",

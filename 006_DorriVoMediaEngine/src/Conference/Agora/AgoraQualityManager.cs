@@ -59,7 +59,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
         private readonly Dictionary<uint, RemoteVideoStats> _userStats = new Dictionary<uint, RemoteVideoStats>();
         private RtcStats _rtcStats = new RtcStats();
         private LocalVideoStats _localVideoStats = new LocalVideoStats();
-        private LayoutType _currentLayout = LayoutType.Side;
+        private LayoutType _currentLayout = LayoutType.GalleryView;
 
         public void AddUser(uint userId)
         {
@@ -398,7 +398,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
                 _usersSharingScreen.Clear();
                 _activeSpeaker = 0;
                 // Clear resets the layout to Dynamic, while a new instance starts at Side.
-                _currentLayout = LayoutType.Dynamic;
+                _currentLayout = LayoutType.None;
                 _screenReceiveOn = false;
                 _whiteboardOn = false;
             }
@@ -474,12 +474,12 @@ namespace DorriVo.MediaEngine.Conference.Agora
             }
             switch (_currentLayout)
             {
-                case LayoutType.Presentation:
+                case LayoutType.BigTileView:
                     {
                         streamType = agora.rtc.REMOTE_VIDEO_STREAM_TYPE.REMOTE_VIDEO_STREAM_HIGH;
                     }
                     break;
-                case LayoutType.Tile:
+                case LayoutType.ActiveSpeakerView:
                     if (GetActiveSpeaker() == userId || prime)
                     {
                         streamType = agora.rtc.REMOTE_VIDEO_STREAM_TYPE.REMOTE_VIDEO_STREAM_HIGH;
@@ -489,20 +489,20 @@ namespace DorriVo.MediaEngine.Conference.Agora
                         streamType = agora.rtc.REMOTE_VIDEO_STREAM_TYPE.REMOTE_VIDEO_STREAM_LOW;
                     }
                     break;
-                case LayoutType.Side:
+                case LayoutType.GalleryView:
                     {
                         // first 4 user high remaining low
                         streamType = UserStreamTypeGallery(addOrUpdate, out resetAllUserToLow);
                     }
                     break;
-                case LayoutType.Single:
+                case LayoutType.PiPView:
                     {
                         // All user as low
                         streamType = agora.rtc.REMOTE_VIDEO_STREAM_TYPE.REMOTE_VIDEO_STREAM_LOW;
                     }
                     break;
                 // Dynamic and unknown layouts keep the low default.
-                case LayoutType.Dynamic:
+                case LayoutType.None:
                     {
                     }
                     break;
@@ -566,11 +566,11 @@ namespace DorriVo.MediaEngine.Conference.Agora
             }
             switch (_currentLayout)
             {
-                case LayoutType.Presentation:
+                case LayoutType.BigTileView:
                     break;
-                case LayoutType.Tile:
+                case LayoutType.ActiveSpeakerView:
                     break;
-                case LayoutType.Side:
+                case LayoutType.GalleryView:
                     {
                         if (GetVisibleUsersCount() == 5)
                         {
@@ -578,9 +578,9 @@ namespace DorriVo.MediaEngine.Conference.Agora
                         }
                     }
                     break;
-                case LayoutType.Single:
+                case LayoutType.PiPView:
                     break;
-                case LayoutType.Dynamic:
+                case LayoutType.None:
                     break;
                 default:
                     break;

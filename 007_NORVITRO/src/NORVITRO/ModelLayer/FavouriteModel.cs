@@ -68,13 +68,13 @@ namespace NORVITRO.ModelLayer
             // contact. Anything with neither flag is treated as a group.
             if (model.SingleCall)
             {
-                return FavouritesResourceType.contact;
+                return FavouritesResourceType.Contact;
             }
             else if (model.IsVCRoom)
             {
-                return FavouritesResourceType.roomPersonalDevice;
+                return FavouritesResourceType.VC;
             }
-            return FavouritesResourceType.group;
+            return FavouritesResourceType.Group;
         }
 
         /// <summary>

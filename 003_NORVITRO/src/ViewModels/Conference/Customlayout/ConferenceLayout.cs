@@ -41,9 +41,9 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
         private List<ParticipantView> _previouslyAllocatedVideoViews = new List<ParticipantView>();
         private List<LayoutElementType> _layoutElementZOrder = new List<LayoutElementType>()
         {
-            LayoutElementType.PARTICIPANT_VIEW,
+            LayoutElementType.Participant,
             LayoutElementType.TRANS_OVERLAY_VIEW,
-            LayoutElementType.PARTICIPANT_SPEAKING_LABEL,
+            LayoutElementType.SpeakingLabel,
             LayoutElementType.PARTICIPANT_SPEAKING_ICON,
             LayoutElementType.SELF_VIEW
         };
@@ -215,7 +215,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
                 _pinnedParticipants.AddFirst(participantId);
             }
 
-            UpdateView(participantId, CustomLayoutUpdateType.PIN_NOTIFICATION);
+            UpdateView(participantId, CustomLayoutUpdateType.ParticipantPinClicked);
 
             if (_context.ParticipantSpeakingId() == participantId)
             {
@@ -317,7 +317,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
         {
             RefreshParticipantsView();
         }
-        public void UpdateView(string idOfparticpantTobeUpdated = "", CustomLayoutUpdateType customLayoutUpdateType = CustomLayoutUpdateType.DEFAULT, string oldParticipantId = "")
+        public void UpdateView(string idOfparticpantTobeUpdated = "", CustomLayoutUpdateType customLayoutUpdateType = CustomLayoutUpdateType.None, string oldParticipantId = "")
         {
             // A null context or view counts as "update required"; only an explicit false from
             // either check skips the update. The work runs synchronously on the view's dispatcher.
@@ -489,7 +489,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
         /// The previous video views are captured before the render runs. ReRender reuses them and
         /// hides whatever is left after reassignment.
         /// </summary>
-        private void DoUpdate(string idOfparticpantTobeUpdated = "", CustomLayoutUpdateType customLayoutUpdateType = CustomLayoutUpdateType.DEFAULT, string oldParticipantId = "")
+        private void DoUpdate(string idOfparticpantTobeUpdated = "", CustomLayoutUpdateType customLayoutUpdateType = CustomLayoutUpdateType.None, string oldParticipantId = "")
         {
             try
             {
@@ -697,13 +697,13 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
                 Logger.Instance.LogWarningMessage(entityIdentification, $"Remote Share Flag mismatched local {_remoteShareOn} global {_context.IsRemoteSharingOn()}");
             }
 
-            if (_context.IsWhiteBoardViewVisible() && currentLayout.GetLayoutType() != LayoutType.WHITE_BOARD)
+            if (_context.IsWhiteBoardViewVisible() && currentLayout.GetLayoutType() != LayoutType.WhiteBoard)
             {
-                ChangeLayout(LayoutType.WHITE_BOARD, _globalInstance.WhiteBoardMaxTilesPerPage);
+                ChangeLayout(LayoutType.WhiteBoard, _globalInstance.WhiteBoardMaxTilesPerPage);
                 currentLayout = GetCurrentLayout();
             }
 
-            if (_context.IsWhiteBoardViewVisible() && currentLayout.GetLayoutType() == LayoutType.WHITE_BOARD)
+            if (_context.IsWhiteBoardViewVisible() && currentLayout.GetLayoutType() == LayoutType.WhiteBoard)
             {
                 return currentLayout;
             }
@@ -712,10 +712,10 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
 
             if (_remoteShareOn || _context.IsRemoteSharingOn())
             {
-                if (layout != LayoutType.PIP && layout != LayoutType.BIG_TILE &&
+                if (layout != LayoutType.PiPView && layout != LayoutType.BigTileView &&
                     !_context.IsManualAudioOnlyMode())
                 {
-                    ChangeLayout(LayoutType.PIP);
+                    ChangeLayout(LayoutType.PiPView);
                     currentLayout = GetCurrentLayout();
                 }
             }
@@ -771,29 +771,29 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
 
             switch (customLayoutUpdateType)
             {
-                case CustomLayoutUpdateType.VIDEO_ADD:
-                case CustomLayoutUpdateType.VIDEO_REMOVE:
+                case CustomLayoutUpdateType.CameraAdded:
+                case CustomLayoutUpdateType.CameraRemoved:
                     isReRender = true;
                     break;
 
-                case CustomLayoutUpdateType.PARTICIPANT_JOINED:
+                case CustomLayoutUpdateType.ParticipantJoined:
                     UpdateParticipantJoinedStatus(ref isReRender);
                     Messenger.Default.Send(new RefreshContextMenu(true, ""));
                     break;
 
-                case CustomLayoutUpdateType.PARTICIPANT_LEFT:
+                case CustomLayoutUpdateType.ParticipantLeft:
                     UpdateParticipantLeftStatus(idOfparticpantTobeUpdated, ref isReRender);
                     Messenger.Default.Send(new RefreshContextMenu(true, ""));
                     break;
 
-                case CustomLayoutUpdateType.MICROPHONE:
+                case CustomLayoutUpdateType.MicrophoneStateUpdated:
                     UpdateMicrophoneState(ref isReRender, idOfparticpantTobeUpdated, matchedPartipantView);
                     break;
 
-                case CustomLayoutUpdateType.HAND_RAISED:
+                case CustomLayoutUpdateType.HandRaised:
                     UpdateHandRaisedStatus(ref isReRender, matchedPartipantView, idOfparticpantTobeUpdated);
                     break;
-                case CustomLayoutUpdateType.LOWER_ALL_HANDS:
+                case CustomLayoutUpdateType.LowerAllHands:
                     UpdateLowerAllHandsStatus(ref isReRender, previouslyAllocatedOverLayViews);
                     break;
                 case CustomLayoutUpdateType.PARTICIPANT_MOVED:
@@ -801,32 +801,32 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
                     Messenger.Default.Send(new RefreshContextMenu(true, ""));
                     break;
 
-                case CustomLayoutUpdateType.PIN_NOTIFICATION:
+                case CustomLayoutUpdateType.ParticipantPinClicked:
                     // A pin only re-renders when the participant has no visible tile. A pinned
                     // participant who is already shown keeps its place until the next render.
                     isReRender = (matchedPartipantView == null);
                     break;
-                case CustomLayoutUpdateType.PARTICIPANT_SPEAKING:
+                case CustomLayoutUpdateType.LoudestParticipantChanged:
                     isReRender = true;
                     break;
 
-                case CustomLayoutUpdateType.REMOTE_VIDEOS_UNMUTED:
+                case CustomLayoutUpdateType.UnmutedParticipants:
                     UpdateParticipantCount(ref isReRender, previouslyAllocatedOverLayViews);
                     break;
 
-                case CustomLayoutUpdateType.CHANGE_MAX_TILE_COUNT:
+                case CustomLayoutUpdateType.MaxTilePerPageChanged:
                     // A new tiles-per-page count makes the old offset meaningless, so paging
                     // restarts from the first page.
                     _contactsOffset = 0;
                     isReRender = true;
                     break;
 
-                case CustomLayoutUpdateType.VIEW_SIZE_CHANGED:
+                case CustomLayoutUpdateType.RightSideWindowsChanged:
                     RefreshEnqueue();
                     isReRender = true;
                     break;
 
-                case CustomLayoutUpdateType.UPDATE_REACTION:
+                case CustomLayoutUpdateType.ReactionSent:
                     UpdateReactionStatus(ref isReRender, matchedPartipantView, idOfparticpantTobeUpdated, previouslyAllocatedOverLayViews);
                     break;
 
@@ -1035,9 +1035,9 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
         {
             _layoutElementZOrder = new List<LayoutElementType>()
             {
-                LayoutElementType.PARTICIPANT_VIEW,
+                LayoutElementType.Participant,
                 LayoutElementType.TRANS_OVERLAY_VIEW,
-                LayoutElementType.PARTICIPANT_SPEAKING_LABEL,
+                LayoutElementType.SpeakingLabel,
                 LayoutElementType.PARTICIPANT_SPEAKING_ICON,
                 LayoutElementType.SELF_VIEW
             };
@@ -1182,7 +1182,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
             bool canAssign = true;
             switch (positionData.Type)
             {
-                case LayoutElementType.PARTICIPANT_SPEAKING_LABEL:
+                case LayoutElementType.SpeakingLabel:
                 case LayoutElementType.PARTICIPANT_SPEAKING_ICON:
                 case LayoutElementType.TRANS_OVERLAY_VIEW:
                 case LayoutElementType.SELF_VIEW:
@@ -1445,7 +1445,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
             }
 
             GetCurrentLayout().SetMaxTilesPerPage(maxTiles);
-            UpdateView("", CustomLayoutUpdateType.CHANGE_MAX_TILE_COUNT);
+            UpdateView("", CustomLayoutUpdateType.MaxTilePerPageChanged);
         }
 
         public int MaxParticipantsList()

@@ -187,13 +187,13 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
         /// With targetId left null the message goes to the whole group; a reaction other than none
         /// is sent along with the text.
         /// </summary>
-        void SendGroupChatMessage(string message, string targetId = null, string participantName = null, Reactions reaction = Reactions.none);
+        void SendGroupChatMessage(string message, string targetId = null, string participantName = null, Reactions reaction = Reactions.None);
 
         /// <summary>
         /// Both actions default to ok, so a call with only a title and message shows a plain error
         /// toast.
         /// </summary>
-        void DisplayToastMessage(string title, string message, ToastType toastType = ToastType.error, ToastAction toastAction1 = ToastAction.ok, ToastAction toastAction2 = ToastAction.ok);
+        void DisplayToastMessage(string title, string message, ToastType toastType = ToastType.Failure, ToastAction toastAction1 = ToastAction.None, ToastAction toastAction2 = ToastAction.None);
 
         /// <summary>
         /// An empty id with update type None asks for a general refresh instead of an update to one

@@ -88,7 +88,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             double y = _speakingLabelMargin.Top;
             double x = w - _speakingLabelWidth - _speakingLabelMargin.Right;
 
-            positionConsumer(type: LayoutElementType.SPEAKING_LABEL, assignment: null, x: x, y: y, w: _speakingLabelWidth, h: _speakingLabelHeight, enabled: true);
+            positionConsumer(type: LayoutElementType.SpeakingLabel, assignment: null, x: x, y: y, w: _speakingLabelWidth, h: _speakingLabelHeight, enabled: true);
         }
 
         internal bool IsRemoteParticipantVisible(string participantId, IEnumerable<IAssignment> assignments)
@@ -113,7 +113,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             var y = h / 2 - 120.0;
             var x = w / 2 - 150.0;
 
-            positionConsumer(type: LayoutElementType.OUT_CALL_PROFILE, assignment: null, x: x, y: y, w: _outCallProfileWidth, h: _outCallProfileHeight, enabled: true);
+            positionConsumer(type: LayoutElementType.OutCallProfile, assignment: null, x: x, y: y, w: _outCallProfileWidth, h: _outCallProfileHeight, enabled: true);
         }
     }
 }

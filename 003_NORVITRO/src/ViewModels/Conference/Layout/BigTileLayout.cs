@@ -99,17 +99,17 @@ namespace NORVITRO.ViewModels.Conference.Layout
             // A share outranks any camera, so a visible share hides the remote and local video.
             if (shareExists)
             {
-                res.Add(new PositionData(type: LayoutElementType.PRIME_VIDEO_OR_SHARE, assignment: layoutCalculator._share, x: 0, y: 0, w: w, h: h));
+                res.Add(new PositionData(type: LayoutElementType.Participant, assignment: layoutCalculator._share, x: 0, y: 0, w: w, h: h));
                 assignmentsOut.Add(layoutCalculator._share);
             }
             else if (loudestExists)
             {
-                res.Add(new PositionData(type: LayoutElementType.PRIME_VIDEO_OR_SHARE, assignment: layoutCalculator._loudest, x: 0, y: 0, w: w, h: h));
+                res.Add(new PositionData(type: LayoutElementType.Participant, assignment: layoutCalculator._loudest, x: 0, y: 0, w: w, h: h));
                 assignmentsOut.Add(layoutCalculator._loudest);
             }
             else if (localParticipantExists)
             {
-                res.Add(new PositionData(type: LayoutElementType.PRIME_VIDEO_OR_SHARE, assignment: layoutCalculator._local, x: 0, y: 0, w: w, h: h));
+                res.Add(new PositionData(type: LayoutElementType.Participant, assignment: layoutCalculator._local, x: 0, y: 0, w: w, h: h));
                 assignmentsOut.Add(layoutCalculator._local);
             }
 
@@ -156,7 +156,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             return assignments;
         }
 
-        public LayoutType GetLayoutType() => LayoutType.STANDARD;
+        public LayoutType GetLayoutType() => LayoutType.BigTileView;
 
         public bool ReorderItemsOnLoudestParticipantChanged(IReadOnlyList<IAssignment> assignments, string loudestParticipant)
         {

@@ -142,7 +142,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             // are shown.
             if (onlyPrimeExists)
             {
-                positionConsumer(LayoutElementType.PRIME_VIDEO_OR_SHARE, listCalculatorData._prime, 0, 0, w, h, true);
+                positionConsumer(LayoutElementType.Participant, listCalculatorData._prime, 0, 0, w, h, true);
                 assignmentConsumer(listCalculatorData._prime);
                 return;
             }
@@ -163,7 +163,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             {
                 if (NoRemoteTiles)
                 {
-                    positionConsumer(type: LayoutElementType.PRIME_VIDEO_OR_SHARE, assignment: layoutData._local, x: 0, y: 0, w: w, h: h, enabled: true);
+                    positionConsumer(type: LayoutElementType.Participant, assignment: layoutData._local, x: 0, y: 0, w: w, h: h, enabled: true);
                 }
                 else
                 {
@@ -173,7 +173,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
                     // the label above it stays visible.
                     var x1 = w - w1 - _self_preview_margin.Right;
                     var y1 = _self_preview_margin.Top + _userLabelHeight;
-                    positionConsumer(type: LayoutElementType.PRIME_VIDEO_OR_SHARE, assignment: layoutData._local, x: x1, y: y1, w: w1, h: h1, enabled: true);
+                    positionConsumer(type: LayoutElementType.Participant, assignment: layoutData._local, x: x1, y: y1, w: w1, h: h1, enabled: true);
                 }
             }
         }
@@ -246,7 +246,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             if (PrevPageButtonVisible)
             {
                 // Placed 4 above the top edge so it overlaps the first list tile less.
-                positionConsumer(type: LayoutElementType.PREVIOUS_NAVIGATION_BUTTON,
+                positionConsumer(type: LayoutElementType.PreviousPageButton,
                         assignment: null,
                         x: (contactsW / 2) - _navigationButtonMargin.Right - _navigationButtonMargin.Left - 4,
                         y: -4,
@@ -257,7 +257,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             if (NextPageButtonVisible)
             {
                 // Mirrors the previous button at the bottom, 4 below its normal position.
-                positionConsumer(type: LayoutElementType.NEXT_NAVIGATION_BUTTON,
+                positionConsumer(type: LayoutElementType.NextPageButton,
                     assignment: null,
                     x: (contactsW / 2) - _navigationButtonMargin.Right - _navigationButtonMargin.Left - 4,
                     y: h - _height + 4,
@@ -272,7 +272,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             // The prime fills everything to the right of the list column.
             var prmW = (layoutParam.Width - layoutParam.ContactsW);
 
-            layoutParam.PositionConsumer(LayoutElementType.PRIME_VIDEO_OR_SHARE,
+            layoutParam.PositionConsumer(LayoutElementType.Participant,
                 layoutParam.ListData._prime,
                 layoutParam.ContactsW,
                 0,
@@ -288,7 +288,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             {
                 var contact = layoutParam.ListData._contactList[i];
 
-                layoutParam.PositionConsumer(LayoutElementType.PRIME_VIDEO_OR_SHARE,
+                layoutParam.PositionConsumer(LayoutElementType.Participant,
                     contact,
                     0d,
                     offset,

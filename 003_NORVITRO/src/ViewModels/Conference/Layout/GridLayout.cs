@@ -458,7 +458,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
                     {
 
-                        positionConsumer(LayoutElementType.PARTICIPANT_ELEMENT, layoutData._local, 0, 0, w, h, true);
+                        positionConsumer(LayoutElementType.Participant, layoutData._local, 0, 0, w, h, true);
 
                     }
 
@@ -482,7 +482,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
                             double self_preview_pos_y = _self_preview_margin.Top + _userLabelHeight;
 
-                            positionConsumer(LayoutElementType.PARTICIPANT_ELEMENT, layoutData._local, self_preview_pos_x, self_preview_pos_y,
+                            positionConsumer(LayoutElementType.Participant, layoutData._local, self_preview_pos_x, self_preview_pos_y,
 
                                             self_preview_width, self_preview_height, true);
 
@@ -511,7 +511,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
                 var y = _context?.IsWhiteBoardViewVisible() == false ? h / 2 - 4 : -4d;
 
-                positionConsumer(LayoutElementType.PREVIOUS_PAGE_BUTTON, null, x, y, _navigationButtonWidth, _height, PrevPageButtonVisible);
+                positionConsumer(LayoutElementType.PreviousPageButton, null, x, y, _navigationButtonWidth, _height, PrevPageButtonVisible);
 
             }
 
@@ -525,7 +525,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
                 var y = _context?.IsWhiteBoardViewVisible() == false ? h / 2 - 4 : h - _height + 4;
 
-                positionConsumer(LayoutElementType.NEXT_PAGE_BUTTON, null, x, y, _navigationButtonWidth, _height, NextPageButtonVisible);
+                positionConsumer(LayoutElementType.NextPageButton, null, x, y, _navigationButtonWidth, _height, NextPageButtonVisible);
 
             }
 
@@ -643,7 +643,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
                     var assignment = layoutData._participants[participants_cnt];
 
-                    positionConsumer(LayoutElementType.PARTICIPANT_ELEMENT, assignment, item._x, item._y, item._w, item._h, true);
+                    positionConsumer(LayoutElementType.Participant, assignment, item._x, item._y, item._w, item._h, true);
 
                     assignmentConsumer(assignment);
 
@@ -661,7 +661,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
 
 
-                    positionConsumer(LayoutElementType.PARTICIPANT_ELEMENT, layoutData._local, item._x, item._y, item._w, item._h, true);
+                    positionConsumer(LayoutElementType.Participant, layoutData._local, item._x, item._y, item._w, item._h, true);
 
                 }
 
@@ -825,7 +825,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
                 IAssignment assignment = null;
 
-                LayoutElementType layoutElementType = LayoutElementType.PARTICIPANT_ELEMENT;
+                LayoutElementType layoutElementType = LayoutElementType.Participant;
 
                 bool isWhiteboardPluginEnabled = _context.IsWhiteBoardViewVisible() && layoutParam.LayoutData._localCameraExists && layoutParam.LayoutData._local != null;
 
@@ -847,7 +847,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
                     assignment = layoutParam.LayoutData._local;
 
-                    layoutElementType = LayoutElementType.PARTICIPANT_ELEMENT;
+                    layoutElementType = LayoutElementType.Participant;
 
                 }
 
@@ -881,7 +881,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
         {
 
-            return LayoutType.GRID_LAYOUT;
+            return LayoutType.GalleryView;
 
         }
 

@@ -123,7 +123,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
         public LayoutType GetLayoutType()
         {
-            return LayoutType.PipLayout;
+            return LayoutType.PiPView;
         }
 
         /// <summary>

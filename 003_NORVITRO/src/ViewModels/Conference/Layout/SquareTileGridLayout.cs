@@ -218,7 +218,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
                         itemPos_w = whiteboardTileSize;
                         itemPos_h = whiteboardTileSize;
                     }
-                    positionConsumer(LayoutElementType.LeftSide, layoutData._local, itemPos_x, itemPos_y, itemPos_w, itemPos_h, true);
+                    positionConsumer(LayoutElementType.Participant, layoutData._local, itemPos_x, itemPos_y, itemPos_w, itemPos_h, true);
                 }
             }
         }
@@ -247,14 +247,14 @@ namespace NORVITRO.ViewModels.Conference.Layout
                 // whiteboard mode they sit horizontally centred, at the top and bottom.
                 double x = _context?.IsWhiteBoardViewVisible() == false ? -_navigationButtonMargin.Left : w / 2 - _navigationButtonMargin.Right - _navigationButtonMargin.Left - 4d; 
                 double y = _context?.IsWhiteBoardViewVisible() == false ? h / 2 - 4 : -4d; 
-                positionConsumer(LayoutElementType.PrevPage, null, x, y, _navigationButtonWidth, _height, PrevPageButtonVisible);
+                positionConsumer(LayoutElementType.PreviousPageButton, null, x, y, _navigationButtonWidth, _height, PrevPageButtonVisible);
             }
 
             if (NextPageButtonVisible)
             {
                 double x = _context?.IsWhiteBoardViewVisible() == false ? w - _navigationButtonWidth + _navigationButtonMargin.Right + _navigationButtonMargin.Left + 4d : w / 2 - _navigationButtonMargin.Right - _navigationButtonMargin.Left - 4d;
                 double y = _context?.IsWhiteBoardViewVisible() == false ? h / 2 - 4 : h - _height + 4d;
-                positionConsumer(LayoutElementType.NextPage, null, x, y, _navigationButtonWidth, _height, NextPageButtonVisible);
+                positionConsumer(LayoutElementType.NextPageButton, null, x, y, _navigationButtonWidth, _height, NextPageButtonVisible);
             }
         }
 
@@ -342,14 +342,14 @@ namespace NORVITRO.ViewModels.Conference.Layout
                 {
                     Logger.Instance.Info(_entityIdentification, $"participant pos {item._x} {item._y} {item._w} {item._h}");
                     var assignment = layoutData._participants[index];
-                    positionConsumer(LayoutElementType.LeftSide, assignment, item._x, item._y, item._w, item._h, true);
+                    positionConsumer(LayoutElementType.Participant, assignment, item._x, item._y, item._w, item._h, true);
                     assignmentConsumer(assignment);
                     ++index;
                 }
                 else
                 {
                     Logger.Instance.Info(_entityIdentification, $"selfview pos {item._x} {item._y} {item._w} {item._h}");
-                    positionConsumer(LayoutElementType.LeftSide, layoutData._local, item._x, item._y, item._w, item._h, true);
+                    positionConsumer(LayoutElementType.Participant, layoutData._local, item._x, item._y, item._w, item._h, true);
                 }
             }
         }
@@ -470,7 +470,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
         /// <returns>A LayoutType.</returns>
         public LayoutType GetLayoutType()
         {
-            return LayoutType.Square;
+            return LayoutType.GalleryView;
         }
 
         /// <summary>

@@ -330,7 +330,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
         public LayoutType GetLayoutType()
         {
-            return LayoutType.Speaker;
+            return LayoutType.ActiveSpeakerView;
         }
 
         /// <summary>

@@ -857,7 +857,7 @@ namespace DorriVo.ModelLayer.Chat
             {
                 DialogResult ishow = await dialogService.ShowDialogYesNo(Resources.FileDeleteConfirmation, Resources.DorriVoTitle, Resources.strCancelLabel, Resources.strDelete, false, false, string.Empty).ConfigureAwait(false);
 
-                if (ishow != DialogResult.Ok)
+                if (ishow != DialogResult.Yes)
                 {
                     return false;
                 }

@@ -95,7 +95,7 @@ namespace DorriVo.ModelLayer.Conference
                 // The service is only told to stop when this participant owns the share. With
                 // isOverride set, only the local capture is torn down.
                 if (string.Equals(CurrentParticipantUri, ShareParticipantUri) && !isOverride)
-                    await ShareScreenCheckAPI(ScreenShareCheckAction.Stopshare);
+                    await ShareScreenCheckAPI(ScreenShareCheckAction.Stop);
                 GlobalInstance.SharingOn = false;
                 TaltalixCallWrapper.GetInstance().EnableOrDisableComputerAudio(false);
                 // Passing null to both selectors clears whichever capture is active, since the
@@ -124,11 +124,11 @@ namespace DorriVo.ModelLayer.Conference
                 Logger.Instance.Error(_entityIdentification, "Failed to start whiteboard share");
                 // Handlers are invoked with BeginInvoke, so they run asynchronously and this
                 // method does not wait for them or see their exceptions.
-                ScreenShareInfo?.BeginInvoke(ScreenShareState.WhiteboardShareFailed, null, null, null);
+                ScreenShareInfo?.BeginInvoke(ScreenShareState.WBStartShareFailed, null, null, null);
                 return;
             }
             GlobalInstance.SharingOn = true;
-            ScreenShareInfo?.BeginInvoke(ScreenShareState.WhiteboardShareSuccess, response.Data, null, null);
+            ScreenShareInfo?.BeginInvoke(ScreenShareState.WBStartShareSuccess, response.Data, null, null);
         }
 
         public async Task StartRemoteWhiteBoardShare(ParticipantInfo participantInfo)
@@ -139,13 +139,13 @@ namespace DorriVo.ModelLayer.Conference
             if (string.IsNullOrEmpty(response?.Data?.whiteboardId))
             {
                 Logger.Instance.Error(_entityIdentification, "Failed to start remote whiteboard share");
-                ScreenShareInfo?.BeginInvoke(ScreenShareState.WhiteboardShareFailed, participantInfo, null, null);
+                ScreenShareInfo?.BeginInvoke(ScreenShareState.WBStartShareFailed, participantInfo, null, null);
                 return;
             }
             // The same participantInfo object is passed to listeners, now carrying the whiteboard
             // details.
             participantInfo.Response = response.Data;
-            ScreenShareInfo?.BeginInvoke(ScreenShareState.WhiteboardShareSuccess, participantInfo, null, null);
+            ScreenShareInfo?.BeginInvoke(ScreenShareState.WBStartShareSuccess, participantInfo, null, null);
         }
 
         public async Task ShareScreenCheckAPI(ScreenShareCheckAction screenShareCheckAction, StopRequestModel stopRequestModel = null)
@@ -163,9 +163,9 @@ namespace DorriVo.ModelLayer.Conference
                 isError = true;
                 Logger.Instance.LogWarningMessage(_entityIdentification, $"Failed to {screenShareCheckAction} screen share and error message is {response?.Message}");
             }
-            if (isWhiteBoard && screenShareCheckAction == ScreenShareCheckAction.Stopshare)
+            if (isWhiteBoard && screenShareCheckAction == ScreenShareCheckAction.Stop)
             {
-                ScreenShareInfo?.BeginInvoke(isError ? ScreenShareState.StoppingWhiteboardShareFailed : ScreenShareState.StoppingWhiteboardShareSuccess, stopRequestModel, null, null);
+                ScreenShareInfo?.BeginInvoke(isError ? ScreenShareState.WBStopShareFailed : ScreenShareState.WBStopShareSuccess, stopRequestModel, null, null);
             }            
         }
 
@@ -190,7 +190,7 @@ namespace DorriVo.ModelLayer.Conference
                 // The DTO is replaced before the call, so after a failed check GetScreenShareDTO
                 // returns an empty DTO rather than the earlier credentials.
                 _screenShareDTO = new ScreenShareDto();
-                ScreenShareCheckAction action = ScreenShareCheckAction.Startshare;
+                ScreenShareCheckAction action = ScreenShareCheckAction.Start;
                 var response = await _roomConnectStatus.ShareScreenCheck(dorrivoId, CurrentParticipantUri, action);
                 if (response?.Data is null || !response.Data.success || response.HasError)
                 {
@@ -205,7 +205,7 @@ namespace DorriVo.ModelLayer.Conference
                 if (response.Data.success && response.Data.agoraScreenShareInfo is null)
                 {
                     Logger.Instance.LogWarningMessage(_entityIdentification, "Screen share is already running!");
-                    await ShareScreenCheckAPI(ScreenShareCheckAction.Stopshare);
+                    await ShareScreenCheckAPI(ScreenShareCheckAction.Stop);
                     response = await _roomConnectStatus.ShareScreenCheck(dorrivoId, CurrentParticipantUri, action);
                 }
                 if (response.Data.agoraScreenShareInfo != null)
@@ -281,7 +281,7 @@ namespace DorriVo.ModelLayer.Conference
 
         private void ShareReStartedMessageReceived()
         {
-            ScreenShareInfo?.BeginInvoke(ScreenShareState.ShareRestarted, null, null, null);
+            ScreenShareInfo?.BeginInvoke(ScreenShareState.ShareReStarted, null, null, null);
         }
 
         private string GetDorriVoId()

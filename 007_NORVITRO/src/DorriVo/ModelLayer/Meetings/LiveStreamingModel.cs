@@ -231,7 +231,7 @@ namespace DorriVo.ModelLayer.Meetings
             string streamingName = string.Empty;
             switch (streamingOption)
             {
-                case LiveStreamOption.YouTube:
+                case LiveStreamOption.Youtube:
                     type = "yt";
                     streamingName = Resources.strYoutube;
                     break;
@@ -286,7 +286,7 @@ namespace DorriVo.ModelLayer.Meetings
         {
             if (Source.Contains(Constants.Youtubepathname))
             {
-                if (SelectedLiveStreamingOption.LiveStreamOption.Equals(LiveStreamOption.YouTube))
+                if (SelectedLiveStreamingOption.LiveStreamOption.Equals(LiveStreamOption.Youtube))
                 {
                     return true;
                 }

@@ -107,10 +107,10 @@ namespace DorriVo.ModelLayer.Sutra
         {
             switch (sutraToDorriVo.CommandType)
             {
-                case DorriVoCommandType.GetDirectCallCommandDetails:
+                case DorriVoCommandType.Call:
                     await GetDirectCallCommandDetails(sutraToDorriVo);
                     return;
-                case DorriVoCommandType.InitiatedDirectCallCommand:
+                case DorriVoCommandType.CallInitiated:
                     var searchResult = new ObservableCollection<SearchResult>();
                     searchResult.Add(sutraToDorriVo.calluser);
                     // Contact is checked first, then group, then room system. A result that
@@ -170,7 +170,7 @@ namespace DorriVo.ModelLayer.Sutra
                     await _joinMeetingModel.JoinMeetingMethod(requestList);
                     var response = new GenericResponse
                     {
-                        StatusCode = ErrorCode.Success,
+                        StatusCode = ErrorCode.OK,
                         Message = "JoinCall Success"
                     };
                     BaseGlobalVariables.Instance.SutraClientWire.ResponseGenricCommand(response);
@@ -179,7 +179,7 @@ namespace DorriVo.ModelLayer.Sutra
                 {
                     var response = new GenericResponse
                     {
-                        StatusCode = ErrorCode.NoResult,
+                        StatusCode = ErrorCode.No_Results_Found,
                         Message = "No result found"
                     };
                     BaseGlobalVariables.Instance.SutraClientWire.ResponseGenricCommand(response);
@@ -206,14 +206,14 @@ namespace DorriVo.ModelLayer.Sutra
                     Messenger.Default.Send(new NotificationMessageForConference("LeaveMeeting"));
                     response = new GenericResponse
                     {
-                        StatusCode = ErrorCode.Success,
+                        StatusCode = ErrorCode.OK,
                         Message = "Ending the current call"
                     };
                 } else
                 {
                     response = new GenericResponse
                     {
-                        StatusCode = ErrorCode.NoResult,
+                        StatusCode = ErrorCode.No_Results_Found,
                         Message = "No meeting in progress right now."
                     };
                 }
@@ -248,7 +248,7 @@ namespace DorriVo.ModelLayer.Sutra
                 {
                     var response = new DorriVoToSutra
                     {
-                        StatusCode = ErrorCode.NoResult,
+                        StatusCode = ErrorCode.No_Results_Found,
                         Message = "No result found",
                         searchResult = new ObservableCollection<SearchResult>()
                     };
@@ -345,7 +345,7 @@ namespace DorriVo.ModelLayer.Sutra
                 await _directCallingModel.InitiateGroupCallAsync(_dialogService, groupInfo, false);
                 var response = new DorriVoToSutra
                 {
-                    StatusCode = ErrorCode.Success,
+                    StatusCode = ErrorCode.OK,
                     Message = string.Empty,
                     searchResult = searchResult
                 };
@@ -430,7 +430,7 @@ namespace DorriVo.ModelLayer.Sutra
                 }
                 var response = new DorriVoToSutra
                 {
-                    StatusCode = ErrorCode.IncompleteRequest,
+                    StatusCode = ErrorCode.Multiple_Results_Found,
                     Message = message.ToString(),
                     searchResult = searchResult
                 };
@@ -446,7 +446,7 @@ namespace DorriVo.ModelLayer.Sutra
         {
             var response = new DorriVoToSutra
             {
-                StatusCode = ErrorCode.ServerError,
+                StatusCode = ErrorCode.Genral_Error,
                 Message = "Opps something went wrong",
                 searchResult = new ObservableCollection<SearchResult>()
             };
@@ -457,7 +457,7 @@ namespace DorriVo.ModelLayer.Sutra
         {
             var response = new DorriVoToSutra
             {
-                StatusCode = ErrorCode.Success,
+                StatusCode = ErrorCode.OK,
                 Message = string.Empty,
                 searchResult = new ObservableCollection<SearchResult>()
             };

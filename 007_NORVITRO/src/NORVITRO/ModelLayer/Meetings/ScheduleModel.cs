@@ -401,7 +401,7 @@ namespace NORVITRO.ModelLayer.Meetings
             // even if it is a real date.
             if (!DateTime.TryParseExact(meetingFormData.SelectedDate, CommonUtility.GetShortDateFormat(), null, System.Globalization.DateTimeStyles.None, out ts))
             {
-                response.ErrorMessage = CommonValidationErrors.StartTimeGreatherCurrent;
+                response.ErrorMessage = CommonValidationErrors.InvalidStartDate;
                 response.Successful = false;
                 return false;
             }
@@ -415,7 +415,7 @@ namespace NORVITRO.ModelLayer.Meetings
             meetingFormData.TopicText = CustomValidation.IsEmpty(meetingFormData.TopicText) ? meetingFormData.DefaultTopicText : meetingFormData.TopicText;
             if (meetingFormData.TopicText.Contains("<") || meetingFormData.TopicText.Contains(">"))
             {
-                response.ErrorMessage = CommonValidationErrors.TopicInvalid;
+                response.ErrorMessage = CommonValidationErrors.InvalidMeetingTopic;
                 response.Successful = false;
                 return false;
             }
@@ -427,7 +427,7 @@ namespace NORVITRO.ModelLayer.Meetings
             //SelectedUsers
             if (meetingFormData?.SelectedUsers?.Any(x => x.IsErrorParticipant) == true)
             {
-                response.ErrorMessage = CommonValidationErrors.InvalidUsers;
+                response.ErrorMessage = CommonValidationErrors.InvalidParticipants;
                 response.Successful = false;
                 return false;
             }
@@ -439,7 +439,7 @@ namespace NORVITRO.ModelLayer.Meetings
             //Duration
             if (duration == 0)
             {
-                response.ErrorMessage = CommonValidationErrors.DurationMin;
+                response.ErrorMessage = CommonValidationErrors.InvalidDuration;
                 response.Successful = false;
                 return false;
             }
@@ -451,7 +451,7 @@ namespace NORVITRO.ModelLayer.Meetings
             //StartDate Test
             if (!CustomValidation.IsStartDateValid(startDate))
             {
-                response.ErrorMessage = CommonValidationErrors.StartDateMax;
+                response.ErrorMessage = CommonValidationErrors.Schedule1MinuteFromNow;
                 response.Successful = false;
                 return false;
             }
@@ -464,7 +464,7 @@ namespace NORVITRO.ModelLayer.Meetings
             //Valid Date Diff
             if (!CustomValidation.IsMaxDateValid(startDate, endDate))
             {
-                response.ErrorMessage = CommonValidationErrors.DateRangeMax;
+                response.ErrorMessage = CommonValidationErrors.MaxInterval;
                 response.Successful = false;
                 return false;
             }
@@ -480,7 +480,7 @@ namespace NORVITRO.ModelLayer.Meetings
                     // Check if SelectedUsersForCoHost is empty for the restricted meeting.
                     if (meetingFormData.SelectedUsersForCoHost == null || !meetingFormData.SelectedUsersForCoHost.Any())
                     {
-                        response.ErrorMessage = CommonValidationErrors.RestrictedUserNeedsParticipants;
+                        response.ErrorMessage = CommonValidationErrors.RestrictedMeeting;
                         response.Successful = false;
                         return false;
                     }
@@ -490,7 +490,7 @@ namespace NORVITRO.ModelLayer.Meetings
                 // even when co-hosts exist.
                 if (CheckUserCount(meetingFormData))
                 {
-                    response.ErrorMessage = CommonValidationErrors.RestrictedUserNeedsParticipants;
+                    response.ErrorMessage = CommonValidationErrors.RestrictedMeeting;
                     response.Successful = false;
                     return false;
                 }
@@ -531,7 +531,7 @@ namespace NORVITRO.ModelLayer.Meetings
             }
             else if (meetingFormData.IsWeekly && !meetingFormData.weekDays.Any())
             {
-                response.ErrorMessage = CommonValidationErrors.NoWeekDay;
+                response.ErrorMessage = CommonValidationErrors.NoWeekDaySelected;
                 response.Successful = false;
                 return response;
             }
@@ -577,7 +577,7 @@ namespace NORVITRO.ModelLayer.Meetings
         {
             if (daysRange)
             {
-                response.ErrorMessage = CommonValidationErrors.RecurringErrorDate;
+                response.ErrorMessage = CommonValidationErrors.NoMeetingForRecurring;
                 response.Successful = false;
             }
             return response;
@@ -587,7 +587,7 @@ namespace NORVITRO.ModelLayer.Meetings
         {
             if (NomeetingDays)
             {
-                response.ErrorMessage = CommonValidationErrors.RecurringErrorDate;
+                response.ErrorMessage = CommonValidationErrors.NoMeetingForRecurring;
                 response.Successful = false;
             }
             return response;
@@ -602,7 +602,7 @@ namespace NORVITRO.ModelLayer.Meetings
                 // FormatException or OverflowException; nothing here catches them.
                 if (string.IsNullOrWhiteSpace(meetingFormData.OnDayMonthly) || (!string.IsNullOrWhiteSpace(meetingFormData.OnDayMonthly) && Convert.ToInt16(meetingFormData.OnDayMonthly) < 1 || Convert.ToInt16(meetingFormData.OnDayMonthly) > 31))
                 {
-                    response.ErrorMessage = CommonValidationErrors.NoDay;
+                    response.ErrorMessage = CommonValidationErrors.NoOnDaySelected;
                     response.Successful = false;
                 }
             }
@@ -614,7 +614,7 @@ namespace NORVITRO.ModelLayer.Meetings
         {
             if (meetingFormData.RecurringEnd.Date < meetingFormData.StartDate.Date)
             {
-                response.ErrorMessage = CommonValidationErrors.RecurringErrorDate;
+                response.ErrorMessage = CommonValidationErrors.NoMeetingForRecurring;
                 response.Successful = false;
             }
             return response;
@@ -636,7 +636,7 @@ namespace NORVITRO.ModelLayer.Meetings
             //Valid Date Diff
             if (!CustomValidation.IsMinDateValid(startDate, endDate))
             {
-                response.ErrorMessage = CommonValidationErrors.DateRangeMin;
+                response.ErrorMessage = CommonValidationErrors.LeastInterval;
                 response.Successful = false;
                 return false;
             }
@@ -647,7 +647,7 @@ namespace NORVITRO.ModelLayer.Meetings
         {
             if (meetingFormData.IsMonthly && meetingFormData.OnDayCheck && string.IsNullOrEmpty(meetingFormData.OnDayMonthly))
             {
-                response.ErrorMessage = CommonValidationErrors.DateMonthly;
+                response.ErrorMessage = CommonValidationErrors.EmptyOnDay;
                 response.Successful = false;
                 return false;
             }
@@ -758,9 +758,9 @@ namespace NORVITRO.ModelLayer.Meetings
         {
             try
             {
-                if (dialogResult == DialogResult.CancelCurrentMeeting ||
-                dialogResult == DialogResult.CurrentMeeting ||
-                dialogResult == DialogResult.CancelAllMeeting)
+                if (dialogResult == DialogResult.JustThis ||
+                dialogResult == DialogResult.JustThis ||
+                dialogResult == DialogResult.EntireSeries)
                 {
                     // CurrentMeeting falls to the default "current", the same as
                     // CancelCurrentMeeting.
@@ -1006,9 +1006,9 @@ namespace NORVITRO.ModelLayer.Meetings
         {
             try
             {
-                if (dialogResult == DialogResult.CancelCurrentMeeting ||
-                    dialogResult == DialogResult.CurrentMeeting ||
-                    dialogResult == DialogResult.CancelAllMeeting)
+                if (dialogResult == DialogResult.JustThis ||
+                    dialogResult == DialogResult.JustThis ||
+                    dialogResult == DialogResult.EntireSeries)
                 {
                     var recurenceDeleteOption = GetRecurDeleteOption(dialogResult);
                     var response = await _scheduleService.DeclineMeeting(meetingDetail._id, recurenceDeleteOption);
@@ -1042,11 +1042,11 @@ namespace NORVITRO.ModelLayer.Meetings
             string recurDeleteOption = "current";
             switch (dialogResult)
             {
-                case DialogResult.CancelCurrentMeeting:
+                case DialogResult.JustThis:
                     recurDeleteOption = "current";
                     break;
 
-                case DialogResult.CancelAllMeeting:
+                case DialogResult.EntireSeries:
                     recurDeleteOption = "all";
                     break;
             }

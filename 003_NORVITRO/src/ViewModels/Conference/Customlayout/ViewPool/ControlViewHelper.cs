@@ -44,7 +44,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
             {
                 switch (type)
                 {
-                    case LayoutElementType.ParticipantVideo:
+                    case LayoutElementType.Participant:
                         element = ParticipantView.CreateOverlay();
                         break;
                     case LayoutElementType.NextPageButton:
@@ -54,7 +54,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
                     case LayoutElementType.SpeakingLabel:
                         element = new SpeakingLabelView();
                         break;
-                    case LayoutElementType.OutCallProfileName:
+                    case LayoutElementType.OutCallProfile:
                         element = new NORVITRO.Views.Conference.CustomLayout.OutCallProfileView() ;
                          break;
                 }
@@ -92,7 +92,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
         {
             switch (type)
             {
-                case LayoutElementType.ParticipantVideo:
+                case LayoutElementType.Participant:
                     var overlay=(ParticipantView) element;
                     overlay.ParticipantOverlay().pin.Click +=_conferenceLayout.OnParticipantPinClicked;
                     // The button Tag carries the assignment, so the click handler can tell which
@@ -117,7 +117,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
                     var speakingLabel = (SpeakingLabelView) element;
                     speakingLabel.DataContext = _context;
                     break;
-                case LayoutElementType.OutCallProfileName:
+                case LayoutElementType.OutCallProfile:
                     var votein = (NORVITRO.Views.Conference.CustomLayout.OutCallProfileView)element;
                     votein.DataContext = _context;
                     break;
@@ -128,7 +128,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
         {   
             switch (type)
             {
-                case LayoutElementType.ParticipantVideo:
+                case LayoutElementType.Participant:
                      var overlay=(ParticipantView) element;
                     overlay.ParticipantOverlay().pin.Click -=_conferenceLayout.OnParticipantPinClicked;
                     overlay.ParticipantOverlay().mute.Click -=_conferenceLayout.OnParticipantMuteClicked;
@@ -147,7 +147,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
                     // removal only matters if code elsewhere added SpeakingLabelClicked.
                     speakingLabel.button.Click -=_conferenceLayout.SpeakingLabelClicked;
                     break;
-                case LayoutElementType.OutCallProfileName:
+                case LayoutElementType.OutCallProfile:
                     break;
             }
         }

@@ -28,7 +28,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
 
             switch (type)
             {
-                case LayoutElementType.ParticipantVideo:
+                case LayoutElementType.Participant:
                     element = ParticipantView.CreateVideo();
                     break;
             }
@@ -45,7 +45,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
 
             switch (type)
             {
-                case LayoutElementType.ParticipantVideo:
+                case LayoutElementType.Participant:
                     var view = (ParticipantView) element;
                     // The lambda captures the view, so the handler is kept in the dictionary.
                     // Without that reference it could not be unsubscribed later.
@@ -68,7 +68,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
 
             switch (type)
             {
-                case LayoutElementType.ParticipantVideo:
+                case LayoutElementType.Participant:
                     var view = (ParticipantView)element;
                     // Views with no stored handler are skipped, so releasing one twice is
                     // harmless.

@@ -266,12 +266,12 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
         {
             switch (type)
             {
-                case LayoutElementType.ParticipantVideo:
+                case LayoutElementType.Participant:
                     return GetParticipant(type, assignment);
                 case LayoutElementType.NextPageButton:
                 case LayoutElementType.PreviousPageButton:
                 case LayoutElementType.SpeakingLabel:
-                case LayoutElementType.OutCallProfileName:
+                case LayoutElementType.OutCallProfile:
                     return GetControl(type);
             }
 
