@@ -560,7 +560,7 @@ namespace NORVITRO.ViewModels
         {
             // participantInfo.Response is dereferenced before the null-conditional check below, so
             // that check does not cover a null participantInfo.
-            HostInfo hostInfo = participantInfo.Response.hostInfo;
+            DorriVo.Entities.ResponseModels.HostInfo hostInfo = participantInfo.Response.hostInfo;
             if (!string.IsNullOrEmpty(participantInfo?.ParticipantName))
             {
                 return participantInfo.ParticipantName;
@@ -574,7 +574,7 @@ namespace NORVITRO.ViewModels
             return string.Empty;
         }
 
-        private string GetShareParticipantId(HostInfo hostInfo)
+        private string GetShareParticipantId(DorriVo.Entities.ResponseModels.HostInfo hostInfo)
         {
             // The local user maps to CurrentParticipantURI. Anyone else is looked up in
             // ParticipantMap, and an unknown id gives an empty string.

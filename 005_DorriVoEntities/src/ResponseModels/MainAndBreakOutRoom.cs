@@ -71,6 +71,8 @@ namespace DorriVo.Entities.ResponseModels
         public bool loggedInOnly { get; set; }
         public bool colleagueOnly { get; set; }
         public bool participantHardAudioMute { get; set; }
+        public bool isClassroomMode { get; set; }
+        public bool isRestrictedMeeting { get; set; }
 
         public string roomPIN { get; set; }
     }

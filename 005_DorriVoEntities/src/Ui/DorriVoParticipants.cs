@@ -1,6 +1,7 @@
 using DorriVo.Entities.Enums;
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace DorriVo.Entities.Ui {
   /// <summary>
@@ -27,6 +28,7 @@ namespace DorriVo.Entities.Ui {
 
 
     public bool isSharingScreen { get; set; }
+    public bool isBeingShared { get; set; }
     /// <summary>
     /// Shallow copy: value fields are copied, but both copies point to the same string objects.
     /// </summary>
@@ -86,6 +88,17 @@ namespace DorriVo.Entities.Ui {
     public string setParticipantType { get; set; }
 
     public Livestream livestream { get; set; }
+    /// <summary>
+    /// 1 while someone in the room shares; any other value means no share.
+    /// </summary>
+    public int screenSharingState { get; set; }
+    public bool isShareParticipant { get; set; }
+
+    /// <summary>
+    /// The participant list, empty rather than null when the payload has none.
+    /// </summary>
+    [JsonIgnore]
+    public List<DorriVoGetParticipant> GetParticipantList => participants ?? new List<DorriVoGetParticipant>();
   }
 
   public class BrRoom

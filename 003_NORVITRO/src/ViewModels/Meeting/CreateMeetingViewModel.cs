@@ -2735,7 +2735,7 @@ namespace NORVITRO.ViewModels.Meeting
                 SetPopulateParticipants(meetingDetail);
                 SetPopulateParticipantsForCoHost(meetingDetail);
 
-                var advancedOptions = (new AdvancedOptions
+                var advancedOptions = (new DorriVo.Entities.AdvancedOptions
                 {
                     hostVideo = HostVideoON,
                     participantAudio = !MuteParticipantAudio,

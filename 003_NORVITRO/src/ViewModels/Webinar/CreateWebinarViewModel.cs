@@ -873,7 +873,7 @@ namespace NORVITRO.ViewModels.Webinar
 
       scheduleMeetingModel.description = WebinarDescription;
 
-      scheduleMeetingModel.webinar = new Webinar();
+      scheduleMeetingModel.webinar = new DorriVo.Entities.Webinar();
       scheduleMeetingModel.webinar.enabled = true;
       // Rich ticker content from TickerFlowDocument, converted to HTML, takes priority over the
       // plain text loaded from the server.
@@ -885,12 +885,12 @@ namespace NORVITRO.ViewModels.Webinar
       tickerText = _isTickerText ? CustomValidation.RemoveEmoj(tickerText) : string.Empty;
       var tickerXml = CommonUtility.EncodeOrDecodeString(tickerText, string.Empty, true);
 
-      Ticker ticker = null;
+      DorriVo.Entities.Ticker ticker = null;
       // The ticker is sent only when it is enabled and the encoded text is not blank. Otherwise it
       // is sent as null rather than as a disabled ticker.
       if(_isTickerText && !string.IsNullOrWhiteSpace(tickerXml))
       {
-        ticker = new Ticker
+        ticker = new DorriVo.Entities.Ticker
         {
           enabled = _isTickerText,
           text = tickerXml
@@ -898,12 +898,12 @@ namespace NORVITRO.ViewModels.Webinar
       }
 
       // The thank-you message is always sent, with its enabled flag, unlike the ticker.
-      Ticker thankYouMsg = new Ticker
+      DorriVo.Entities.Ticker thankYouMsg = new DorriVo.Entities.Ticker
       {
         enabled = _isThanksMessage,
         text = ThanksMessageText
       };
-      scheduleMeetingModel.webinar.options = new Options
+      scheduleMeetingModel.webinar.options = new DorriVo.Entities.Options
       {
         quesAns = _qAndAOption,
         practiceSession = true,
@@ -914,14 +914,14 @@ namespace NORVITRO.ViewModels.Webinar
         comments = _isComments,
         thankYouMsg = thankYouMsg
       };
-      scheduleMeetingModel.webinar.registration = new Registration
+      scheduleMeetingModel.webinar.registration = new DorriVo.Entities.Registration
       {
         enabled = _isRegistrationRequired,
         autoApprove = _isAutomaticApproval,
         closeBeforeDays = _selectedRegistrationDays
       };
       scheduleMeetingModel.webinar.logoUrl = _logoUrl;
-      scheduleMeetingModel.webinar.webinarPortal = new WebinarPortal { enabled = false };
+      scheduleMeetingModel.webinar.webinarPortal = new DorriVo.Entities.WebinarPortal { enabled = false };
     }
 
     /// <summary>

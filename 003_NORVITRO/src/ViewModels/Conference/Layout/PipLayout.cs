@@ -63,13 +63,13 @@ namespace NORVITRO.ViewModels.Conference.Layout
             // layout.
             if (exists)
             {
-                res.Add(new PositionData(VisibilityType.VideoContact, calc._loudest, 0, 0, w, h));
+                res.Add(new PositionData(VisibilityType.Participant, calc._loudest, 0, 0, w, h));
                 assignmentsOut.Add(calc._loudest);
                 NoRemoteTiles = false;
             }
             else if (local)
             {
-                res.Add(new PositionData(VisibilityType.VideoContact, calc._local, 0, 0, w, h));
+                res.Add(new PositionData(VisibilityType.Participant, calc._local, 0, 0, w, h));
                 assignmentsOut.Add(calc._local);
                 // Only the own camera is shown, so callers treat the view as having no remote
                 // tiles.

@@ -159,7 +159,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             // column.
             if (shouldAddSpeaker && !speakerCalculator._localCameraExists)
             {
-                positionConsumer.Invoke(VisibilityType.VideoContact, speakerCalculator._prime, 0, 0, w, h, true);
+                positionConsumer.Invoke(VisibilityType.Participant, speakerCalculator._prime, 0, 0, w, h, true);
                 assignmentConsumer.Invoke(speakerCalculator._prime);
                 return;
             }
@@ -190,7 +190,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             {
                 if (NoRemoteTiles)
                 {
-                    positionConsumer.Invoke(VisibilityType.VideoContact,
+                    positionConsumer.Invoke(VisibilityType.Participant,
                                             layoutData._local,
                                             0,
                                             0,
@@ -255,7 +255,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
         {
             if (PrevPageButtonVisible)
             {
-                positionConsumer.Invoke(VisibilityType.NavigationPrevButton,
+                positionConsumer.Invoke(VisibilityType.PreviousPageButton,
                     null,
                     layoutParam.Width - (layoutParam.ContactsW / 2) - _navigationButtonMargin.Right -
                     _navigationButtonMargin.Left - 4,
@@ -268,7 +268,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
             if (NextPageButtonVisible)
             {
-                positionConsumer.Invoke(VisibilityType.NavigationNextButton,
+                positionConsumer.Invoke(VisibilityType.NextPageButton,
                     null,
                     layoutParam.Width - (layoutParam.ContactsW / 2) - _navigationButtonMargin.Right -
                     _navigationButtonMargin.Left - 4, h - _height + 4, _navigationButtonWidth, _height, NextPageButtonVisible);
@@ -285,7 +285,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             var yOffset = 0d;
             //calculate position for big tile.
             double heightForPrimeTile = layoutParam.Width - layoutParam.ContactsW;
-            layoutParam.PositionConsumer.Invoke(VisibilityType.VideoContact, layoutParam.SpeakerData._prime, 0, 0,
+            layoutParam.PositionConsumer.Invoke(VisibilityType.Participant, layoutParam.SpeakerData._prime, 0, 0,
                 heightForPrimeTile, layoutParam.Height, true);
             layoutParam.AssignmentConsumer.Invoke(layoutParam.SpeakerData._prime);
 
@@ -306,7 +306,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             {
                 // ContactsInList was clamped to the list size, so this index stays in range.
                 var assignment = layoutParam.SpeakerData._contactList[i];
-                layoutParam.PositionConsumer.Invoke(VisibilityType.VideoContact, assignment,
+                layoutParam.PositionConsumer.Invoke(VisibilityType.Participant, assignment,
                     heightForPrimeTile, yOffset, layoutParam.ContactsW, layoutParam.ContactH, true);
                 layoutParam.AssignmentConsumer.Invoke(assignment);
                 yOffset += layoutParam.ContactH;
@@ -318,7 +318,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             if (layoutData._localCameraExists ||
                 (_context.HideNonVideoParticipants() && NoRemoteTiles))
             {
-                layoutParam.PositionConsumer.Invoke(VisibilityType.VideoContact,
+                layoutParam.PositionConsumer.Invoke(VisibilityType.Participant,
                     layoutData._local,
                     heightForPrimeTile,
                     yOffset + layoutParam.ContactsInList - 1,

@@ -296,7 +296,7 @@ namespace NORVITRO.ModelLayer.Meetings
             return string.Format(Properties.Resources.strMins, (TimeSpan.FromMilliseconds(meetingDetail.scheduledDuration).TotalMinutes));
         }
 
-        private string GetCopyInvitationWebinarUrl(Webinar webinar)
+        private string GetCopyInvitationWebinarUrl(DorriVo.Entities.Meetings.Webinar webinar)
         {
             // The registration URL is used when registration is on, otherwise the activation URL.
             return webinar?.registration?.enabled == true ? webinar?.registration?.url ?? string.Empty : webinar?.activation?.url ?? string.Empty;
@@ -890,7 +890,7 @@ namespace NORVITRO.ModelLayer.Meetings
                 var scheduleMeetingModel = new ScheduleMeetingModel
                 {
                     _id = meetingId,
-                    advancedOptions = new AdvancedOptions
+                    advancedOptions = new DorriVo.Entities.AdvancedOptions
                     {
                         hostVideo = meetings.advancedOptions.hostVideo,
                         participantAudio = !meetings.advancedOptions.participantHardAudioMute,
