@@ -35,7 +35,6 @@ using DorriVo.ModelLayer.Conference.Interfaces.FullScreenShare;
 using NORVITRO.Utilities;
 using Microsoft.Extensions.Configuration;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Reporting.Shapes;
 using Constant = DorriVo.Common.Constant;
 using DorriVo.Entities.Events;
 using MicrosoftLogger = DorriVo.Entities.Enums.MicrosoftLogger;
@@ -55,7 +54,6 @@ using DorriVo.Constants;
 using System.Web.UI;
 using ContentControl = System.Windows.Controls.ContentControl;
 using DorriVo.Entities.RequestModels.Conference;
-using Telerik.Windows.Controls.Primitives;
 using LocalWindowModel = Connector.Model.LocalWindowModel;
 
 namespace NORVITRO.ViewModels

@@ -44,7 +44,6 @@ using System.Linq.Expressions;
 using NORVITRO.Views.Conference;
 using NORVITRO.Utilities.V2;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.ScrollView;
 
 namespace NORVITRO.ViewModels
 {

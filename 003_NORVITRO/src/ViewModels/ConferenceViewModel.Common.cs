@@ -21,7 +21,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Media.Imaging;
 
 namespace NORVITRO.ViewModels
 {

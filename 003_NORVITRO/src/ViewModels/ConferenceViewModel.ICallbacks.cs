@@ -35,7 +35,6 @@ using DorriVo.Entities.Ui;
 using NORVITRO.Services;
 using Microsoft.Web.WebView2.Core;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Media.Imaging;
 using Telerik.Windows.Documents;
 
 namespace NORVITRO.ViewModels
