@@ -15,7 +15,6 @@ using NORVITRO.ViewModels.Conference.BreakOutRoom;
 using NORVITRO.Views.Conference;
 using NORVITRO.Views.Conference.Recording;
 using NORVITRO.Views.Conference.Stats;
-using TaltalixCalendar.Provider;
 using DorriVo.Common;
 using DorriVo.Constant;
 using DorriVo.Entities;

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using JioCalendar.JioCalendarEventArgs;
 using DorriVo.Common;
 using DorriVo.Common.Extensions;
 using DorriVo.Common.NORVITRODummyData;

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using TaltalixCalendar.Helpers;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;

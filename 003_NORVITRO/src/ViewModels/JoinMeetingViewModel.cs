@@ -31,7 +31,6 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using TaltalixCalendar.Utility;
 using AutoMapper;
 using DorriVo.Entities.Ui.Login;
 
