@@ -52,7 +52,6 @@ using NORVITRO.Views.Dialogs;
 using Telerik.Windows.Controls;
 using static DorriVo.Entities.Enums.EnumMethods;
 using TaltalixCalendar;
-using BugSplatDotNet;
 using DorriVo.Services.ShareViewer;
 using DorriVo.Common.KeyValueStorage;
 using NORVITRO.Helpers.TaltalixEngageFeature;
