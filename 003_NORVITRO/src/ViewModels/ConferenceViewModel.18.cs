@@ -55,7 +55,6 @@ using TaltalixCalendar;
 using DorriVo.Services.ShareViewer;
 using DorriVo.Common.KeyValueStorage;
 using NORVITRO.Helpers.TaltalixEngageFeature;
-using AxWMPLib;
 using DorriVo.Common.ScreenSharing;
 using DorriVo.Entities.Models.TaltalixEngage.Polls;
 
