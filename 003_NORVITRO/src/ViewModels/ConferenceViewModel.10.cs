@@ -1,4 +1,3 @@
-using AgoraPlaygroundForCSharp;
 using agora.rtc;
 using agora.rtm;
 using AutoMapper;

@@ -4,7 +4,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using TaltalixLog;
 using DorriVo.ChatService;
 using DorriVo.Common;
 using DorriVo.Common.EventTracker;

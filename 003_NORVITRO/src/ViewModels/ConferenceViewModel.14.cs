@@ -19,7 +19,6 @@ using Microsoft.AppCenter.Crashes;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using GalaSoft.MvvmLight.Views;
-using Google.Apis.Calendar.v3.Data;
 using NORVITRO.Core;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;

@@ -40,7 +40,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
-using Google.Apis.Auth.OAuth2.Requests;
 using Connector.Model;
 using Telerik.Windows.Controls;
 using FrameworkElement = System.Windows.FrameworkElement;

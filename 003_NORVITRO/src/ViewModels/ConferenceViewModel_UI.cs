@@ -30,7 +30,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using TPVEInterfaces;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.ModelLayer.ApplicationState;
