@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using JioCalendar.JioCalendarEventArgs;
 using DorriVo.Common;
 using DorriVo.Common.Extensions;
 using DorriVo.Common.NORVITRODummyData;
@@ -41,7 +40,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
-using Google.Apis.Auth.OAuth2.Requests;
 using Connector.Model;
 using Telerik.Windows.Controls;
 using FrameworkElement = System.Windows.FrameworkElement;
