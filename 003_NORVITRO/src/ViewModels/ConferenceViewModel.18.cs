@@ -52,11 +52,9 @@ using NORVITRO.Views.Dialogs;
 using Telerik.Windows.Controls;
 using static DorriVo.Entities.Enums.EnumMethods;
 using TaltalixCalendar;
-using BugSplatDotNet;
 using DorriVo.Services.ShareViewer;
 using DorriVo.Common.KeyValueStorage;
 using NORVITRO.Helpers.TaltalixEngageFeature;
-using AxWMPLib;
 using DorriVo.Common.ScreenSharing;
 using DorriVo.Entities.Models.TaltalixEngage.Polls;
 
