@@ -7,7 +7,7 @@ namespace DorriVo.Constant
     /// Process-wide settings read from the app's configuration file; the static constructor loads
     /// them once on first access to any member.
     /// </summary>
-    public static class BaseAppConfigSettings
+    public abstract class BaseAppConfigSettings
     {
         public static readonly string DefaultEnv = ConfigurationManager.AppSettings[Constants.DEFAULTENV];
         public static string ApiBaseUrl { get; set; }
@@ -43,8 +43,8 @@ namespace DorriVo.Constant
         public static readonly string PrivateIPRange;
         public static readonly int MessageRetryDuration;
         public static readonly int OnlineInterval;
-        public static readonly int PollingInterval;
-        public static readonly bool PollingEnabled;
+        public static int PollingInterval;
+        public static bool PollingEnabled;
         public static readonly int MaxTiles;
         public static readonly string TrackingID;
         public static readonly string AnalyticsURL;

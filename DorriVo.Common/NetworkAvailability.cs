@@ -1,0 +1,14 @@
+namespace DorriVo.Common
+{
+    /// <summary>
+    /// State of the network as seen by CheckingInternet.CheckForInternetConnection.
+    /// </summary>
+    public class NetworkAvailability
+    {
+        public bool IsAvailable { get; set; }
+        public string IPAddress { get; set; }
+        public bool ProxyEnabled { get; set; }
+        public string ProxyUrl { get; set; }
+        public bool VpnConnected { get; set; }
+    }
+}
