@@ -16,7 +16,7 @@ namespace DorriVo.Common
     public delegate void OnVideoSpanChanged();
     public delegate void OnVideoDisplayStateChange();
     public delegate void SharingInProgressDelegate();
-    public delegate void ScreenShareInfoDelegate(ScreenShareState state);
+    public delegate void ScreenShareInfoDelegate(ScreenShareState state, object data);
     public delegate void OnMeetingLoaded();
     public delegate void LoadVcsCompleted();
 }

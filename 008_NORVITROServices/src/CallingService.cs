@@ -34,7 +34,7 @@ namespace NORVITRO.Services
 
         public async Task<DirectCallResponseModel> DirectCall(CallDataModel callData, bool isCallOn = false)
         {
-            Logger.Instance.Info(entityIdentification, "Start", isMethodNameRequired: false, nameof(DirectCall));
+            Logger.Instance.Info(entityIdentification, "Start", isLogInRelease: false, nameof(DirectCall));
             DirectCallResponseModel result = null;
             string uri = string.Empty;
             try
@@ -83,7 +83,7 @@ namespace NORVITRO.Services
 
                 StringContent content = new StringContent(json.ToString(), Encoding.UTF8, "application/json");
                 HttpResponseMessage callDetails = await client.PostAsync(uri, content, json.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall, errorLogRequired: false, isCompressionRequired: false );
-                Logger.Instance.Info(entityIdentification, "CallingService  DirectCall End", isMethodNameRequired: false, nameof(DirectCall));
+                Logger.Instance.Info(entityIdentification, "CallingService  DirectCall End", isLogInRelease: false, nameof(DirectCall));
 
                 // Only status 200 counts as success. Any other 2xx falls through to return null.
                 if (callDetails != null && callDetails?.StatusCode == HttpStatusCode.OK)
@@ -107,7 +107,7 @@ namespace NORVITRO.Services
 
         public async Task<DirectCallResponseModel> JoinCall(CallDataModel callData, string eventCategory, string eventAction, bool transferCall = false)
         {
-            Logger.Instance.Info(entityIdentification, "Start", isMethodNameRequired: false, nameof(JoinCall));
+            Logger.Instance.Info(entityIdentification, "Start", isLogInRelease: false, nameof(JoinCall));
             string uri = string.Empty;
             DirectCallResponseModel result = null;
             try
@@ -128,7 +128,7 @@ namespace NORVITRO.Services
                 // Analytics category and action come from the caller, and the same pair is used
                 // when logging errors.
                 HttpResponseMessage joinCallResponse =await client.PostAsync(uri, content, json.ToString(), eventCategory, eventAction, errorLogRequired: false, isCompressionRequired: false);
-                Logger.Instance.Info(entityIdentification, "End", isMethodNameRequired: false, nameof(JoinCall));
+                Logger.Instance.Info(entityIdentification, "End", isLogInRelease: false, nameof(JoinCall));
 
                 if (joinCallResponse != null && joinCallResponse.StatusCode == HttpStatusCode.OK)
                 {
@@ -150,7 +150,7 @@ namespace NORVITRO.Services
 
         public async Task<bool> CallAccept(CallAcceptData callAccept, string eventCategory, string eventAction)
         {
-            Logger.Instance.Info(entityIdentification, "Start", isMethodNameRequired: false, nameof(CallAccept));
+            Logger.Instance.Info(entityIdentification, "Start", isLogInRelease: false, nameof(CallAccept));
 
             try
             {
@@ -168,7 +168,7 @@ namespace NORVITRO.Services
 
                 StringContent content = new StringContent(json.ToString(), Encoding.UTF8, "application/json");
                 HttpResponseMessage callAcceptResponse = await client.PostAsync(uri, content, json.ToString(), eventCategory, eventAction, errorLogRequired: false, isCompressionRequired: false);
-                Logger.Instance.Info(entityIdentification, "End", isMethodNameRequired: false, nameof(CallAccept));
+                Logger.Instance.Info(entityIdentification, "End", isLogInRelease: false, nameof(CallAccept));
 
                 if (callAcceptResponse != null && callAcceptResponse.StatusCode == HttpStatusCode.OK)
                 {
@@ -187,7 +187,7 @@ namespace NORVITRO.Services
 
         public async Task<bool> DisconnectActiveCall(DisconnectData disconnectData)
         {
-            Logger.Instance.Info(entityIdentification, "Start", isMethodNameRequired: false, nameof(DisconnectActiveCall));
+            Logger.Instance.Info(entityIdentification, "Start", isLogInRelease: false, nameof(DisconnectActiveCall));
 
             try
             {
@@ -205,7 +205,7 @@ namespace NORVITRO.Services
 
                 StringContent content = new StringContent(json.ToString(), Encoding.UTF8, "application/json");
                 HttpResponseMessage disconnectActiveCallResponse = await client.PostAsync(uri, content, json.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall, errorLogRequired: false, isCompressionRequired: false);
-                Logger.Instance.Info(entityIdentification, "End", isMethodNameRequired: false, nameof(DisconnectActiveCall));
+                Logger.Instance.Info(entityIdentification, "End", isLogInRelease: false, nameof(DisconnectActiveCall));
 
                 if (disconnectActiveCallResponse != null && disconnectActiveCallResponse.StatusCode == HttpStatusCode.OK)
                 {
@@ -226,7 +226,7 @@ namespace NORVITRO.Services
 
         public async Task<bool> UserEngagedInCall(UserEngagedData userEngagedData)
         {
-            Logger.Instance.Info(entityIdentification, "Start", isMethodNameRequired: false, nameof(UserEngagedInCall));
+            Logger.Instance.Info(entityIdentification, "Start", isLogInRelease: false, nameof(UserEngagedInCall));
 
             try
             {
@@ -244,7 +244,7 @@ namespace NORVITRO.Services
 
                 StringContent content = new StringContent(json.ToString(), Encoding.UTF8, "application/json");
                 HttpResponseMessage userEngagedInCallResponse = await client.PostAsync(uri, content, json.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall, errorLogRequired: false, isCompressionRequired: false);
-                Logger.Instance.Info(entityIdentification, "End", isMethodNameRequired: false, nameof(UserEngagedInCall));
+                Logger.Instance.Info(entityIdentification, "End", isLogInRelease: false, nameof(UserEngagedInCall));
 
                 if (userEngagedInCallResponse != null && userEngagedInCallResponse.StatusCode == HttpStatusCode.OK)
                 {
@@ -269,7 +269,7 @@ namespace NORVITRO.Services
         /// </summary>
         public async Task<bool> GenericDisconnectEvent(string payLoad)
         {
-            Logger.Instance.Info(entityIdentification, "Start", isMethodNameRequired: false, nameof(GenericDisconnectEvent));
+            Logger.Instance.Info(entityIdentification, "Start", isLogInRelease: false, nameof(GenericDisconnectEvent));
 
             try
             {
@@ -277,7 +277,7 @@ namespace NORVITRO.Services
 
                 StringContent content = new StringContent(payLoad.ToString(), Encoding.UTF8, "application/json" );
                 HttpResponseMessage response = await client.PostAsync(uri, content, payLoad.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall, errorLogRequired: false, isCompressionRequired: false);
-                Logger.Instance.Info(entityIdentification, "End", isMethodNameRequired: false, nameof(GenericDisconnectEvent));
+                Logger.Instance.Info(entityIdentification, "End", isLogInRelease: false, nameof(GenericDisconnectEvent));
 
                 if (response != null && response.StatusCode == HttpStatusCode.OK)
                 {
@@ -353,7 +353,7 @@ namespace NORVITRO.Services
 
             if (string.IsNullOrEmpty(historyId))
             {
-                Logger.Instance.Info(entityIdentification, "historyId is empty", isMethodNameRequired: true, nameof(UpdateBaseGlobalVariablesHistoryId));
+                Logger.Instance.Info(entityIdentification, "historyId is empty", isLogInRelease: true, nameof(UpdateBaseGlobalVariablesHistoryId));
             }
         }
 

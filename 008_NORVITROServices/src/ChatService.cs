@@ -45,7 +45,7 @@ namespace NORVITRO.Services
             ChatThread chatThread = null;
             var result = new ServiceResult<ChatThread>() { Data = chatThread };
 
-            Logger.Instance.Info(entityIdentification, "Started", message: "CreateChatThread");
+            Logger.Instance.Info(entityIdentification, "Started", methodName: "CreateChatThread");
 
             try
             {
@@ -73,7 +73,7 @@ namespace NORVITRO.Services
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", message: "CreateChatThread");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "CreateChatThread");
             return result;
 
         }
@@ -90,7 +90,7 @@ namespace NORVITRO.Services
             ChatThread chatThread = null;
             var result = new ServiceResult<ChatThread>() { Data = chatThread };
 
-            Logger.Instance.Info(entityIdentification, "Started", message: "EditChatThread");
+            Logger.Instance.Info(entityIdentification, "Started", methodName: "EditChatThread");
 
             try
             {
@@ -116,7 +116,7 @@ namespace NORVITRO.Services
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", message: "EditChatThread");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "EditChatThread");
             return result;
         }
 
@@ -129,7 +129,7 @@ namespace NORVITRO.Services
             ChatThreadResponse chatThreadResponse = null;
             var result = new ServiceResult<ChatThreadResponse> { Data = chatThreadResponse };
 
-            Logger.Instance.Info(entityIdentification, "Started", message: "GetChatThreads");
+            Logger.Instance.Info(entityIdentification, "Started", methodName: "GetChatThreads");
 
             try
             {
@@ -169,7 +169,7 @@ namespace NORVITRO.Services
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", message: "GetChatThreads");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "GetChatThreads");
             return result;
         }
 
@@ -208,7 +208,7 @@ namespace NORVITRO.Services
             {
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
-            Logger.Instance.Info(entityIdentification, "Completed", message: "GetChatMessagesByThreadId");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "GetChatMessagesByThreadId");
             return result;
         }
 
@@ -220,7 +220,7 @@ namespace NORVITRO.Services
         {
             ServiceResult<bool> result = new ServiceResult<bool> { Data = false };
 
-            Logger.Instance.Info(entityIdentification, "Started", message: "MarkAsRead");
+            Logger.Instance.Info(entityIdentification, "Started", methodName: "MarkAsRead");
 
             try
             {
@@ -260,7 +260,7 @@ namespace NORVITRO.Services
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", message: "MarkAsRead");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "MarkAsRead");
             return result;
         }
 
@@ -273,7 +273,7 @@ namespace NORVITRO.Services
         {
             ServiceResult<Message> result = new ServiceResult<Message>();
 
-            Logger.Instance.Info(entityIdentification, "Started", message: "PostMessage");
+            Logger.Instance.Info(entityIdentification, "Started", methodName: "PostMessage");
 
             try
             {
@@ -299,7 +299,7 @@ namespace NORVITRO.Services
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", message: "PostMessage");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "PostMessage");
             return result;
         }
 
@@ -311,7 +311,7 @@ namespace NORVITRO.Services
         {
             ServiceResult<ChatThreadMessageResponse> result = new ServiceResult<ChatThreadMessageResponse>();
 
-            Logger.Instance.Info(entityIdentification, "Started", message: "GetAllAttachments");
+            Logger.Instance.Info(entityIdentification, "Started", methodName: "GetAllAttachments");
 
             try
             {
@@ -333,7 +333,7 @@ namespace NORVITRO.Services
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", message: "GetAllAttachments");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "GetAllAttachments");
             return result;
         }
 
@@ -346,7 +346,7 @@ namespace NORVITRO.Services
             ChatThread chatThread = null;
             var result = new ServiceResult<ChatThread> { Data = chatThread };
 
-            Logger.Instance.Info(entityIdentification, "Started", message: "RefreshThreadById");
+            Logger.Instance.Info(entityIdentification, "Started", methodName: "RefreshThreadById");
 
             try
             {
@@ -364,7 +364,7 @@ namespace NORVITRO.Services
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", message: "RefreshThreadById");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "RefreshThreadById");
             return result;
         }
 
@@ -378,7 +378,7 @@ namespace NORVITRO.Services
             ChatThread chatThread = null;
             var result = new ServiceResult<ChatThread> { Data = chatThread };
 
-            Logger.Instance.Info(entityIdentification, "Started", message: "CreateInCallChatThread");
+            Logger.Instance.Info(entityIdentification, "Started", methodName: "CreateInCallChatThread");
 
             try
             {
@@ -400,7 +400,7 @@ namespace NORVITRO.Services
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", message: "CreateInCallChatThread");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "CreateInCallChatThread");
             return result;
         }
 
@@ -412,7 +412,7 @@ namespace NORVITRO.Services
         {
             ServiceResult<bool> result = new ServiceResult<bool> { Data = false };
 
-            Logger.Instance.Info(entityIdentification, "Started", message: "DeleteMessage");
+            Logger.Instance.Info(entityIdentification, "Started", methodName: "DeleteMessage");
 
             try
             {
@@ -442,7 +442,7 @@ namespace NORVITRO.Services
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", message: "DeleteMessage");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "DeleteMessage");
             return result;
         }
 
@@ -455,7 +455,7 @@ namespace NORVITRO.Services
         {
             ServiceResult<List<MemberThreadInfo>> result = new ServiceResult<List<MemberThreadInfo>>();
 
-            Logger.Instance.Info(entityIdentification, "Started", message: "GetAllChatParticipant");
+            Logger.Instance.Info(entityIdentification, "Started", methodName: "GetAllChatParticipant");
 
             try
             {
@@ -466,7 +466,7 @@ namespace NORVITRO.Services
                 }
                 string uri = GetUriAllChatParticipant(chatThreadId);
 
-                Logger.Instance.Info(entityIdentification, $"AllChatParticipant URL : {uri}", message: "GetAllChatParticipant");
+                Logger.Instance.Info(entityIdentification, $"AllChatParticipant URL : {uri}", methodName: "GetAllChatParticipant");
                 // HasError is set before the call so that any path that doesn't reach the success
                 // branch, including an exception, leaves the result marked failed.
                 result.HasError = true;
@@ -492,7 +492,7 @@ namespace NORVITRO.Services
                 LogGenericException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", message: "GetAllChatParticipant");
+            Logger.Instance.Info(entityIdentification, "Completed", methodName: "GetAllChatParticipant");
             return result;
         }
 
@@ -567,7 +567,7 @@ namespace NORVITRO.Services
             result.HasError = true;
             result.Message = Resources.GeneralErrorMsg;
             Logger.Instance.Error(entityIdentification, eventCategory, eventAction, ex, uri, "LogGenericException");
-            Logger.Instance.Info(entityIdentification, "Error", message: "LogGenericException");
+            Logger.Instance.Info(entityIdentification, "Error", methodName: "LogGenericException");
         }
 
         private async Task<ServiceResult<ChatThreadMessageResponse>> ParseChatMessageByThreadIdResponseAsync(HttpResponseMessage response, ServiceResult<ChatThreadMessageResponse> result)

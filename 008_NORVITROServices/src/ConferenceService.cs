@@ -41,7 +41,7 @@ namespace NORVITRO.Services
         /// <returns></returns>
         public async Task<bool> LeaveConference(string content)
         {
-            Logger.Instance.Info(entityIdentification, "Start", isFuncEntry: false, methodName: nameof(LeaveConference));
+            Logger.Instance.Info(entityIdentification, "Start", isLogInRelease: false, methodName: nameof(LeaveConference));
             try
             {
                 // Signed-in users leave through the room endpoint, and anyone without a profile
@@ -54,7 +54,7 @@ namespace NORVITRO.Services
                 // exception all give false.
                 if (response != null && response.StatusCode == HttpStatusCode.OK)
                 {
-                    Logger.Instance.Info(entityIdentification, "End", isFuncEntry: false, methodName: nameof(LeaveConference));
+                    Logger.Instance.Info(entityIdentification, "End", isLogInRelease: false, methodName: nameof(LeaveConference));
                     return true;
                 }
             }
@@ -62,11 +62,11 @@ namespace NORVITRO.Services
             {
                 // Exceptions are swallowed and reported as false, so callers cannot tell a network
                 // failure from a rejected leave.
-                Logger.Instance.Info(entityIdentification, "Error", isFuncEntry: false, methodName: nameof(LeaveConference));
+                Logger.Instance.Info(entityIdentification, "Error", isLogInRelease: false, methodName: nameof(LeaveConference));
                 Logger.Instance.Error(entityIdentification, GAConstants.GA_InsideCall, GAConstants.GA_EndMeeting, ex);
             }
 
-            Logger.Instance.Info(entityIdentification, "End", isFuncEntry: false, methodName: nameof(LeaveConference));
+            Logger.Instance.Info(entityIdentification, "End", isLogInRelease: false, methodName: nameof(LeaveConference));
             return false;
         }
 
@@ -91,7 +91,7 @@ namespace NORVITRO.Services
 
                 var response = await this.client.PostAsync(postUrl, stringContent, content.ToString(), eventCategory,
                     eventAction);
-                Logger.Instance.Info(entityIdentification, "End", isFuncEntry: false, methodName: nameof(LockUnlockRoom));
+                Logger.Instance.Info(entityIdentification, "End", isLogInRelease: false, methodName: nameof(LockUnlockRoom));
                 // Any status other than 200, including other 2xx codes, is reported as an error
                 // with the backend's message.
                 if (response == null || response?.StatusCode != HttpStatusCode.OK)
@@ -124,7 +124,7 @@ namespace NORVITRO.Services
             {
                 Data = callRoomDetails
             };
-            Logger.Instance.Info(entityIdentification, "Started", isFuncEntry: false, methodName: nameof(GetCallRoomDetails));
+            Logger.Instance.Info(entityIdentification, "Started", isLogInRelease: false, methodName: nameof(GetCallRoomDetails));
             string uri = string.Empty;
             try
             {
@@ -158,7 +158,7 @@ namespace NORVITRO.Services
                 this.GenricException(result, ex, GAConstants.GA_InsideCall, GAConstants.GA_RoomDetails, uri);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", isFuncEntry: false, methodName: nameof(GetCallRoomDetails));
+            Logger.Instance.Info(entityIdentification, "Completed", isLogInRelease: false, methodName: nameof(GetCallRoomDetails));
             return result;
         }
 
@@ -171,7 +171,7 @@ namespace NORVITRO.Services
         public async Task<ServiceResult<string>> GetShareRoomDetailsAPI(string eventCategory, string eventAction)
         {
             ServiceResult<string> result = new ServiceResult<string>();
-            Logger.Instance.Info(entityIdentification, "Started", isFuncEntry: false, methodName: nameof(GetShareRoomDetailsAPI));
+            Logger.Instance.Info(entityIdentification, "Started", isLogInRelease: false, methodName: nameof(GetShareRoomDetailsAPI));
             try
             {
                 // With no stored room details, a request with empty fields is still sent and the
@@ -207,7 +207,7 @@ namespace NORVITRO.Services
             {
                 this.GenricException(result, ex, eventCategory, eventAction);
             }
-            Logger.Instance.Info(entityIdentification, "Completed", isFuncEntry: false, methodName: nameof(GetShareRoomDetailsAPI));
+            Logger.Instance.Info(entityIdentification, "Completed", isLogInRelease: false, methodName: nameof(GetShareRoomDetailsAPI));
             return result;
         }
 
@@ -218,7 +218,7 @@ namespace NORVITRO.Services
         /// <returns></returns>
         public async Task<ServiceResult<HttpResponseMessage>> InviteVC(string content)
         {
-            Logger.Instance.Info(entityIdentification, "Started", isFuncEntry: false, methodName: nameof(InviteVC));
+            Logger.Instance.Info(entityIdentification, "Started", isLogInRelease: false, methodName: nameof(InviteVC));
             // Data starts null and then holds the raw response, whatever its status; callers must
             // check the status code themselves.
             HttpResponseMessage response = null;
@@ -234,7 +234,7 @@ namespace NORVITRO.Services
             response = await this.client.PostAsync(postUrl, stringContent, content.ToString(), GAConstants.GA_InsideCall,
                 GAConstants.GA_InviteInsideCall);
             result.Data = response;
-            Logger.Instance.Info(entityIdentification, "Completed", isFuncEntry: false, methodName: nameof(InviteVC));
+            Logger.Instance.Info(entityIdentification, "Completed", isLogInRelease: false, methodName: nameof(InviteVC));
             return result;
         }
 
@@ -291,7 +291,7 @@ namespace NORVITRO.Services
                 JObject payload = JObject.FromObject(feedBack);
                 StringContent stringContent = new StringContent(payload.ToString(), Encoding.UTF8, "application/json");
                 var response = await this.client.PostAsync(url, stringContent, payload.ToString(), eventCategory, eventAction);
-                Logger.Instance.Info(entityIdentification, "End", isFuncEntry: false, methodName: nameof(PostFeedback));
+                Logger.Instance.Info(entityIdentification, "End", isLogInRelease: false, methodName: nameof(PostFeedback));
                 if (response == null || response?.StatusCode != HttpStatusCode.OK)
                 {
                     string errorResponse = response != null ? await response?.Content?.ReadAsStringAsync() : string.Empty;
@@ -320,7 +320,7 @@ namespace NORVITRO.Services
             {
                 Data = feedbackResponse
             };
-            Logger.Instance.Info(entityIdentification, "Started", isFuncEntry: false, methodName: nameof(GetFeedbackReasons));
+            Logger.Instance.Info(entityIdentification, "Started", isLogInRelease: false, methodName: nameof(GetFeedbackReasons));
             try
             {
                 string url = Constants.BaseEndPoint + Constants.GetFeedback;
@@ -346,7 +346,7 @@ namespace NORVITRO.Services
                 this.GenricException(result, ex, eventCategory, eventAction);
             }
 
-            Logger.Instance.Info(entityIdentification, "Ended", isFuncEntry: false, methodName: nameof(GetFeedbackReasons));
+            Logger.Instance.Info(entityIdentification, "Ended", isLogInRelease: false, methodName: nameof(GetFeedbackReasons));
             return result;
         }
 
@@ -358,7 +358,7 @@ namespace NORVITRO.Services
             {
                 Data = captchaResponse
             };
-            Logger.Instance.Info(entityIdentification, "Started", isFuncEntry: false, methodName: nameof(CaptchaVerifyOrRefresh));
+            Logger.Instance.Info(entityIdentification, "Started", isLogInRelease: false, methodName: nameof(CaptchaVerifyOrRefresh));
             try
             {
                 string url = Constants.BaseEndPoint + (IsVerify ? Constants.CaptchaVerify : Constants.CaptchaRefresh);
@@ -389,7 +389,7 @@ namespace NORVITRO.Services
                 this.GenricException(result, ex);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", isFuncEntry: false, methodName: nameof(CaptchaVerifyOrRefresh));
+            Logger.Instance.Info(entityIdentification, "Completed", isLogInRelease: false, methodName: nameof(CaptchaVerifyOrRefresh));
             return result;
         }
 
@@ -409,7 +409,7 @@ namespace NORVITRO.Services
             string uri = string.Empty;
             try
             {
-                Logger.Instance.Info(entityIdentification, "Started", isFuncEntry: true,
+                Logger.Instance.Info(entityIdentification, "Started", isLogInRelease: true,
                      methodName: nameof(GetRoomDetails));
                 uri = GetRoomDetailsUri(isHost, blockWaitingRoomSocket, breakoutpoll);
                 var payLoad = AddGetRoomDetailsPayload(extension, hash, pin, breakoutpoll, roomId, transferCall, userId);
@@ -446,7 +446,7 @@ namespace NORVITRO.Services
                 this.GenricException(result, ex, GAConstants.GA_Home, GAConstants.GA_Join, uri);
             }
 
-            Logger.Instance.Info(entityIdentification, "Completed", isFuncEntry: false,
+            Logger.Instance.Info(entityIdentification, "Completed", isLogInRelease: false,
                  methodName: nameof(GetRoomDetails));
             return result;
         }
@@ -458,7 +458,7 @@ namespace NORVITRO.Services
         /// <returns></returns>
         public async Task<ServiceResult<HttpResponseMessage>> InsideCallInviteVC(string confId)
         {
-            Logger.Instance.Info(entityIdentification, "Started", isFuncEntry: false, methodName: nameof(InsideCallInviteVC));
+            Logger.Instance.Info(entityIdentification, "Started", isLogInRelease: false, methodName: nameof(InsideCallInviteVC));
             HttpResponseMessage response = null;
             ServiceResult<HttpResponseMessage> result = new ServiceResult<HttpResponseMessage>
             {
@@ -489,7 +489,7 @@ namespace NORVITRO.Services
             {
                 this.GenricException(result, ex, GAConstants.GA_InsideCall, GAConstants.GA_InviteInsideCall);
             }
-            Logger.Instance.Info(entityIdentification, "Completed", isFuncEntry: false, methodName: nameof(InsideCallInviteVC));
+            Logger.Instance.Info(entityIdentification, "Completed", isLogInRelease: false, methodName: nameof(InsideCallInviteVC));
             return result;
         }
 
@@ -520,9 +520,9 @@ namespace NORVITRO.Services
                 this.GenricException(result, ex, eventCategory, eventAction);
             }
             // The result is concatenated into the log using its ToString form.
-            Logger.Instance.Info(entityIdentification, "Response Result :" + result, isFuncEntry: false,
+            Logger.Instance.Info(entityIdentification, "Response Result :" + result, isLogInRelease: false,
                 nameof(StopWaitingRoom));
-            Logger.Instance.Info(entityIdentification, "End", isFuncEntry: false,
+            Logger.Instance.Info(entityIdentification, "End", isLogInRelease: false,
                     methodName: nameof(StopWaitingRoom));
             return result;
         }
@@ -623,7 +623,7 @@ namespace NORVITRO.Services
             // A missing history id is only logged, and the join still succeeds.
             if (string.IsNullOrEmpty(urlDecodeResponse?.roomDetails?.historyId))
             {
-                Logger.Instance.Info(entityIdentification, "historyId is empty", isFuncEntry: true,
+                Logger.Instance.Info(entityIdentification, "historyId is empty", isLogInRelease: true,
                     methodName: nameof(UpdateBaseGlobalVariablesInstance));
             }
         }
@@ -637,7 +637,7 @@ namespace NORVITRO.Services
                 // logs.
                 var resultString = await response.Content?.ReadAsStringAsync();
                 Logger.Instance.Info(entityIdentification, "Response:" + resultString, false, nameof(ParseRoomDetailsResponseAsync));
-                Logger.Instance.Info(entityIdentification, "Completed", isFuncEntry: true,
+                Logger.Instance.Info(entityIdentification, "Completed", isLogInRelease: true,
                     methodName: nameof(ParseRoomDetailsResponseAsync));
                 result.Data = this.ParseGetRoomDetailsData(resultString);
             }

@@ -136,7 +136,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(entityIdentification, GAConstants.GA_Home, nameof(GoogleAnalytics), ex, handlerName: nameof(GoogleAnalytics));
+                Logger.Instance.Error(entityIdentification, GAConstants.GA_Home, nameof(GoogleAnalytics), ex, methodName: nameof(GoogleAnalytics));
             }
         }
 

@@ -85,7 +85,7 @@ namespace NORVITRO.Services
             catch (Exception exp)
             {
                 Logger.Instance.Info(_entityIdentification, "Error", false, $"{nameof(CreateGroupNodeAPI)}");
-                Logger.Instance.Error(_entityIdentification, eventCategory, eventAction, exp, handlerName: nameof(CreateGroupNodeAPI));
+                Logger.Instance.Error(_entityIdentification, eventCategory, eventAction, exp, methodName: nameof(CreateGroupNodeAPI));
                 result.HasError = true;
                 // The exception detail goes only to the log. The caller sees the generic resource
                 // message.
@@ -145,7 +145,7 @@ namespace NORVITRO.Services
             catch (Exception exp)
             {
                 Logger.Instance.Info(_entityIdentification, "Error", false, $"{nameof(DeleteGroupNodeAPI)}");
-                Logger.Instance.Error(_entityIdentification, eventCategory, eventAction, exp, handlerName: nameof(DeleteGroupNodeAPI));
+                Logger.Instance.Error(_entityIdentification, eventCategory, eventAction, exp, methodName: nameof(DeleteGroupNodeAPI));
                 result.HasError = true;
                 result.Message = DorriVo.Common.Properties.Resources.GeneralErrorMsg;
             }
@@ -202,7 +202,7 @@ namespace NORVITRO.Services
             }
             catch (Exception exp)
             {
-                Logger.Instance.Error(_entityIdentification, eventCategory, eventAction, exp, handlerName: nameof(GetGroupsDetailsFromNodeAPI));
+                Logger.Instance.Error(_entityIdentification, eventCategory, eventAction, exp, methodName: nameof(GetGroupsDetailsFromNodeAPI));
                 result.HasError = true;
                 result.Message = DorriVo.Common.Properties.Resources.GeneralErrorMsg;
             }

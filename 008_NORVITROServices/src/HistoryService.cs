@@ -75,7 +75,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(entityIdentification, GAConstants.GA_Chat, nameof(GetCallHistoryDetails), ex, handlerName: nameof(GetCallHistoryDetails));
+                Logger.Instance.Error(entityIdentification, GAConstants.GA_Chat, nameof(GetCallHistoryDetails), ex, methodName: nameof(GetCallHistoryDetails));
                 result.HasError = true;
                 result.Message = DorriVo.Common.Properties.Resources.GeneralErrorMsg;
             }
@@ -117,7 +117,7 @@ namespace NORVITRO.Services
                 // resource message.
                 result.HasError = true;
                 result.Message = DorriVo.Common.Properties.Resources.GeneralErrorMsg;
-                Logger.Instance.Error(entityIdentification, GAConstants.GA_Chat, nameof(GetCallHistoryDetails), ex, handlerName: nameof(GetHistoryRoomDetails));
+                Logger.Instance.Error(entityIdentification, GAConstants.GA_Chat, nameof(GetCallHistoryDetails), ex, methodName: nameof(GetHistoryRoomDetails));
             }
             Logger.Instance.Info(entityIdentification, "Ended", false, $"{nameof(GetHistoryRoomDetails)}");
             return result;

@@ -50,7 +50,7 @@ namespace NORVITRO.Services
             // Starts as success; only a non-200 response or an exception turns Data false.
             ServiceResult<bool> result = new ServiceResult<bool>() { Data = true };
             HttpResponseMessage response = null;
-            Logger.Instance.Info(_entityIdentification, "Log Reporting Start", isDebugLog: true, actionNameForStartEnd: nameof(SendReport));
+            Logger.Instance.Info(_entityIdentification, "Log Reporting Start", isLogInRelease: true, methodName: nameof(SendReport));
 
             string uri = string.Empty;
             try
@@ -82,7 +82,7 @@ namespace NORVITRO.Services
             {
                 LogGenericException(result, ex, eventCategory, eventAction, uri);
             }
-            Logger.Instance.Info(_entityIdentification, "Log Reporting End", isDebugLog: true, actionNameForStartEnd: nameof(SendReport));
+            Logger.Instance.Info(_entityIdentification, "Log Reporting End", isLogInRelease: true, methodName: nameof(SendReport));
             return result;
         }
 
@@ -99,7 +99,7 @@ namespace NORVITRO.Services
             await BaseGlobalVariables.Instance.LoggerSeamaphore.WaitAsync();
             ReportLogResponseModel result = new ReportLogResponseModel();
             ServiceResult<ReportLogResponseModel> response = new ServiceResult<ReportLogResponseModel>() { Data = result };
-            Logger.Instance.Info(_entityIdentification, "uploading Zip Start", isDebugLog: true, actionNameForStartEnd: nameof(UploadZipFile));
+            Logger.Instance.Info(_entityIdentification, "uploading Zip Start", isLogInRelease: true, methodName: nameof(UploadZipFile));
 
             string uri = string.Empty;
             try
@@ -164,7 +164,7 @@ namespace NORVITRO.Services
                 if (BaseGlobalVariables.Instance.LoggerSeamaphore.CurrentCount == 0)
                     BaseGlobalVariables.Instance.LoggerSeamaphore.Release();
             }
-            Logger.Instance.Info(_entityIdentification, "Uploading Zip End", isDebugLog: true, actionNameForStartEnd: nameof(UploadZipFile));
+            Logger.Instance.Info(_entityIdentification, "Uploading Zip End", isLogInRelease: true, methodName: nameof(UploadZipFile));
             return response;
         }
 
@@ -183,7 +183,7 @@ namespace NORVITRO.Services
             string mediaSourceDirectory = string.Empty;
             try
             {
-                Logger.Instance.Info(_entityIdentification, $"GetLogsFile - {problemDateTime}", isDebugLog: true, actionNameForStartEnd: nameof(GetLogsFile));
+                Logger.Instance.Info(_entityIdentification, $"GetLogsFile - {problemDateTime}", isLogInRelease: true, methodName: nameof(GetLogsFile));
                 string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                 mediaSourceDirectory = appDataPath + @"\NORVITRO\AgoraLogs\";
                 string logSourcePath = appDataPath + @"\NORVITRO\NORVITROLogs\";
@@ -227,7 +227,7 @@ namespace NORVITRO.Services
                 // zipping.
                 DeleteDirectoryFiles(dumpSourceFoder);
 
-                Logger.Instance.Info(_entityIdentification, "GetLogsFile End", isDebugLog: true, actionNameForStartEnd: nameof(GetLogsFile));
+                Logger.Instance.Info(_entityIdentification, "GetLogsFile End", isLogInRelease: true, methodName: nameof(GetLogsFile));
             }
             catch (Exception ex)
             {
@@ -262,7 +262,7 @@ namespace NORVITRO.Services
                 // previous run may still be copied.
                 if (stringBuilder.Length > 0)
                 {
-                    Logger.Instance.Info(_entityIdentification, $"GenerateEventLogs - Destination: {destFile}", isDebugLog: true, actionNameForStartEnd: nameof(GenerateEventLogs));
+                    Logger.Instance.Info(_entityIdentification, $"GenerateEventLogs - Destination: {destFile}", isLogInRelease: true, methodName: nameof(GenerateEventLogs));
                     File.WriteAllText(destFile, stringBuilder.ToString());
                 }
             }
@@ -284,7 +284,7 @@ namespace NORVITRO.Services
                 DirectoryInfo directory = new DirectoryInfo(source);
                 if (directory.Exists)
                 {
-                    Logger.Instance.Info(_entityIdentification, $"CopyDirectory - Source: {source}, Destination: {destination}", isDebugLog: true, actionNameForStartEnd: nameof(CopyDirectory));
+                    Logger.Instance.Info(_entityIdentification, $"CopyDirectory - Source: {source}, Destination: {destination}", isLogInRelease: true, methodName: nameof(CopyDirectory));
                     var dirFiles = directory.GetFiles();
                     foreach (FileInfo fileInfo in dirFiles)
                     {
@@ -355,7 +355,7 @@ namespace NORVITRO.Services
                 {
                     Directory.CreateDirectory(targetDir);
                 }
-                Logger.Instance.Info(_entityIdentification, $"FileCopy SourcePath: {sourceFilePath}, DestinationPath: {destinationFilePath}", isDebugLog: true, actionNameForStartEnd: nameof(FileCopy));
+                Logger.Instance.Info(_entityIdentification, $"FileCopy SourcePath: {sourceFilePath}, DestinationPath: {destinationFilePath}", isLogInRelease: true, methodName: nameof(FileCopy));
                 // ReadWrite sharing lets the copy read log files still open for writing by the
                 // logger.
                 using (FileStream stream = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -386,7 +386,7 @@ namespace NORVITRO.Services
             {
                 if (Directory.Exists(reportDirectory.FullName))
                 {
-                    Logger.Instance.Info(_entityIdentification, $"FolderZip - {zipPath}", isDebugLog: true, actionNameForStartEnd: nameof(FolderZip));
+                    Logger.Instance.Info(_entityIdentification, $"FolderZip - {zipPath}", isLogInRelease: true, methodName: nameof(FolderZip));
                     // Any older zip at this path is removed first because CreateZipFile skips
                     // creation when the zip already exists.
                     DeleteFile(zipPath);
@@ -456,7 +456,7 @@ namespace NORVITRO.Services
         {
             if (includeVidyoLog)
             {
-                Logger.Instance.Info(_entityIdentification, $"CopyMediaLogs - Source: {mediaSourceDirectory}, Destination: {reportDirectoryPath}", isDebugLog: true, actionNameForStartEnd: nameof(CopyMediaLogs));
+                Logger.Instance.Info(_entityIdentification, $"CopyMediaLogs - Source: {mediaSourceDirectory}, Destination: {reportDirectoryPath}", isLogInRelease: true, methodName: nameof(CopyMediaLogs));
                 string agoraMeetingLogDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Agora\\DorriVo";
                 // The AgoraLogs folder is created even when neither media source exists, so it may
                 // appear empty in the archive.
@@ -476,7 +476,7 @@ namespace NORVITRO.Services
         {
             if (File.Exists(address))
             {
-                Logger.Instance.Info(_entityIdentification, $"RetryCopyFiles - Source: {address}, Destination: {reportDirectory.FullName}", isDebugLog: true, actionNameForStartEnd: nameof(RetryCopyFiles));
+                Logger.Instance.Info(_entityIdentification, $"RetryCopyFiles - Source: {address}, Destination: {reportDirectory.FullName}", isLogInRelease: true, methodName: nameof(RetryCopyFiles));
                 var fallbackPolicy = Polly.Policy.Handle<Exception>().WaitAndRetry(3, retryAttempt => TimeSpan.FromSeconds(Math.Pow(2, retryAttempt)));
                 fallbackPolicy.Execute(() =>
                 {
@@ -489,7 +489,7 @@ namespace NORVITRO.Services
         {
             if (Directory.Exists(dumpSourceFoder))
             {
-                Logger.Instance.Info(_entityIdentification, $"CopyAudioDumpFiles - Source: {dumpSourceFoder}, Destination: {reportDirectoryPath}", isDebugLog: true, actionNameForStartEnd: nameof(CopyAudioDumpFiles));
+                Logger.Instance.Info(_entityIdentification, $"CopyAudioDumpFiles - Source: {dumpSourceFoder}, Destination: {reportDirectoryPath}", isLogInRelease: true, methodName: nameof(CopyAudioDumpFiles));
                 // The destination already ends in AudioDump, so files land in a nested
                 // AudioDump\AudioDump folder.
                 CopyDirectory(dumpSourceFoder, reportDirectoryPath + "\\AudioDump\\");
@@ -508,7 +508,7 @@ namespace NORVITRO.Services
         {
             try
             {
-                Logger.Instance.Info(_entityIdentification, $"DeleteFile - {fileName}", actionNameForStartEnd: nameof(DeleteFile));
+                Logger.Instance.Info(_entityIdentification, $"DeleteFile - {fileName}", methodName: nameof(DeleteFile));
                 if (File.Exists(fileName))
                 {
                     File.Delete(fileName);
@@ -526,7 +526,7 @@ namespace NORVITRO.Services
 
         private void CreateZipFile(string fullName, string zipPath)
         {
-            Logger.Instance.Info(_entityIdentification, $"CreateZipFile - Source:{fullName}, Destination{zipPath}", actionNameForStartEnd: nameof(CreateZipFile));
+            Logger.Instance.Info(_entityIdentification, $"CreateZipFile - Source:{fullName}, Destination{zipPath}", methodName: nameof(CreateZipFile));
             if (!File.Exists(zipPath))
             {
                 // Including the base directory puts all entries under the report folder's name

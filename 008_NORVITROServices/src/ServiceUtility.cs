@@ -126,7 +126,7 @@ namespace NORVITRO.Services
             {
                 var responseDetails = JsonConvert.DeserializeObject<LoginResponseNodeModel>(serverResponseContent);
                 Logger.Instance.Info(_entityIdentification, $"jwt received : {!string.IsNullOrEmpty(responseDetails.jwt)}",
-                    source: nameof(FetchLoginDetails));
+                    methodName: nameof(FetchLoginDetails));
                 DorriVoConstant.Accesstoken = responseDetails.jwt ?? string.Empty;
                 DorriVoConstant.Refreshtoken = responseDetails.refToken ?? string.Empty;
                 // RoundtripKind keeps the UTC or offset marker from the server string, so the
@@ -138,7 +138,7 @@ namespace NORVITRO.Services
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(FetchLoginDetails), ex,
-                    source: nameof(FetchLoginDetails));
+                    methodName: nameof(FetchLoginDetails));
             }
         }
 
@@ -157,7 +157,7 @@ namespace NORVITRO.Services
             if (DorriVoConstant.AccesstokenExpiry != null && DorriVoConstant.AccesstokenExpiry <= DateTime.UtcNow)
             {
                 Logger.Instance.Info(_entityIdentification,
-                $"About to refresh token as current one expired!! source {source}", isConditionalLogging: true, source: nameof(ValidateRefreshTokenAsync));
+                $"About to refresh token as current one expired!! source {source}", isLogInRelease: true, methodName: nameof(ValidateRefreshTokenAsync));
                 return await RefreshToken(initialize);
             }
 
@@ -177,7 +177,7 @@ namespace NORVITRO.Services
 
                 await _semaphoreRefresh.WaitAsync();
 
-                Logger.Instance.Info(_entityIdentification, "Lock Acquired!!", isConditionalLogging: true, source: nameof(RefreshToken));
+                Logger.Instance.Info(_entityIdentification, "Lock Acquired!!", isLogInRelease: true, methodName: nameof(RefreshToken));
 
                 if (!_networkState)
                 {
@@ -209,7 +209,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_RefreshToken, GAConstants.GA_RefreshToken, ex, source: nameof(RefreshToken));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_RefreshToken, GAConstants.GA_RefreshToken, ex, methodName: nameof(RefreshToken));
             }
             finally
             {
@@ -224,7 +224,7 @@ namespace NORVITRO.Services
                 // The lock is released on every path, including the early return for no network,
                 // so later refresh callers never block forever.
                 _semaphoreRefresh.Release();
-                Logger.Instance.Info(_entityIdentification, "Lock Released!!", isConditionalLogging: true, source: nameof(RefreshToken));
+                Logger.Instance.Info(_entityIdentification, "Lock Released!!", isLogInRelease: true, methodName: nameof(RefreshToken));
             }
 
             return result;
@@ -232,7 +232,7 @@ namespace NORVITRO.Services
 
         private static TimeSpan GetDelayTime(int retryAttempt)
         {
-            Logger.Instance.LogWarningMessage(_entityIdentification, $"Request failed and Retry attempt {retryAttempt}", source: nameof(GetDelayTime));
+            Logger.Instance.LogWarningMessage(_entityIdentification, $"Request failed and Retry attempt {retryAttempt}", methodName: nameof(GetDelayTime));
             // Exponential backoff with up to one second of random jitter. Retries 1, 2 and 3 wait
             // about 2, 4 and 8 seconds plus 0 to 999 ms, so callers that fail together do not
             // retry at the same moment.
@@ -247,7 +247,7 @@ namespace NORVITRO.Services
                 var msg = (context != null && context.Any()) ? context.First().Key : $"RefreshTokenRequest Method";
                 var description = (context != null && context.Any()) ? context.First().Value : $"RefreshTokenRequest Description";
                 string exceptionDetails = $"Retry n°{retryCount} of {msg} ({description}) : {exception.Message} {timeSpan}";
-                Logger.Instance.LogWarningMessage(_entityIdentification, exceptionDetails, source: nameof(ManageRetryException));
+                Logger.Instance.LogWarningMessage(_entityIdentification, exceptionDetails, methodName: nameof(ManageRetryException));
             }
             catch (Exception ex)
             {
@@ -257,7 +257,7 @@ namespace NORVITRO.Services
 
         private static async Task<bool> RefreshTokenRequest(bool initialize)
         {
-            Logger.Instance.Info(_entityIdentification, "Started", isConditionalLogging: true, source: nameof(RefreshTokenRequest));
+            Logger.Instance.Info(_entityIdentification, "Started", isLogInRelease: true, methodName: nameof(RefreshTokenRequest));
 
             // A non-null result ends the attempt without a request: true when another caller
             // already replaced the token, false when a forced logout is under way or the refresh
@@ -279,7 +279,7 @@ namespace NORVITRO.Services
 
             if (AppConfigSettings.Logging)
             {
-                Logger.Instance.Info(_entityIdentification, "URI : " + uri, source: nameof(RefreshTokenRequest));
+                Logger.Instance.Info(_entityIdentification, "URI : " + uri, methodName: nameof(RefreshTokenRequest));
             }
 
             var request = new HttpRequestMessage
@@ -292,7 +292,7 @@ namespace NORVITRO.Services
             request.Headers.Authorization = new AuthenticationHeaderValue(DorriVoConstant.Accesstoken);
             bool isSuccess = await ValidateRefreshTokenApiResponse(await _restClient.SendAsync(request), uri, initialize);
 
-            Logger.Instance.Info(_entityIdentification, "Ended", isConditionalLogging: true, source: nameof(RefreshTokenRequest));
+            Logger.Instance.Info(_entityIdentification, "Ended", isLogInRelease: true, methodName: nameof(RefreshTokenRequest));
             return isSuccess;
         }
 
@@ -301,17 +301,17 @@ namespace NORVITRO.Services
             // A differing token means another caller refreshed while this one waited for the lock.
             if (_oldToken != DorriVoConstant.Accesstoken)
             {
-                Logger.Instance.Info(_entityIdentification, "RefreshToken Already Refreshed", isConditionalLogging: true, source: nameof(ValidateToken));
+                Logger.Instance.Info(_entityIdentification, "RefreshToken Already Refreshed", isLogInRelease: true, methodName: nameof(ValidateToken));
                 return true;
             }
             else if (BaseGlobalVariables.Instance?.ForceLogOut == true)
             {
-                Logger.Instance.Info(_entityIdentification, "RefreshToken ForceLogout", isConditionalLogging: true, source: nameof(ValidateToken));
+                Logger.Instance.Info(_entityIdentification, "RefreshToken ForceLogout", isLogInRelease: true, methodName: nameof(ValidateToken));
                 return false;
             }
             else if (DorriVoConstant.RefreshtokenExpiry != null && DorriVoConstant.RefreshtokenExpiry <= DateTime.UtcNow)
             {
-                Logger.Instance.Info(_entityIdentification, "Refreshtoken Expired hence ForceLogOut Started", isConditionalLogging: true, source: nameof(ValidateToken));
+                Logger.Instance.Info(_entityIdentification, "Refreshtoken Expired hence ForceLogOut Started", isLogInRelease: true, methodName: nameof(ValidateToken));
                 return false;
             }
             return default;
@@ -335,13 +335,13 @@ namespace NORVITRO.Services
                         });
                     }
 
-                    Logger.Instance.Info(_entityIdentification, "succeeded", isConditionalLogging: true, source:nameof(ValidateRefreshTokenApiResponse));
+                    Logger.Instance.Info(_entityIdentification, "succeeded", isLogInRelease: true, methodName:nameof(ValidateRefreshTokenApiResponse));
                     return true;
                 }
             }
 
             string failureReason = response != null ? await response?.Content?.ReadAsStringAsync() : Resources.GeneralErrorMsg;
-            Logger.Instance.Error(_entityIdentification, failureReason ?? "no internet", uri, GAConstants.GA_RefreshToken, GAConstants.GA_RefreshToken, GAConstants.GA_RefreshToken, source:nameof(ValidateRefreshTokenApiResponse));
+            Logger.Instance.Error(_entityIdentification, failureReason ?? "no internet", uri, GAConstants.GA_RefreshToken, GAConstants.GA_RefreshToken, GAConstants.GA_RefreshToken, methodName:nameof(ValidateRefreshTokenApiResponse));
             // Throwing here, rather than returning false, is what makes the retry policy try
             // again. A non-2xx response and a 2xx response other than 200 are both treated as
             // failures.
@@ -400,7 +400,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Feedback, GAConstants.GA_SubmitFeedback, ex, source: nameof(BringAppToForeGround));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Feedback, GAConstants.GA_SubmitFeedback, ex, methodName: nameof(BringAppToForeGround));
             }
         }
 
@@ -448,7 +448,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, "DownloadICS", ex, source: nameof(GetOttUserName));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, "DownloadICS", ex, methodName: nameof(GetOttUserName));
             }
 
             return string.Empty;
@@ -485,7 +485,7 @@ namespace NORVITRO.Services
                 }
                 catch (Exception ex)
                 {
-                    Logger.Instance.Error(_entityIdentification, ex, source: nameof(RedirectToLogin));
+                    Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(RedirectToLogin));
                     // When the logout flow itself fails, the app shuts down rather than staying
                     // signed in with a cleared token.
                     Application.Current?.Shutdown();
@@ -515,7 +515,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(IsTaltalixCloudEnabled));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(IsTaltalixCloudEnabled));
                 return false;
             }
         }
@@ -535,7 +535,7 @@ namespace NORVITRO.Services
                 // The lock makes concurrent 403 handlers run one after another. Only the first one
                 // sets ForceLogOut and shows the dialog, and later ones return at the check below.
                 await _semaphoreForceLogout.WaitAsync();
-                Logger.Instance.Info(_entityIdentification, "Server returned 403 hence ForceLogOut Started", isConditionalLogging: true, source: nameof(ForceLogOut));
+                Logger.Instance.Info(_entityIdentification, "Server returned 403 hence ForceLogOut Started", isLogInRelease: true, methodName: nameof(ForceLogOut));
                 if (BaseGlobalVariables.Instance.ForceLogOut)
                 {
                     // Returning inside the try still runs the finally, so the lock is released.
@@ -544,19 +544,19 @@ namespace NORVITRO.Services
                 BaseGlobalVariables.Instance.ForceLogOut = true;
                 string responseString = await response.Content.ReadAsStringAsync();
                 string errorMessage = CommonUtility.GetErrorMessage(responseString);
-                Logger.Instance.LogError(_entityIdentification, responseString, source: nameof(ForceLogOut));
+                Logger.Instance.LogError(_entityIdentification, responseString, methodName: nameof(ForceLogOut));
                 RedirectToLogin(errorMessage);
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(ForceLogOut), ex, source: nameof(ForceLogOut));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(ForceLogOut), ex, methodName: nameof(ForceLogOut));
             }
             finally
             {
                 _semaphoreForceLogout.Release();
             }
 
-            Logger.Instance.Info(_entityIdentification, "ForceLogOut Ended", source: nameof(ForceLogOut));
+            Logger.Instance.Info(_entityIdentification, "ForceLogOut Ended", methodName: nameof(ForceLogOut));
         }
 
         /// <summary>
@@ -573,7 +573,7 @@ namespace NORVITRO.Services
             DorriVoProfile responseDetails = null;
             try
             {
-                Logger.Instance.Info(_entityIdentification, "Profile Read Started", isConditionalLogging: true, source: nameof(ReadUserProfile));
+                Logger.Instance.Info(_entityIdentification, "Profile Read Started", isLogInRelease: true, methodName: nameof(ReadUserProfile));
                 responseDetails = ReadProfileData();
                 if (responseDetails != null)
                 {
@@ -590,7 +590,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(ReadProfile), ex, source: nameof(ReadUserProfile));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(ReadProfile), ex, methodName: nameof(ReadUserProfile));
             }
 
             return responseDetails;
@@ -613,11 +613,11 @@ namespace NORVITRO.Services
                     // no await.
                     userProfile = StorageService.ReadFileAsync<DorriVoProfile>(fileName);
                 }
-                Logger.Instance.Info(_entityIdentification, $"file name: {fileName}", isConditionalLogging: true, source: nameof(ReadProfileData));
+                Logger.Instance.Info(_entityIdentification, $"file name: {fileName}", isLogInRelease: true, methodName: nameof(ReadProfileData));
             }
             catch (Exception ex)
             {
-                Logger.Instance.Info(_entityIdentification, "Profile File Read Failed" + ex.ToString(), source: nameof(ReadProfileData));
+                Logger.Instance.Info(_entityIdentification, "Profile File Read Failed" + ex.ToString(), methodName: nameof(ReadProfileData));
             }
 
             return userProfile;
@@ -734,7 +734,7 @@ namespace NORVITRO.Services
             BaseGlobalVariables.Instance.HashDeviceUid = Sha256Hash(BaseGlobalVariables.Instance.DeviceUUid);
             BaseGlobalVariables.Instance.DeviceType = GetDeviceType();
             BaseGlobalVariables.Instance.IpAddress = GetIpAddress();
-            Logger.Instance.Info(_entityIdentification, $"Device Info IpAddress {BaseGlobalVariables.Instance.IpAddress} DeviceId {BaseGlobalVariables.Instance.DeviceUUid}", isConditionalLogging: true, source: nameof(InitializeDeviceDetails));
+            Logger.Instance.Info(_entityIdentification, $"Device Info IpAddress {BaseGlobalVariables.Instance.IpAddress} DeviceId {BaseGlobalVariables.Instance.DeviceUUid}", isLogInRelease: true, methodName: nameof(InitializeDeviceDetails));
         }
 
         public static string GetDeviceType()
@@ -753,7 +753,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(ReadProfile), ex, source: nameof(GetDeviceType));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(ReadProfile), ex, methodName: nameof(GetDeviceType));
             }
 
             return str;
@@ -773,7 +773,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GetIpAddress), ex, source: nameof(GetIpAddress));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GetIpAddress), ex, methodName: nameof(GetIpAddress));
             }
 
             return ipAddress;
@@ -797,7 +797,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(NewGetFormattedMeetingId));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(NewGetFormattedMeetingId));
             }
 
             return inputMeetingId;
@@ -864,7 +864,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.LogError(_entityIdentification, ex.ToString(), source: nameof(Is64Bit));
+                Logger.Instance.LogError(_entityIdentification, ex.ToString(), methodName: nameof(Is64Bit));
             }
 
             return false;
@@ -906,7 +906,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GetDeviceUUid), ex, source: nameof(GetDeviceUUid));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GetDeviceUUid), ex, methodName: nameof(GetDeviceUUid));
             }
 
             return uuid;
@@ -932,7 +932,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, Resources.GeneralErrorMsg, "RecentViewProfileMethod", ex, source: nameof(GetStringSha256Hash));
+                Logger.Instance.Error(_entityIdentification, Resources.GeneralErrorMsg, "RecentViewProfileMethod", ex, methodName: nameof(GetStringSha256Hash));
                 return string.Empty;
             }
         }
@@ -959,7 +959,7 @@ namespace NORVITRO.Services
                 }
                 else
                 {
-                    Logger.Instance.LogError(_entityIdentification, responseString, source: nameof(GetShareUrlAndPinMethod));
+                    Logger.Instance.LogError(_entityIdentification, responseString, methodName: nameof(GetShareUrlAndPinMethod));
                     // The error message is parsed from responseString, which is still empty at
                     // this point, so the general error message is what normally gets shown.
                     var result = JsonConvert.DeserializeObject<ErrorResponseModel>(responseString);
@@ -968,7 +968,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, GAConstants.GA_CopiedtoClipboard, ex, source: nameof(GetShareUrlAndPinMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, GAConstants.GA_CopiedtoClipboard, ex, methodName: nameof(GetShareUrlAndPinMethod));
             }
         }
 
@@ -1048,7 +1048,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(TrackGAEvent));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(TrackGAEvent));
             }
         }
 
@@ -1070,7 +1070,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(TrackGATiming));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(TrackGATiming));
             }
         }
 
@@ -1090,7 +1090,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(TrackGAScreenView));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(TrackGAScreenView));
             }
         }
 
@@ -1114,10 +1114,10 @@ namespace NORVITRO.Services
             {
                 if (noCache || BaseGlobalVariables.Instance.AppConfig == null)
                 {
-                    Logger.Instance.Info(_entityIdentification, "GetAppConfig >>", isConditionalLogging: true, source: nameof(GetAppConfiguration));
+                    Logger.Instance.Info(_entityIdentification, "GetAppConfig >>", isLogInRelease: true, methodName: nameof(GetAppConfiguration));
                     serviceResult = await _configService.GetAppConfig(latest);
                     Logger.Instance.Info(_entityIdentification, $"serviceResult != null: {(serviceResult != null)}, " +
-                        $"serviceResult.Data != null: {(serviceResult?.Data)}", isConditionalLogging: true, source: nameof(GetAppConfiguration));
+                        $"serviceResult.Data != null: {(serviceResult?.Data)}", isLogInRelease: true, methodName: nameof(GetAppConfiguration));
 
                     // A "latest" fetch is only returned and never stored. A failed fetch keeps the
                     // current config, or creates an empty one when there was none, so the global
@@ -1127,7 +1127,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GetAppConfig), ex, source: nameof(GetAppConfiguration));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GetAppConfig), ex, methodName: nameof(GetAppConfiguration));
             }
 
             return serviceResult?.Data;
@@ -1204,7 +1204,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(GoogleAnalytics));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(GoogleAnalytics));
             }
         }
 
@@ -1243,7 +1243,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GetUserProfile), ex, source: nameof(GetUserProfile));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GetUserProfile), ex, methodName: nameof(GetUserProfile));
             }
         }
 
@@ -1302,7 +1302,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Info(_entityIdentification, "AddStartUpMethod: " + ex.Message, source: nameof(UpdateAddStartUp));
+                Logger.Instance.Info(_entityIdentification, "AddStartUpMethod: " + ex.Message, methodName: nameof(UpdateAddStartUp));
             }
         }
 
@@ -1324,7 +1324,7 @@ namespace NORVITRO.Services
         }
         private async Task ReadAndUpdateUserProfileInfo(DorriVoProfile profile)
         {
-            Logger.Instance.Info(_entityIdentification, "get user profile started", isConditionalLogging: true, source: nameof(ReadAndUpdateUserProfileInfo));
+            Logger.Instance.Info(_entityIdentification, "get user profile started", isLogInRelease: true, methodName: nameof(ReadAndUpdateUserProfileInfo));
             var result = await SimpleIoc.Default.GetInstance<IProfileService>().GetUserProfileFromNodeAPI(true);
             if (!string.IsNullOrEmpty(result?.Data?._id))
             {
@@ -1355,10 +1355,10 @@ namespace NORVITRO.Services
                 // The socket is connected with the new token before the profile is saved.
                 await ConnectWebSocket();
                 await SaveLocalFile(profile);
-                Logger.Instance.Info(_entityIdentification, "get user profile completed", isConditionalLogging: true, source: nameof(ReadAndUpdateUserProfileInfo));
-                Logger.Instance.Info(_entityIdentification, "UserId :" + BaseGlobalVariables.Instance.UserProfile._id, isConditionalLogging: true, source: nameof(ReadAndUpdateUserProfileInfo));
-                Logger.Instance.Info(_entityIdentification, "First name :" + BaseGlobalVariables.Instance.UserProfile.name, isConditionalLogging: true, source: nameof(ReadAndUpdateUserProfileInfo));
-                Logger.Instance.Info(_entityIdentification, "Last name :" + BaseGlobalVariables.Instance.UserProfile.lname, isConditionalLogging: true, source: nameof(ReadAndUpdateUserProfileInfo));
+                Logger.Instance.Info(_entityIdentification, "get user profile completed", isLogInRelease: true, methodName: nameof(ReadAndUpdateUserProfileInfo));
+                Logger.Instance.Info(_entityIdentification, "UserId :" + BaseGlobalVariables.Instance.UserProfile._id, isLogInRelease: true, methodName: nameof(ReadAndUpdateUserProfileInfo));
+                Logger.Instance.Info(_entityIdentification, "First name :" + BaseGlobalVariables.Instance.UserProfile.name, isLogInRelease: true, methodName: nameof(ReadAndUpdateUserProfileInfo));
+                Logger.Instance.Info(_entityIdentification, "Last name :" + BaseGlobalVariables.Instance.UserProfile.lname, isLogInRelease: true, methodName: nameof(ReadAndUpdateUserProfileInfo));
                 BugSplat.CrashReporter.Email = BaseGlobalVariables.Instance.UserEmail;
 
                 // bool.Parse throws when the setting is missing or not "true" or "false". The
@@ -1462,13 +1462,13 @@ namespace NORVITRO.Services
         private static void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
         {
             e.SetObserved();
-            Logger.Instance.Error(_entityIdentification, e.Exception, source:nameof(TaskScheduler_UnobservedTaskException));
+            Logger.Instance.Error(_entityIdentification, e.Exception, methodName:nameof(TaskScheduler_UnobservedTaskException));
             Logger.Instance.OnExitWriteLogDataToFile();
         }
 
         private static void OnBugSplatEvent(Exception e)
         {
-            Logger.Instance.Error(_entityIdentification, e, source: nameof(OnBugSplatEvent));
+            Logger.Instance.Error(_entityIdentification, e, methodName: nameof(OnBugSplatEvent));
             Logger.Instance.OnExitWriteLogDataToFile();
         }
         public static void ReLaunchApp(bool appExit = true)
@@ -1482,7 +1482,7 @@ namespace NORVITRO.Services
             // enables daily restart.
             if (available && BaseGlobalVariables.Instance.CallIsOn == false && BaseGlobalVariables.Instance.AppConfig.isEnableDailyReStart)
             {
-                Logger.Instance.Info(_entityIdentification, $"re-starting the app on power resumed", isConditionalLogging: true, source: nameof(NetworkEventsObserver_DeviceOnChanged));
+                Logger.Instance.Info(_entityIdentification, $"re-starting the app on power resumed", isLogInRelease: true, methodName: nameof(NetworkEventsObserver_DeviceOnChanged));
                 BaseGlobalVariables.Instance.CloseOverlayView(false, true);
                 ReLaunchApp(true);
             }
@@ -1498,13 +1498,13 @@ namespace NORVITRO.Services
             {
                 try
                 {
-                    Logger.Instance.Info(_entityIdentification, "ReLaunchApp Started", isConditionalLogging: true, source: nameof(ReLaunchAppAfterUpgrade));
+                    Logger.Instance.Info(_entityIdentification, "ReLaunchApp Started", isLogInRelease: true, methodName: nameof(ReLaunchAppAfterUpgrade));
 
                     if (BaseGlobalVariables.Instance.MsiInstalled)
                     {
                         var shortcut = ClickOnceHelper.GetGenericShortcutPath();
 
-                        Logger.Instance.Info(_entityIdentification, "GenericShortcutPath" + shortcut, isConditionalLogging: true, source: nameof(ReLaunchAppAfterUpgrade));
+                        Logger.Instance.Info(_entityIdentification, "GenericShortcutPath" + shortcut, isLogInRelease: true, methodName: nameof(ReLaunchAppAfterUpgrade));
 
                         if (!string.IsNullOrWhiteSpace(shortcut) && File.Exists(shortcut))
                         {
@@ -1517,21 +1517,21 @@ namespace NORVITRO.Services
                             // new one.
                             if (appExit)
                             {
-                                Logger.Instance.Info(_entityIdentification, "Exit Current App Started", isConditionalLogging: true, source: nameof(ReLaunchAppAfterUpgrade));
+                                Logger.Instance.Info(_entityIdentification, "Exit Current App Started", isLogInRelease: true, methodName: nameof(ReLaunchAppAfterUpgrade));
 
                                 BaseGlobalVariables.Instance.AppExit = true;
                                 CloseAllWindows();
 
-                                Logger.Instance.Info(_entityIdentification, "Exit Current App Completed", isConditionalLogging: true, source: nameof(ReLaunchAppAfterUpgrade));
+                                Logger.Instance.Info(_entityIdentification, "Exit Current App Completed", isLogInRelease: true, methodName: nameof(ReLaunchAppAfterUpgrade));
                             }
 
                             proc.Start();
 
-                            Logger.Instance.Info(_entityIdentification, "New App Process Started With Shortcut", isConditionalLogging: true, source: nameof(ReLaunchAppAfterUpgrade));
+                            Logger.Instance.Info(_entityIdentification, "New App Process Started With Shortcut", isLogInRelease: true, methodName: nameof(ReLaunchAppAfterUpgrade));
                         }
                         else
                         {
-                            Logger.Instance.Info(_entityIdentification, "shortcut not found/re-named", isConditionalLogging: true, source: nameof(ReLaunchAppAfterUpgrade));
+                            Logger.Instance.Info(_entityIdentification, "shortcut not found/re-named", isLogInRelease: true, methodName: nameof(ReLaunchAppAfterUpgrade));
                             // An MSI install with no usable shortcut has nothing to relaunch, so
                             // the app only shuts down.
                             Application.Current?.Shutdown();
@@ -1543,14 +1543,14 @@ namespace NORVITRO.Services
                         CloseAllWindows();
                         // Without MSI, the entry assembly's own file is started again.
                         Process.Start(Application.ResourceAssembly.Location);
-                        Logger.Instance.Info(_entityIdentification, "New App Process Started With Execution Path", isConditionalLogging: true, source: nameof(ReLaunchAppAfterUpgrade));
+                        Logger.Instance.Info(_entityIdentification, "New App Process Started With Execution Path", isLogInRelease: true, methodName: nameof(ReLaunchAppAfterUpgrade));
                     }
 
-                    Logger.Instance.Info(_entityIdentification, "ReLaunchApp Completed", isConditionalLogging: true, source: nameof(ReLaunchAppAfterUpgrade));
+                    Logger.Instance.Info(_entityIdentification, "ReLaunchApp Completed", isLogInRelease: true, methodName: nameof(ReLaunchAppAfterUpgrade));
                 }
                 catch (Exception ex)
                 {
-                    Logger.Instance.Info(_entityIdentification, "window close failed" + ex.Message, isConditionalLogging: true, source: nameof(ReLaunchAppAfterUpgrade));
+                    Logger.Instance.Info(_entityIdentification, "window close failed" + ex.Message, isLogInRelease: true, methodName: nameof(ReLaunchAppAfterUpgrade));
                     Application.Current?.Shutdown();
                 }
             });
@@ -1599,7 +1599,7 @@ namespace NORVITRO.Services
                             viewModel.MainWindowWidth = Constants.Width;
                         }
 
-                        Rect desktopWorkingArea = SystemParameters.WorkArea;
+                        System.Windows.Rect desktopWorkingArea = SystemParameters.WorkArea;
                         Window window = Application.Current.MainWindow;
 
                         // Centres the window inside the work area, which excludes the taskbar.
@@ -1610,7 +1610,7 @@ namespace NORVITRO.Services
                     }
                     catch (Exception ex)
                     {
-                        Logger.Instance.LogError(_entityIdentification, "CenterMainWindowError" + ex, source: nameof(CenterAlignMainWindow));
+                        Logger.Instance.LogError(_entityIdentification, "CenterMainWindowError" + ex, methodName: nameof(CenterAlignMainWindow));
                     }
                 }));
         }
@@ -1632,7 +1632,7 @@ namespace NORVITRO.Services
         {
             try
             {
-                Logger.Instance.Info(_entityIdentification, MethodBase.GetCurrentMethod().Name + " before call SocketServiceInstance", isConditionalLogging: false, source: nameof(ResetAllValues));
+                Logger.Instance.Info(_entityIdentification, MethodBase.GetCurrentMethod().Name + " before call SocketServiceInstance", isLogInRelease: false, methodName: nameof(ResetAllValues));
                 BaseGlobalVariables.Instance.ResetToken();
 
                 // With isSignOut set, the token and identity fields are not copied, so the saved
@@ -1642,7 +1642,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.LogError(_entityIdentification, ex.ToString(), source: nameof(ResetAllValues));
+                Logger.Instance.LogError(_entityIdentification, ex.ToString(), methodName: nameof(ResetAllValues));
             }
         }
 
@@ -1706,7 +1706,7 @@ namespace NORVITRO.Services
                 SimpleIoc.Default.Register<ISocketService, PubnubService>();
                 _socketService = SimpleIoc.Default.GetInstance<ISocketService>();
                 Messenger.Default.Send(new ResetSocketConnectionModel(_socketService));
-                Logger.Instance.Info(_entityIdentification, $"Socket connection reset to Pubnub based config", isConditionalLogging: true, source: nameof(ToggleSocketConnection));
+                Logger.Instance.Info(_entityIdentification, $"Socket connection reset to Pubnub based config", isLogInRelease: true, methodName: nameof(ToggleSocketConnection));
             }
             else
             {
@@ -1715,7 +1715,7 @@ namespace NORVITRO.Services
                 SimpleIoc.Default.Register<ISocketService, SocketService>();
                 _socketService = SimpleIoc.Default.GetInstance<ISocketService>();
                 Messenger.Default.Send(new ResetSocketConnectionModel(_socketService));
-                Logger.Instance.Info(_entityIdentification, $"Socket connection reset to Socket based config", isConditionalLogging: true, source: nameof(ToggleSocketConnection));
+                Logger.Instance.Info(_entityIdentification, $"Socket connection reset to Socket based config", isLogInRelease: true, methodName: nameof(ToggleSocketConnection));
             }
         }
 
@@ -1743,7 +1743,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.LogError(_entityIdentification, ex.ToString(), source: nameof(NORVITROFolderCleanup));
+                Logger.Instance.LogError(_entityIdentification, ex.ToString(), methodName: nameof(NORVITROFolderCleanup));
             }
             finally
             {
@@ -1760,7 +1760,7 @@ namespace NORVITRO.Services
         {
             try
             {
-                Logger.Instance.Info(_entityIdentification, $"DeleteAllFiles - {directory}", isConditionalLogging: true, source: nameof(DeleteAllFiles));
+                Logger.Instance.Info(_entityIdentification, $"DeleteAllFiles - {directory}", isLogInRelease: true, methodName: nameof(DeleteAllFiles));
 
                 //Setting the 24 Hrs (PRO) or 36 Hrs logic to find all files which were modified before that
                 dateTime = BaseGlobalVariables.Instance.CurrentEnvironment == Constants.PRO ? DateTime.Now.AddHours(-24) : DateTime.Now.AddHours(-36);
@@ -1789,7 +1789,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.LogInfoMessage(_entityIdentification, ex.ToString(), source: nameof(DeleteAllFiles));
+                Logger.Instance.LogInfoMessage(_entityIdentification, ex.ToString(), methodName: nameof(DeleteAllFiles));
             }
         }
 
@@ -1808,7 +1808,7 @@ namespace NORVITRO.Services
 
                     catch (Exception ex)
                     {
-                        Logger.Instance.LogWarningMessage(_entityIdentification, $"DeleteAllFiles - {ex.Message}", source: nameof(DeleteFilesInDirectory));
+                        Logger.Instance.LogWarningMessage(_entityIdentification, $"DeleteAllFiles - {ex.Message}", methodName: nameof(DeleteFilesInDirectory));
                         Console.WriteLine(ex.ToString());
                     }
                 }
@@ -1840,7 +1840,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.LogError(_entityIdentification, ex.ToString(), source:nameof(LogsUpload));
+                Logger.Instance.LogError(_entityIdentification, ex.ToString(), methodName:nameof(LogsUpload));
             }
         }
         private static bool PinPublicKey(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
@@ -1937,7 +1937,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(SaveProfileToLocalFile));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(SaveProfileToLocalFile));
             }
         }
 
@@ -2072,7 +2072,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(GetWebinarTemplatePath));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(GetWebinarTemplatePath));
             }
             return tempFile;
         }
@@ -2188,7 +2188,7 @@ namespace NORVITRO.Services
                 // A process that is not responding is left alone.
                 if (runningProcess == null || !runningProcess.Responding)
                 {
-                    Logger.Instance.Info(_entityIdentification, $"No other running process or process is not responding", source: nameof(KillProcessIfOldVersionRunning));
+                    Logger.Instance.Info(_entityIdentification, $"No other running process or process is not responding", methodName: nameof(KillProcessIfOldVersionRunning));
                     return;
                 }
 
@@ -2199,13 +2199,13 @@ namespace NORVITRO.Services
                 var result = prccessVersion.CompareTo(oldversion);
                 if (result < 0)
                 {
-                    Logger.Instance.LogWarningMessage(_entityIdentification, $"Running process was very old hence killed.  {result} {prccessVersion}", source: nameof(KillProcessIfOldVersionRunning));
+                    Logger.Instance.LogWarningMessage(_entityIdentification, $"Running process was very old hence killed.  {result} {prccessVersion}", methodName: nameof(KillProcessIfOldVersionRunning));
                     runningProcess.Kill();
                 }
             }
             catch (Exception ex)
             {
-                Logger.Instance.LogWarningMessage(_entityIdentification, ex.Message.ToString(), source: nameof(KillProcessIfOldVersionRunning));
+                Logger.Instance.LogWarningMessage(_entityIdentification, ex.Message.ToString(), methodName: nameof(KillProcessIfOldVersionRunning));
             }
         }
 
@@ -2223,7 +2223,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, "Get472FromRegistry", ex, source: nameof(Get462FromRegistry));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, "Get472FromRegistry", ex, methodName: nameof(Get462FromRegistry));
             }
 
             return false;
@@ -2238,29 +2238,29 @@ namespace NORVITRO.Services
         {
             if (releaseKey >= 461808)
             {
-                Logger.Instance.Info(_entityIdentification, ".NET Framework 4.7.2 or later version detected", isConditionalLogging: true, source: nameof(CheckFor462DotVersion));
+                Logger.Instance.Info(_entityIdentification, ".NET Framework 4.7.2 or later version detected", isLogInRelease: true, methodName: nameof(CheckFor462DotVersion));
                 return true;
             }
 
             if (releaseKey >= 461308)
             {
-                Logger.Instance.Info(_entityIdentification, ".NET Framework 4.7.1 or later version detected", isConditionalLogging: true, source: nameof(CheckFor462DotVersion));
+                Logger.Instance.Info(_entityIdentification, ".NET Framework 4.7.1 or later version detected", isLogInRelease: true, methodName: nameof(CheckFor462DotVersion));
                 return true;
             }
 
             if (releaseKey >= 460798)
             {
-                Logger.Instance.Info(_entityIdentification, ".NET Framework 4.7 or later version detected", isConditionalLogging: true, source: nameof(CheckFor462DotVersion));
+                Logger.Instance.Info(_entityIdentification, ".NET Framework 4.7 or later version detected", isLogInRelease: true, methodName: nameof(CheckFor462DotVersion));
                 return true;
             }
 
             if (releaseKey >= 394802)
             {
-                Logger.Instance.Info(_entityIdentification, ".NET Framework 4.6.2 or later version detected", isConditionalLogging: true, source: nameof(CheckFor462DotVersion));
+                Logger.Instance.Info(_entityIdentification, ".NET Framework 4.6.2 or later version detected", isLogInRelease: true, methodName: nameof(CheckFor462DotVersion));
                 return true;
             }
 
-            Logger.Instance.LogError(_entityIdentification, "NO .NET Framework 4.6.2 or later version detected", source: nameof(CheckFor462DotVersion));
+            Logger.Instance.LogError(_entityIdentification, "NO .NET Framework 4.6.2 or later version detected", methodName: nameof(CheckFor462DotVersion));
             return false;
         }
 
@@ -2289,7 +2289,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(StartAppHangCapture));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(StartAppHangCapture));
             }
         }
 
@@ -2302,18 +2302,18 @@ namespace NORVITRO.Services
                 // The list includes the current process, and FirstOrDefault may pick another
                 // instance with the same name. Zero is returned when none is found.
                 var existingProcess = Process.GetProcesses().Where(x => x.ProcessName == processName || x.ProcessName == currentProc.ProcessName).ToArray();
-                Logger.Instance.Info(_entityIdentification, "Existing Processes Count :" + existingProcess.Count(), isConditionalLogging: false, source: nameof(GetAppProcessId));
+                Logger.Instance.Info(_entityIdentification, "Existing Processes Count :" + existingProcess.Count(), isLogInRelease: false, methodName: nameof(GetAppProcessId));
                 var runningProcess = existingProcess != null ? existingProcess.FirstOrDefault() : null;
                 if (runningProcess != null)
                 {
                     return runningProcess.Id;
                 }
 
-                Logger.Instance.Info(_entityIdentification, "No running process", false, source: nameof(GetAppProcessId));
+                Logger.Instance.Info(_entityIdentification, "No running process", false, methodName: nameof(GetAppProcessId));
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(GetAppProcessId));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(GetAppProcessId));
             }
 
             return 0;
@@ -2340,7 +2340,7 @@ namespace NORVITRO.Services
             {
                 _vpnConnected = networkAvailability.VpnConnected;
                 _proxyUrl = networkAvailability.ProxyUrl;
-                Logger.Instance.Info(_entityIdentification, $"Proxy Url Changed {_proxyUrl} vpnConnectChanged {_vpnConnected}", isConditionalLogging: true, source: nameof(NetworkEventsObserver_NetworkAvailabilityChanged));
+                Logger.Instance.Info(_entityIdentification, $"Proxy Url Changed {_proxyUrl} vpnConnectChanged {_vpnConnected}", isLogInRelease: true, methodName: nameof(NetworkEventsObserver_NetworkAvailabilityChanged));
                 await ConnectWebSocket();
             }
         }
@@ -2493,7 +2493,7 @@ namespace NORVITRO.Services
         public static async Task<ServiceResult<bool>> UpdateFeatureDiscoverability(string featureName)
         {
             var result = new ServiceResult<bool>();
-            Logger.Instance.Info(_entityIdentification, "Started", source: nameof(UpdateFeatureDiscoverability));
+            Logger.Instance.Info(_entityIdentification, "Started", methodName: nameof(UpdateFeatureDiscoverability));
             try
             {
                 // Without an access token, the result comes back with no error flag and Data set
@@ -2522,7 +2522,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Conference, nameof(UpdateFeatureDiscoverability), ex, source: nameof(UpdateFeatureDiscoverability));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Conference, nameof(UpdateFeatureDiscoverability), ex, methodName: nameof(UpdateFeatureDiscoverability));
             }
 
             return result;
@@ -2546,7 +2546,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(WindowSize));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(WindowSize));
             }
         }
 
@@ -2620,7 +2620,7 @@ namespace NORVITRO.Services
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, source: nameof(GetBitmapImage));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(GetBitmapImage));
             }
 
             return null;

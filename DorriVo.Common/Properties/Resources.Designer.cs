@@ -17,7 +17,7 @@ namespace DorriVo.Common.Properties
     {
         private static ResourceManager resourceMan;
 
-        internal Resources() { }
+        protected Resources() { }
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
         public static ResourceManager ResourceManager =>
@@ -26,6 +26,7 @@ namespace DorriVo.Common.Properties
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
         public static CultureInfo Culture { get; set; }
 
+        public static string AboutDorriVo => ResourceManager.GetString("AboutDorriVo", Culture);
         public static string AccPwdCheckMsg => ResourceManager.GetString("AccPwdCheckMsg", Culture);
         public static string AccPwdLengthCheckMsg => ResourceManager.GetString("AccPwdLengthCheckMsg", Culture);
         public static string AdddToDorriVoSuccess => ResourceManager.GetString("AdddToDorriVoSuccess", Culture);
@@ -49,6 +50,7 @@ namespace DorriVo.Common.Properties
         public static string BackgroundNotSupportedMsg => ResourceManager.GetString("BackgroundNotSupportedMsg", Culture);
         public static string BreakoutRoom => ResourceManager.GetString("BreakoutRoom", Culture);
         public static string BreakoutroomEmptyMsg => ResourceManager.GetString("BreakoutroomEmptyMsg", Culture);
+        public static string CallErrorNotification => ResourceManager.GetString("CallErrorNotification", Culture);
         public static string CallNotification => ResourceManager.GetString("CallNotification", Culture);
         public static string CameraOnErrorMsg => ResourceManager.GetString("CameraOnErrorMsg", Culture);
         public static string CancelMeeting => ResourceManager.GetString("CancelMeeting", Culture);
@@ -59,7 +61,9 @@ namespace DorriVo.Common.Properties
         public static string ChangePasswordEmptyNewPWD => ResourceManager.GetString("ChangePasswordEmptyNewPWD", Culture);
         public static string ChangePasswordEmptyPWD => ResourceManager.GetString("ChangePasswordEmptyPWD", Culture);
         public static string ChangePasswordMatchConfirmPWD => ResourceManager.GetString("ChangePasswordMatchConfirmPWD", Culture);
+        public static string ChannelDeleteMsg => ResourceManager.GetString("ChannelDeleteMsg", Culture);
         public static string ChannelFailureLabel => ResourceManager.GetString("ChannelFailureLabel", Culture);
+        public static string ChannelLeaveMsg => ResourceManager.GetString("ChannelLeaveMsg", Culture);
         public static string ChannelLimitMessage => ResourceManager.GetString("ChannelLimitMessage", Culture);
         public static string ChatUserExists => ResourceManager.GetString("ChatUserExists", Culture);
         public static string CoHostUnsuccessfullToastLabel => ResourceManager.GetString("CoHostUnsuccessfullToastLabel", Culture);
@@ -150,6 +154,7 @@ namespace DorriVo.Common.Properties
         public static string InCallStableInternetMessage => ResourceManager.GetString("InCallStableInternetMessage", Culture);
         public static string InCallUnstableInternetMessage => ResourceManager.GetString("InCallUnstableInternetMessage", Culture);
         public static string InCallUnstableInternetMessagePIPMode => ResourceManager.GetString("InCallUnstableInternetMessagePIPMode", Culture);
+        public static string IncallGlobalsearchNoResults => ResourceManager.GetString("IncallGlobalsearchNoResults", Culture);
         public static string IncomingCallFromInside => ResourceManager.GetString("IncomingCallFromInside", Culture);
         public static string IncomingGroupCallLabel => ResourceManager.GetString("IncomingGroupCallLabel", Culture);
         public static string IncomingOnetoOneCall => ResourceManager.GetString("IncomingOnetoOneCall", Culture);
@@ -208,6 +213,7 @@ namespace DorriVo.Common.Properties
         public static string LoginPasswordEmptyMsg => ResourceManager.GetString("LoginPasswordEmptyMsg", Culture);
         public static string LoginPhoneEmptyMsg => ResourceManager.GetString("LoginPhoneEmptyMsg", Culture);
         public static string LoginPhoneWrongMsg => ResourceManager.GetString("LoginPhoneWrongMsg", Culture);
+        public static string LogoutConfirmationText => ResourceManager.GetString("LogoutConfirmationText", Culture);
         public static string LogoutHeaderLabel => ResourceManager.GetString("LogoutHeaderLabel", Culture);
         public static string LogoutSuccessfullyLabel => ResourceManager.GetString("LogoutSuccessfullyLabel", Culture);
         public static string LowResolutionMsg => ResourceManager.GetString("LowResolutionMsg", Culture);
@@ -218,17 +224,23 @@ namespace DorriVo.Common.Properties
         public static string MeetingEnded => ResourceManager.GetString("MeetingEnded", Culture);
         public static string MeetingRedirectionToWebMsg => ResourceManager.GetString("MeetingRedirectionToWebMsg", Culture);
         public static string MeetingWebSupportedMsg => ResourceManager.GetString("MeetingWebSupportedMsg", Culture);
+        public static string MeetingsLabel => ResourceManager.GetString("MeetingsLabel", Culture);
         public static string MembersForChat => ResourceManager.GetString("MembersForChat", Culture);
         public static string MicMuteToolTip => ResourceManager.GetString("MicMuteToolTip", Culture);
         public static string MicUnmute => ResourceManager.GetString("MicUnmute", Culture);
         public static string MicUnmuteToolTip => ResourceManager.GetString("MicUnmuteToolTip", Culture);
         public static string MinMembersForChat => ResourceManager.GetString("MinMembersForChat", Culture);
+        public static string MinOfMultiParty => ResourceManager.GetString("MinOfMultiParty", Culture);
         public static string Monday => ResourceManager.GetString("Monday", Culture);
         public static string MultiDeviceMaxLoginError => ResourceManager.GetString("MultiDeviceMaxLoginError", Culture);
+        public static string MultiParty => ResourceManager.GetString("MultiParty", Culture);
         public static string MuteAll => ResourceManager.GetString("MuteAll", Culture);
+        public static string NoAudienceFound => ResourceManager.GetString("NoAudienceFound", Culture);
         public static string NoInternet => ResourceManager.GetString("NoInternet", Culture);
+        public static string NoMatchFound => ResourceManager.GetString("NoMatchFound", Culture);
         public static string NoMeetingForRecurring => ResourceManager.GetString("NoMeetingForRecurring", Culture);
         public static string NoOnDaySelected => ResourceManager.GetString("NoOnDaySelected", Culture);
+        public static string NoParticipants => ResourceManager.GetString("NoParticipants", Culture);
         public static string NoRecodingList => ResourceManager.GetString("NoRecodingList", Culture);
         public static string NoUsersSelected => ResourceManager.GetString("NoUsersSelected", Culture);
         public static string NoVCFound => ResourceManager.GetString("NoVCFound", Culture);
@@ -253,6 +265,11 @@ namespace DorriVo.Common.Properties
         public static string PlanMeetingLabel => ResourceManager.GetString("PlanMeetingLabel", Culture);
         public static string PoorInternetConnection => ResourceManager.GetString("PoorInternetConnection", Culture);
         public static string PoorInternetLbl => ResourceManager.GetString("PoorInternetLbl", Culture);
+        public static string PopOutAdmitText => ResourceManager.GetString("PopOutAdmitText", Culture);
+        public static string PopOutSortAZText => ResourceManager.GetString("PopOutSortAZText", Culture);
+        public static string PopOutSortMicText => ResourceManager.GetString("PopOutSortMicText", Culture);
+        public static string PopOutSortStausText => ResourceManager.GetString("PopOutSortStausText", Culture);
+        public static string PopOutSortZAText => ResourceManager.GetString("PopOutSortZAText", Culture);
         public static string PreparingYourScreenShare => ResourceManager.GetString("PreparingYourScreenShare", Culture);
         public static string PreparingYourWhiteBoard => ResourceManager.GetString("PreparingYourWhiteBoard", Culture);
         public static string PrivateMessageNotification => ResourceManager.GetString("PrivateMessageNotification", Culture);
@@ -318,6 +335,7 @@ namespace DorriVo.Common.Properties
         public static string ShareViewLabel => ResourceManager.GetString("ShareViewLabel", Culture);
         public static string ShareWhiteBoard => ResourceManager.GetString("ShareWhiteBoard", Culture);
         public static string ShareWindow => ResourceManager.GetString("ShareWindow", Culture);
+        public static string ShortenText => ResourceManager.GetString("ShortenText", Culture);
         public static string SignValidinvitecode => ResourceManager.GetString("SignValidinvitecode", Culture);
         public static string SignupInvitationnotvalid => ResourceManager.GetString("SignupInvitationnotvalid", Culture);
         public static string SpcChrCheckMsg => ResourceManager.GetString("SpcChrCheckMsg", Culture);
@@ -350,15 +368,19 @@ namespace DorriVo.Common.Properties
         public static string StrCallingLabel => ResourceManager.GetString("StrCallingLabel", Culture);
         public static string StrCamersMuteTitle => ResourceManager.GetString("StrCamersMuteTitle", Culture);
         public static string StrCamersUnMuteTitle => ResourceManager.GetString("StrCamersUnMuteTitle", Culture);
+        public static string StrChanalDelete => ResourceManager.GetString("StrChanalDelete", Culture);
+        public static string StrChanalLeave => ResourceManager.GetString("StrChanalLeave", Culture);
         public static string StrCoHost => ResourceManager.GetString("StrCoHost", Culture);
         public static string StrCoHostAlready => ResourceManager.GetString("StrCoHostAlready", Culture);
         public static string StrCo_Host => ResourceManager.GetString("StrCo_Host", Culture);
         public static string StrConnect => ResourceManager.GetString("StrConnect", Culture);
         public static string StrCopyAttendee => ResourceManager.GetString("StrCopyAttendee", Culture);
         public static string StrCopytoClipboard => ResourceManager.GetString("StrCopytoClipboard", Culture);
+        public static string StrCouldnofindandaccount => ResourceManager.GetString("StrCouldnofindandaccount", Culture);
         public static string StrCustom => ResourceManager.GetString("StrCustom", Culture);
         public static string StrDesktop1 => ResourceManager.GetString("StrDesktop1", Culture);
         public static string StrDurationWebinar => ResourceManager.GetString("StrDurationWebinar", Culture);
+        public static string StrEnterWaitingRoom => ResourceManager.GetString("StrEnterWaitingRoom", Culture);
         public static string StrEnterpassword => ResourceManager.GetString("StrEnterpassword", Culture);
         public static string StrFacebook => ResourceManager.GetString("StrFacebook", Culture);
         public static string StrFacebookLive => ResourceManager.GetString("StrFacebookLive", Culture);
@@ -396,6 +418,7 @@ namespace DorriVo.Common.Properties
         public static string StrNoteForPanelist => ResourceManager.GetString("StrNoteForPanelist", Culture);
         public static string StrOtherLabel => ResourceManager.GetString("StrOtherLabel", Culture);
         public static string StrParticipantAlready => ResourceManager.GetString("StrParticipantAlready", Culture);
+        public static string StrParticipantCountExceeds => ResourceManager.GetString("StrParticipantCountExceeds", Culture);
         public static string StrParticipantMultiple => ResourceManager.GetString("StrParticipantMultiple", Culture);
         public static string StrPedingRequest => ResourceManager.GetString("StrPedingRequest", Culture);
         public static string StrRaise => ResourceManager.GetString("StrRaise", Culture);
@@ -410,7 +433,9 @@ namespace DorriVo.Common.Properties
         public static string StrSubjectForAttendees => ResourceManager.GetString("StrSubjectForAttendees", Culture);
         public static string StrTransferCall => ResourceManager.GetString("StrTransferCall", Culture);
         public static string StrUserInCallMsg => ResourceManager.GetString("StrUserInCallMsg", Culture);
+        public static string StrUserInCallMsgHeader => ResourceManager.GetString("StrUserInCallMsgHeader", Culture);
         public static string StrUserInWaitingRoomMsg => ResourceManager.GetString("StrUserInWaitingRoomMsg", Culture);
+        public static string StrUsersincall => ResourceManager.GetString("StrUsersincall", Culture);
         public static string StrVideo => ResourceManager.GetString("StrVideo", Culture);
         public static string StrVideoPreview => ResourceManager.GetString("StrVideoPreview", Culture);
         public static string StrViewmeetingdetails => ResourceManager.GetString("StrViewmeetingdetails", Culture);
@@ -434,6 +459,7 @@ namespace DorriVo.Common.Properties
         public static string StrlivestreamingdeleteSuccessfully => ResourceManager.GetString("StrlivestreamingdeleteSuccessfully", Culture);
         public static string Strloweredyourhand => ResourceManager.GetString("Strloweredyourhand", Culture);
         public static string Stroverridefile => ResourceManager.GetString("Stroverridefile", Culture);
+        public static string StrparticipantswaitingRoom => ResourceManager.GetString("StrparticipantswaitingRoom", Culture);
         public static string Strsayhi => ResourceManager.GetString("Strsayhi", Culture);
         public static string Strscreenshare => ResourceManager.GetString("Strscreenshare", Culture);
         public static string Strstartaudio => ResourceManager.GetString("Strstartaudio", Culture);
@@ -448,8 +474,10 @@ namespace DorriVo.Common.Properties
         public static string TaltalixCloudLogInFaliure => ResourceManager.GetString("TaltalixCloudLogInFaliure", Culture);
         public static string TextAvailable => ResourceManager.GetString("TextAvailable", Culture);
         public static string TextAway => ResourceManager.GetString("TextAway", Culture);
+        public static string TextCallTimerMsg => ResourceManager.GetString("TextCallTimerMsg", Culture);
         public static string TextInteroperableVTC => ResourceManager.GetString("TextInteroperableVTC", Culture);
         public static string TextLowerHand => ResourceManager.GetString("TextLowerHand", Culture);
+        public static string TextMore => ResourceManager.GetString("TextMore", Culture);
         public static string TextNext => ResourceManager.GetString("TextNext", Culture);
         public static string Thursday => ResourceManager.GetString("Thursday", Culture);
         public static string TryLaterMsg => ResourceManager.GetString("TryLaterMsg", Culture);
@@ -485,6 +513,7 @@ namespace DorriVo.Common.Properties
         public static string WaitingRoomRemoveDialogTitle => ResourceManager.GetString("WaitingRoomRemoveDialogTitle", Culture);
         public static string WebinarAttendeesText => ResourceManager.GetString("WebinarAttendeesText", Culture);
         public static string WebinarDefaultTopicText => ResourceManager.GetString("WebinarDefaultTopicText", Culture);
+        public static string WebinarLabel => ResourceManager.GetString("WebinarLabel", Culture);
         public static string WebinarLiveStreamingFailure => ResourceManager.GetString("WebinarLiveStreamingFailure", Culture);
         public static string WebinarLiveStreamingSuccess => ResourceManager.GetString("WebinarLiveStreamingSuccess", Culture);
         public static string WebinarRoomResponse => ResourceManager.GetString("WebinarRoomResponse", Culture);
@@ -533,11 +562,13 @@ namespace DorriVo.Common.Properties
         public static string msgLoweredAllHands => ResourceManager.GetString("msgLoweredAllHands", Culture);
         public static string msgMaxLengthLimit => ResourceManager.GetString("msgMaxLengthLimit", Culture);
         public static string msgMeetingSubjectLimit => ResourceManager.GetString("msgMeetingSubjectLimit", Culture);
+        public static string msgOnRevokeHostRights => ResourceManager.GetString("msgOnRevokeHostRights", Culture);
         public static string msgRoomAlreadyLocked => ResourceManager.GetString("msgRoomAlreadyLocked", Culture);
         public static string msgRoomAlreadyUnlocked => ResourceManager.GetString("msgRoomAlreadyUnlocked", Culture);
         public static string msgStartRecordingFailedError => ResourceManager.GetString("msgStartRecordingFailedError", Culture);
         public static string str1Hour => ResourceManager.GetString("str1Hour", Culture);
         public static string strAccept => ResourceManager.GetString("strAccept", Culture);
+        public static string strAdd => ResourceManager.GetString("strAdd", Culture);
         public static string strAddToDorriVo => ResourceManager.GetString("strAddToDorriVo", Culture);
         public static string strAddToDorrivoSpaceWithColon => ResourceManager.GetString("strAddToDorrivoSpaceWithColon", Culture);
         public static string strAddToFavourites => ResourceManager.GetString("strAddToFavourites", Culture);
@@ -545,6 +576,7 @@ namespace DorriVo.Common.Properties
         public static string strAllEvents => ResourceManager.GetString("strAllEvents", Culture);
         public static string strAllParticipantsMuted => ResourceManager.GetString("strAllParticipantsMuted", Culture);
         public static string strAllowYouToSpeak => ResourceManager.GetString("strAllowYouToSpeak", Culture);
+        public static string strAppBarHomeText => ResourceManager.GetString("strAppBarHomeText", Culture);
         public static string strApplicationPathError => ResourceManager.GetString("strApplicationPathError", Culture);
         public static string strAskToStartVideo => ResourceManager.GetString("strAskToStartVideo", Culture);
         public static string strAt => ResourceManager.GetString("strAt", Culture);
@@ -576,6 +608,7 @@ namespace DorriVo.Common.Properties
         public static string strDeclineMeetingSuccessMsg => ResourceManager.GetString("strDeclineMeetingSuccessMsg", Culture);
         public static string strDeclinedTheCall => ResourceManager.GetString("strDeclinedTheCall", Culture);
         public static string strDelete => ResourceManager.GetString("strDelete", Culture);
+        public static string strDeleteGroup => ResourceManager.GetString("strDeleteGroup", Culture);
         public static string strDemo => ResourceManager.GetString("strDemo", Culture);
         public static string strDescMinCharacters => ResourceManager.GetString("strDescMinCharacters", Culture);
         public static string strDesktop => ResourceManager.GetString("strDesktop", Culture);
@@ -592,14 +625,17 @@ namespace DorriVo.Common.Properties
         public static string strEveryDay => ResourceManager.GetString("strEveryDay", Culture);
         public static string strEveryMonth => ResourceManager.GetString("strEveryMonth", Culture);
         public static string strEveryone => ResourceManager.GetString("strEveryone", Culture);
+        public static string strExploringDorriVo => ResourceManager.GetString("strExploringDorriVo", Culture);
         public static string strFavourites => ResourceManager.GetString("strFavourites", Culture);
         public static string strFeedbackReasons => ResourceManager.GetString("strFeedbackReasons", Culture);
         public static string strFileInfo => ResourceManager.GetString("strFileInfo", Culture);
+        public static string strFilterByName => ResourceManager.GetString("strFilterByName", Culture);
         public static string strForceMute => ResourceManager.GetString("strForceMute", Culture);
         public static string strForceUnmutepopuptxt => ResourceManager.GetString("strForceUnmutepopuptxt", Culture);
         public static string strForcemutepopuptxt => ResourceManager.GetString("strForcemutepopuptxt", Culture);
         public static string strFormattingIssue => ResourceManager.GetString("strFormattingIssue", Culture);
         public static string strFromwithSpaceColon => ResourceManager.GetString("strFromwithSpaceColon", Culture);
+        public static string strGridEmptyMessage => ResourceManager.GetString("strGridEmptyMessage", Culture);
         public static string strGroupCallMsg => ResourceManager.GetString("strGroupCallMsg", Culture);
         public static string strGroupUpdateMesge => ResourceManager.GetString("strGroupUpdateMesge", Culture);
         public static string strGroupUpdateTitle => ResourceManager.GetString("strGroupUpdateTitle", Culture);
@@ -655,6 +691,7 @@ namespace DorriVo.Common.Properties
         public static string strMuteAll => ResourceManager.GetString("strMuteAll", Culture);
         public static string strNetworkError => ResourceManager.GetString("strNetworkError", Culture);
         public static string strNetworkMessage => ResourceManager.GetString("strNetworkMessage", Culture);
+        public static string strNewUpdatingDorrivoDesc => ResourceManager.GetString("strNewUpdatingDorrivoDesc", Culture);
         public static string strNo => ResourceManager.GetString("strNo", Culture);
         public static string strNone => ResourceManager.GetString("strNone", Culture);
         public static string strON => ResourceManager.GetString("strON", Culture);
@@ -681,6 +718,7 @@ namespace DorriVo.Common.Properties
         public static string strRecording => ResourceManager.GetString("strRecording", Culture);
         public static string strRecordingStopped => ResourceManager.GetString("strRecordingStopped", Culture);
         public static string strRegards => ResourceManager.GetString("strRegards", Culture);
+        public static string strRejectAll => ResourceManager.GetString("strRejectAll", Culture);
         public static string strRemove => ResourceManager.GetString("strRemove", Culture);
         public static string strRemoveCoHost => ResourceManager.GetString("strRemoveCoHost", Culture);
         public static string strRemoveFavourtiesTitle => ResourceManager.GetString("strRemoveFavourtiesTitle", Culture);
@@ -731,6 +769,8 @@ namespace DorriVo.Common.Properties
         public static string strTopicwithSpaceColon => ResourceManager.GetString("strTopicwithSpaceColon", Culture);
         public static string strTryReconnecting => ResourceManager.GetString("strTryReconnecting", Culture);
         public static string strUnPin => ResourceManager.GetString("strUnPin", Culture);
+        public static string strUpdates => ResourceManager.GetString("strUpdates", Culture);
+        public static string strUpdatingDorriVo => ResourceManager.GetString("strUpdatingDorriVo", Culture);
         public static string strUpgradeToWindows => ResourceManager.GetString("strUpgradeToWindows", Culture);
         public static string strVC => ResourceManager.GetString("strVC", Culture);
         public static string strVCRooms => ResourceManager.GetString("strVCRooms", Culture);
@@ -743,6 +783,7 @@ namespace DorriVo.Common.Properties
         public static string strWaitingRoomAccept => ResourceManager.GetString("strWaitingRoomAccept", Culture);
         public static string strWaitingRoomAdmitAll => ResourceManager.GetString("strWaitingRoomAdmitAll", Culture);
         public static string strWaitingRoomReject => ResourceManager.GetString("strWaitingRoomReject", Culture);
+        public static string strWaitingRoomWithBracket => ResourceManager.GetString("strWaitingRoomWithBracket", Culture);
         public static string strWebinarBestExperience => ResourceManager.GetString("strWebinarBestExperience", Culture);
         public static string strWebinarDeleteSuccessMsg => ResourceManager.GetString("strWebinarDeleteSuccessMsg", Culture);
         public static string strWebinarOption2 => ResourceManager.GetString("strWebinarOption2", Culture);
@@ -752,6 +793,7 @@ namespace DorriVo.Common.Properties
         public static string strWhatsappNotifications => ResourceManager.GetString("strWhatsappNotifications", Culture);
         public static string strWhiteBoard => ResourceManager.GetString("strWhiteBoard", Culture);
         public static string strYouAreAlreadyOn => ResourceManager.GetString("strYouAreAlreadyOn", Culture);
+        public static string strYouAreUptoDate => ResourceManager.GetString("strYouAreUptoDate", Culture);
         public static string strYouHave => ResourceManager.GetString("strYouHave", Culture);
         public static string strYoutube => ResourceManager.GetString("strYoutube", Culture);
         public static string str_MeetwithVideo => ResourceManager.GetString("str_MeetwithVideo", Culture);

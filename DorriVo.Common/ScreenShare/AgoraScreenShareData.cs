@@ -55,19 +55,6 @@ namespace DorriVo.Common.ScreenShare
         ShareRecoveryStarted = 1
     }
 
-    /// <summary>
-    /// Requests the client sends to the screen-share process.
-    /// </summary>
-    public interface IAgoraScreenShareRecevier
-    {
-        void StartScreenShare(AgoraScreenShareData agoraScreenShareData);
-        void StopSceenShare();
-        void ShareOrStopComputerAudio(AgoraScreenShareData agoraScreenShareData);
-        void UpdateScreenShareParams(AgoraScreenShareData agoraScreenShareData);
-        void ReceivedHealthCheckedMessage(bool callIsOn);
-        void QuitScreenShareProcess();
-    }
-
     public static class AgoraMessageConstants
     {
         /// <summary>

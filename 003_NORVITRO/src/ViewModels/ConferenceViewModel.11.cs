@@ -116,7 +116,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(UnregisterMessengerNotifications)}");
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(UnregisterMessengerNotifications)}");
             }
         }
 
@@ -164,7 +164,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(ParticipantsScrollChangedCommand)}");
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(ParticipantsScrollChangedCommand)}");
             }
         }
 
@@ -210,7 +210,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(AddParticipantUI), ex);
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(AddParticipantUI), ex);
             }
         }
 
@@ -235,7 +235,7 @@ namespace NORVITRO.ViewModels
             await LoadWhiteBoardDetailsFromServer(IsWhiteBoardShared);
 
             UpdateLayout("");
-            DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"Local Participant Added {newParticipant.participantId}", enableLogging: true);
+            DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"Local Participant Added {newParticipant.participantId}", isLogInRelease: true);
         }
 
         public DorriVoGetParticipant SetCurrentParticipant(IDorriVoParticipant participant)
@@ -294,7 +294,7 @@ namespace NORVITRO.ViewModels
             // hard-muted. The button text follows that combined state.
             HostControlsVM.IsForceMuted = data?.isHardMute == true || CurrentParticipant?.isHardMute == true;
             IsVideoForceMuted = CurrentParticipant?.isHardVideoMute ?? false;
-            HostControlsVM.ForceMuteUnmuteAllBtnContent = HostControlsVM.IsForceMuted ? Common.Properties.Resources.UnmuteAll : Common.Properties.Resources.strForceMute;
+            HostControlsVM.ForceMuteUnmuteAllBtnContent = HostControlsVM.IsForceMuted ? DorriVo.Common.Properties.Resources.UnmuteAll : DorriVo.Common.Properties.Resources.strForceMute;
             IsSoftMuteAll = data?.isSoftMute ?? false;
         }
 
@@ -322,7 +322,7 @@ namespace NORVITRO.ViewModels
             // Duplicates are only logged here. They are removed below by grouping.
             if (participants.Count != participants.Select(x => x.participantUri).Distinct().Count())
             {
-                DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"participants has duplicates UserId :{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantName))} participantUri:{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantUri))}", enableLogging: true);
+                DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"participants has duplicates UserId :{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantName))} participantUri:{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantUri))}", isLogInRelease: true);
             }
 
             // When the server list contains the local participant, the map is rebuilt wholly from
@@ -452,7 +452,7 @@ namespace NORVITRO.ViewModels
             if (IsRoomSwitch == false)
                 return;
 
-            Common.Logger.Instance.Info(_entityIdentification, $"Room Switch Completed : {ParticipantsRoomName}", enableLogging: true);
+            DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"Room Switch Completed : {ParticipantsRoomName}", isLogInRelease: true);
             IsRoomSwitch = false;
             IsRoomSwitchMethod(false);
             IsHostRoomChange = false;
@@ -497,7 +497,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(BreakoutRoomCallback)}");
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(BreakoutRoomCallback)}");
             }
         }
         #endregion

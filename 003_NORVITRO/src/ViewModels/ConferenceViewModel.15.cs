@@ -349,7 +349,7 @@ namespace NORVITRO.ViewModels
                 // out. In that case the share is stopped locally.
                 if (serviceResult.IsHostWhiteBoardSessionTimeOut)
                 {
-                    Logger.Instance.Warning(_entityIdentification, "Clean Host WhiteBoard share after auto timeout");
+                    Logger.Instance.LogWarningMessage(_entityIdentification, "Clean Host WhiteBoard share after auto timeout");
                     ClearSelection();
                     await StopSharedScreen(true, null, isReconnect);
                 }
@@ -482,7 +482,7 @@ namespace NORVITRO.ViewModels
             UpdatePipActiveSpeaker();
             PipBackground = IsInPIPMode ? "#34363C" : "#000000";
             ServiceUtility.WindowSize(PIPWidth, PIPHeight, ConfWindow);
-            Rect workingArea1 = SystemParameters.WorkArea;
+            System.Windows.Rect workingArea1 = SystemParameters.WorkArea;
             // Pins the window to the bottom-right of the work area. For example, a 1040 high work
             // area with PIPHeight 90 gives Top 950.
             ConfWindow.Top = workingArea1.Height - Convert.ToInt32(PIPHeight);

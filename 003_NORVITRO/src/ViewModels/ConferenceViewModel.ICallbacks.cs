@@ -348,7 +348,7 @@ namespace NORVITRO.ViewModels
         /// </summary>
         private double CalulateHeight(bool reAdjust)
         {
-            Rect WorkArea = SystemParameters.WorkArea;
+            System.Windows.Rect WorkArea = SystemParameters.WorkArea;
             if (!reAdjust)
                 return WorkArea.Height;
             return ConfWindow.Height;

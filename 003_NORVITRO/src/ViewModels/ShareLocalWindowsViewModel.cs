@@ -362,7 +362,7 @@ namespace NORVITRO.ViewModels
                 try
                 {
                     var rectangle = new Rect();
-                    WindowsPreviewHelper.GetWindowRectWrapper(displayInfo.WindowId, ref rectangle);
+                    WindowsPreviewHelper.GetWindowRectWrapper(displayInfo.WindowId, out rectangle);
 
                     // A window with no size is not captured, and its old image stays.
                     if (rectangle.Size == Size.Empty)

@@ -59,7 +59,7 @@ namespace DorriVo.MediaEngine.Conference
         /// </summary>
         public static void Uninitialize()
         {
-            Logger.Instance.Info(_entityIdentification, "Begin clear!", traceEnable: true, source: nameof(Uninitialize));
+            Logger.Instance.Info(_entityIdentification, "Begin clear!", isLogInRelease: true, methodName: nameof(Uninitialize));
             if (taltalixAgoraConnectorWrapper != null)
             {
                 // The ConnectorSwitchEvent subscription is not removed here, so the static event
@@ -68,7 +68,7 @@ namespace DorriVo.MediaEngine.Conference
                 taltalixAgoraConnectorWrapper = null;
             }
 
-            Logger.Instance.Info(_entityIdentification, "End clear!", traceEnable: true, source: nameof(Uninitialize));
+            Logger.Instance.Info(_entityIdentification, "End clear!", isLogInRelease: true, methodName: nameof(Uninitialize));
         }
         #endregion
     }

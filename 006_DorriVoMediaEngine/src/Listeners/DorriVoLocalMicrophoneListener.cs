@@ -88,11 +88,11 @@ namespace DorriVo.MediaEngine.Listeners
 
                     if (localMicrophone == null)
                     {
-                        Logger.Instance.Info(localMicrophoneListenerIdentification, "Local microphone selection cleared", traceEnable: true, source: nameof(OnLocalMicrophoneSelected));
+                        Logger.Instance.Info(localMicrophoneListenerIdentification, "Local microphone selection cleared", isLogInRelease: true, methodName: nameof(OnLocalMicrophoneSelected));
                     }
                     else
                     {
-                        Logger.Instance.Info(localMicrophoneListenerIdentification, $"Local microphone selected: name={localMicrophone.GetName()} id={localMicrophone.GetId()}", traceEnable: true, source: nameof(OnLocalMicrophoneSelected));
+                        Logger.Instance.Info(localMicrophoneListenerIdentification, $"Local microphone selected: name={localMicrophone.GetName()} id={localMicrophone.GetId()}", isLogInRelease: true, methodName: nameof(OnLocalMicrophoneSelected));
                     }
                 }
                 catch (Exception exception)
@@ -122,7 +122,7 @@ namespace DorriVo.MediaEngine.Listeners
 
                     // The null-conditional calls keep this log line working when the engine
                     // reports a state without a device.
-                    Logger.Instance.Info(localMicrophoneListenerIdentification, $"Local microphone state changed: name={localMicrophone?.GetName()} id={localMicrophone?.GetId()} state={state.ToString()}", traceEnable: true, source: nameof(OnLocalMicrophoneStateUpdated));
+                    Logger.Instance.Info(localMicrophoneListenerIdentification, $"Local microphone state changed: name={localMicrophone?.GetName()} id={localMicrophone?.GetId()} state={state.ToString()}", isLogInRelease: true, methodName: nameof(OnLocalMicrophoneStateUpdated));
                 }
                 catch (Exception exception)
                 {

@@ -65,11 +65,11 @@ namespace DorriVo.MediaEngine.Listeners
                 mDeviceEventListener.SetVidyoSelectedLocalSpeaker(new LocalSpeakerModel(localSpeaker));
                 if (localSpeaker == null)
                 {
-                    Logger.Instance.Info(localSpeakerListenerIdentification, "Local speaker selection cleared", traceEnable: true, source: nameof(OnLocalSpeakerSelected));
+                    Logger.Instance.Info(localSpeakerListenerIdentification, "Local speaker selection cleared", isLogInRelease: true, methodName: nameof(OnLocalSpeakerSelected));
                 }
                 else
                 {
-                    Logger.Instance.Info(localSpeakerListenerIdentification, $"Local speaker selected: name={localSpeaker.GetName()} id={localSpeaker.GetId()}", traceEnable: true, source: nameof(OnLocalSpeakerSelected));
+                    Logger.Instance.Info(localSpeakerListenerIdentification, $"Local speaker selected: name={localSpeaker.GetName()} id={localSpeaker.GetId()}", isLogInRelease: true, methodName: nameof(OnLocalSpeakerSelected));
                 }
             }));
         }
@@ -85,7 +85,7 @@ namespace DorriVo.MediaEngine.Listeners
             {
                 // localSpeaker is dereferenced without a null check, unlike the microphone
                 // version.
-                Logger.Instance.Info(localSpeakerListenerIdentification, $"Local speaker state changed: name={localSpeaker.GetName()} id={localSpeaker.GetId()} state={state.ToString()}", traceEnable: true, source: nameof(OnLocalSpeakerStateUpdated));
+                Logger.Instance.Info(localSpeakerListenerIdentification, $"Local speaker state changed: name={localSpeaker.GetName()} id={localSpeaker.GetId()} state={state.ToString()}", isLogInRelease: true, methodName: nameof(OnLocalSpeakerStateUpdated));
             }));
         }
     }

@@ -117,7 +117,7 @@ namespace DorriVo.MediaEngine.Listeners
                 }
                 catch (Exception ex)
                 {
-                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(OnDynamicParticipantChanged), ex, source: nameof(OnDynamicParticipantChanged));
+                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(OnDynamicParticipantChanged), ex, methodName: nameof(OnDynamicParticipantChanged));
                 }
             }));
         }

@@ -87,7 +87,7 @@ namespace DorriVo.MediaEngine.Listeners
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(clEntityIdentification, GA_InsideCall, nameof(OnRemoteMicrophoneStateUpdated), ex, source: nameof(RemoteMicrophoneStateUpdated));
+                Logger.Instance.Error(clEntityIdentification, GA_InsideCall, nameof(OnRemoteMicrophoneStateUpdated), ex, methodName: nameof(RemoteMicrophoneStateUpdated));
             }
           
         }

@@ -67,7 +67,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GroupMembersOnlineMessageReceived), ex, caller: nameof(GroupMembersOnlineMessageReceived));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GroupMembersOnlineMessageReceived), ex, methodName: nameof(GroupMembersOnlineMessageReceived));
             }
         }
         private async Task SearchUserNodeMethod(bool isLoaderRequired)
@@ -106,7 +106,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_MembersToGroup, GAConstants.GA_MembersToGroup, ex, caller: nameof(SearchUserNodeMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_MembersToGroup, GAConstants.GA_MembersToGroup, ex, methodName: nameof(SearchUserNodeMethod));
             }
             finally
             {
@@ -155,7 +155,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, caller: nameof(GlobalSearchAction));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(GlobalSearchAction));
             }
         }
 
@@ -210,7 +210,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_GroupProfile, GAConstants.GA_Chat, ex, caller: nameof(RecentHistoyCreateChatMethodAsync));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_GroupProfile, GAConstants.GA_Chat, ex, methodName: nameof(RecentHistoyCreateChatMethodAsync));
             }
         }
         private async Task ContactSearch()
@@ -257,7 +257,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, caller: nameof(ContactSearch));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(ContactSearch));
             }
         }
         private async void RecentHistoryCollection(bool isLoaderRequired)
@@ -297,7 +297,7 @@ namespace NORVITRO.ViewModels.Contacts
             {
                 this.LoaderVisibility = false;
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_SearchRecentCallHistory,
-                    GAConstants.GA_SearchRecentCallHistory, ex, caller: nameof(RecentHistoryCollection));
+                    GAConstants.GA_SearchRecentCallHistory, ex, methodName: nameof(RecentHistoryCollection));
             }
         }
         private async Task GetAllContacts(bool isLoaderRequired)
@@ -335,7 +335,7 @@ namespace NORVITRO.ViewModels.Contacts
             catch (Exception ex)
             {
                 this.LoaderVisibility = false;
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_MembersToGroup, GAConstants.GA_MembersToGroup, ex, caller: nameof(SearchUserNodeMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_MembersToGroup, GAConstants.GA_MembersToGroup, ex, methodName: nameof(SearchUserNodeMethod));
             }
         }
         private async Task VideoAudioCallTimerStopped(bool isVideo)
@@ -364,7 +364,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(this._entityIdentification, GAConstants.GA_GroupProfile, GAConstants.GA_SearchClicked, ex, caller: nameof(VideoAudioCallTimerStopped));
+                Logger.Instance.Error(this._entityIdentification, GAConstants.GA_GroupProfile, GAConstants.GA_SearchClicked, ex, methodName: nameof(VideoAudioCallTimerStopped));
             }
         }
     }

@@ -420,7 +420,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             }
 
             Logger.Instance.Info(_entityIdentification,
-                $"Connetor Type Previous: {prev} Current : {selected}", apiName: nameof(ConnectorSwitch_Changed));
+                $"Connetor Type Previous: {prev} Current : {selected}", methodName: nameof(ConnectorSwitch_Changed));
             if (selected == ConnectorType.Agora)
             {
                 _connector.EnableVideo();
@@ -553,11 +553,11 @@ namespace DorriVo.MediaEngine.Conference.Agora
                 try
                 {
                     Logger.Instance.MediaInfo(_entityIdentification, "Started initializing agora connector",
-                        apiName: nameof(InitializeAgora));
+                        callerMethodName: nameof(InitializeAgora));
                     if (_connector != null)
                     {
                         Logger.Instance.MediaInfo(_entityIdentification, "Agora connector already constructed",
-                          apiName: nameof(InitializeAgora));
+                          callerMethodName: nameof(InitializeAgora));
                         return;
                     }
 
@@ -584,7 +584,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
 
                     ConfigureAgoraConnector();
                     Logger.Instance.MediaInfo(_entityIdentification, "ConfigureAgoraConnector initialize completed",
-                          apiName: nameof(InitializeAgora));
+                          callerMethodName: nameof(InitializeAgora));
 
                     _dorriVoLocalCameraListener = new DorriVoLocalCameraListener(deviceEventListener);
                     _dorriVoLocalMicrophoneListener = new DorriVoLocalMicrophoneListener(deviceEventListener);
@@ -597,7 +597,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
                     // because the proxy or area may have changed with the network.
                     _agoraEventHandler.OnRTCReconnect += ReconnectRTMProxy;
 
-                    Logger.Instance.MediaInfo(_entityIdentification, "CreateVideoDeviceManager initialize completed", apiName: nameof(InitializeAgora));
+                    Logger.Instance.MediaInfo(_entityIdentification, "CreateVideoDeviceManager initialize completed", callerMethodName: nameof(InitializeAgora));
 
                     UpdateVideoDeviceManager();
 
@@ -608,7 +608,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
 
 
                     Logger.Instance.MediaInfo(_entityIdentification, "Completed initializing agora connector",
-                                           apiName: nameof(InitializeAgora));
+                                           callerMethodName: nameof(InitializeAgora));
                 }
                 catch (Exception ex)
                 {
@@ -754,7 +754,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
                 {
                     Logger.Instance.LogWarningMessage(_entityIdentification,
                           String.Format("SetParameters low quality Failed: {0} {1}", err, json),
-                          apiName: nameof(SetVideoConfigAndParameters));
+                          methodName: nameof(SetVideoConfigAndParameters));
                 }
                 else
                 {
@@ -782,7 +782,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
                 BaseGlobalVariables.Instance.AgoraLog = new TraceSource(name: "AgoraSource");
             }
             Logger.Instance.Info(_entityIdentification, $"Connector initialisation started " +
-                $"{initData.IsNoAudioDetectedEnabled}, app id set: {!string.IsNullOrEmpty(initData.AppId)}", apiName: nameof(InitialiseInternal));
+                $"{initData.IsNoAudioDetectedEnabled}, app id set: {!string.IsNullOrEmpty(initData.AppId)}", methodName: nameof(InitialiseInternal));
 
             MicrophoneVolumeLevel = BaseGlobalVariables.Instance.AgoraMicroPhoneVolume;
             SpeakerVolumeLevel = BaseGlobalVariables.Instance.AgoraSpeakerVolume;
@@ -855,7 +855,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             if (!_connectorInitialsed)
             {
                 Logger.Instance.LogWarningMessage(_entityIdentification, "Connector accessed in invalid state!",
-                    apiName: nameof(GetConnector));
+                    methodName: nameof(GetConnector));
                 throw new InvalidOperationException();
             }
 
@@ -936,7 +936,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             // lets ConnectorInitialize start again.
             if (_agoraTaskInit.IsCanceled || _cancellationTokenSource.IsCancellationRequested)
             {
-                Logger.Instance.Info(_entityIdentification, "Connector initialisation timed-out", true, apiName: nameof(OnTimedEventInitialized));
+                Logger.Instance.Info(_entityIdentification, "Connector initialisation timed-out", true, methodName: nameof(OnTimedEventInitialized));
                 _connectorInitialseStarted = false;
                 _connectorInitialsed = false;
                 _cancellationTokenSource.Cancel();
@@ -947,7 +947,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
 
             if (!_agoraTaskInit.IsCompleted)
             {
-                Logger.Instance.Info(_entityIdentification, "Connector initialisation still in progress", true, apiName: nameof(OnTimedEventInitialized));
+                Logger.Instance.Info(_entityIdentification, "Connector initialisation still in progress", true, methodName: nameof(OnTimedEventInitialized));
                 _initTimer.Start();
             }
             else
@@ -985,12 +985,12 @@ namespace DorriVo.MediaEngine.Conference.Agora
                 if (_connectorInitialseStarted)
                 {
                     Logger.Instance.Info(_entityIdentification, "Agora initialisation duplicate request has come",
-                        true, apiName: nameof(ConnectorInitialize));
+                        true, methodName: nameof(ConnectorInitialize));
                     return;
                 }
                 _connectorInitialseStarted = true;
                 Logger.Instance.Info(_entityIdentification, "Agora initialisation started",
-                    true, apiName: nameof(ConnectorInitialize));
+                    true, methodName: nameof(ConnectorInitialize));
 
                 string logPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                                                     "\\NORVITRO\\AgoraLogs\\";
@@ -1004,13 +1004,13 @@ namespace DorriVo.MediaEngine.Conference.Agora
 
             catch (Exception exception)
             {
-                Logger.Instance.Error(_entityIdentification, exception, apiName: nameof(ConnectorInitialize));
+                Logger.Instance.Error(_entityIdentification, exception, methodName: nameof(ConnectorInitialize));
             }
             finally
             {
                 if (!agoraInitialisationCompleted)
                 {
-                    Logger.Instance.Info(_entityIdentification, $"Agora initialisation completed", true, apiName: nameof(ConnectorInitialize));
+                    Logger.Instance.Info(_entityIdentification, $"Agora initialisation completed", true, methodName: nameof(ConnectorInitialize));
                 }
             }
         }
@@ -1068,7 +1068,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, nameof(UnSelectLocalDevicesAsync),
-                    lG: nameof(UnSelectLocalDevicesAsync), exceptionDetail: ex);
+                    methodName: nameof(UnSelectLocalDevicesAsync), ex: ex);
             }
         }
 
@@ -1131,7 +1131,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, nameof(SelectLocalMicrophone),
-                    lG: nameof(SelectLocalMicrophone), exceptionDetail: ex);
+                    methodName: nameof(SelectLocalMicrophone), ex: ex);
             }
             finally
             {
@@ -1201,7 +1201,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, nameof(SelectLocalSpeaker),
-                    lG: nameof(SelectLocalSpeaker), exceptionDetail: ex);
+                    methodName: nameof(SelectLocalSpeaker), ex: ex);
             }
             finally
             {
@@ -1253,7 +1253,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, nameof(SelectLocalCamera),
-                    lG: nameof(SelectLocalCamera), exceptionDetail: ex);
+                    methodName: nameof(SelectLocalCamera), ex: ex);
             }
             finally
             {
@@ -1401,7 +1401,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, "SetCameraPrivacy",
-                    lG: nameof(SetCameraPrivacyAsync), exceptionDetail: ex);
+                    methodName: nameof(SetCameraPrivacyAsync), ex: ex);
             }
             finally
             {
@@ -1461,7 +1461,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, nameof(SetMicrophonePrivacy),
-                    lG: nameof(SetMicrophonePrivacy), exceptionDetail: ex);
+                    methodName: nameof(SetMicrophonePrivacy), ex: ex);
             }
             finally
             {
@@ -1501,13 +1501,13 @@ namespace DorriVo.MediaEngine.Conference.Agora
             _agoraEventHandler.RegisterConnectionEventListener(_dorriVoConnectionListener);
 
             Logger.Instance.Info(_entityIdentification, $"JoinChannel: channel-{connectToRoomDTO.ChannelName} uid-{connectToRoomDTO.AgoraUid}",
-                                 apiName: nameof(ConnectToRoom));
+                                 methodName: nameof(ConnectToRoom));
 
             _connectTimer = new System.Windows.Forms.Timer() { Interval = Convert.ToInt32(100) };
             _connectTimer.Tick += ConnectTimer_Tick;
             _connectTimer.Start();
 
-            Logger.Instance.Info(_entityIdentification, "Started Agora connector Timer", apiName: nameof(ConnectToRoom));
+            Logger.Instance.Info(_entityIdentification, "Started Agora connector Timer", methodName: nameof(ConnectToRoom));
         }
 
         public void StopConnectorTimer()
@@ -1519,7 +1519,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             if (_connectTimer != null)
             {
                 _connectTimer.Stop();
-                Logger.Instance.Info(_entityIdentification, "Stopped Agora connector Timer", apiName: nameof(StopConnectorTimer));
+                Logger.Instance.Info(_entityIdentification, "Stopped Agora connector Timer", methodName: nameof(StopConnectorTimer));
             }
         }
 
@@ -1545,7 +1545,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, nameof(ClearRTMInternal),
-                    lG: nameof(ClearRTMInternal), exceptionDetail: ex);
+                    methodName: nameof(ClearRTMInternal), ex: ex);
             }
         }
 
@@ -1568,7 +1568,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
                 catch (Exception ex)
                 {
                     Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, nameof(DisconnectInternal),
-                        lG: nameof(DisconnectInternal), exceptionDetail: ex);
+                        methodName: nameof(DisconnectInternal), ex: ex);
                 }
                 finally
                 {
@@ -1768,7 +1768,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             var exception = new Exception(error);
             StopConnectorTimer();
             Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, eventAction,
-                lG: nameof(ConnectorLoginError), exceptionDetail: exception);
+                methodName: nameof(ConnectorLoginError), ex: exception);
 
             Messenger.Default.Send(new ConnectorTimerExceptionMessage
             {
@@ -1810,7 +1810,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
         private TimeSpan GetDelayTime(int retryAttempt)
         {
             Logger.Instance.LogWarningMessage(_entityIdentification, $"Request failed and Retry attempt {retryAttempt}",
-                apiName: nameof(GetDelayTime));
+                methodName: nameof(GetDelayTime));
             return TimeSpan.FromSeconds(Math.Pow(2, retryAttempt));
         }
 
@@ -2829,7 +2829,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
         public void PostLocalStopShare()
         {
             ValidateAndEnableOrDisableComputerAudio(false);
-            Logger.Instance.Info(_entityIdentification, $"Stopping internal screen share", apiName: nameof(PostLocalStopShare));
+            Logger.Instance.Info(_entityIdentification, $"Stopping internal screen share", methodName: nameof(PostLocalStopShare));
         }
 
         public async Task<bool> SelectLocalWindowShareAsync(LocalWindowModel localWindowShare, ScreenShareDto screenShareDTO)
@@ -3477,7 +3477,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, "UpdateMicrophoneVolumeLevel",
-                    lG: nameof(AdjustRecordingSignalVolume), exceptionDetail: ex);
+                    methodName: nameof(AdjustRecordingSignalVolume), ex: ex);
             }
             finally
             {
@@ -3538,7 +3538,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, nameof(EnableOrDisableComputerAudio),
-                    lG: nameof(EnableOrDisableComputerAudio), exceptionDetail: ex);
+                    methodName: nameof(EnableOrDisableComputerAudio), ex: ex);
                 return false;
             }
             finally
@@ -3601,7 +3601,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, nameof(AdjustRecordingSignalVolumeInternal),
-                    lG: nameof(AdjustRecordingSignalVolumeInternal), exceptionDetail: ex);
+                    methodName: nameof(AdjustRecordingSignalVolumeInternal), ex: ex);
             }
         }
 
@@ -3617,7 +3617,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, nameof(AdjustLoopbackRecordingSignalVolume),
-                    lG: nameof(AdjustLoopbackRecordingSignalVolume), exceptionDetail: ex);
+                    methodName: nameof(AdjustLoopbackRecordingSignalVolume), ex: ex);
             }
         }
 
@@ -3791,7 +3791,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, "PrivateChat",
-                    lG: nameof(PlayDtmfTone), exceptionDetail: ex);
+                    methodName: nameof(PlayDtmfTone), ex: ex);
             }
         }
 

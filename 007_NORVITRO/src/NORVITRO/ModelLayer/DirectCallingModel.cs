@@ -67,7 +67,7 @@ namespace NORVITRO.ModelLayer
         {
             try
             {
-                Logger.Instance.Info(_entityIdentification, "Direct call flow started", writeOnlyToFile: true);
+                Logger.Instance.Info(_entityIdentification, "Direct call flow started", isLogInRelease: true);
 
 
                 // When the user's media engine is supported only on the web, the web call option
@@ -310,7 +310,7 @@ namespace NORVITRO.ModelLayer
                 GlobalInstance.HistoryId = directCallResponse?.historyId;
 
                 if (string.IsNullOrEmpty(directCallResponse?.historyId))
-                    Logger.Instance.Info(_entityIdentification, "historyId is empty", writeOnlyToFile: true);
+                    Logger.Instance.Info(_entityIdentification, "historyId is empty", isLogInRelease: true);
                 
                 return directCallResponse;
             }
@@ -590,7 +590,7 @@ namespace NORVITRO.ModelLayer
 
         public async Task InitiateGroupCallAsync(IDialogService dialogService, UserGroupDto userGroupDto, bool isVideo, string SourcePage = null)
         {
-            Logger.Instance.Info(this._entityIdentification, "Direct call flow started", writeOnlyToFile: true);
+            Logger.Instance.Info(this._entityIdentification, "Direct call flow started", isLogInRelease: true);
            
             if (PexipMediaEngineCheck()) return;
 

@@ -75,7 +75,7 @@ namespace NORVITRO.ModelLayer
             // only an empty, non-null list is logged as "no records".
             if (_globalSearchNodeList != null && _globalSearchNodeList.Count == 0)
             {
-                Logger.Instance.Info(_entityIdentification, "Global Search - no records found", async:true, path: nameof(SearchUserNodeMethod));
+                Logger.Instance.Info(_entityIdentification, "Global Search - no records found", isLogInRelease:true, methodName: nameof(SearchUserNodeMethod));
             }
             return _globalSearchNodeList;
         }
@@ -237,7 +237,7 @@ namespace NORVITRO.ModelLayer
                 if (CheckingInternet.IsConnectedToInternet())
                 {
                     if (string.IsNullOrEmpty(searchString)) return result;
-                    Logger.Instance.Info(_entityIdentification, "GlobalSearch Started", async:false, path: nameof(GlobalSearch));
+                    Logger.Instance.Info(_entityIdentification, "GlobalSearch Started", isLogInRelease:false, methodName: nameof(GlobalSearch));
                     // PrepareContactList and ConvertToUserViewModel fill this shared list in
                     // place, so it must exist before they run.
                     _userNodeList = _userNodeList ?? new List<UserNodeDto>();
@@ -252,12 +252,12 @@ namespace NORVITRO.ModelLayer
                     }
                     ProcessSearchResults(searchResult, result);
 
-                    Logger.Instance.Info(_entityIdentification, "GlobalSearch Completed", async:false, path: nameof(GlobalSearch));
+                    Logger.Instance.Info(_entityIdentification, "GlobalSearch Completed", isLogInRelease:false, methodName: nameof(GlobalSearch));
                 }
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification,GAConstants.GA_Home, GAConstants.GA_SearchClicked,ex, path: nameof(GlobalSearch));
+                Logger.Instance.Error(_entityIdentification,GAConstants.GA_Home, GAConstants.GA_SearchClicked,ex, methodName: nameof(GlobalSearch));
             }
             // This is stored even when empty or after a failure, so the global value always
             // reflects the latest call.
@@ -414,7 +414,7 @@ namespace NORVITRO.ModelLayer
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(ContactsOnline_DoWork), ex, path: nameof(ContactsOnline_DoWork));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(ContactsOnline_DoWork), ex, methodName: nameof(ContactsOnline_DoWork));
             }
             finally
             {

@@ -22,7 +22,7 @@ namespace DorriVo.ModelLayer.Conference
         /// </summary>
         public void WaitOne(string name)
         {
-            Logger.Instance.Info(entityIdentification, string.Format("{0} thread has entered", name), useBackLogger: false, methodName: "WaitOne");
+            Logger.Instance.Info(entityIdentification, string.Format("{0} thread has entered", name), isLogInRelease: false, methodName: "WaitOne");
             this._mutex.WaitOne();
         }
 
@@ -33,7 +33,7 @@ namespace DorriVo.ModelLayer.Conference
         public void ReleaseMutex(string name)
         {
             this._mutex.ReleaseMutex();
-            Logger.Instance.Info(entityIdentification, string.Format("{0} thread has released", name), useBackLogger: false, methodName: "ReleaseMutex");
+            Logger.Instance.Info(entityIdentification, string.Format("{0} thread has released", name), isLogInRelease: false, methodName: "ReleaseMutex");
         }
     }
 }
