@@ -4,9 +4,7 @@ using System.IO;
 namespace DorriVo.Constant
 {
     /// <summary>
-    /// Holds every fixed value for the client in one static class. The static initializers below
-    /// read BaseAppConfigSettings when the class is first touched, so those settings must be
-    /// readable by then.
+    /// Holds every fixed value for the client in one static class.
     /// </summary>
     public static class Constants
     {
@@ -48,17 +46,19 @@ namespace DorriVo.Constant
 
         #region API EndPoints
         /// <summary>
-        /// Initialized once from BaseAppConfigSettings.ApiAddress. It has a public setter, so any
+        /// Set by BaseAppConfigSettings.BaseEnvChange, not by an initializer: reading
+        /// BaseAppConfigSettings here would run its static constructor while this class's is still
+        /// running, when the key names it reads are still null. It has a public setter, so any
         /// code can repoint every relative endpoint below at run time. Paths below carry no leading
         /// slash, so the base address is expected to end with one.
         /// </summary>
-        public static string BaseEndPoint { get; set; } = BaseAppConfigSettings.ApiAddress;
+        public static string BaseEndPoint { get; set; }
 
         /// <summary>
-        /// Initialized from BaseAppConfigSettings the same way and also settable. Changing it
+        /// Set by BaseAppConfigSettings.BaseEnvChange the same way and also settable. Changing it
         /// affects only sockets opened afterwards.
         /// </summary>
-        public static string WSEndPoint { get; set; } = BaseAppConfigSettings.wsSocketAddress;
+        public static string WSEndPoint { get; set; }
 
         public static readonly string LoginEndPoint = @"user/login";
         public static readonly string LoginSwitch = @"login/switch";
@@ -430,8 +430,8 @@ namespace DorriVo.Constant
 
 
         //Baseurl of Cloud have be passed
-        public static string TaltalixCloudBaseEndPoint { get; set; } = BaseAppConfigSettings.TaltalixCloudApiBaseUrl;
-        public static string UploadTejDriveCloudApiBaseUrl { get; set; } = BaseAppConfigSettings.UploadTejDriveCloudApiBaseUrl;
+        public static string TaltalixCloudBaseEndPoint { get; set; }
+        public static string UploadTejDriveCloudApiBaseUrl { get; set; }
 
         //JC End Points
         public static readonly string TaltalixCloudLoginEndPoint = @"account/external/login"; //( BaseUrl needs to be passed)
