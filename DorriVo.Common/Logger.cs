@@ -16,7 +16,8 @@ namespace DorriVo.Common
     /// bulk logging on they go as a LogCollection message to the bulk logging service (which rolls
     /// the file by size), otherwise straight to the dated file. Info entries that are not marked
     /// for release are written only when the Logging setting is on. Media entries go to the
-    /// Agora log file.
+    /// Agora log file. LogInfoMessage and LogException write at once, bypassing the bulk service,
+    /// which logs its own work through them.
     /// </summary>
     public sealed class Logger
     {
@@ -59,7 +60,7 @@ namespace DorriVo.Common
         }
 
         public void LogInfoMessage(IEntityIdentification entityIdentification, string message, [CallerMemberName] string methodName = "")
-            => Add(_appLogs, Constants.LOGINFO, entityIdentification, methodName, message, null);
+            => Add(null, Constants.LOGINFO, entityIdentification, methodName, message, null);
 
         public void LogWarningMessage(IEntityIdentification entityIdentification, string message, [CallerMemberName] string methodName = "")
             => Add(_appLogs, Constants.LOGWARN, entityIdentification, methodName, message, null);
@@ -68,7 +69,7 @@ namespace DorriVo.Common
             => Add(_appLogs, Constants.LOGERROR, entityIdentification, methodName, message, null);
 
         public void LogException(IEntityIdentification entityIdentification, Exception ex, [CallerMemberName] string methodName = "")
-            => Add(_appLogs, Constants.LOGERROR, entityIdentification, methodName, ex?.Message, ex);
+            => Add(null, Constants.LOGERROR, entityIdentification, methodName, ex?.Message, ex);
 
         public void Error(IEntityIdentification entityIdentification, Exception ex, [CallerMemberName] string methodName = "")
             => Add(_appLogs, Constants.LOGERROR, entityIdentification, methodName, ex?.Message, ex);
@@ -125,6 +126,11 @@ namespace DorriVo.Common
                 LogMessage = $"{methodName}: {message}",
                 LogException = ex
             };
+            if (target == null)
+            {
+                Send(new List<LogModel> { log }, _appConfig.NORVITROLoggingConfig, true);
+                return;
+            }
             lock (_sync)
             {
                 target.Add(log);
@@ -179,7 +185,13 @@ namespace DorriVo.Common
                         }
                         text.Append(Environment.NewLine);
                     }
-                    File.AppendAllText(Path.Combine(folder, $"{collection.LogFileName}_{DateTime.Today.ToString(collection.DatePattern)}.log"), text.ToString());
+                    // Shared so the bulk logging service can read the file while rolling it.
+                    using (var stream = new FileStream(Path.Combine(folder, $"{collection.LogFileName}_{DateTime.Today.ToString(collection.DatePattern)}.log"),
+                        FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                    using (var writer = new StreamWriter(stream))
+                    {
+                        writer.Write(text.ToString());
+                    }
                 }
             }
             catch (IOException)
