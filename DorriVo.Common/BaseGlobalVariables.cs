@@ -222,10 +222,13 @@ namespace DorriVo.Common
         public bool IsRemoteScreenShareParticipant(string id) =>
             !string.IsNullOrEmpty(id) && RoomDetails?.agoraScreenShareInfo != null && RoomDetails.agoraScreenShareInfo.agoraUid.ToString() == id;
 
+        /// <summary>
+        /// The Agora media engine runs on the Agora connector, any other on the native one.
+        /// </summary>
         public void SetConnectorType(string mediaEngine)
         {
             var previous = ConnectorType;
-            ConnectorType = Enum.TryParse(mediaEngine, true, out ConnectorType selected) ? selected : previous;
+            ConnectorType = mediaEngine == Constants.Agora ? ConnectorType.AgoraConnector : ConnectorType.native;
             if (previous != ConnectorType)
             {
                 ConnectorSwitchEvent?.Invoke(previous, ConnectorType);
