@@ -4,8 +4,6 @@ using CommonServiceLocator;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
-using DorriVo.Common.Entities.Requests;
-using DorriVo.Common.Entities.Responses;
 using DorriVo.Entities.Ui;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.ModelLayer.Chat;

@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
-using DorriVo.Common.Logging;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;

@@ -40,8 +40,6 @@ using Button = System.Windows.Controls.Button;
 using NORVITRO.Core;
 using NORVITRO.ViewModels.Conference;
 using DorriVo.Common;
-using DorriVo.Common.Cleaners;
-using DorriVo.Common.Helper;
 using DorriVo.Constant.PopUp;
 using DorriVo.Entities.DTOs.Conference;
 using DorriVo.Entities.Interfaces.Broadcaster;

@@ -12,9 +12,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
-using DorriVo.Common.Extensions;
 using DorriVo.Common.Properties;
-using DorriVo.Common.Settings;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
@@ -53,9 +51,7 @@ using Telerik.Windows.Controls;
 using static DorriVo.Entities.Enums.EnumMethods;
 using TaltalixCalendar;
 using DorriVo.Services.ShareViewer;
-using DorriVo.Common.KeyValueStorage;
 using NORVITRO.Helpers.TaltalixEngageFeature;
-using DorriVo.Common.ScreenSharing;
 using DorriVo.Entities.Models.TaltalixEngage.Polls;
 
 namespace NORVITRO.ViewModels

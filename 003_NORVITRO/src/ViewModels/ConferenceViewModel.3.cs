@@ -1,8 +1,6 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
-using DorriVo.Common.Extensions;
-using DorriVo.Common.NORVITRODummyData;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.EDGE;

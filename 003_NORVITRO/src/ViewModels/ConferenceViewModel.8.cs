@@ -1,8 +1,6 @@
 using AutoMapper;
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
-using DorriVo.Common.CustomControls;
-using DorriVo.Common.CustomControls.Settings;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.Conference;

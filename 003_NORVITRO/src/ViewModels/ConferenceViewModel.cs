@@ -56,7 +56,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
-using static DorriVo.Common.Constants;
 using static NORVITRO.Common.CommonUtilities;
 using File = System.IO.File;
 using Key = System.Windows.Input.Key;

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 using DorriVo.Common;
-using DorriVo.Common.Logging;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities;

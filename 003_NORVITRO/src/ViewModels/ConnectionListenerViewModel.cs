@@ -20,7 +20,6 @@ using Microsoft.AppCenter.Crashes;
 using System.Windows;
 using NORVITRO.Services.WSEngine;
 using System.Linq;
-using DorriVo.Common.ScreenSharing;
 using DorriVo.Entities.Ui.Conference;
 using NORVITRO.Services.WSEngine.WSParticipants;
 using DorriVo.Entities.Models;
@@ -28,7 +27,6 @@ using DorriVo.Entities.ResponseModels;
 using AgoraProperties = DorriVo.Common.Properties.Resources;
 using Resources = DorriVo.Common.Properties.Resources;
 using System.Timers;
-using DorriVo.Common.Settings;
 using Telerik.Windows.Controls;
 
 namespace NORVITRO.ViewModels

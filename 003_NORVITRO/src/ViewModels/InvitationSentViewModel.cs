@@ -6,14 +6,12 @@ using NORVITRO.ViewModels.Contacts;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Services.Models;
 using NORVITRO.Core;
-using DorriVo.Common.Enums;
 using DorriVo.Common.Properties;
 using DorriVo.Common;
 using System.Windows;
 using DorriVo.Utility;
 using DorriVo.Entities;
 using DorriVo.Constant;
-using DorriVo.Common.Utilities;
 
 namespace NORVITRO.ViewModels
 {

@@ -10,8 +10,6 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
-using DorriVo.Common.Extensions;
-using DorriVo.Common.Models;
 using DorriVo.Entities;
 using DorriVo.Entities.AudioModels;
 using DorriVo.Entities.ConferenceJoinModels;

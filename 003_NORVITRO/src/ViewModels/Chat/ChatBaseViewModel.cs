@@ -1,7 +1,5 @@
 using AutoMapper;
 using DorriVo.Common;
-using DorriVo.Common.Infrastructure;
-using DorriVo.Common.Utilities;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.DTOs;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using DorriVo.Common;
-using DorriVo.Common.Events;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Constants;

@@ -21,7 +21,6 @@ using DorriVo.Entities.Messages;
 using NORVITRO.Core;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services.Interfaces;
-using DorriVo.Common.CustomControls;
 using System.Windows.Controls.Primitives;
 using DorriVo.Entities;
 using DorriVo.Entities.Settings;
@@ -33,14 +32,10 @@ using DorriVo.Entities.Mapper;
 using DorriVo.Entities.Ui.Directory;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.Groups;
-using DorriVo.Common.Extensions;
 using System.Windows;
 using System.Windows.Threading;
-using DorriVo.Common.Constants;
 using DorriVo.Entities.Contacts;
-using DorriVo.Common.Views.Directory;
 using DorriVo.Entities.Decorator;
-using DorriVo.Common.CustomComponent;
 
 namespace NORVITRO.ViewModels.Contacts
 {

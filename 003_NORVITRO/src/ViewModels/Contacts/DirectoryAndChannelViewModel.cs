@@ -6,8 +6,6 @@ using NORVITRO.Services;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Services.Models;
 using DorriVo.Common;
-using DorriVo.Common.Enums;
-using DorriVo.Common.Interface;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities;

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using agora.rtc;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
-using DorriVo.Common.Helpers;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;

@@ -9,7 +9,6 @@ namespace NORVITRO.Views.Conference
     using DorriVo.Constant;
     using DorriVo.Entities.DTOs.Conference;
     using DorriVo.Helper.Interface.Conference;
-    using DorriVo.Common.Services.Interface.Launcher;
     using log4net;
     using DorriVo.MediaEngine.Conference;
     using NORVITRO.ViewModels;
@@ -22,11 +21,9 @@ namespace NORVITRO.Views.Conference
     using Timer = System.Windows.Forms.Timer;
     using System.Drawing;
     using TelemetryConst = DorriVo.Telemetry.Common.Constant;
-    using DorriVo.Common.Services.Interface.Conference.Recording;
     using DorriVo.Common;
     using DorriVo.Constant.Conference;
     using NORVITRO.Core;
-    using DorriVo.Common.Common;
     /// <summary>
     /// Interaction logic for MainControlPanel.xaml
     /// </summary>

@@ -1,5 +1,4 @@
 using DorriVo.Common;
-using DorriVo.Common.Utilities;
 using System;
 using System.Windows;
 using System.Windows.Controls;

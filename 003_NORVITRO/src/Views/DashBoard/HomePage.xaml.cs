@@ -8,7 +8,6 @@ using GalaSoft.MvvmLight.Messaging;
 using Microsoft.AppCenter.Crashes;
 using TaltalixCalendar;
 using DorriVo.Common;
-using DorriVo.Common.Helpers;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities;

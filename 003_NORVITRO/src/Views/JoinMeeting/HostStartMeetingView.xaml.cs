@@ -1,8 +1,6 @@
 using NORVITRO.Core;
 using NORVITRO.ViewModels.JoinMeeting;
 using DorriVo.Common;
-using DorriVo.Common.IO;
-using DorriVo.Common.Services.Interface.Conference.Recording;
 using DorriVo.Constants.AppResource;
 using DorriVo.Entities.DTOs.Conference.Calendar;
 using DorriVo.Entities.DTOs.Conference.JoinMeeting;

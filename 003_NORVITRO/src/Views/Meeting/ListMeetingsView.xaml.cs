@@ -3,7 +3,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using TaltalixCalendar;
 using DorriVo.Common;
-using DorriVo.Common.Utilities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;

@@ -2,7 +2,6 @@
 
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
-using DorriVo.Common.Utilities;
 using DorriVo.Entities.Meetings;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
