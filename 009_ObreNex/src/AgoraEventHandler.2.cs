@@ -1,7 +1,6 @@
 using agora.rtc;
 using ObreNex;
 using System.Windows;
-using ObreNex.Interop;
 using DorriVo.Common.InterProcess;
 using DorriVo.Common;
 
@@ -12,7 +11,7 @@ namespace ObreNex
     /// off the UI thread, so receiver calls that touch window state are posted to the WPF
     /// dispatcher.
     /// </summary>
-    public class AgoraEventHandler : IAgoraRtcEngineEventHandler
+    public partial class AgoraEventHandler : IAgoraRtcEngineEventHandler
     {
         private readonly IAgoraEventReceiver _agoraEventReceiver;
         private readonly IScreenShareLog _screenShareLog;

@@ -11,20 +11,10 @@ namespace ObreNex
     /// connection loss and reconnection into share-state notifications plus starts or stops of the
     /// share timer.
     /// </summary>
-    internal class AgoraEventHandler : IAgoraRtcEngineEventHandler
+    public partial class AgoraEventHandler : IAgoraRtcEngineEventHandler
     {
-        private readonly IAgoraEventReceiver _agoraEventReceiver;
-        private readonly IScreenShareLog _logger;
-        private static IEntityIdentification entityIdentification = new EntityIdentification
-        {
-            EntityName = "AgoraEventHandler"
-        };
-
-        public AgoraEventHandler(IAgoraEventReceiver agoraEventReceiver, IScreenShareLog logger)
-        {
-            _agoraEventReceiver = agoraEventReceiver;
-            _logger = logger;
-        }
+        private IScreenShareLog _logger => _screenShareLog;
+        private static IEntityIdentification entityIdentification => _entityIdentification;
 
         public override void OnError(int err, string msg)
         {
@@ -68,7 +58,7 @@ namespace ObreNex
             if (reason == SCREEN_CAPTURE_STOPPED_REASON.SCREEN_CAPTURE_STOPPED_BY_DRM)
             {
                 _logger.MediaInfo(entityIdentification, "starting Screen Share Recovery since Agora stopped sharing");
-                _agoraEventReceiver.ScreenShareStateChangedNotification((int)ScreenShareNetworkState.ShareRecoveryStarted);
+                _agoraEventReceiver.OnScreenShareStateChangedEvent((int)ScreenShareNetworkState.ShareRecoveryStarted);
                 _agoraEventReceiver.StartShareTimer();
             }
         }
@@ -135,7 +125,7 @@ namespace ObreNex
                         return;
                     }
 
-                    _agoraEventReceiver.ScreenShareStateChangedNotification((int)errorCode);
+                    _agoraEventReceiver.OnScreenShareStateChangedEvent((int)errorCode);
                 }
             }
             catch (Exception ex)
@@ -163,7 +153,7 @@ namespace ObreNex
             }
 
             _logger.MediaInfo(entityIdentification, $"Starting the Agora reconnection process now");
-            _agoraEventReceiver.ScreenShareStateChangedNotification((int)ScreenShareNetworkState.ShareRecoveryStarted);
+            _agoraEventReceiver.OnScreenShareStateChangedEvent((int)ScreenShareNetworkState.ShareRecoveryStarted);
             _agoraEventReceiver.StartShareTimer();
         }
 
@@ -192,11 +182,6 @@ namespace ObreNex
             {
                 StartReJoinIfRequired();
             }
-        }
-
-        public override void OnVideoSubscribeStateChanged(string channel, uint uid, STREAM_SUBSCRIBE_STATE oldState, STREAM_SUBSCRIBE_STATE newState, int elapseSinceLastState)
-        {
-            _logger.MediaInfo(entityIdentification, $"Video Subscription state has changed to {newState}");
         }
 
         public override void OnUploadLogResult(string requestId, bool success, UPLOAD_ERROR_REASON reason)

@@ -190,7 +190,7 @@ namespace ObreNex
         /// Creates the timer once and reuses it until StopShareTimer clears it; a second call only
         /// restarts the same timer.
         /// </summary>
-        private void StartShareTimer()
+        public void StartShareTimer()
         {
             if (_shareHealthTimer == null)
             {

@@ -12,5 +12,8 @@ namespace ObreNex
         void OnJoinChannelFailureEvent();
         void OnScreenShareStateChangedEvent(int errorType);
         void NotifyShareScreen(bool isError);
+        void ScreenShareReJoinSuccessNotification();
+        void StartShareTimer();
+        void StopShareTimer();
     }
 }

@@ -1,6 +1,4 @@
 using agora.rtc;
-using ObreNex.Interop;
-using ObreNex.Notify;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel;
@@ -367,6 +365,21 @@ namespace ObreNex
         {
             _screenShareLog.MediaInfo(entityIdentification, $"Screen share video state changed to {errorType}");
             _screenShareController.ScreenShareStateChangedNotification(errorType);
+        }
+
+        public void ScreenShareReJoinSuccessNotification()
+        {
+            _screenShareController.ScreenShareReJoinSuccessNotification();
+        }
+
+        public void StartShareTimer()
+        {
+            _screenShareController.StartShareTimer();
+        }
+
+        public void StopShareTimer()
+        {
+            _screenShareController.StopShareTimer();
         }
 
         /// <summary>
