@@ -178,7 +178,7 @@ namespace ObreNex
 
         public void UpdateScreenShareParams(AgoraScreenShareData agoraScreenShareData)
         {
-            SendScreenShareMessage("CaptureParamsUpdateRequired", "Screen capture parameters update required"); 
+            SendScreenShareMessage("CaptureParamsUpdateRequired", "Screen capture parameters update required", agoraScreenShareData);
         }
 
         public void QuitScreenShareProcess()
