@@ -8,6 +8,7 @@ using DorriVo.Entities.Enums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
+using IRestClient = NORVITRO.Services.Interfaces.IRestClient;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,12 +22,12 @@ using System.Threading.Tasks;
 
 namespace NORVITRO.Services
 {
-    public class JioCloudService : IJioCloudService
+    public class TaltalixCloudService : ITaltalixCloudService
     {
         private static readonly IEntityIdentification _entityIdentification =
             new EntityIdentification()
             {
-                EntityName = nameof(JioCloudService),
+                EntityName = nameof(TaltalixCloudService),
             };
 
         /// <summary>
@@ -38,7 +39,7 @@ namespace NORVITRO.Services
 
         private readonly IServiceUtility _serviceUtility;
 
-        public JioCloudService(IRestClient restClient, IServiceUtility serviceUtility)
+        public TaltalixCloudService(IRestClient restClient, IServiceUtility serviceUtility)
         {
             _restClient = restClient;
             _serviceUtility = serviceUtility;
@@ -55,7 +56,7 @@ namespace NORVITRO.Services
 
             try
             {
-                string uri = Constants.BaseEndPoint + Constants.UserProvisioningToJioCloud;
+                string uri = Constants.BaseEndPoint + Constants.UserProvisioningToTaltalixCloud;
                 HttpResponseMessage response = await _restClient.GetAsync(uri, nameof(UserProvisioning), nameof(UserProvisioning), false);
 
                 // IsSuccessStatusCode is already true for a 200 reply. Requiring 200 exactly means
@@ -86,7 +87,7 @@ namespace NORVITRO.Services
 
         #endregion
 
-        #region JioCloud Encryption-Decryption
+        #region TaltalixCloud Encryption-Decryption
         /// <summary>
         /// Asks the server to encrypt or decrypt text, in the mode given by the model. Data
         /// receives the result field of the reply. Any failure sets HasError and leaves Data null.
@@ -98,7 +99,7 @@ namespace NORVITRO.Services
 
             try
             {
-                string uri = Constants.BaseEndPoint + Constants.JioCloudTokenEncDecEndPoint;
+                string uri = Constants.BaseEndPoint + Constants.TaltalixCloudTokenEncDecEndPoint;
 
                 // Null members are left out of the body, so only the fields that are set are sent.
                 JObject payLoad = JObject.FromObject(conversationModel, new JsonSerializer()
@@ -168,18 +169,18 @@ namespace NORVITRO.Services
         /// Signs in to the cloud back end. The encrypted token has to be in the global state before
         /// this runs, because the X-Enc-Token header reads it.
         /// </summary>
-        public async Task<ServiceResult<JioCloudLoginResponseModel>> JioCloudLogin(JioCloudLoginModel jioCloudLogin, string eventCategory, string eventAction)
+        public async Task<ServiceResult<TaltalixCloudLoginResponseModel>> TaltalixCloudLogin(TaltalixCloudLoginModel taltalixCloudLogin, string eventCategory, string eventAction)
         {
-            var result = new ServiceResult<JioCloudLoginResponseModel>();
-            Logger.Instance.Info(_entityIdentification, "Start", false, nameof(JioCloudLogin));
+            var result = new ServiceResult<TaltalixCloudLoginResponseModel>();
+            Logger.Instance.Info(_entityIdentification, "Start", false, nameof(TaltalixCloudLogin));
             try
             {
-                JObject payLoad = JObject.FromObject(jioCloudLogin, new JsonSerializer()
+                JObject payLoad = JObject.FromObject(taltalixCloudLogin, new JsonSerializer()
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 });
 
-                var uri = Constants.JioCloudBaseEndPoint + Constants.JioCloudLoginEndPoint;
+                var uri = Constants.TaltalixCloudBaseEndPoint + Constants.TaltalixCloudLoginEndPoint;
                 var content = new StringContent(payLoad.ToString(), Encoding.UTF8, "application/json");
 
                 var postRequest = new HttpRequestMessage
@@ -191,18 +192,18 @@ namespace NORVITRO.Services
 
                 // The scheme is set to the name in the constant with no parameter. The other
                 // credentials go in the custom headers added next.
-                postRequest.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(JioMeetConstant.Accesstoken);
-                postRequest = AddHeadersToJioCloudLoginRequest(postRequest);
+                postRequest.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(DorriVoConstant.Accesstoken);
+                postRequest = AddHeadersToTaltalixCloudLoginRequest(postRequest);
                 HttpResponseMessage response = await _restClient.SendAsync(postRequest);
 
-                result = await ParseJioCloudLoginResponseAsync(response, uri, eventCategory, eventAction, payLoad);
+                result = await ParseTaltalixCloudLoginResponseAsync(response, uri, eventCategory, eventAction, payLoad);
             }
             catch (Exception ex)
             {
                 LogGenericException(result, _entityIdentification, eventCategory, eventAction, ex);
             }
 
-            Logger.Instance.Info(_entityIdentification, "End", false, nameof(JioCloudLogin));
+            Logger.Instance.Info(_entityIdentification, "End", false, nameof(TaltalixCloudLogin));
 
             return result;
         }
@@ -213,7 +214,7 @@ namespace NORVITRO.Services
         /// login reads the encrypted token from the global state, so the encryption must finish
         /// first.
         /// </summary>
-        public async Task<ServiceResult<JioCloudLoginResponseModel>> JioCloudRefreshToken()
+        public async Task<ServiceResult<TaltalixCloudLoginResponseModel>> TaltalixCloudRefreshToken()
         {
             TimeSpan ts = (await GetUtcDateTime()) - new DateTime(1970, 1, 1);
             long currentEpochMilliseconds = Convert.ToInt64(ts.TotalMilliseconds);
@@ -229,7 +230,7 @@ namespace NORVITRO.Services
             }
 
             var responseData = ServiceUtility.DeviceInfo();
-            return await JioCloudLogin(responseData, GAConstants.GA_SignUp, GAConstants.GA_SignupEmail);
+            return await TaltalixCloudLogin(responseData, GAConstants.GA_SignUp, GAConstants.GA_SignupEmail);
         }
 
         /// <summary>
@@ -256,12 +257,12 @@ namespace NORVITRO.Services
                     { "fileCreatedDate",currentEpochMilliseconds.ToString()},
                 };
 
-                var uri = Constants.UploadTejDriveCloudApiBaseUrl + Constants.JioCloudFileUploadEndPoint;
+                var uri = Constants.UploadTejDriveCloudApiBaseUrl + Constants.TaltalixCloudFileUploadEndPoint;
 
                 AppConfigSettingsInfoLogging(_entityIdentification, "URI : " + uri);
                 AppConfigSettingsInfoLogging(_entityIdentification, "PayLoad : " + payLoad);
 
-                var client = new RestClient(uri);
+                var client = new RestSharp.RestClient(uri);
                 var request = new RestRequest(Method.POST);
 
                 // X-Client-Details has the form "clientType:Windows; appVersion:<version>".
@@ -273,7 +274,7 @@ namespace NORVITRO.Services
                 request.AddJsonBody(payLoad);
 
                 Logger.Instance.Info(_entityIdentification, "file uploading process started ", true, nameof(SingleFileUpload));
-                client.UserAgent = "JioMeetWindows";
+                client.UserAgent = "DorriVoWindows";
                 // This request uses its own RestClient, not the injected _restClient, so it does
                 // not share that client's headers or handlers.
                 IRestResponse response = await client.ExecuteTaskAsync(request, token);
@@ -308,7 +309,7 @@ namespace NORVITRO.Services
         /// Shares an uploaded object by its key. The caller supplies the hash and timestamp, and
         /// they must have been computed together.
         /// </summary>
-        public async Task<FileSharingResponseModel> shareUploadedFile(string objectKey, string requestHash, string jiomeetId, string timeStamp, string eventCategory, string eventAction)
+        public async Task<FileSharingResponseModel> shareUploadedFile(string objectKey, string requestHash, string dorrivoId, string timeStamp, string eventCategory, string eventAction)
         {
             FileSharingResponseModel result = new FileSharingResponseModel();
             Logger.Instance.Info(_entityIdentification, "Log Share uploaded file Start", false, nameof(shareUploadedFile));
@@ -318,16 +319,16 @@ namespace NORVITRO.Services
                 {
                     { "objectKey", objectKey },
                 };
-                var uri = Constants.JioCloudBaseEndPoint + Constants.JioCloudFileSharingEndPoint;
+                var uri = Constants.TaltalixCloudBaseEndPoint + Constants.TaltalixCloudFileSharingEndPoint;
                 AppConfigSettingsInfoLogging(_entityIdentification, "URI : " + uri);
                 AppConfigSettingsInfoLogging(_entityIdentification, "PayLoad : " + payLoad);
 
-                var client = new RestClient(uri);
+                var client = new RestSharp.RestClient(uri);
                 var request = new RestRequest(Method.POST);
 
-                request = AddCommonHeadersToRequest(requestHash, jiomeetId, timeStamp, request);
+                request = AddCommonHeadersToRequest(requestHash, dorrivoId, timeStamp, request);
                 request.AddJsonBody(payLoad);
-                client.UserAgent = "JioMeetWindows";
+                client.UserAgent = "DorriVoWindows";
                 // This call is synchronous, so the calling thread blocks until the server replies.
                 IRestResponse response = client.Execute(request);
 
@@ -335,7 +336,7 @@ namespace NORVITRO.Services
                 {
                     ObjectKey = objectKey,
                     RequestHash = requestHash,
-                    JiomeetId = jiomeetId,
+                    DorrivoId = dorrivoId,
                     TimeStamp = timeStamp,
                     PayLoad = payLoad.ToString(),
                     Uri = uri,
@@ -369,7 +370,7 @@ namespace NORVITRO.Services
         /// Otherwise, including after an exception, the method always returns null, even though the
         /// error fields were set on result.
         /// </summary>
-        public async Task<FileSharingResponseModel> downloadFile(string downloadFileUrl, string requestHash, string timeStamp, string jiomeetId, string eventCategory, string eventAction, CancellationToken token)
+        public async Task<FileSharingResponseModel> downloadFile(string downloadFileUrl, string requestHash, string timeStamp, string dorrivoId, string eventCategory, string eventAction, CancellationToken token)
         {
             Logger.Instance.Info(_entityIdentification, "Log File downloading Start", false, nameof(downloadFile));
 
@@ -381,14 +382,14 @@ namespace NORVITRO.Services
             try
             {
                 var uri = downloadFileUrl;
-                var client = new RestClient(uri);
+                var client = new RestSharp.RestClient(uri);
                 var request = new RestRequest(Method.GET);
-                request = AddCommonHeadersToRequest(requestHash, jiomeetId, timeStamp, request);
-                client.UserAgent = "JioMeetWindows";
+                request = AddCommonHeadersToRequest(requestHash, dorrivoId, timeStamp, request);
+                client.UserAgent = "DorriVoWindows";
                 IRestResponse response = await client.ExecuteTaskAsync(request, token);
                 var fileSharingParametersModel = new FileSharingParametersModel
                 {
-                    JiomeetId = jiomeetId,
+                    DorrivoId = dorrivoId,
                     EventAction = eventAction,
                     EventCategory = eventCategory,
                     Uri = uri,
@@ -442,12 +443,12 @@ namespace NORVITRO.Services
                     { "fileCreatedDate",currentEpochMilliseconds.ToString()},
                 };
 
-                var uri = Constants.UploadTejDriveCloudApiBaseUrl + Constants.JioCloudChunkedInitiateEndPoint;
+                var uri = Constants.UploadTejDriveCloudApiBaseUrl + Constants.TaltalixCloudChunkedInitiateEndPoint;
 
                 AppConfigSettingsInfoLogging(_entityIdentification, "URI : " + uri);
                 AppConfigSettingsInfoLogging(_entityIdentification, "PayLoad : " + payLoad);
 
-                var client = new RestClient(uri);
+                var client = new RestSharp.RestClient(uri);
                 var request = new RestRequest(Method.POST);
 
                 // The request hash is built from the user id, the chat thread id and the
@@ -462,7 +463,7 @@ namespace NORVITRO.Services
                 request.AddHeader("Authorization", "Basic " + BaseGlobalVariables.Instance.AuthorizationToken);
                 request.AddHeader("X-User-Id", BaseGlobalVariables.Instance.JcId);
                 request.AddHeader("X-Api-Key", AppConfigSettings.JiocloudApiKey);
-                request.AddHeader("X-App-Secret", AppConfigSettings.JioCloudApiSecret);
+                request.AddHeader("X-App-Secret", AppConfigSettings.TaltalixCloudApiSecret);
                 request.AddHeader("X-Device-Key", BaseGlobalVariables.Instance.DeviceUUid);
                 request.AddHeader("X-Client-Details", clientType);
                 request.AddHeader("X-Current-Timestamp", currentEpochMilliseconds.ToString());
@@ -470,7 +471,7 @@ namespace NORVITRO.Services
                 request.AddHeader("X-Meeting-Id", chunkedFileShare.ChatThreadId);
 
                 request.AddJsonBody(payLoad);
-                client.UserAgent = "JioMeetWindows";
+                client.UserAgent = "DorriVoWindows";
                 IRestResponse response = await client.ExecuteTaskAsync(request, token);
 
                 // Arguments are passed in a fixed order that ParseChunkedInitiateResponseAsync
@@ -510,8 +511,8 @@ namespace NORVITRO.Services
             Logger.Instance.Info(_entityIdentification, "Log Chunked File upload Start", false, nameof(ChunkedUpload));
             try
             {
-                var uri = Constants.UploadTejDriveCloudApiBaseUrl + Constants.JioCloudChunkedUploadEndPoint + chunkedFileShare.transactionId;
-                var client = new RestClient(uri);
+                var uri = Constants.UploadTejDriveCloudApiBaseUrl + Constants.TaltalixCloudChunkedUploadEndPoint + chunkedFileShare.transactionId;
+                var client = new RestSharp.RestClient(uri);
                 var request = new RestRequest(Method.PUT);
 
                 var clientType = "clientType:Windows; appVersion:" + BaseGlobalVariables.Instance.CurrentAppVersion;
@@ -527,7 +528,7 @@ namespace NORVITRO.Services
                 var chunkFile = bytes.Skip(chunkedFileShare.offSet).Take(chunkedFileShare.chunkSize).ToArray();
 
                 request.AddParameter("application/octet-stream", chunkFile, ParameterType.RequestBody);
-                client.UserAgent = "JioMeetWindows";
+                client.UserAgent = "DorriVoWindows";
                 IRestResponse response = await client.ExecuteTaskAsync(request, token);
 
                 if (response != null)
@@ -545,8 +546,8 @@ namespace NORVITRO.Services
                         case HttpStatusCode.Unauthorized:
                             // Clearing this flag marks the cloud token as stale before the refresh
                             // runs.
-                            JioMeetConstant.JiocloudTokenRefreshed = false;
-                            await JioCloudRefreshToken();
+                            DorriVoConstant.JiocloudTokenRefreshed = false;
+                            await TaltalixCloudRefreshToken();
                             _serviceUtility.TrackGAEvent(eventCategory, eventAction);
                             return await ChunkedUpload(chunkedFileShare, eventCategory, eventAction, token);
 
@@ -575,34 +576,34 @@ namespace NORVITRO.Services
         /// Fetches the media response body as text. An exception or a missing response gives an
         /// empty string. An error status returns the response content with no error flag set.
         /// </summary>
-        public async Task<string> PlayVideoAudio(string downloadFileUrl, string requestHash, string timeStamp, string jiomeetId, string eventCategory, string eventAction)
+        public async Task<string> PlayVideoAudio(string downloadFileUrl, string requestHash, string timeStamp, string dorrivoId, string eventCategory, string eventAction)
         {
             Logger.Instance.Info(_entityIdentification, "Log play video Start", false, nameof(PlayVideoAudio));
 
             try
             {
                 var uri = downloadFileUrl;
-                var client = new RestClient(uri);
+                var client = new RestSharp.RestClient(uri);
                 var request = new RestRequest(Method.GET);
 
                 var clientType = "clientType:Windows; appVersion:" + BaseGlobalVariables.Instance.CurrentAppVersion;
 
                 request.AddHeader("X-User-Id", BaseGlobalVariables.Instance.JcId);
-                request.AddHeader("X-Meeting-Id", jiomeetId);
+                request.AddHeader("X-Meeting-Id", dorrivoId);
                 request.AddHeader("X-Device-Key", BaseGlobalVariables.Instance.DeviceUUid);
                 request.AddHeader("Authorization", "Basic " + BaseGlobalVariables.Instance.AuthorizationToken);
                 request.AddHeader("X-Api-Key", AppConfigSettings.JiocloudApiKey);
-                request.AddHeader("X-App-Secret", AppConfigSettings.JioCloudApiSecret);
+                request.AddHeader("X-App-Secret", AppConfigSettings.TaltalixCloudApiSecret);
                 request.AddHeader("X-Client-Details", clientType);
                 request.AddHeader("X-Current-Timestamp", timeStamp);
                 request.AddHeader("X-Request-Hash", requestHash);
-                client.UserAgent = "JioMeetWindows";
+                client.UserAgent = "DorriVoWindows";
                 // This call is synchronous and cannot be cancelled.
                 IRestResponse response = client.Execute(request);
 
                 if (response != null)
                 {
-                    return await ParsePlayVideoAudioResponseAsync(response, downloadFileUrl, jiomeetId,
+                    return await ParsePlayVideoAudioResponseAsync(response, downloadFileUrl, dorrivoId,
                         eventCategory, eventAction, uri);
                 }
             }
@@ -653,7 +654,7 @@ namespace NORVITRO.Services
                     mode = mode,
                     text = strForConverstion
                 };
-                var encDecryToken = await EncryptDecryptToken(conversationModelData, GAConstants.GA_JioCloud, GAConstants.GA_JioCloudSessionToken_Home_EncDcry);
+                var encDecryToken = await EncryptDecryptToken(conversationModelData, GAConstants.GA_TaltalixCloud, GAConstants.GA_TaltalixCloudSessionToken_Home_EncDcry);
                 if (encDecryToken.HasError)
                 {
                     Logger.Instance.LogError(_entityIdentification, "Not able to enc/decypte the token", nameof(GetEncyptedToken));
@@ -686,7 +687,7 @@ namespace NORVITRO.Services
                        { "objectKey", fileDeleteModel.ObjectKey },
                    };
                 var payLoad = jsonPayLoad;
-                var uri = Constants.JioCloudBaseEndPoint + Constants.JioCloudDeleteChatEndPoint;
+                var uri = Constants.TaltalixCloudBaseEndPoint + Constants.TaltalixCloudDeleteChatEndPoint;
 
                 var content = new StringContent(payLoad.ToString(), Encoding.UTF8, "application/json");
 
@@ -708,9 +709,9 @@ namespace NORVITRO.Services
                 postRequest.Headers.Add("X-Current-Timestamp", fileDeleteModel.CurrentTime.ToString());
                 postRequest.Headers.Add("Authorization", "Basic " + BaseGlobalVariables.Instance.AuthorizationToken);
                 postRequest.Headers.Add("X-Api-Key", AppConfigSettings.JiocloudApiKey);
-                postRequest.Headers.Add("X-App-Secret", AppConfigSettings.JioCloudApiSecret);
+                postRequest.Headers.Add("X-App-Secret", AppConfigSettings.TaltalixCloudApiSecret);
                 postRequest.Headers.Add("X-Client-Details", clientType);
-                postRequest.Headers.Add("X-Meeting-Id", fileDeleteModel.JioMeetId);
+                postRequest.Headers.Add("X-Meeting-Id", fileDeleteModel.DorriVoId);
                 postRequest.Headers.Add("Accept-Language", "en");
 
                 HttpResponseMessage response = await httpClient.SendAsync(postRequest);
@@ -778,14 +779,14 @@ namespace NORVITRO.Services
                 result.HasError = true;
                 result.Message = response.ErrorMessage;
                 result.ErrorCode = (int)response.StatusCode;
-                Logger.Instance.Info(_entityIdentification, "Log JioCloud Login error", false, nameof(ParseDefaultResponse));
+                Logger.Instance.Info(_entityIdentification, "Log TaltalixCloud Login error", false, nameof(ParseDefaultResponse));
                 Logger.Instance.Error(_entityIdentification, response.ErrorMessage, uri, string.Empty, string.Empty, string.Empty, nameof(ParseDefaultResponse));
             }
             else
             {
                 result.HasError = true;
                 result.Message = Resources.GeneralErrorMsg;
-                Logger.Instance.Info(_entityIdentification, "Log JioCloud Login error", false, nameof(ParseDefaultResponse));
+                Logger.Instance.Info(_entityIdentification, "Log TaltalixCloud Login error", false, nameof(ParseDefaultResponse));
                 Logger.Instance.Error(_entityIdentification, response.Content, uri, string.Empty, string.Empty, string.Empty, nameof(ParseDefaultResponse));
             }
 
@@ -803,7 +804,7 @@ namespace NORVITRO.Services
             request.AddHeader("Authorization", "Basic " + BaseGlobalVariables.Instance.AuthorizationToken);
             request.AddHeader("X-Client-Details", clientType);
             request.AddHeader("X-User-Id", BaseGlobalVariables.Instance.JcId);
-            request.AddHeader("X-App-Secret", AppConfigSettings.JioCloudApiSecret);
+            request.AddHeader("X-App-Secret", AppConfigSettings.TaltalixCloudApiSecret);
             request.AddHeader("X-Current-Timestamp", chunkedFileShare.fileCreatedDate.ToString());
             request.AddHeader("X-Api-Key", AppConfigSettings.JiocloudApiKey);
             request.AddHeader("X-Request-Hash", chunkedFileShare.requestHash);
@@ -835,8 +836,8 @@ namespace NORVITRO.Services
                 // SingleFileUpload then builds a new hash from the refreshed session token. There
                 // is no retry limit.
                 case HttpStatusCode.Unauthorized:
-                    JioMeetConstant.JiocloudTokenRefreshed = false;
-                    await JioCloudRefreshToken();
+                    DorriVoConstant.JiocloudTokenRefreshed = false;
+                    await TaltalixCloudRefreshToken();
                     result = await SingleFileUpload(singleFileShare, isMeetingNull, parameters.RequestHash, parameters.EventCategory, parameters.EventAction, token);
                     _serviceUtility.TrackGAEvent(parameters.EventCategory, parameters.EventAction);
                     return await Task.FromResult(result);
@@ -859,7 +860,7 @@ namespace NORVITRO.Services
             request.AddHeader("Authorization", "Basic " + (BaseGlobalVariables.Instance?.AuthorizationToken ?? string.Empty));
             request.AddHeader("X-User-Id", BaseGlobalVariables.Instance?.JcId ?? string.Empty);
             request.AddHeader("X-Api-Key", AppConfigSettings.JiocloudApiKey);
-            request.AddHeader("X-App-Secret", AppConfigSettings.JioCloudApiSecret);
+            request.AddHeader("X-App-Secret", AppConfigSettings.TaltalixCloudApiSecret);
             request.AddHeader("X-Device-Key", BaseGlobalVariables.Instance?.DeviceUUid??string.Empty);
             request.AddHeader("X-Client-Details", clientType);
             request.AddHeader("X-Current-Timestamp", milliseconds.ToString());
@@ -872,13 +873,13 @@ namespace NORVITRO.Services
             return request;
         }
 
-        private RestRequest AddCommonHeadersToRequest(string requestHash, string jiomeetId, string timeStamp, RestRequest request)
+        private RestRequest AddCommonHeadersToRequest(string requestHash, string dorrivoId, string timeStamp, RestRequest request)
         {
             request.AddHeader("Authorization", "Basic " + (BaseGlobalVariables.Instance?.AuthorizationToken ?? string.Empty));
             request.AddHeader("X-Api-Key", AppConfigSettings.JiocloudApiKey);
-            request.AddHeader("X-App-Secret", AppConfigSettings.JioCloudApiSecret);
+            request.AddHeader("X-App-Secret", AppConfigSettings.TaltalixCloudApiSecret);
             request.AddHeader("X-Request-Hash", requestHash);
-            request.AddHeader("X-Meeting-Id", jiomeetId);
+            request.AddHeader("X-Meeting-Id", dorrivoId);
             request.AddHeader("X-User-Id", BaseGlobalVariables.Instance?.JcId ?? string.Empty);
             request.AddHeader("X-Device-Key", BaseGlobalVariables.Instance?.DeviceUUid ?? string.Empty);
             request.AddHeader("X-Current-Timestamp", timeStamp);
@@ -898,12 +899,12 @@ namespace NORVITRO.Services
                     return result;
 
                 case HttpStatusCode.Unauthorized:
-                    JioMeetConstant.JiocloudTokenRefreshed = false;
-                    await JioCloudRefreshToken();
+                    DorriVoConstant.JiocloudTokenRefreshed = false;
+                    await TaltalixCloudRefreshToken();
                     // After a refresh the share is sent again with the caller's original hash and
                     // timestamp. The hash was keyed with the session token that was in use before
                     // the refresh.
-                    return await shareUploadedFile(fileSharingParametersModel.ObjectKey, fileSharingParametersModel.RequestHash, fileSharingParametersModel.JiomeetId,
+                    return await shareUploadedFile(fileSharingParametersModel.ObjectKey, fileSharingParametersModel.RequestHash, fileSharingParametersModel.DorrivoId,
                         fileSharingParametersModel.TimeStamp, fileSharingParametersModel.EventCategory, fileSharingParametersModel.EventAction);
 
                 default:
@@ -919,12 +920,12 @@ namespace NORVITRO.Services
             }
         }
 
-        private HttpRequestMessage AddHeadersToJioCloudLoginRequest(HttpRequestMessage postRequest)
+        private HttpRequestMessage AddHeadersToTaltalixCloudLoginRequest(HttpRequestMessage postRequest)
         {
             postRequest.Headers.Add("X-Enc-Token", BaseGlobalVariables.Instance?.EncryptDecryptToken ?? string.Empty);
             postRequest.Headers.Add("X-User-Id", BaseGlobalVariables.Instance?.JcId ?? string.Empty);
             postRequest.Headers.Add("x-api-key", AppConfigSettings.JiocloudApiKey);
-            postRequest.Headers.Add("x-app-secret", AppConfigSettings.JioCloudApiSecret);
+            postRequest.Headers.Add("x-app-secret", AppConfigSettings.TaltalixCloudApiSecret);
             postRequest.Headers.Add("X-Device-Key", BaseGlobalVariables.Instance?.DeviceUUid ?? string.Empty);
             return postRequest;
         }
@@ -934,16 +935,16 @@ namespace NORVITRO.Services
         /// request reads. AuthorizationToken is the Base64 of the ASCII access token, and it is
         /// sent as "Basic &lt;token&gt;".
         /// </summary>
-        private async Task<ServiceResult<JioCloudLoginResponseModel>> HandleSuccessJioCloudLoginResponse(HttpResponseMessage response)
+        private async Task<ServiceResult<TaltalixCloudLoginResponseModel>> HandleSuccessTaltalixCloudLoginResponse(HttpResponseMessage response)
         {
-            var result = new ServiceResult<JioCloudLoginResponseModel>();
-            var responseData = JsonConvert.DeserializeObject<JioCloudLoginResponseModel>(await response.Content.ReadAsStringAsync());
+            var result = new ServiceResult<TaltalixCloudLoginResponseModel>();
+            var responseData = JsonConvert.DeserializeObject<TaltalixCloudLoginResponseModel>(await response.Content.ReadAsStringAsync());
             result.Data = responseData;
 
             if (result.Data != null && BaseGlobalVariables.Instance != null)
             {
-                BaseGlobalVariables.Instance.JioCloudRefreshToken = result.Data.authToken.refreshToken;
-                BaseGlobalVariables.Instance.JioCloudAccessToken = result.Data.authToken.accessToken;
+                BaseGlobalVariables.Instance.TaltalixCloudRefreshToken = result.Data.authToken.refreshToken;
+                BaseGlobalVariables.Instance.TaltalixCloudAccessToken = result.Data.authToken.accessToken;
                 BaseGlobalVariables.Instance.EncSessionToken = result.Data.authToken.encSessionToken;
 
                 var plainTextBytes = Encoding.ASCII.GetBytes(result.Data.authToken.accessToken);
@@ -954,7 +955,7 @@ namespace NORVITRO.Services
                 var token = await GetEncyptedToken(result.Data.authToken.encSessionToken, "dec");
                 BaseGlobalVariables.Instance.SessoinToken = token?.Split('#')[1];
                 // Logged-in is set only after every token has been stored.
-                BaseGlobalVariables.Instance.IsJioCloudLoggedIn = true;
+                BaseGlobalVariables.Instance.IsTaltalixCloudLoggedIn = true;
             }
 
             return result;
@@ -962,20 +963,20 @@ namespace NORVITRO.Services
 
         /// <summary>
         /// A failed login with a body keeps the logged-in flag unchanged and reports the server's
-        /// errors field. Only a missing response or a missing body clears IsJioCloudLoggedIn. A
+        /// errors field. Only a missing response or a missing body clears IsTaltalixCloudLoggedIn. A
         /// body that is not JSON throws out of JObject.Parse.
         /// </summary>
-        private async Task<ServiceResult<JioCloudLoginResponseModel>> HandleFailedJioCloudLoginResponse(HttpResponseMessage response, string uri,
+        private async Task<ServiceResult<TaltalixCloudLoginResponseModel>> HandleFailedTaltalixCloudLoginResponse(HttpResponseMessage response, string uri,
             string eventCategory, string eventAction, JObject payLoad)
         {
-            var result = new ServiceResult<JioCloudLoginResponseModel>();
+            var result = new ServiceResult<TaltalixCloudLoginResponseModel>();
             if (response?.Content != null)
             {
                 string responseBody = await response.Content.ReadAsStringAsync();
 
                 dynamic loginResponse = JObject.Parse(responseBody);
-                Logger.Instance.Info(_entityIdentification, "error", false, nameof(HandleFailedJioCloudLoginResponse));
-                Logger.Instance.Error(_entityIdentification, responseBody, uri, eventCategory, eventAction, payLoad.ToString(), nameof(HandleFailedJioCloudLoginResponse));
+                Logger.Instance.Info(_entityIdentification, "error", false, nameof(HandleFailedTaltalixCloudLoginResponse));
+                Logger.Instance.Error(_entityIdentification, responseBody, uri, eventCategory, eventAction, payLoad.ToString(), nameof(HandleFailedTaltalixCloudLoginResponse));
                 result.HasError = true;
                 result.Message = loginResponse.errors;
             }
@@ -983,13 +984,13 @@ namespace NORVITRO.Services
             {
                 if (BaseGlobalVariables.Instance != null)
                 {
-                    BaseGlobalVariables.Instance.IsJioCloudLoggedIn = false;
+                    BaseGlobalVariables.Instance.IsTaltalixCloudLoggedIn = false;
                 }
 
-                Logger.Instance.Info(_entityIdentification, "error", false, nameof(HandleFailedJioCloudLoginResponse));
-                Logger.Instance.Error(_entityIdentification, Resources.JioCloudLogInFaliure, uri, eventCategory, eventAction, payLoad.ToString(), nameof(HandleFailedJioCloudLoginResponse));
+                Logger.Instance.Info(_entityIdentification, "error", false, nameof(HandleFailedTaltalixCloudLoginResponse));
+                Logger.Instance.Error(_entityIdentification, Resources.TaltalixCloudLogInFaliure, uri, eventCategory, eventAction, payLoad.ToString(), nameof(HandleFailedTaltalixCloudLoginResponse));
                 result.HasError = true;
-                result.Message = Resources.JioCloudLogInFaliure;
+                result.Message = Resources.TaltalixCloudLogInFaliure;
             }
 
             return result;
@@ -1018,13 +1019,13 @@ namespace NORVITRO.Services
                 // would be keyed with the stale session.
                 case HttpStatusCode.Unauthorized:
                     {
-                        JioMeetConstant.JiocloudTokenRefreshed = false;
-                        await JioCloudRefreshToken();
+                        DorriVoConstant.JiocloudTokenRefreshed = false;
+                        await TaltalixCloudRefreshToken();
 
                         TimeSpan timeSpan = (await GetUtcDateTime()) - new DateTime(1970, 1, 1);
                         var currentEpochMilliseconds = Convert.ToInt64(timeSpan.TotalMilliseconds).ToString();
-                        var requestHash = ServiceUtility.GetStringSha256Hash(BaseGlobalVariables.Instance.JcId + "#" + parameters.JiomeetId + "#" + currentEpochMilliseconds, BaseGlobalVariables.Instance.SessoinToken);
-                        return await downloadFile(downloadFileUrl, requestHash, currentEpochMilliseconds, parameters.JiomeetId,
+                        var requestHash = ServiceUtility.GetStringSha256Hash(BaseGlobalVariables.Instance.JcId + "#" + parameters.DorrivoId + "#" + currentEpochMilliseconds, BaseGlobalVariables.Instance.SessoinToken);
+                        return await downloadFile(downloadFileUrl, requestHash, currentEpochMilliseconds, parameters.DorrivoId,
                             parameters.EventCategory, parameters.EventAction, token);
                     }
                 default:
@@ -1078,8 +1079,8 @@ namespace NORVITRO.Services
                     }
                 case HttpStatusCode.Unauthorized:
                     {
-                        JioMeetConstant.JiocloudTokenRefreshed = false;
-                        await JioCloudRefreshToken();
+                        DorriVoConstant.JiocloudTokenRefreshed = false;
+                        await TaltalixCloudRefreshToken();
                         // The retry passes the old hash, but ChunkedInitiate always computes a new
                         // hash from a fresh timestamp and the refreshed session token.
                         return await ChunkedInitiate(chunkFileShare, lstArguments[0].ToString(), lstArguments[1].ToString(), lstArguments[2].ToString(), token);
@@ -1098,21 +1099,21 @@ namespace NORVITRO.Services
             }
         }
 
-        private async Task<ServiceResult<JioCloudLoginResponseModel>> ParseJioCloudLoginResponseAsync(HttpResponseMessage response, string uri,
+        private async Task<ServiceResult<TaltalixCloudLoginResponseModel>> ParseTaltalixCloudLoginResponseAsync(HttpResponseMessage response, string uri,
               string eventCategory, string eventAction, JObject payLoad)
         {
             if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
             {
-                return await HandleSuccessJioCloudLoginResponse(response);
+                return await HandleSuccessTaltalixCloudLoginResponse(response);
             }
             else
             {
-                return await HandleFailedJioCloudLoginResponse(response, uri, eventCategory, eventAction, payLoad);
+                return await HandleFailedTaltalixCloudLoginResponse(response, uri, eventCategory, eventAction, payLoad);
             }
         }
 
         private async Task<string> ParsePlayVideoAudioResponseAsync(IRestResponse response, string downloadFileUrl,
-            string jiomeetId, string eventCategory, string eventAction, string uri)
+            string dorrivoId, string eventCategory, string eventAction, string uri)
         {
             if (response.StatusCode == HttpStatusCode.Created || response.StatusCode == HttpStatusCode.OK)
             {
@@ -1120,16 +1121,16 @@ namespace NORVITRO.Services
             }
             else if (response.StatusCode == HttpStatusCode.Unauthorized)
             {
-                JioMeetConstant.JiocloudTokenRefreshed = false;
-                await JioCloudRefreshToken();
+                DorriVoConstant.JiocloudTokenRefreshed = false;
+                await TaltalixCloudRefreshToken();
 
                 // The hash is rebuilt from a fresh timestamp and the refreshed session token, as
                 // in the download retry.
                 TimeSpan timeSpan = (await GetUtcDateTime()) - new DateTime(1970, 1, 1);
                 var currentEpochMilliseconds = Convert.ToInt64(timeSpan.TotalMilliseconds).ToString();
-                var requestHash = ServiceUtility.GetStringSha256Hash(BaseGlobalVariables.Instance.JcId + "#" + jiomeetId + "#" + currentEpochMilliseconds, BaseGlobalVariables.Instance.SessoinToken);
+                var requestHash = ServiceUtility.GetStringSha256Hash(BaseGlobalVariables.Instance.JcId + "#" + dorrivoId + "#" + currentEpochMilliseconds, BaseGlobalVariables.Instance.SessoinToken);
 
-                return await PlayVideoAudio(downloadFileUrl, requestHash, currentEpochMilliseconds, jiomeetId, eventCategory, eventAction);
+                return await PlayVideoAudio(downloadFileUrl, requestHash, currentEpochMilliseconds, dorrivoId, eventCategory, eventAction);
             }
             else
             {
@@ -1166,8 +1167,8 @@ namespace NORVITRO.Services
                 // On 401 the session is refreshed, but the delete is not repeated. Data stays
                 // false, so the caller sees a failure and has to retry.
                 case HttpStatusCode.Unauthorized:
-                    JioMeetConstant.JiocloudTokenRefreshed = false;
-                    await JioCloudRefreshToken();
+                    DorriVoConstant.JiocloudTokenRefreshed = false;
+                    await TaltalixCloudRefreshToken();
                     return result;
 
                 default:

@@ -8,6 +8,7 @@ using NORVITRO.Services.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
+using IRestClient = NORVITRO.Services.Interfaces.IRestClient;
 using System;
 using System.IO;
 using System.Net.Http;
@@ -415,7 +416,7 @@ namespace NORVITRO.Services
                 // This upload builds its own RestClient and sets the Authorization header itself
                 // instead of going through the injected client, so no default headers from the
                 // shared client apply to it.
-                var client = new RestClient(url);
+                var client = new RestSharp.RestClient(url);
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("Authorization", DorriVoConstant.Accesstoken);
                 // The MIME subtype is taken from the text after the last dot of the name, for

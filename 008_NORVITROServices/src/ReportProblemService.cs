@@ -18,6 +18,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Polly;
 using RestSharp;
+using IRestClient = NORVITRO.Services.Interfaces.IRestClient;
 using Constants = DorriVo.Constant.Constants;
 
 namespace NORVITRO.Services
@@ -123,7 +124,7 @@ namespace NORVITRO.Services
                     uri = "https://" + AppConfigSettings.HostName + "/upload/stream";
                     // Timeout -1 removes the client timeout so large archives are not cut off
                     // mid-upload.
-                    var logClient = new RestClient(uri) { Timeout = -1 };
+                    var logClient = new RestSharp.RestClient(uri) { Timeout = -1 };
                     var request = new RestRequest(Method.POST);
 
                     if (!string.IsNullOrEmpty(DorriVoConstant.Accesstoken))
