@@ -82,7 +82,7 @@ namespace NORVITRO.Services
                 });
 
                 StringContent content = new StringContent(json.ToString(), Encoding.UTF8, "application/json");
-                HttpResponseMessage callDetails = await client.PostAsync(uri, content, json.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall, errorLogRequired: false, isCompressionRequired: false );
+                HttpResponseMessage callDetails = await client.PostAsync(uri, content, json.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall );
                 Logger.Instance.Info(entityIdentification, "CallingService  DirectCall End", isMethodNameRequired: false, nameof(DirectCall));
 
                 // Only status 200 counts as success. Any other 2xx falls through to return null.
@@ -127,7 +127,7 @@ namespace NORVITRO.Services
                 StringContent content = new StringContent(json.ToString(), Encoding.UTF8, "application/json" );
                 // Analytics category and action come from the caller, and the same pair is used
                 // when logging errors.
-                HttpResponseMessage joinCallResponse =await client.PostAsync(uri, content, json.ToString(), eventCategory, eventAction, errorLogRequired: false, isCompressionRequired: false);
+                HttpResponseMessage joinCallResponse =await client.PostAsync(uri, content, json.ToString(), eventCategory, eventAction);
                 Logger.Instance.Info(entityIdentification, "End", isMethodNameRequired: false, nameof(JoinCall));
 
                 if (joinCallResponse != null && joinCallResponse.StatusCode == HttpStatusCode.OK)
@@ -167,7 +167,7 @@ namespace NORVITRO.Services
                 });
 
                 StringContent content = new StringContent(json.ToString(), Encoding.UTF8, "application/json");
-                HttpResponseMessage callAcceptResponse = await client.PostAsync(uri, content, json.ToString(), eventCategory, eventAction, errorLogRequired: false, isCompressionRequired: false);
+                HttpResponseMessage callAcceptResponse = await client.PostAsync(uri, content, json.ToString(), eventCategory, eventAction);
                 Logger.Instance.Info(entityIdentification, "End", isMethodNameRequired: false, nameof(CallAccept));
 
                 if (callAcceptResponse != null && callAcceptResponse.StatusCode == HttpStatusCode.OK)
@@ -204,7 +204,7 @@ namespace NORVITRO.Services
                 });
 
                 StringContent content = new StringContent(json.ToString(), Encoding.UTF8, "application/json");
-                HttpResponseMessage disconnectActiveCallResponse = await client.PostAsync(uri, content, json.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall, errorLogRequired: false, isCompressionRequired: false);
+                HttpResponseMessage disconnectActiveCallResponse = await client.PostAsync(uri, content, json.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall);
                 Logger.Instance.Info(entityIdentification, "End", isMethodNameRequired: false, nameof(DisconnectActiveCall));
 
                 if (disconnectActiveCallResponse != null && disconnectActiveCallResponse.StatusCode == HttpStatusCode.OK)
@@ -243,7 +243,7 @@ namespace NORVITRO.Services
                 });
 
                 StringContent content = new StringContent(json.ToString(), Encoding.UTF8, "application/json");
-                HttpResponseMessage userEngagedInCallResponse = await client.PostAsync(uri, content, json.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall, errorLogRequired: false, isCompressionRequired: false);
+                HttpResponseMessage userEngagedInCallResponse = await client.PostAsync(uri, content, json.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall);
                 Logger.Instance.Info(entityIdentification, "End", isMethodNameRequired: false, nameof(UserEngagedInCall));
 
                 if (userEngagedInCallResponse != null && userEngagedInCallResponse.StatusCode == HttpStatusCode.OK)
@@ -276,7 +276,7 @@ namespace NORVITRO.Services
                 string uri = Constants.BaseEndPoint + Constants.Generic;
 
                 StringContent content = new StringContent(payLoad.ToString(), Encoding.UTF8, "application/json" );
-                HttpResponseMessage response = await client.PostAsync(uri, content, payLoad.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall, errorLogRequired: false, isCompressionRequired: false);
+                HttpResponseMessage response = await client.PostAsync(uri, content, payLoad.ToString(), GAConstants.GA_Chat, GAConstants.GA_VideoCall);
                 Logger.Instance.Info(entityIdentification, "End", isMethodNameRequired: false, nameof(GenericDisconnectEvent));
 
                 if (response != null && response.StatusCode == HttpStatusCode.OK)

@@ -132,7 +132,7 @@ namespace NORVITRO.Services
                 // The body is always {"usePersonal": true|false}.
                 JObject payLoad = new JObject(new JProperty("usePersonal", isPersonal));
                 StringContent content = new StringContent(payLoad.ToString(), Encoding.UTF8, "application/json");
-                var response = await this.client.PostAsync(uri: uri, content: content, payload: payLoad.ToString(),
+                var response = await this.client.PostAsync(uri: uri, stringContent: content, requestData: payLoad.ToString(),
                     eventCategory: GAConstants.GA_Home, eventAction: GAConstants.GA_NewMeetingStarted);
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {

@@ -50,7 +50,7 @@ namespace NORVITRO.Services
                 var payLoad = JObject.FromObject(sendInvite, new JsonSerializer { NullValueHandling = NullValueHandling.Ignore });
                 uri = Constants.BaseEndPoint + Constants.SentInvite + "?responsetype=object";
                 var content = new StringContent(payLoad.ToString(), Encoding.UTF8, "application/json");
-                response = await client.PostAsync(uri, content, payLoad.ToString(), eventCategory, eventAction, isMeetingServices: false);
+                response = await client.PostAsync(uri, content, payLoad.ToString(), eventCategory, eventAction);
                 // Success requires exactly 200; any other 2xx status still counts as a failure and
                 // takes the error branch.
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
@@ -102,7 +102,7 @@ namespace NORVITRO.Services
                 
                 var uri = Constants.BaseEndPoint + Constants.UserInvite;
                 var content = new StringContent(payload.ToString(), Encoding.UTF8, "application/json");
-                var response = await client.PostAsync(uri, content, payload.ToString(), eventCategory, eventAction, isMeetingServices: false);
+                var response = await client.PostAsync(uri, content, payload.ToString(), eventCategory, eventAction);
                 if (!(response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK))
                 {
                     result.Data = false;

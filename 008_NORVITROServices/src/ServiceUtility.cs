@@ -2505,7 +2505,7 @@ namespace NORVITRO.Services
 
                 var requestContent = new StringContent(new JObject(new JProperty("featureName", featureName)).ToString(), Encoding.UTF8, "application/json");
                 var url = Constants.BaseEndPoint + Constants.Updatefeaturediscoverability;
-                var httpResponse = await _restClient.PostAsync(url, requestContent);
+                var httpResponse = await _restClient.PostAsync(url, requestContent, await requestContent.ReadAsStringAsync());
                 // The success check has already passed, so EnsureSuccessStatusCode cannot throw at
                 // this point.
                 if (httpResponse != null && httpResponse.IsSuccessStatusCode)

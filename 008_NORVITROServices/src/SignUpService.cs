@@ -53,9 +53,9 @@ namespace NORVITRO.Services
                 var payLoad = JObject.FromObject(signupModel, new JsonSerializer { NullValueHandling = NullValueHandling.Ignore });
                 var uri = Constants.BaseEndPoint + Constants.SingUpFromEmail;
                 var content = new StringContent(payLoad.ToString(), Encoding.UTF8, "application/json");
-                // Unlike the invite calls, signup requests pass isCheckAvailability: true to the
+                // Unlike the invite calls, signup requests pass preLogin: true to the
                 // rest client.
-                var response = await client.PostAsync(uri, content, payLoad.ToString(), eventCategory, eventAction, isMeetingServices: false, isCheckAvailability: true);
+                var response = await client.PostAsync(uri, content, payLoad.ToString(), eventCategory, eventAction, preLogin: true);
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
                     result.Data = true;
@@ -113,7 +113,7 @@ namespace NORVITRO.Services
                 var payLoad = new JObject(new JProperty("emailId", email));
                 uri = Constants.BaseEndPoint + Constants.ResendEmail;
                 var content = new StringContent(payLoad.ToString(), Encoding.UTF8, "application/json");
-                var response = await client.PostAsync(uri, content, payLoad.ToString(), eventCategory, eventAction, isMeetingServices: false, isCheckAvailability: true);
+                var response = await client.PostAsync(uri, content, payLoad.ToString(), eventCategory, eventAction, preLogin: true);
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
                     result.Data = true;
@@ -158,7 +158,7 @@ namespace NORVITRO.Services
                 var content = new StringContent(payLoad.ToString(), Encoding.UTF8, "application/json");
                 // The request is tagged with fixed mobile signup constants, while the analytics
                 // hit below uses the caller's eventCategory and eventAction.
-                var response = await client.PostAsync(uri, content, payLoad.ToString(), GAConstants.GA_SignupMobile, GAConstants.GA_SignUp, isMeetingServices: false, isCheckAvailability: true);
+                var response = await client.PostAsync(uri, content, payLoad.ToString(), GAConstants.GA_SignupMobile, GAConstants.GA_SignUp, preLogin: true);
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
                     var jsonString = await response.Content.ReadAsStringAsync();

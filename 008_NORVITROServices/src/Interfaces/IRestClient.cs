@@ -34,7 +34,7 @@ namespace NORVITRO.Services.Interfaces
         void ClearEndpoints();
         void CancelPendingRequests();
         Task<HttpResponseMessage> GetAsync(string uri, string eventCategory = null, string eventAction = null, bool preLogin = false);
-        Task<HttpResponseMessage> PostAsync(string uri, HttpContent httpContent, string payLoad, string eventCategory = null, string eventAction = null, bool MediaType = false, bool preLogin = false);
+        Task<HttpResponseMessage> PostAsync(string uri, HttpContent stringContent, string requestData, string eventCategory = null, string eventAction = null, bool MediaType = false, bool preLogin = false);
         Task<HttpResponseMessage> PutAsync(string uri, HttpContent httpContent, string payLoad, string eventCategory = null, string eventAction = null);
         /// <summary>
         /// Unlike PostAsync and PutAsync, both payLoad and httpContent are optional here.
