@@ -5,7 +5,6 @@ using DorriVo.Entities;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Socket;
 using NORVITRO.Services.Interfaces;
-using NORVITRO.Services.Interfaces.BaseClasses;
 using NORVITRO.Services.Socket_Layer;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
