@@ -477,10 +477,10 @@ namespace NORVITRO.Services
                         };
 
                 StringContent stringContent = new StringContent(payload.ToString(), Encoding.UTF8, "application/json");
-                // isPublicCall is set only for this invite; the other calls use the client's
-                // default.
+                // preLogin (a public call) is set only for this invite; the other calls use the
+                // client's default.
                 response = await this.client.PostAsync(postUrl, stringContent, payload.ToString(), GAConstants.GA_InsideCall,
-                    GAConstants.GA_InviteInsideCall, isPublicCall: true);
+                    GAConstants.GA_InviteInsideCall, preLogin: true);
                 // The raw response is returned for the caller to inspect, with no status check or
                 // error message.
                 result.Data = response;

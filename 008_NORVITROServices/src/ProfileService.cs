@@ -220,7 +220,7 @@ namespace NORVITRO.Services
                     result.Data = true;
                     // The analytics call is fire-and-forget, so its result and any fault it raises
                     // never affect the value returned here.
-                    _ = _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, GAConstants.GA_EditPMI, GAConstants.GA_EditPMI, payLoad.ToString(), uri, GAConstants.GA_EditPMI);
+                    _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, GAConstants.GA_EditPMI, GAConstants.GA_EditPMI, payLoad.ToString(), uri, GAConstants.GA_EditPMI);
                 }
                 else
                 {
@@ -308,7 +308,7 @@ namespace NORVITRO.Services
                 {
                     response.EnsureSuccessStatusCode();
                     result.Data = true;
-                    _ = _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, GAConstants.GA_EditPMI, GAConstants.GA_EditPMI, payLoad.ToString(), uri, GAConstants.GA_EditPMI);
+                    _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, GAConstants.GA_EditPMI, GAConstants.GA_EditPMI, payLoad.ToString(), uri, GAConstants.GA_EditPMI);
                 }
                 else
                 {
@@ -498,7 +498,7 @@ namespace NORVITRO.Services
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     result.Data = true;
-                    _ = _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, "UpdateProfile", "UpdateProfile", payLoad.ToString(), uri, "UpdateProfile");
+                    _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, "UpdateProfile", "UpdateProfile", payLoad.ToString(), uri, "UpdateProfile");
                 }
                 else
                 {

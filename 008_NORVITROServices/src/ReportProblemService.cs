@@ -501,7 +501,7 @@ namespace NORVITRO.Services
         {
             if (System.IO.Directory.Exists(fullName))
             {
-                ServiceUtility.DeleteAllFiles(new DirectoryInfo(fullName));
+                ServiceUtility.DeleteAllFiles(new DirectoryInfo(fullName), "*.*");
             }
         }
 

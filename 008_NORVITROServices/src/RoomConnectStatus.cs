@@ -43,7 +43,7 @@ namespace NORVITRO.Services
         /// This is per-instance state. Two RoomConnectStatus instances track sharing separately,
         /// and it starts as not sharing.
         /// </summary>
-        private ScreenShareStatus _currentScreenShareState = ScreenShareStatus.IsNotScreenShare;
+        private ScreenShareStatus _currentScreenShareState = ScreenShareStatus.Stopped;
 
         #endregion
 
@@ -337,7 +337,7 @@ namespace NORVITRO.Services
                         // The local share state changes only on a reply with success true. Every
                         // failure path (non-200 reply or exception) resets it to not sharing, so a
                         // START that failed never leaves it stuck on IsScreenShare.
-                        _currentScreenShareState = (action == ScreenShareCheckAction.START) ? ScreenShareStatus.IsScreenShare : ScreenShareStatus.IsNotScreenShare;
+                        _currentScreenShareState = (action == ScreenShareCheckAction.Start) ? ScreenShareStatus.Started : ScreenShareStatus.Stopped;
                     }
                 }
                 else
@@ -347,7 +347,7 @@ namespace NORVITRO.Services
                     result.Message = CommonUtility.GetErrorMessage(errorMessage, true);
                     // A failed reply always leaves the local state as not sharing, even if a stop
                     // was requested.
-                    _currentScreenShareState = ScreenShareStatus.IsNotScreenShare;
+                    _currentScreenShareState = ScreenShareStatus.Stopped;
                     logMessage = $"Failed to {action} screen share. DorriVoID {dorrivoId}, ParticipantURI {participantUri} and error message is {errorMessage}";
                     Logger.Instance.LogWarningMessage(entityIdentification, logMessage);
                 }
@@ -357,7 +357,7 @@ namespace NORVITRO.Services
                 GenricException(result, ex, GAConstants.GA_InsideCall, "ShareScreenCheck");
                 // An exception also resets the state, so a later START is not blocked by the
                 // already-running check.
-                _currentScreenShareState = ScreenShareStatus.IsNotScreenShare;
+                _currentScreenShareState = ScreenShareStatus.Stopped;
             }
             logMessage = $"Completed for {action}";
             Logger.Instance.Info(entityIdentification, logMessage ,true);
@@ -558,8 +558,8 @@ namespace NORVITRO.Services
             actionStr = string.Empty;
             switch (action)
             {
-                case ScreenShareCheckAction.START:
-                    if (_currentScreenShareState == ScreenShareStatus.IsScreenShare)
+                case ScreenShareCheckAction.Start:
+                    if (_currentScreenShareState == ScreenShareStatus.Started)
                     {
                         Logger.Instance.LogWarningMessage(entityIdentification, "Share screen is already running, API called in invalid state");
                         result.HasError = true;
@@ -567,11 +567,11 @@ namespace NORVITRO.Services
                     }
                     actionStr = "start";
                     break;
-                case ScreenShareCheckAction.STOP:
+                case ScreenShareCheckAction.Stop:
                     // For the whiteboard a stop is allowed even when local state says nothing is
                     // being shared, since that state only follows screen share calls made through
                     // this instance.
-                    if (_currentScreenShareState == ScreenShareStatus.IsNotScreenShare && !isForWhiteboard)
+                    if (_currentScreenShareState == ScreenShareStatus.Stopped && !isForWhiteboard)
                     {
                         Logger.Instance.LogWarningMessage(entityIdentification, "Share screen is already stopped, API called in invalid state");
                         result.HasError = true;

@@ -1172,7 +1172,7 @@ namespace NORVITRO.Services
 
                     switch (hitType)
                     {
-                        case HitType.EVENT:
+                        case HitType.Event:
                         {
                             analyticsModel.Eventcategory = eventcategory;
                             analyticsModel.Eventaction = eventaction;
@@ -1182,14 +1182,14 @@ namespace NORVITRO.Services
                             analyticsModel.uri = uri;
                             break;
                         }
-                        case HitType.SCREENVIEW:
+                        case HitType.Screenview:
                         {
                             analyticsModel.ScreenName = screenName;
                             analyticsModel.HitType = GAConstants.GA_screenview;
                             break;
                         }
 
-                        case HitType.TIMING:
+                        case HitType.Timing:
                         {
                             analyticsModel.UserTime = userTime;
                             analyticsModel.TimingVariable = eventaction;

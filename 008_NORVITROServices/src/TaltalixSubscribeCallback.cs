@@ -21,7 +21,8 @@ namespace NORVITRO.Services
 
         public override void Message<T>(Pubnub pubnub, PNMessageResult<T> message)
         {
-            var text = message?.Message as string ?? JsonConvert.SerializeObject(message?.Message);
+            object body = message == null ? null : (object)message.Message;
+            var text = body as string ?? JsonConvert.SerializeObject(body);
             onMessageReceived?.Invoke(text);
         }
     }
