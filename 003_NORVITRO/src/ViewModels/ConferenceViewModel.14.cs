@@ -19,7 +19,6 @@ using Microsoft.AppCenter.Crashes;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using GalaSoft.MvvmLight.Views;
-using Google.Apis.Calendar.v3.Data;
 using NORVITRO.Core;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
@@ -35,7 +34,6 @@ using DorriVo.ModelLayer.Conference.Interfaces.FullScreenShare;
 using NORVITRO.Utilities;
 using Microsoft.Extensions.Configuration;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Reporting.Shapes;
 using Constant = DorriVo.Common.Constant;
 using DorriVo.Entities.Events;
 using MicrosoftLogger = DorriVo.Entities.Enums.MicrosoftLogger;
@@ -55,7 +53,6 @@ using DorriVo.Constants;
 using System.Web.UI;
 using ContentControl = System.Windows.Controls.ContentControl;
 using DorriVo.Entities.RequestModels.Conference;
-using Telerik.Windows.Controls.Primitives;
 using LocalWindowModel = Connector.Model.LocalWindowModel;
 
 namespace NORVITRO.ViewModels
