@@ -41,7 +41,7 @@ namespace DorriVo.Common
             return new NetworkAvailability
             {
                 IsAvailable = available,
-                IPAddress = NetworkUtility.GetLocalIpAddress(),
+                IPAddress = IPAddress.TryParse(NetworkUtility.GetLocalIpAddress(), out var localIp) ? localIp : null,
                 ProxyEnabled = proxyEnabled,
                 ProxyUrl = proxyEnabled ? proxy.ToString() : string.Empty,
                 VpnConnected = includeVpn && NetworkUtility.IsVPNConnected()

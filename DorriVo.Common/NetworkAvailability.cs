@@ -6,7 +6,7 @@ namespace DorriVo.Common
     public class NetworkAvailability
     {
         public bool IsAvailable { get; set; }
-        public string IPAddress { get; set; }
+        public System.Net.IPAddress IPAddress { get; set; }
         public bool ProxyEnabled { get; set; }
         public string ProxyUrl { get; set; }
         public bool VpnConnected { get; set; }
