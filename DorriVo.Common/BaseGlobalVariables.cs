@@ -91,8 +91,10 @@ namespace DorriVo.Common
         public List<UserNodeDto> UserNodeListSelected { get; set; }
         public List<VcRoomNodesDto> VCListSelected { get; set; }
         public SutraClientWire SutraClientWire { get; set; }
-        public Window ConferenceWindow { get; set; }
-        public List<Window> IncomingWindows { get; set; }
+        // Windows are kept in object fields so the class loads where WPF is absent (the tests under Mono).
+        private object _conferenceWindow, _incomingWindows;
+        public Window ConferenceWindow { get => (Window)_conferenceWindow; set => _conferenceWindow = value; }
+        public List<Window> IncomingWindows { get => (List<Window>)_incomingWindows; set => _incomingWindows = value; }
         public TraceSource AgoraLog { get; set; }
 
         /// <summary>

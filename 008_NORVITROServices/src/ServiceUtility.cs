@@ -66,9 +66,12 @@ namespace NORVITRO.Services
 
         #region Public and assign Readonly variables
 
-        public static WindowState StateBeforeMinimized { get; set; } = WindowState.Normal;
+        // The window states are kept as ints (0 is WindowState.Normal) so the class loads where WPF
+        // is absent (the tests under Mono); the properties read and write them as WindowState.
+        private static int _stateBeforeMinimized, _stateBeforeFullScreen, _stateBeforeMinimizedMainWindow;
+        public static WindowState StateBeforeMinimized { get => (WindowState)_stateBeforeMinimized; set => _stateBeforeMinimized = (int)value; }
 
-        public static WindowState StateBeforeFullScreen { get; set; } = WindowState.Normal;
+        public static WindowState StateBeforeFullScreen { get => (WindowState)_stateBeforeFullScreen; set => _stateBeforeFullScreen = (int)value; }
         /// <summary>
         /// A 64-bit process already proves a 64-bit OS. Only a 32-bit process needs to ask whether
         /// it runs under WOW64.
@@ -77,7 +80,7 @@ namespace NORVITRO.Services
 
         public static readonly ClickOnceHelper ClickOnceHelper = new ClickOnceHelper(Globals.PublisherName, Globals.ProductName);
 
-        public static WindowState StateBeforeMinimizedMainWindow { get; set; } = WindowState.Normal;
+        public static WindowState StateBeforeMinimizedMainWindow { get => (WindowState)_stateBeforeMinimizedMainWindow; set => _stateBeforeMinimizedMainWindow = (int)value; }
         #endregion Public and assign Readonly variables
 
         #region Public methods

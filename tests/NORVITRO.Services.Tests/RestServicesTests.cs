@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using DorriVo.Constant;
+using DorriVo.Entities.ResponseModels;
 using Moq;
 using Newtonsoft.Json.Linq;
 using NORVITRO.Services.Interfaces;
@@ -74,6 +75,21 @@ namespace NORVITRO.Services.Tests
 
             Assert.Equal("j-8", result.Data.journals.Single()._id);
             Assert.Equal("/api/journals?lastJId=j-7", _server.Requests.Single().Path);
+        }
+
+        [Fact]
+        public async Task SavedLiveStreamIsReplacedByIdAndTheReplyRead()
+        {
+            _server.Reply(200, "{\"_id\":\"ls-1\",\"streamName\":\"Town hall\",\"streamPlatform\":\"yt\"}");
+            var model = new LiveStreamingDataModel { streamName = "Town hall", streamPlatform = "yt", streamKey = "key-1", streamingUrl = "rtmp://127.0.0.1/live" };
+
+            var result = await new LiveStreamingService(_client).CreateUpdateLiveStream(model, true, "ls-1");
+
+            Assert.False(result.HasError);
+            Assert.Equal("ls-1", result.Data._id);
+            var request = _server.Requests.Single();
+            Assert.Equal("PUT /api/livestream/ls-1", request.Method + " " + request.Path);
+            Assert.Equal("key-1", (string)JObject.Parse(request.Body)["streamKey"]);
         }
 
         [Fact]
