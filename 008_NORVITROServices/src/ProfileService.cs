@@ -8,6 +8,7 @@ using NORVITRO.Services.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
+using IRestClient = NORVITRO.Services.Interfaces.IRestClient;
 using System;
 using System.IO;
 using System.Net.Http;
@@ -219,7 +220,7 @@ namespace NORVITRO.Services
                     result.Data = true;
                     // The analytics call is fire-and-forget, so its result and any fault it raises
                     // never affect the value returned here.
-                    _ = _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, GAConstants.GA_EditPMI, GAConstants.GA_EditPMI, payLoad.ToString(), uri, GAConstants.GA_EditPMI);
+                    _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, GAConstants.GA_EditPMI, GAConstants.GA_EditPMI, payLoad.ToString(), uri, GAConstants.GA_EditPMI);
                 }
                 else
                 {
@@ -307,7 +308,7 @@ namespace NORVITRO.Services
                 {
                     response.EnsureSuccessStatusCode();
                     result.Data = true;
-                    _ = _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, GAConstants.GA_EditPMI, GAConstants.GA_EditPMI, payLoad.ToString(), uri, GAConstants.GA_EditPMI);
+                    _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, GAConstants.GA_EditPMI, GAConstants.GA_EditPMI, payLoad.ToString(), uri, GAConstants.GA_EditPMI);
                 }
                 else
                 {
@@ -415,7 +416,7 @@ namespace NORVITRO.Services
                 // This upload builds its own RestClient and sets the Authorization header itself
                 // instead of going through the injected client, so no default headers from the
                 // shared client apply to it.
-                var client = new RestClient(url);
+                var client = new RestSharp.RestClient(url);
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("Authorization", DorriVoConstant.Accesstoken);
                 // The MIME subtype is taken from the text after the last dot of the name, for
@@ -497,7 +498,7 @@ namespace NORVITRO.Services
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     result.Data = true;
-                    _ = _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, "UpdateProfile", "UpdateProfile", payLoad.ToString(), uri, "UpdateProfile");
+                    _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Event, "UpdateProfile", "UpdateProfile", payLoad.ToString(), uri, "UpdateProfile");
                 }
                 else
                 {
