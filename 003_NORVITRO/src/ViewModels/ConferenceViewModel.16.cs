@@ -40,9 +40,6 @@ namespace NORVITRO.ViewModels
         private static readonly SemaphoreSlim _roomSwitchLock = new SemaphoreSlim(1, 1);
         private static readonly SemaphoreSlim _roomTransferLock = new SemaphoreSlim(1, 1);
 
-        private PIPBottomBarControls _pipBottomBarControl;
-        private PIPTopBarControls _pipTopBarControl;
-
 
 #pragma warning disable SA1600
         private static readonly IEntityIdentification _cvmEntityIdentification = new EntityIdentification
@@ -68,89 +65,13 @@ namespace NORVITRO.ViewModels
         /// </summary>
         private static SemaphoreSlim _participantUpdateLock = new SemaphoreSlim(1, 1);
 
-        public readonly IParticipantsMap ParticipantMap;
         /// <summary>
         /// Static Semaphore Lock for _isRefreshRequired bool variable.
         /// </summary>
         private static SemaphoreSlim _isRefreshRequiredLock = new SemaphoreSlim(1, 1);
 
-        /// <summary>
-        /// Holds reference of WebCamPreview UI component.
-        /// </summary>
-        private Panel _webCamPreview;
-        /// <summary>
-        /// Holds reference of WebCamPreview UI component.
-        /// </summary>
-        private Panel _webCamPreviewWindow;
-
-
-        private VirtualBackgroundViewModel _virtualBackgroundVM;
         #endregion
-        #region SecretMeeting
-        public BreakoutRoomViewModel MoveToBreakoutRoom { get; set; }
-        public BreakoutRoomParticipant BreakoutSelectedParticipant { get; set; }
-        public BreakoutRoomViewModel SelectedBreakoutRoom { get; set; }
-        public RoomParticipant HostDeatils { get; set; }
-        #endregion
-
-        #region Properties
-        public string DisplayName { get; set; }
-        /// <summary>
-        /// Gets or sets value of Error.
-        /// </summary>
-        public string Error { get; set; }
-
-        /// <summary>
-        /// Gets a value indicating whether [is connection lost].
-        /// </summary>
-        /// <value><c>true</c> if [is connection lost]; otherwise, <c>false</c>.</value>
-        public bool IsConnectionLost { get; set; } = false;
-
-        /// <summary>
-        /// Gets the details of the call room.
-        /// </summary>
-        public CallRoomDetailsModel RoomDetails { get; }
-
-        public string MainRoomMeetingID { get; set; }
-
-        public HostControlsViewModel HostControlsVM { get; set; }
-
-        public MoreOptionsViewModel MoreOptionsVM { get; set; }
-
-        public ParticipantsViewModel ParticipantsVM { get; set; }
-
-        public bool MicStatus { get; set; }
-
-        public string CurrentParticipantURI { get; set; }
-
-        /// <summary>
-        /// Get the service utility object.
-        /// </summary>
-        public NORVITRO.Services.Interfaces.IServiceUtility GAUtility { get; }
-        #endregion
-        #region Messages
-
-        public ConferenceWindow ConfWindow { get; set; }
-
-        public bool IsAnySharingGoingOn => (GlobalInstance.SharingOn && GlobalInstance.EnableShare) || IsWhiteBoardShared;
-
-        #endregion
-
         #region helper methods
-
-        public bool IsWhiteBoardShared { get; set; } = false;
-
-        public string ShareLabel { get; set; } = Resources.Sharing;
-
-        public string ShareParticipantName { get; set; }
-
-        public bool IsInPIPMode { get; set; } = false;
-
-        public string ScreenShareProgressText { get; set; }
-
-        public string ActiveSpeaker { get; set; }
-
-        public bool IsActiveSpeaker { get; set; }
 
         /// <summary>
         /// Get the printable name of the tracking window.

@@ -45,7 +45,6 @@ namespace NORVITRO.ViewModels.Contacts
 
         #region Property
 
-        private bool _inviteFromMeeting;
         public bool InviteFromMeeting
         {
             get => _inviteFromMeeting;
@@ -57,7 +56,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isVCRoomTabVisible;
         public bool IsVCRoomTabVisible
         {
             get => _isVCRoomTabVisible;
@@ -69,7 +67,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isDirectoryTabVisible;
         public bool IsDirectoryTabVisible
         {
             get => _isDirectoryTabVisible;
@@ -81,7 +78,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isPhoneContactTabVisible;
         public bool IsPhoneContactTabVisible
         {
             get => _isPhoneContactTabVisible;
@@ -93,7 +89,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isNoContactSvgVisible;
         public bool IsNoContactSvgVisible
         {
             get => _isNoContactSvgVisible;
@@ -105,7 +100,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isFavouriteTabVisible;
         public bool IsFavouriteTabVisible
         {
             get => _isFavouriteTabVisible;
@@ -117,7 +111,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isGroupsTabVisible;
         public bool IsGroupsTabVisible
         {
             get => _isGroupsTabVisible;
@@ -129,7 +122,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isGroupsEmptyVisible;
         public bool IsGroupsEmptyVisible
         {
             get => _isGroupsEmptyVisible;
@@ -141,7 +133,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isExternalTabVisible;
         public bool IsExternalTabVisible
         {
             get => _isExternalTabVisible;
@@ -153,7 +144,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isChatDisable;
         public bool IsChatDisable
         {
             get => _isChatDisable;
@@ -165,7 +155,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isStartConferenceButtonVisible;
         public bool IsStartConferenceButtonVisible
         {
             get => _isStartConferenceButtonVisible;
@@ -177,7 +166,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isAddUsersVisible;
         public bool IsAddUsersVisible
         {
             get => _isAddUsersVisible;
@@ -189,7 +177,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private ObservableCollection<SelectedParticipantDto> _selectedUsers;
         public ObservableCollection<SelectedParticipantDto> SelectedUsers
         {
             get => _selectedUsers;
@@ -201,7 +188,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _contactsSvgVisibility;
         public bool ContactsSvgVisibility
         {
             get => _contactsSvgVisibility;
@@ -213,7 +199,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private ObservableCollection<UserNodeDto> _usersList;
         public ObservableCollection<UserNodeDto> UserNodeList
         {
             get => _usersList;
@@ -225,7 +210,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isAutoFillPanelOpen;
         public bool IsAutoFillPanelOpen
         {
             get => _isAutoFillPanelOpen;
@@ -237,7 +221,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isVCRoomTextVisible;
         public bool IsVCRoomTextVisible
         {
             get => _isVCRoomTextVisible;
@@ -249,7 +232,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isVCRoomCreateSelectionVisible;
         public bool IsVCRoomCreateSelectionVisible
         {
             get => _isVCRoomCreateSelectionVisible;
@@ -261,7 +243,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isChannelsVisible;
         public bool IsChannelsVisible
         {
             get => _isChannelsVisible;
@@ -286,7 +267,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isRecentIndividualItemVisible;
         public bool IsRecentIndividualItemVisible
         {
             get => _isRecentIndividualItemVisible;
@@ -321,7 +301,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isDirectoryVisible;
         public bool IsDirectoryVisible
         {
             get => _isDirectoryVisible;
@@ -333,7 +312,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private int _inviteTabSelectedIndex;
         public int InviteTabSelectedIndex
         {
             get => _inviteTabSelectedIndex;
@@ -360,7 +338,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private List<string> _totalParticipantsCount;
         public List<string> TotalParticipantsCount
         {
             get => _totalParticipantsCount;
@@ -372,7 +349,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private ObservableCollection<UserNodeDto> _phoneContactsNodeList;
         public ObservableCollection<UserNodeDto> PhoneContactsNodeList
         {
             get => _phoneContactsNodeList;
@@ -384,7 +360,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private UserNodeDto _selectedUserNodeModel;
         public UserNodeDto SelectedUserNodeModel
         {
             get => _selectedUserNodeModel;
@@ -432,7 +407,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private UserNodeDto _selectedPhoneContact;
         public UserNodeDto SelectedPhoneContact
         {
             get => _selectedPhoneContact;
@@ -457,7 +431,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private UserNodeDto _selectedExternalContact;
         public UserNodeDto SelectedExternalContact
         {
             get => _selectedExternalContact;
@@ -503,7 +476,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private string _mailAddress;
         public string MailAddress
         {
             get => _mailAddress;
@@ -515,7 +487,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isValidMailAddress;
         public bool IsValidMailAddress
         {
             get => _isValidMailAddress;
@@ -527,7 +498,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isExternalDetailsVisible;
         public bool IsExternalDetailsVisible
         {
             get => _isExternalDetailsVisible;
@@ -539,7 +509,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private string _directoryText;
         public string DirectoryText
         {
             get => _directoryText;

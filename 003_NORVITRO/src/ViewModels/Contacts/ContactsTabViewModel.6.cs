@@ -51,25 +51,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private void GroupMembersOnlineMessageReceived(ResponseUserStatusDetail usersList)
-        {
-            try
-            {
-                // Each status entry updates the matching group member; entries with no matching
-                // member are skipped, and any exception ends the loop and is logged.
-                foreach (var user in usersList.data)
-                {
-                    if (DisplayGroupModel?.Members?.FirstOrDefault(x => x.UserId == user.userId) is { } member)
-                    {
-                        member.Status = user.status;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GroupMembersOnlineMessageReceived), ex, caller: nameof(GroupMembersOnlineMessageReceived));
-            }
-        }
         private async Task SearchUserNodeMethod(bool isLoaderRequired)
         {
             try

@@ -317,23 +317,6 @@ namespace NORVITRO.ViewModels.Contacts
             return "contacts,users,contacts_ex";
         }
 
-        private async Task GlobalSearchAction()
-        {
-            var globalSlist = await GlobalSearchService.GetGlobalSearchAction(ContactSearchText).ConfigureAwait(true);
-            if (globalSlist?.Count > 0)
-            {
-                GlobalSearchNodeList = globalSlist;
-                // The result panel shows only when the search returns at least one item. Otherwise
-                // the list is nulled and hidden.
-                SearchListVisibility = true;
-            }
-            else
-            {
-                GlobalSearchNodeList = null;
-                SearchListVisibility = false;
-            }
-        }
-
         private void AddOrUpdateSelectedUserToList()
         {
             // A user is added only when unselected and absent from the shared list by Id. Every
