@@ -170,7 +170,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
         /// <param name="w">width</param>
         /// <param name="h">height</param>
         /// <param name="configureView">pass in the native call</param>
-        internal void ResizeView(ParticipantView view, object camera, UInt32 w, UInt32 h, ConfigureView configureView, bool doNothingIfViewChanged)
+        internal void ResizeView(ParticipantView view, object camera, UInt32 w, UInt32 h, ConfigureView configureView, bool doNothingIfViewChanged = false)
         {
             if (!IsCameraExist(camera) || !IsCameraView(camera, view))
             {
