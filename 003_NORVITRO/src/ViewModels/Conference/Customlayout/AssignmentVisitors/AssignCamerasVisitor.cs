@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using DorriVo.Entities.DTOs.Conference;
 using NORVITRO.ViewModels.Conference.Customlayout.Assignments;
 using NORVITRO.Views.Conference;
@@ -102,6 +103,8 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.AssignmentVisitors
 
         /// <summary>
         /// A view keeps its model between passes; a new view gets one here, before it is loaded.
+        /// The hosted video or overlay control had its DataContext set when the view was made, so
+        /// it gets the model too.
         /// </summary>
         private LayoutParticipantModel GetModel(ParticipantView view, string id, bool isLocal)
         {
@@ -109,6 +112,10 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.AssignmentVisitors
             {
                 model = new LayoutParticipantModel();
                 view.DataContext = model;
+                foreach (FrameworkElement child in view._uiPlaceHolder.Children)
+                {
+                    child.DataContext = model;
+                }
             }
 
             model.Id = id;
