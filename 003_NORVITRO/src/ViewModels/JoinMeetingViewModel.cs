@@ -21,7 +21,7 @@ using DorriVo.MediaEngine.Conference;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using GalaSoft.MvvmLight.Command;
-using RestSharp.Contrib;
+using System.Web;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -12,7 +12,7 @@ using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services;
 using NORVITRO.Services.Interfaces;
 using Newtonsoft.Json;
-using RestSharp.Contrib;
+using System.Web;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
