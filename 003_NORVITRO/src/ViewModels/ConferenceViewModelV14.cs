@@ -631,8 +631,6 @@ namespace NORVITRO.ViewModels
             ReactionsList.Add(new ReactionData() { Name = Reactions.Sad, ReactionImage = Resources[ResourceConstants.REACTIONSADICON] });
         }
         #endregion Reactions
-        public Dictionary<string, Action> _contextMenuMethodHandler { get; set; }
-
         private void ContextMenuMethodHandlerActions()
         {
             // Keys are the menu Name values; each pair of items such as Mute and UnMute maps to
