@@ -35,7 +35,6 @@ using DorriVo.Services.HttpMessageData;
 using NORVITRO.Views.Pages;
 using NORVITRO.Views.Webinar;
 using DorriVo.Entities.DTOs;
-using DorriVo.Entities.Webinar;
 using System.Web;
 using DorriVo.Entities.DTOs.Conference;
 using DorriVo.Entities.Enums.Webinar;

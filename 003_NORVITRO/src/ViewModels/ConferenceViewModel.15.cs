@@ -24,6 +24,7 @@ namespace NORVITRO.ViewModels
     using DorriVo.Entities.Messages;
     using DorriVo.Entities.RequestModels;
     using DorriVo.Entities.ResponseModels;
+    using HostInfo = DorriVo.Entities.ResponseModels.HostInfo;
     using DorriVo.Entities.Ui;
     using DorriVo.Entities.Ui.Admin;
     using DorriVo.Entities.Ui.Conference;
