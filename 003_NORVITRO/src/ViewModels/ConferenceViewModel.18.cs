@@ -65,6 +65,52 @@ namespace NORVITRO.ViewModels
     public partial class ConferenceViewModel : Core.BaseViewModel, IConferenceViewModel
     {
         /// <summary>
+        /// Recomputes the share label and layout from a fresh participant list; any exception is
+        /// logged and swallowed so a bad refresh never breaks the caller.
+        /// </summary>
+        private async Task UpdateShareScreenLabel(ServiceResult<DorriVoParticipants> serviceResult, bool isReconnect)
+        {
+            try
+            {
+                var participants = serviceResult?.Data?.participants;
+
+                // A null result, null data or null list all land here and hide both the stop
+                // control and the label.
+                if (participants == null)
+                {
+                    ShowShareLabels(new ShareLabel() { stop = false, label = false, userName = string.Empty });
+                    Logger.Instance.Info(_entityIdentification, "Participants list is null, disable screen-share label");
+                    return;
+                }
+
+                // Runs before the update check so the share flag is already reset for a reconnect
+                // when the check reads it.
+                ResetShareFlagOnReconnect(isReconnect, participants, serviceResult.Data.whiteboardshared);
+
+                if (IsScreenShareUpdateRequired(isReconnect, participants))
+                {
+                    Logger.Instance.Info(_entityIdentification, $"ParticipantName Empty  {string.IsNullOrEmpty(ShareParticipantName)}");
+                    // Only the first participant flagged as sharing is used; if none is flagged
+                    // the later lines receive null and format an empty name.
+                    var sharingParticipant = participants.FirstOrDefault(x => x.isSharingScreen);
+                    await RestartScreenShare(sharingParticipant, isReconnect);
+                    // The local user sees the plain share label, everyone else sees the view label
+                    // with the sharer's name filled in.
+                    ShareLabel = string.Equals(sharingParticipant?.participantUri, CurrentParticipantURI)
+                    ? Resources.ShareLabel
+                    : string.Format(Resources.ShareViewLabel, sharingParticipant?.participantName);
+                    ShareParticipantId = sharingParticipant?.participantId;
+                    UpdateLayout(ShareParticipantId, CustomLayoutUpdateType.stopwhiteboardshare);
+                    ShowShareLabels(new ShareLabel() { stop = true, label = true, userName = sharingParticipant?.participantName, isWhiteBoard = serviceResult?.Data?.whiteboardshared == true });
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.Instance.Error(_entityIdentification, e);
+            }
+        }
+
+        /// <summary>
         /// After a reconnect the local sharer republishes its own whiteboard through a message,
         /// while any other participant restarts remote viewing.
         /// </summary>
