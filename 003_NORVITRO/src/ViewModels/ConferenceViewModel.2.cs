@@ -527,6 +527,22 @@ namespace NORVITRO.ViewModels
             GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, GAConstants.GA_SuccessfullyJoinedBR);
         }
 
+        private async Task ParticipantBreakoutRoomActions(RoomDetailRefresh roomDetail)
+        {
+            switch (roomDetail.@event)
+            {
+                case "breakoutRoomStart":
+                    await ParticipantBreakoutRoomStart(roomDetail);
+                    break;
+                case "breakoutRoomMove":
+                    await ParticipantBreakoutRoomMove(roomDetail);
+                    break;
+                case "breakoutRoomEnd":
+                    await ParticipantBreakoutRoomEnd(roomDetail);
+                    break;
+            }
+        }
+
         private async Task HostBreakoutRoomActions(RoomDetailRefresh roomDetail)
         {
             switch (roomDetail.@event)

@@ -178,12 +178,11 @@ namespace NORVITRO.ViewModels
                     // only the private message carries the start or stop choice.
                     await  RoomConnectService.VideoMute(RoomDetails?.dorrivoId,RoomDetails?.roomid.ToString(),currentSelectedParticipant.Id,true);
                     SendPrivateChatMessage(videoMessage, GlobalInstance.UserProfile?._id, currentSelectedParticipant.Uri, currentSelectedParticipant.Id);
-                    // The remote request and the private message go out before the local model is
-                    // updated, so a failure in either skips the local update and lands in the
+                    // The remote request and the private message go out before the participant
+                    // map is updated, so a failure in either skips that update and lands in the
                     // catch.
-                    await UpdateParticipantVideo(currentSelectedParticipant);
-                    // This reads the video flag after UpdateParticipantVideo has run, so the
-                    // tracked event reflects the state after that update.
+                    await ToggleParticipantVideo(currentSelectedParticipant);
+                    // This reads the video flag after ToggleParticipantVideo has run.
                     GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, currentSelectedParticipant.IsVideoStatus ? GAConstants.GA_ParticipantVideoStop : GAConstants.GA_ParticipantVideoStart, GAConstants.GA_Success);
                 }
             }

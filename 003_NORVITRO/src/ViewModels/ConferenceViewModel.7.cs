@@ -18,6 +18,7 @@ using DorriVo.Entities.Ui.ViewModel;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.Services;
+using NORVITRO.Services;
 using DorriVo.Services.Offline;
 using Microsoft.Win32;
 using System;

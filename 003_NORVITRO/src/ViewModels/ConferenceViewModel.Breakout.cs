@@ -159,6 +159,16 @@ namespace NORVITRO.ViewModels
 
         #endregion Move Participants from Legacy Room
 
+        /// <summary>
+        /// Reloads the rooms after a move and keeps the same room selected.
+        /// </summary>
+        private async Task RefreshSelectedBreakoutRoomParticipants()
+        {
+            string selectedRoomId = SelectedBreakoutRoom?._ID;
+            await GetBreakoutRooms(isBreakRoomRefresh: true);
+            SelectedBreakoutRoom = BreakoutRoomsList?.FirstOrDefault(x => x._ID == selectedRoomId) ?? SelectedBreakoutRoom;
+        }
+
         #region Move Participants between rooms
 
         private async Task MoveBreakoutRoom()

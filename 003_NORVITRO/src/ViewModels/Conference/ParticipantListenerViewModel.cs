@@ -155,7 +155,7 @@ namespace NORVITRO.ViewModels.Conference
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(OnParticipantLeft), ex, methodName: nameof(ParticipantLeft));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(ParticipantLeft), ex, methodName: nameof(ParticipantLeft));
             }
         }
         /// <summary>

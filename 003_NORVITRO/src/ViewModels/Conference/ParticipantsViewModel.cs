@@ -1441,7 +1441,7 @@ namespace NORVITRO.ViewModels.Conference
                     // the current participant; it changes no state.
                     LogForceMuteFlag(serviceResult?.Data);
                     Context.RoomConnectionStatusSync(serviceResult?.Data);
-                    await Context.CurrentParpticpantStateSync(serviceResult, isReconnect);
+                    await Context.CurrentParticpantStateSync(serviceResult, isReconnect);
                     // Releasing here, before ParticpantsListSync, lets a queued fetch proceed
                     // during the slower list and layout sync. ResetParticipantFetchLock checks
                     // CurrentCount, so the finally block in ParticipantsReFetchMethod does not
