@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 
@@ -61,6 +63,18 @@ namespace NORVITRO.Core
                 }
             });
         }
+        /// <summary>
+        /// Background work that asks the socket service for the presence of the user ids in the
+        /// argument; the answer is broadcast as a ResponseUserStatusDetail message.
+        /// </summary>
+        protected void UserOnline_DoWork(object sender, DoWorkEventArgs e)
+        {
+            if (e.Argument is List<string> userIds && SocketService != null)
+            {
+                SocketService.GetPresenceState(userIds).GetAwaiter().GetResult();
+            }
+        }
+
         private void ResetSocketConnection(ResetSocketConnectionModel socketConnectionModel)
         {
             SocketService = socketConnectionModel.NewSocketService;
