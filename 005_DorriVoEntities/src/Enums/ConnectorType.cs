@@ -5,6 +5,7 @@ namespace DorriVo.Entities.Enums
     /// </summary>
     public enum ConnectorType
     {
-        AgoraConnector
+        AgoraConnector,
+        Agora = AgoraConnector
     }
 }

@@ -24,6 +24,16 @@ namespace DorriVo.Entities.Enums
         DorriVoDevicestateConfigureSuccess,
         DorriVoDevicestateConfigureError,
         DorriVoDevicestateConfigurationChanged,
-        DorriVoDevicestateError
+        DorriVoDevicestateError,
+        MUTED,
+        UNMUTED,
+        MUTED_BY_REMOTE,
+        Ok,
+        Fail,
+        Enabled,
+        Disabled,
+        Removed = DorriVoDevicestateRemoved,
+        Started = DorriVoDevicestateStarted,
+        Stopped = DorriVoDevicestateStopped
     }
 }

@@ -9,6 +9,11 @@ namespace DorriVo.Entities.Enums
         GalleryView,
         ActiveSpeakerView,
         PiPView,
-        None
+        None,
+        Single,
+        Tile,
+        Side,
+        Dynamic,
+        Presentation
     }
 }

@@ -7,6 +7,7 @@ namespace DorriVo.Entities.Enums
     {
         None = 0,
         Reconnecting,
-        Reconnected
+        Reconnected,
+        ReconnectingSuccess = Reconnected
     }
 }

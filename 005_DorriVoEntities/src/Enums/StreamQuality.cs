@@ -6,6 +6,8 @@ namespace DorriVo.Entities.Enums
     public enum StreamQuality
     {
         High,
-        Low
+        Low,
+        STREAM_QUALITY_HIGH = High,
+        STREAM_QUALITY_LOW = Low
     }
 }

@@ -14,6 +14,7 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectordisconnectreasonMiscLocalError,
         TaltalixConnectordisconnectreasonMiscRemoteError,
         TaltalixConnectordisconnectreasonMiscError,
-        TaltalixConnectordisconnectreasonNone
+        TaltalixConnectordisconnectreasonNone,
+        ByClient
     }
 }

@@ -30,6 +30,9 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorfailreasonSeatLicenseExpired,
         TaltalixConnectorfailreasonNotLicensed,
         TaltalixConnectorfailreasonRejected,
-        TaltalixConnectorfailreasonBrowserVersionNotSupported
+        TaltalixConnectorfailreasonBrowserVersionNotSupported,
+        OperationFailed,
+        InvalidAccessToken,
+        ExpiredToken
     }
 }

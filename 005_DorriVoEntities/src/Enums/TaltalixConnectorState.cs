@@ -15,6 +15,9 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorstateConnected,
         TaltalixConnectorstateDisconnecting,
         TaltalixConnectorstateDisabling,
-        TaltalixConnectorstateDead
+        TaltalixConnectorstateDead,
+        FailBack,
+        Idle = TaltalixConnectorstateIdle,
+        Connected = TaltalixConnectorstateConnected
     }
 }
