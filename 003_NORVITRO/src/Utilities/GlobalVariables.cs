@@ -94,6 +94,30 @@ namespace NORVITRO.Utilities
         public Popup CurrentPopup { get; set; }
         #endregion
 
+        /// <summary>
+        /// Forgets what the client kept for the user who signed out.
+        /// </summary>
+        public static void Reset()
+        {
+            var instance = Instance;
+            ResetSelections();
+            instance.GroupsListSelected = null;
+            instance.SelectedFavouritesModel = null;
+            instance.SelectedParticipants = null;
+            instance.ScheduledSelectedParticipants = null;
+            instance.CalendarDashBoardMeetingDetails = null;
+            instance.CalendarEventDetails = null;
+            instance.MeetingDetails = null;
+            instance.ChatThreadCollection = null;
+            instance.TotalChatThreadCount = 0;
+            instance.ExternalContactsRequests = null;
+            instance.CreatedOrUpdatedGroupModel = null;
+            instance.ActiveCallDetails = null;
+            instance.FeedbackCount = 0;
+            instance.JcKey = null;
+            instance.IsProfilePicSet = false;
+        }
+
         public void CloseCurrentPopup()
         {
             if (CurrentPopup != null)
