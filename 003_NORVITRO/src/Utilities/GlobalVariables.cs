@@ -47,6 +47,11 @@ namespace NORVITRO.Utilities
         public List<DashboardMeeting> CalendarEventDetails { get; set; }
         public string CalendarMeetingDate { get; set; }
         public string DashboardDate { get; set; }
+
+        /// <summary>
+        /// The meetings screen opens the meeting asked for instead of the next upcoming one.
+        /// </summary>
+        public bool IgnoreUpcomingMeetingId { get; set; }
         public MeetingDetailDto MeetingDetails { get; set; }
         public string MailContent { get; set; }
         public string InviteEmail { get; set; }
