@@ -473,7 +473,7 @@ namespace NORVITRO.Core
             {
                 // Every assignment is logged, including repeats of the same state.
                 _connectionState = value;
-                Logger.Instance.Info(_entityIdentification, $"Set conference connection state={value}", functionName: nameof(RoomConnectState));
+                Logger.Instance.Info(_entityIdentification, $"Set conference connection state={value}", methodName: nameof(RoomConnectState));
                 RaisePropertyChanged(() => RoomConnectState);
             }
         }
@@ -638,7 +638,7 @@ namespace NORVITRO.Core
             set
             {
                 _isCameraOn = value;
-                Logger.Instance.Info(_entityIdentification, $"Set local camera is on={value}", functionName: nameof(IsCameraOn));
+                Logger.Instance.Info(_entityIdentification, $"Set local camera is on={value}", methodName: nameof(IsCameraOn));
                 RaisePropertyChanged(() => IsCameraOn);
             }
         }
@@ -651,7 +651,7 @@ namespace NORVITRO.Core
             set
             {
                 _isMicOn = value;
-                Logger.Instance.Info(_entityIdentification, $"Set local microphone is on={value}", functionName: nameof(IsMicrophoneOn));
+                Logger.Instance.Info(_entityIdentification, $"Set local microphone is on={value}", methodName: nameof(IsMicrophoneOn));
                 RaisePropertyChanged(() => IsMicrophoneOn);
             }
         }
@@ -770,7 +770,7 @@ namespace NORVITRO.Core
             // Check if in progress is true will not execute
             if (InProgress)
             {
-                Logger.Instance.Info(_entityIdentification, "Returning here since InProgress flag is true", showOnConsole: true, functionName: nameof(CanExecuteCommand));
+                Logger.Instance.Info(_entityIdentification, "Returning here since InProgress flag is true", isLogInRelease: true, methodName: nameof(CanExecuteCommand));
                 return false;
             }
 
@@ -789,13 +789,13 @@ namespace NORVITRO.Core
         {
             if (GlobalInstance.CallIsOn && GlobalInstance.ConferenceWindow != null)
             {
-                Logger.Instance.Info(_entityIdentification, DorriVo.Common.Properties.Resources.StrUserInCallMsg, showOnConsole: true, functionName: nameof(IsMeetingInProgress));
+                Logger.Instance.Info(_entityIdentification, DorriVo.Common.Properties.Resources.StrUserInCallMsg, isLogInRelease: true, methodName: nameof(IsMeetingInProgress));
                 Messenger.Default.Send(new MeetingInProgressModel());
                 return true;
             }
             if (GlobalInstance.IsWaitingRoomInProgress)
             {
-                Logger.Instance.Info(_entityIdentification, DorriVo.Common.Properties.Resources.StrUserInWaitingRoomMsg, showOnConsole: true, functionName: nameof(IsMeetingInProgress));
+                Logger.Instance.Info(_entityIdentification, DorriVo.Common.Properties.Resources.StrUserInWaitingRoomMsg, isLogInRelease: true, methodName: nameof(IsMeetingInProgress));
                 Messenger.Default.Send(new MeetingInProgressModel { IsWaitingRoom = true});
                 return true;
             }

@@ -520,7 +520,7 @@ namespace NORVITRO.ViewModels
         {
             // Logged with live events included, so construction start and end show up in the live
             // event stream.
-            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization started", includeInLiveEvents: true);
+            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization started", isLogInRelease: true);
             this.ParticipantMap = SimpleIoc.Default.GetInstance<IParticipantsMap>();
             this.GAUtility = SimpleIoc.Default.GetInstance<IServiceUtility>();
             _conferenceService = SimpleIoc.Default.GetInstance<IConferenceService>();
@@ -577,8 +577,8 @@ namespace NORVITRO.ViewModels
             NetworkDisplayIcon = Resources[ResourceConstants.GOODNETWORKICON];
             // The hash code is logged so each instance can be told apart in the logs when more
             // than one is created.
-            Logger.Instance.Info(_entityIdentification, $"ConferenceViewModel created {this.GetHashCode()}", includeInLiveEvents: true);
-            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization completed", includeInLiveEvents: true);
+            Logger.Instance.Info(_entityIdentification, $"ConferenceViewModel created {this.GetHashCode()}", isLogInRelease: true);
+            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization completed", isLogInRelease: true);
             // The side panel views are created once per view model and reused, rather than rebuilt
             // each time a panel is shown.
             this._participantPanelView = new ParticipantsTabControlView();

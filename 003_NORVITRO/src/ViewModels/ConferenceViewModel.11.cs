@@ -234,7 +234,7 @@ namespace NORVITRO.ViewModels
             await LoadWhiteBoardDetailsFromServer(IsWhiteBoardShared);
 
             UpdateLayout("");
-            DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"Local Participant Added {newParticipant.participantId}", enableLogging: true);
+            DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"Local Participant Added {newParticipant.participantId}", isLogInRelease: true);
         }
 
         public DorriVoGetParticipant SetCurrentParticipant(IDorriVoParticipant participant)
@@ -321,7 +321,7 @@ namespace NORVITRO.ViewModels
             // Duplicates are only logged here. They are removed below by grouping.
             if (participants.Count != participants.Select(x => x.participantUri).Distinct().Count())
             {
-                DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"participants has duplicates UserId :{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantName))} participantUri:{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantUri))}", enableLogging: true);
+                DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"participants has duplicates UserId :{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantName))} participantUri:{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantUri))}", isLogInRelease: true);
             }
 
             // When the server list contains the local participant, the map is rebuilt wholly from

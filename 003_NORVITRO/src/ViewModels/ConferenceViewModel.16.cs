@@ -279,7 +279,7 @@ namespace NORVITRO.ViewModels
             catch (Exception exc)
             {
                 Logger.Instance.Error(_entityIdentification,
-                    GAConstants.GA_Settings, "InitVidyoSettings", exc, functionName: "InitVideoSettings");
+                    GAConstants.GA_Settings, "InitVidyoSettings", exc, methodName: "InitVideoSettings");
             }
         }
 
@@ -437,7 +437,7 @@ namespace NORVITRO.ViewModels
             catch (Exception exc)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, GAConstants.GA_ShareScreen,
-                    exc, functionName: "StartOrStopComputerAudioShare");
+                    exc, methodName: "StartOrStopComputerAudioShare");
             }
         }
 

@@ -191,7 +191,7 @@ namespace NORVITRO.ViewModels
                 // disconnect could fire before anyone is listening and the client would never
                 // rejoin.
                 TaltalixCallWrapper.GetInstance().onConnectorDisconnected += OnConnectorDisconnected;
-                Logger.Instance.Info(_entityIdentification, "OnConnectorDisconnected subscribed", writeInFile: true);
+                Logger.Instance.Info(_entityIdentification, "OnConnectorDisconnected subscribed", isLogInRelease: true);
                 await SimulateParticipantLeftAndLeaveCall();
                 LeaveCall();
             }
@@ -600,7 +600,7 @@ namespace NORVITRO.ViewModels
                 var response = await _conferenceService.GetRoomDetails(MainRoomMeetingID.Replace(" ", string.Empty), Sharelinkitem.PIN, null, null, null, GlobalInstance.UserProfile != null, null, true, false, true, null);
                 if (response != null && response.HasError && response.ErrorCode == 468)
                 {
-                    Logger.Instance.Info(_entityIdentification, "EndCall: Room Locked hence we are ending call when switching to main room " + response.Message, writeInFile: true);
+                    Logger.Instance.Info(_entityIdentification, "EndCall: Room Locked hence we are ending call when switching to main room " + response.Message, isLogInRelease: true);
                     Messenger.Default.Send(new CallNotification("end", "endcall", 3000));
                     return false;
                 }

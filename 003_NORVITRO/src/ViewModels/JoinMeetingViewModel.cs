@@ -1245,7 +1245,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_JoinAMeeting, GAConstants.GA_JoinClicked, ex, edc: null);
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_JoinAMeeting, GAConstants.GA_JoinClicked, ex, uri: null);
                 _serviceUtility.TrackGAEvent(GAConstants.GA_JoinAMeeting, GAConstants.GA_JoinLabel, GAConstants.GA_Failure);
                 CommonUtility.TrackError(ex);
                 IsShowPopUp = true;
@@ -1446,7 +1446,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, "CaptchaRefreshMethod", ex, edc: null, methodNameLog: "CaptchaRefreshMethod");
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, "CaptchaRefreshMethod", ex, uri: null, methodName: "CaptchaRefreshMethod");
             }
         }
 
@@ -1654,7 +1654,7 @@ namespace NORVITRO.ViewModels
             {
                 EventStatus(GAConstants.GA_Failure);
                 _serviceUtility.TrackGAEvent(GAConstants.GA_JoinAMeeting, GAConstants.GA_JoinLabel, GAConstants.GA_Failure);
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, GAConstants.GA_StartMeeting, ex, edc: null);
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Meetings, GAConstants.GA_StartMeeting, ex, uri: null);
             }
             finally
             {

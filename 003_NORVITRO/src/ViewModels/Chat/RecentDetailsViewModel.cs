@@ -111,10 +111,10 @@ namespace NORVITRO.ViewModels.Chat
                 _selectedChatThread = value;
                 if (value != null)
                 {
-                    Logger.Instance.Info(_entityIdentification, $"Selected chat thread, id:{value.Id}, name:{((ProfilePicInfo)value).Name},{GAConstants.GA_Email}:{value.Email}", isWriteSysLog: true, actionName: nameof(SelectedChatThread));
+                    Logger.Instance.Info(_entityIdentification, $"Selected chat thread, id:{value.Id}, name:{((ProfilePicInfo)value).Name},{GAConstants.GA_Email}:{value.Email}", isLogInRelease: true, methodName: nameof(SelectedChatThread));
                     SelectedChatItemMethod();
                     var user = value.Members.FirstOrDefault(x => x.Id != GlobalInstance.UserProfile._id);
-                    Logger.Instance.Info(_entityIdentification, $"Selected chat thread, id:{value.Id}, user id:{user?.Id}, name:{((ProfilePicInfo)value).Name},{GAConstants.GA_Email}:{value.Email}", isWriteSysLog: true, actionName: nameof(SelectedChatThread));
+                    Logger.Instance.Info(_entityIdentification, $"Selected chat thread, id:{value.Id}, user id:{user?.Id}, name:{((ProfilePicInfo)value).Name},{GAConstants.GA_Email}:{value.Email}", isLogInRelease: true, methodName: nameof(SelectedChatThread));
                     if (GlobalInstance.AppConfig != null && GlobalInstance.AppConfig.multiDeviceCallSupport)
                     {
                         // A meeting for this group counts as ongoing when its start and end times
@@ -642,13 +642,13 @@ namespace NORVITRO.ViewModels.Chat
 
                 if (response.HasError)
                 {
-                    Logger.Instance.Info(_entityIdentification, "Get all file error", isWriteSysLog: false, nameof(AutoFillSearchParticipants));
+                    Logger.Instance.Info(_entityIdentification, "Get all file error", isLogInRelease: false, nameof(AutoFillSearchParticipants));
                     Logger.Instance.Error(_entityIdentification, response.Message, string.Empty, string.Empty, string.Empty, string.Empty, nameof(AutoFillSearchParticipants));
                 }
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, GAConstants.GA_SearchClicked, ex, actionName: nameof(AutoFillSearchParticipants));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, GAConstants.GA_SearchClicked, ex, methodName: nameof(AutoFillSearchParticipants));
             }
             finally
             {
@@ -711,7 +711,7 @@ namespace NORVITRO.ViewModels.Chat
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(AutoFillContactSelectionMethod), ex, actionName: nameof(AutoFillContactSelectionMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(AutoFillContactSelectionMethod), ex, methodName: nameof(AutoFillContactSelectionMethod));
             }
         }
 
@@ -769,7 +769,7 @@ namespace NORVITRO.ViewModels.Chat
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(LoadChatThreadsMethod), ex, actionName: nameof(LoadChatThreadsMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(LoadChatThreadsMethod), ex, methodName: nameof(LoadChatThreadsMethod));
             }
             finally
             {
@@ -829,7 +829,7 @@ namespace NORVITRO.ViewModels.Chat
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(ViewProfileMethod), ex, actionName: nameof(ViewProfileMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(ViewProfileMethod), ex, methodName: nameof(ViewProfileMethod));
             }
         }
 
@@ -847,11 +847,11 @@ namespace NORVITRO.ViewModels.Chat
                     if (user != null)
                     {
                         recentProfileModel.UserNodeModel = user;
-                        Logger.Instance.Info(_entityIdentification, $"Viewing profile of, id:{user._id}, name:{user.name},{GAConstants.GA_Email}:{user.email}", isWriteSysLog: true, actionName: nameof(RecentViewProfileMethod));
+                        Logger.Instance.Info(_entityIdentification, $"Viewing profile of, id:{user._id}, name:{user.name},{GAConstants.GA_Email}:{user.email}", isLogInRelease: true, methodName: nameof(RecentViewProfileMethod));
                     }
                     else
                     {
-                        Logger.Instance.Info(_entityIdentification, $"No user to view profile!", isWriteSysLog: true, actionName: nameof(RecentViewProfileMethod));
+                        Logger.Instance.Info(_entityIdentification, $"No user to view profile!", isLogInRelease: true, methodName: nameof(RecentViewProfileMethod));
                     }
                    
                     recentProfileModel.IsSingleCall = true;
@@ -864,7 +864,7 @@ namespace NORVITRO.ViewModels.Chat
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(RecentViewProfileMethod), ex, actionName: nameof(RecentViewProfileMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(RecentViewProfileMethod), ex, methodName: nameof(RecentViewProfileMethod));
             }
         }
 
@@ -896,7 +896,7 @@ namespace NORVITRO.ViewModels.Chat
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, "Click Create Group", ex, actionName: nameof(CreateChannelMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, "Click Create Group", ex, methodName: nameof(CreateChannelMethod));
             }
         }
 
@@ -926,7 +926,7 @@ namespace NORVITRO.ViewModels.Chat
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, GAConstants.GA_MembersToGroup, ex, actionName: nameof(InviteOthersToChat));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, GAConstants.GA_MembersToGroup, ex, methodName: nameof(InviteOthersToChat));
             }
         }
 
@@ -973,7 +973,7 @@ namespace NORVITRO.ViewModels.Chat
                 }
                 catch (Exception ex)
                 {
-                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(LoadMethod), ex, actionName: nameof(LoadMethod));
+                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(LoadMethod), ex, methodName: nameof(LoadMethod));
                 }
                 finally
                 {
@@ -991,7 +991,7 @@ namespace NORVITRO.ViewModels.Chat
                     if (!IsConnectedToInternet())
                         return;
 
-                    Logger.Instance.Info(_entityIdentification, "Chat - RecentGridLoadedMethod Started", isWriteSysLog: true, actionName: nameof(RecentGridLoadedMethod));
+                    Logger.Instance.Info(_entityIdentification, "Chat - RecentGridLoadedMethod Started", isLogInRelease: true, methodName: nameof(RecentGridLoadedMethod));
 
                     LoaderVisibility = true;
 
@@ -999,11 +999,11 @@ namespace NORVITRO.ViewModels.Chat
                     // with messages come back from the list load.
                     RefreshAllChatMessagesModelList();
                     await LoadChatThreadsMethod();
-                    Logger.Instance.Info(_entityIdentification, "Chat - RecentGridLoadedMethod Completed", isWriteSysLog: true, actionName: nameof(RecentGridLoadedMethod));
+                    Logger.Instance.Info(_entityIdentification, "Chat - RecentGridLoadedMethod Completed", isLogInRelease: true, methodName: nameof(RecentGridLoadedMethod));
                 }
                 catch (Exception ex)
                 {
-                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(RecentGridLoadedMethod), ex, actionName: nameof(RecentGridLoadedMethod));
+                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(RecentGridLoadedMethod), ex, methodName: nameof(RecentGridLoadedMethod));
                 }
                 finally
                 {
@@ -1031,7 +1031,7 @@ namespace NORVITRO.ViewModels.Chat
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(LoadGridDetailsMethod), ex, actionName: nameof(LoadGridDetailsMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(LoadGridDetailsMethod), ex, methodName: nameof(LoadGridDetailsMethod));
             }
             finally
             {
@@ -1119,7 +1119,7 @@ namespace NORVITRO.ViewModels.Chat
                 }
                 catch (Exception ex)
                 {
-                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(OnlineMessageReceived), ex, actionName: nameof(OnlineMessageReceived));
+                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(OnlineMessageReceived), ex, methodName: nameof(OnlineMessageReceived));
                 }
             });
         }
@@ -1221,7 +1221,7 @@ namespace NORVITRO.ViewModels.Chat
                 ChatTheadProfileModel responseResult = await _chatModel.CreateNewThread(DialogService, createNewChat);
                 if (responseResult.SearchedchatThread != null)
                 {
-                    Logger.Instance.Info(_entityIdentification, $"SearchedchatThread Id :{responseResult.SearchedchatThread._id}", isWriteSysLog: true, actionName: nameof(CreateNewThreadAPI));
+                    Logger.Instance.Info(_entityIdentification, $"SearchedchatThread Id :{responseResult.SearchedchatThread._id}", isLogInRelease: true, methodName: nameof(CreateNewThreadAPI));
 
                     // The mapped thread replaces the selection; group or single is taken from the
                     // request, not from the response.
@@ -1246,7 +1246,7 @@ namespace NORVITRO.ViewModels.Chat
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, "CreateNewThread", ex, actionName: nameof(CreateNewThreadAPI));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, "CreateNewThread", ex, methodName: nameof(CreateNewThreadAPI));
             }
         }
 
@@ -1304,7 +1304,7 @@ namespace NORVITRO.ViewModels.Chat
                 }
                 catch (Exception ex)
                 {
-                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(RefreshMessageReceived), ex, actionName: nameof(RefreshMessageReceived));
+                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(RefreshMessageReceived), ex, methodName: nameof(RefreshMessageReceived));
                 }
             });
         }
@@ -1683,7 +1683,7 @@ namespace NORVITRO.ViewModels.Chat
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(RecentGridChatShowPopupMethod), ex, actionName: nameof(RecentGridChatShowPopupMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(RecentGridChatShowPopupMethod), ex, methodName: nameof(RecentGridChatShowPopupMethod));
             }
         }
         private string GetResourceId()

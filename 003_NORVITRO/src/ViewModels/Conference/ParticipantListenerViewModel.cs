@@ -66,11 +66,11 @@ namespace NORVITRO.ViewModels.Conference
                     // entry of a fresh list.
                     DorriVoConstant.ParticipantCount = 1;
                     ViewModel.SetCurrentParticipant(participant);
-                    Logger.Instance.Info(_entityIdentification, $"Local User Name:{userName}, Id:{participant.GetId()} joined", isLogSessionId: true, nameof(UpdateTaltalixParticipantListAsync));
+                    Logger.Instance.Info(_entityIdentification, $"Local User Name:{userName}, Id:{participant.GetId()} joined", isLogInRelease: true, nameof(UpdateTaltalixParticipantListAsync));
                 }
                 else
                 {
-                    Logger.Instance.Info(_entityIdentification, $"Name:{userName}, Id:{participant.GetId()} joined", isLogSessionId: true, nameof(UpdateTaltalixParticipantListAsync));
+                    Logger.Instance.Info(_entityIdentification, $"Name:{userName}, Id:{participant.GetId()} joined", isLogInRelease: true, nameof(UpdateTaltalixParticipantListAsync));
                 }
 
                 // This runs only when the caller is the host (not co-host) and force mute is on,
@@ -78,7 +78,7 @@ namespace NORVITRO.ViewModels.Conference
                 if (UpdateTaltalixParticipantChat())
                 {
                     ViewModel.SendPrivateChatMessage("SAGHKGHJAGJHGAYWTYDTDUY@FORCE_HARD_MUTE", null, participant.GetId(), participant.GetUserId());
-                    Logger.Instance.Info(_entityIdentification, "ForceMuted message sent", isLogSessionId: true, nameof(UpdateTaltalixParticipantListAsync));
+                    Logger.Instance.Info(_entityIdentification, "ForceMuted message sent", isLogInRelease: true, nameof(UpdateTaltalixParticipantListAsync));
                 }
 
                 if (participant.IsLocal())
@@ -124,7 +124,7 @@ namespace NORVITRO.ViewModels.Conference
                 // events at teardown produces no chimes and no list churn.
                 if (!ViewModel.GlobalInstance.CallIsClosing)
                 {
-                    Logger.Instance.Info(_entityIdentification, $"Name:{userName}, Id:{participant.GetId()} has left", isLogSessionId: true, nameof(ParticipantLeft));
+                    Logger.Instance.Info(_entityIdentification, $"Name:{userName}, Id:{participant.GetId()} has left", isLogInRelease: true, nameof(ParticipantLeft));
 
                     // The local participant is not removed during a room switch, because they stay
                     // in the meeting and only change rooms.
@@ -220,13 +220,13 @@ namespace NORVITRO.ViewModels.Conference
             }
             // Every flag except IsOnetoOneCall and participantLeft is logged negated. Read the
             // values with that in mind.
-            Logger.Instance.Info(_entityIdentification, $"roomSwitch:{!roomSwitch}, movedToAudience : {!movedToAudience} _isOnetoOneCall: {ViewModel.IsOnetoOneCall}  BRSessionStart: {!ViewModel.IsBRSessionStart} participantLeft :{participantLeft}", isLogSessionId: true, nameof(EventLeave));
+            Logger.Instance.Info(_entityIdentification, $"roomSwitch:{!roomSwitch}, movedToAudience : {!movedToAudience} _isOnetoOneCall: {ViewModel.IsOnetoOneCall}  BRSessionStart: {!ViewModel.IsBRSessionStart} participantLeft :{participantLeft}", isLogInRelease: true, nameof(EventLeave));
 
             // A one-to-one call ends automatically when the other side truly leaves. This does not
             // happen for room switches, audience moves, or while breakout sessions are running.
             if (!roomSwitch && !movedToAudience && ViewModel.IsOnetoOneCall && !ViewModel.IsBRSessionStart && participantLeft)
             {
-                Logger.Instance.Info(_entityIdentification, "EndCall: Direct Call, you are alone!", isLogSessionId: true, nameof(EventLeave));
+                Logger.Instance.Info(_entityIdentification, "EndCall: Direct Call, you are alone!", isLogInRelease: true, nameof(EventLeave));
                 await ViewModel.EventLeave(isRoomLeave: true);
             }
         }

@@ -153,7 +153,7 @@ namespace NORVITRO.ViewModels.Contacts
         {
             get => new RelayCommand(async () =>
             {
-                await RecentHistoyCallMethodAsync(false);
+                await CallFromRecents(false);
             });
         }
 
@@ -164,7 +164,7 @@ namespace NORVITRO.ViewModels.Contacts
         {
             get => new RelayCommand(async () =>
             {
-                await RecentHistoyCallMethodAsync(true);
+                await CallFromRecents(true);
             });
         }
 

@@ -87,7 +87,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_MembersToGroup, GAConstants.GA_MembersToGroup, ex, caller: nameof(SearchUserNodeMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_MembersToGroup, GAConstants.GA_MembersToGroup, ex, methodName: nameof(SearchUserNodeMethod));
             }
             finally
             {
@@ -136,7 +136,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, caller: nameof(GlobalSearchAction));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(GlobalSearchAction));
             }
         }
 
@@ -191,7 +191,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_GroupProfile, GAConstants.GA_Chat, ex, caller: nameof(RecentHistoyCreateChatMethodAsync));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_GroupProfile, GAConstants.GA_Chat, ex, methodName: nameof(RecentHistoyCreateChatMethodAsync));
             }
         }
         private async Task ContactSearch()
@@ -238,7 +238,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, ex, caller: nameof(ContactSearch));
+                Logger.Instance.Error(_entityIdentification, ex, methodName: nameof(ContactSearch));
             }
         }
         private async void RecentHistoryCollection(bool isLoaderRequired)
@@ -251,14 +251,7 @@ namespace NORVITRO.ViewModels.Contacts
                 // the current SkipValue and LimitValue.
                 this.InitializePaging();
                 this.VCRoomNodesList = new ObservableCollection<VcRoomNodesDto>();
-                _ = await _recentCallHistoryModel.GetMyRecentActivity(new RecentCallRequestParameters
-                {
-                    Skip = this.SkipValue,
-                    Limit = this.LimitValue,
-                    IsRequiredLastMessage = true,
-                    ShowAllUsers = true,
-                    TabType = (RecentsTypeEnum)4
-                }).ConfigureAwait(true);
+                _ = await _contactsModel.GetRecentCallHistoryAsync(this.SkipValue.ToString(), this.LimitValue.ToString()).ConfigureAwait(true);
                 Application.Current?.Dispatcher.Invoke(() =>
                 {
                     // vcRoomNodeList is a local list that is never filled, so this loop adds
@@ -288,11 +281,8 @@ namespace NORVITRO.ViewModels.Contacts
                 this.LoaderVisibility = isLoaderRequired;
                 List<UserNodeDto> userNodeListResult = new List<UserNodeDto>();
                 this.InitializePaging();
-                // GetContactsAddress is handed userNodeListResult and the results are read from
-                // that list, not from the return value, which is discarded.
-                _ = await this._userModel.GetContactsAddress(this.SkipValue,
-                    this.LimitValue,
-                    userNodeListResult).ConfigureAwait(true);
+                // The page of contacts at SkipValue is read into userNodeListResult.
+                userNodeListResult.AddRange(await this._contactsModel.LoadActiveUsersList(currentPage: this.SkipValue / this.LimitValue).ConfigureAwait(true));
                 Application.Current?.Dispatcher.Invoke(() =>
                 {
                     if (userNodeListResult?.Count > 0)
@@ -316,7 +306,7 @@ namespace NORVITRO.ViewModels.Contacts
             catch (Exception ex)
             {
                 this.LoaderVisibility = false;
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_MembersToGroup, GAConstants.GA_MembersToGroup, ex, caller: nameof(SearchUserNodeMethod));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_MembersToGroup, GAConstants.GA_MembersToGroup, ex, methodName: nameof(SearchUserNodeMethod));
             }
         }
         private async Task VideoAudioCallTimerStopped(bool isVideo)
@@ -327,25 +317,25 @@ namespace NORVITRO.ViewModels.Contacts
                 {
                     // A call is started only when the client is online and no other call is
                     // active.
-                    if (!await this.IsOtherCallActive())
+                    if (!this.IsMeetingInProgress())
                     {
-                        // Both branches make the same StartOrJoinTempCall call, so
+                        // Both branches make the same CallFromRecents call, so
                         // CanProceedWithAddToVideoCall is evaluated only for its side effects and
                         // does not change which call is made.
                         if (isVideo && this.CanProceedWithAddToVideoCall())
                         {
-                            await this.StartOrJoinTempCall(this.SelectedRecentCallHistory.UserId, isVideo, this.SelectedRecentCallHistory.Name, false);
+                            await this.CallFromRecents(isVideo);
                         }
                         else
                         {
-                            await this.StartOrJoinTempCall(this.SelectedRecentCallHistory.UserId, isVideo, this.SelectedRecentCallHistory.Name, false);
+                            await this.CallFromRecents(isVideo);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(this._entityIdentification, GAConstants.GA_GroupProfile, GAConstants.GA_SearchClicked, ex, caller: nameof(VideoAudioCallTimerStopped));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_GroupProfile, GAConstants.GA_SearchClicked, ex, methodName: nameof(VideoAudioCallTimerStopped));
             }
         }
     }

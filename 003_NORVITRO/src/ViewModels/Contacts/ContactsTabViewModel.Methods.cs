@@ -113,7 +113,7 @@ namespace NORVITRO.ViewModels.Contacts
             LoaderVisibility = isLoaderRequired;
             // ConfigureAwait(true) resumes on the captured context, so the bound list and loader
             // flag are set back on the UI thread.
-            UserNodeList = await GlobalSearchService.GetSearchData(UserSearchText, GetSearchType()).ConfigureAwait(true);
+            UserNodeList = new ObservableCollection<UserNodeDto>((await _globalSearchModel.GlobalSearch(UserSearchText, GetSearchType()).ConfigureAwait(true))?.Contacts ?? new List<UserNodeDto>());
             PostUserSearchAction();
             LoaderVisibility = false;
         }

@@ -266,7 +266,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, "RemoveChatThread", ex, method: "RemoveChatThread");
+                Logger.Instance.Error(_entityIdentification, "RemoveChatThread", ex, methodName: "RemoveChatThread");
             }
         }
     }

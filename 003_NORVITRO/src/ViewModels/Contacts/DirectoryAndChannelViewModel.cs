@@ -31,7 +31,7 @@ using System.Windows.Input;
 
 namespace NORVITRO.ViewModels.Contacts
 {
-    public class DirectoryAndChannelViewModel : ContactsTabViewModel
+    public partial class DirectoryAndChannelViewModel : ContactsTabViewModel
     {
         #region Properties
         /// <summary>

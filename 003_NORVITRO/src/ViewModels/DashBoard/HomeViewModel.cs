@@ -641,12 +641,12 @@ namespace NORVITRO.ViewModels.DashBoard
                     bool IsPingSucceed = CheckingInternet.PingCheck();
                     if (!ConnectedToInternet || !IsPingSucceed)
                     {
-                        Logger.Instance.Info(_entityIdentification, $"IsConnectedToInternet : {ConnectedToInternet} PingCheck : {IsPingSucceed}", isEntityMandatory: true);
+                        Logger.Instance.Info(_entityIdentification, $"IsConnectedToInternet : {ConnectedToInternet} PingCheck : {IsPingSucceed}", isLogInRelease: true);
                         return;
                     }
                     var startTime = DateTime.Now;
                     LoaderVisibility = true;
-                    Logger.Instance.Info(_entityIdentification, "Home - LoadGridDetailsMethod Started", isEntityMandatory: true);
+                    Logger.Instance.Info(_entityIdentification, "Home - LoadGridDetailsMethod Started", isLogInRelease: true);
 
                     // A false result means login checks failed, so the dashboard is left unloaded.
                     bool isExecuted = await DoLoginFlowChecks();
@@ -690,7 +690,7 @@ namespace NORVITRO.ViewModels.DashBoard
                     // Setting this prevents ReactToNetworkAvailability from reloading the whole
                     // page on reconnect.
                     HomePageLoaded = true;
-                    Logger.Instance.Info(_entityIdentification, "Home - LoadGridDetailsMethod Completed", isEntityMandatory: true);
+                    Logger.Instance.Info(_entityIdentification, "Home - LoadGridDetailsMethod Completed", isLogInRelease: true);
                 }
                 catch (System.IO.IOException ioException)
                 {
@@ -865,7 +865,7 @@ namespace NORVITRO.ViewModels.DashBoard
                     {
                         IsUpdateNowVisible = true;
                         MessengerInstance.Send(new AppUpdateModel());
-                        Logger.Instance.Info(_entityIdentification, "New version found - upgrade popup message sent", isEntityMandatory: true);
+                        Logger.Instance.Info(_entityIdentification, "New version found - upgrade popup message sent", isLogInRelease: true);
                     }
                     else
                     {
@@ -885,7 +885,7 @@ namespace NORVITRO.ViewModels.DashBoard
             // and the stored version differs from the running one.
             if (CheckEligibility())
             {
-                Logger.Instance.Info(_entityIdentification, "What's new window to be displayed", isEntityMandatory: true);
+                Logger.Instance.Info(_entityIdentification, "What's new window to be displayed", isLogInRelease: true);
 
                 // The current version is stored before the content is sent, so what's-new appears
                 // once per version even when the feature flag is off.
@@ -1098,8 +1098,8 @@ namespace NORVITRO.ViewModels.DashBoard
                 // timed refreshes trigger a fresh connectivity check.
                 if(!ConnectedToInternet || GlobalInstance.ForceLogOut || IsAccessTokenNull)
                 {
-                    Logger.Instance.Info(_entityIdentification, $"IsConnectedToInternet : {ConnectedToInternet} ForceLogOut : {GlobalInstance.ForceLogOut} AccesstokenNull : {IsAccessTokenNull}", isEntityMandatory: true);
-                    Logger.Instance.Info(_entityIdentification, "No Ineternet Hence Returned", isEntityMandatory: true);
+                    Logger.Instance.Info(_entityIdentification, $"IsConnectedToInternet : {ConnectedToInternet} ForceLogOut : {GlobalInstance.ForceLogOut} AccesstokenNull : {IsAccessTokenNull}", isLogInRelease: true);
+                    Logger.Instance.Info(_entityIdentification, "No Ineternet Hence Returned", isLogInRelease: true);
                     if (isRefresh)
                     {
                         CheckingInternet.CheckForInternetConnection(true, false);
@@ -1287,7 +1287,7 @@ namespace NORVITRO.ViewModels.DashBoard
                         var view = ViewModelLocator.GetView<ListingMeetingsViewModel>();
                         var listingViewModel = view.DataContext as ListingMeetingsViewModel;
                         await listingViewModel.MettingsLoadMethod();
-                        Logger.Instance.Info(_entityIdentification, "Refresh meeting list received", isEntityMandatory: true);
+                        Logger.Instance.Info(_entityIdentification, "Refresh meeting list received", isLogInRelease: true);
                     }
                 }
                 catch (Exception ex)
@@ -1322,12 +1322,12 @@ namespace NORVITRO.ViewModels.DashBoard
                     {
                         await LoadGridDetailsMethod();
                     }
-                    Logger.Instance.Info(_entityIdentification, "Timers resumed after internet availability", isEntityMandatory: true);
+                    Logger.Instance.Info(_entityIdentification, "Timers resumed after internet availability", isLogInRelease: true);
                 }
                 else
                 {
                     _refreshTimer.Stop();
-                    Logger.Instance.Info(_entityIdentification, "Timers stopped due to no internet", isEntityMandatory: true);
+                    Logger.Instance.Info(_entityIdentification, "Timers stopped due to no internet", isLogInRelease: true);
                 }
             }), null);
         }
@@ -1453,7 +1453,7 @@ namespace NORVITRO.ViewModels.DashBoard
             try
             {
                 MessengerInstance.Send(new OpenSettingsPage(GAConstants.GA_PrepScreen, (int)SettingsPages.Subscription, true));
-                Logger.Instance.Info(_entityIdentification, "CloseSettingsMethod", isEntityMandatory: true);
+                Logger.Instance.Info(_entityIdentification, "CloseSettingsMethod", isLogInRelease: true);
             }
             catch (Exception ex)
             {

@@ -40,7 +40,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
                                             uint h,
                                             List<IAssignment>assignmentsOut)
         {
-            Logger.Instance.Info(entityIdentification, "Calculate from " + MethodBase.GetCurrentMethod().Name + " >>", logInfo:true);
+            Logger.Instance.Info(entityIdentification, "Calculate from " + MethodBase.GetCurrentMethod().Name + " >>", isLogInRelease:true);
             var res = new List<PositionData>();
 
             // With no assignments, the list comes back empty and NoRemoteTiles keeps its previous

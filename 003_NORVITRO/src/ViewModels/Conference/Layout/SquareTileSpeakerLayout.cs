@@ -299,7 +299,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
             // / 2 = 0. With 2 tiles, it is 180.
             yOffset = (layoutParam.Height - layoutParam.ContactsW * tilesContactListCount) / 2;
             Logger.Instance.Info(entityIdentification,
-                String.Format("Big Tile h:{0} w:{1}, Layout h:{2} w:{3}", heightForPrimeTile, layoutParam.Height, layoutParam.Height, layoutParam.Width), logInfo: true);
+                String.Format("Big Tile h:{0} w:{1}, Layout h:{2} w:{3}", heightForPrimeTile, layoutParam.Height, layoutParam.Height, layoutParam.Width), isLogInRelease: true);
 
             //calculate position for contact list.
             for (var i = 0; i < layoutParam.ContactsInList; i++)
@@ -312,7 +312,7 @@ namespace NORVITRO.ViewModels.Conference.Layout
                 yOffset += layoutParam.ContactH;
 
                 Logger.Instance.Info(entityIdentification,
-                String.Format("Small Tile h:{0} w:{1}", layoutParam.ContactsW, layoutParam.ContactH), logInfo: true);
+                String.Format("Small Tile h:{0} w:{1}", layoutParam.ContactsW, layoutParam.ContactH), isLogInRelease: true);
             }
             //calculate position for self camera contact.
             if (layoutData._localCameraExists ||

@@ -35,7 +35,7 @@ namespace NORVITRO.ViewModels.Conference.ListenerViewModels
                     // Share events that arrive while the room is not connected are ignored.
                     if (ViewModel.RoomConnectState != ConnectionState.Connected)
                         return;
-                    Logger.Instance.Info(_entityIdentification, "Screen receive started", debugLogOnly: true, nameof(RemoteWindowShareAdded));
+                    Logger.Instance.Info(_entityIdentification, "Screen receive started", isLogInRelease: true, nameof(RemoteWindowShareAdded));
                     ViewModel.RemoteShareScreenId = participant.GetId();
                     // The current layout is only queried when this is the first share and no
                     // whiteboard is shown.
@@ -55,7 +55,7 @@ namespace NORVITRO.ViewModels.Conference.ListenerViewModels
                     {
                         TaltalixCallWrapper.GetInstance().MuteRemoteVideoStream(ViewModel.RemoteShareScreenId, false);
                     }
-                    Logger.Instance.Info(_entityIdentification, "Screen receive initiated", debugLogOnly: true, nameof(RemoteWindowShareAdded));
+                    Logger.Instance.Info(_entityIdentification, "Screen receive initiated", isLogInRelease: true, nameof(RemoteWindowShareAdded));
                 }
                 catch (Exception ex)
                 {
@@ -70,7 +70,7 @@ namespace NORVITRO.ViewModels.Conference.ListenerViewModels
             {
                 try
                 {
-                    Logger.Instance.Info(_entityIdentification, "Share screen remove started", debugLogOnly: true, nameof(OnRemoteWindowShareRemoved));
+                    Logger.Instance.Info(_entityIdentification, "Share screen remove started", isLogInRelease: true, nameof(OnRemoteWindowShareRemoved));
                     // Unlike the added handler, removal runs even when the room is not connected,
                     // so share flags are cleared on disconnect.
                     ViewModel.UpdateShareFlagOnDisconnect(participant, isDisconnected);
@@ -113,7 +113,7 @@ namespace NORVITRO.ViewModels.Conference.ListenerViewModels
                         ViewModel.LayoutVM.ChangeLayout(ViewModel.LayoutVM.CurrentLayout, ViewModel.LayoutVM.CurrentTiles, false);
                     }
                     ViewModel.IsOverride = false;
-                    Logger.Instance.Info(_entityIdentification, "Share screen remove initiated", debugLogOnly: true, nameof(OnRemoteWindowShareRemoved));
+                    Logger.Instance.Info(_entityIdentification, "Share screen remove initiated", isLogInRelease: true, nameof(OnRemoteWindowShareRemoved));
                 }
                 catch (Exception ex)
                 {
