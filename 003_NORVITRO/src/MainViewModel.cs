@@ -1973,7 +1973,7 @@ namespace NORVITRO
                 // request.
                 if (GlobalInstance.ShowFeedback && !GlobalInstance.ChangePasswordFlow && GlobalInstance.UserProfile != null)
                 {
-                    DialogService.ShowFeedbackDialog(isProfile: false);
+                    DialogService.ShowFeedbackDialog(autoClose: false);
 
                     GlobalInstance.FeedbackCount = 0;
                     GlobalInstance.ShowFeedback = false;

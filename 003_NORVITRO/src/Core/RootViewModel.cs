@@ -591,7 +591,7 @@ namespace NORVITRO.Core
                 Uri URL = new Uri(downloadurl);
 
                 // NORVITRO-26609: To Avoid the undesired "download in progress" message flashing on the screen when the download is completed.
-                ToastNotificationViewModel.DisplayToastMessageWithTitle(Common.Properties.Resources.RecordMeetingdownloadingHeader, Common.Properties.Resources.InprogressownloadedMsg, isOpenInstantAlways: true);
+                ToastNotificationViewModel.DisplayToastMessageWithTitle(Common.Properties.Resources.RecordMeetingdownloadingHeader, Common.Properties.Resources.InprogressownloadedMsg, isInfo: true);
                 // The completion handler must be attached before DownloadFileAsync starts, or a
                 // fast completion could fire with no handler.
                 wc.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadFileCallback);
@@ -611,7 +611,7 @@ namespace NORVITRO.Core
             //NORVITRO-26609: if there is no pe socket message, a "completed" toast message will be shown.
             if (!IsNotificationPopup)
             {
-                ToastNotificationViewModel.DisplayToastMessageWithTitle(Common.Properties.Resources.RecordMeetingdownloadedHeader, RecordMeetingDownloadedMSG, isOpenInstantAlways: true);
+                ToastNotificationViewModel.DisplayToastMessageWithTitle(Common.Properties.Resources.RecordMeetingdownloadedHeader, RecordMeetingDownloadedMSG, isInfo: true);
             }
         }
 

@@ -527,14 +527,14 @@ namespace NORVITRO.ViewModels
                 // The flag is set before the toast, so the host is told about the threshold only
                 // once per meeting.
                 _thresholdInformedToHost = true;
-                DisplayAudienceStickyBar(string.Format(DorriVo.Common.Properties.Resources.strLargeMeetingMessage, GlobalInstance.GetMaxParticipants()), showButton: true, isToast: true);
+                DisplayAudienceStickyBar(string.Format(DorriVo.Common.Properties.Resources.strLargeMeetingMessage, GlobalInstance.GetMaxParticipants()), isLargeMeeting: true, isInfo: true);
             }
             // On the first pass, when no slots are free and the user is not yet in the participant
             // list, devices are muted and the audience bar is shown.
             if (!_autoUpgrade && allowedCount <= 0 && currentParticipant == null)
             {
                 await MuteDevicesWhenMovedToAudienceMode();
-                DisplayAudienceStickyBar(DorriVo.Common.Properties.Resources.strAudienceWishToTalk, showButton: false, isToast: true);
+                DisplayAudienceStickyBar(DorriVo.Common.Properties.Resources.strAudienceWishToTalk, isLargeMeeting: false, isInfo: true);
             }
             // _autoUpgrade marks that the first pass is done. The layout is refreshed only once,
             // at that point.

@@ -90,7 +90,7 @@ namespace NORVITRO.ViewModels
             }
             // The call window is brought forward unless it is in picture-in-picture mode.
             if (!IsInPIPMode)
-                ServiceUtility.BringAppToForeGround(focus: true, ConfWindow, isPinned: false);
+                ServiceUtility.BringAppToForeGround(state: true, ConfWindow);
         }
 
         async Task UserActionMethod(ActionToastType type)
@@ -792,7 +792,7 @@ namespace NORVITRO.ViewModels
             {
                 SendVidyoGroupChatMessage("WHHEGUYGTUYGJHGBMABJIHJKJANRD@STOP_WHITEBOARD", null, null);
             }
-            await StopSharedScreen(localUserInitiated: false);
+            await StopSharedScreen(isSelfStop: false);
             LeaveCall();
             if (MoreOptionsVM.IsFullScreen)
             {

@@ -243,7 +243,7 @@ namespace NORVITRO.ViewModels
                 if (selectedParticipant.IsCoHost) await ParticipantRevokeHostRightsMethod(selectedParticipant);
 
                 // send chat message [start]
-                SendPrivateChatMessage("HOSTSTASDDAHJDKDMNASBMADASHW@DOWNGRADE_PARTICIPANT", selectedParticipant.UserId, selectedParticipant.Uri, id: selectedParticipant.Id);
+                SendPrivateChatMessage("HOSTSTASDDAHJDKDMNASBMADASHW@DOWNGRADE_PARTICIPANT", selectedParticipant.UserId, selectedParticipant.Uri, participantId: selectedParticipant.Id);
                 // send chat message [end]
 
                 ParticipantsVM.ParticipantsList?.Remove(selectedParticipant);
@@ -300,13 +300,13 @@ namespace NORVITRO.ViewModels
                 Logger.Instance.Info(_entityIdentification, hostAction ? "Host" : "Self downgraded to audience mode");
 
                 // If this user is the one sharing, the share is stopped before the role changes.
-                if (string.Equals(CurrentParticipantURI, ShareParticipantId)) await StopSharedScreen(hostAction: hostAction);
+                if (string.Equals(CurrentParticipantURI, ShareParticipantId)) await StopSharedScreen(isHostStop: hostAction);
 
                 Messenger.Default.Send(new NotificationMessageForConference("CloseShareScreenView"));
                 TaltalixCallWrapper.GetInstance().SetClientProfileType(TaltalixClientRoleType.AUDIENCE);
 
                 // Server update -[START]
-                await UpdateCurrentParticipant(CurrentParticipant, setMute: false, setDownGrade: true);
+                await UpdateCurrentParticipant(CurrentParticipant);
                 // Server update -[END]
 
                 IsSpeaker = false;

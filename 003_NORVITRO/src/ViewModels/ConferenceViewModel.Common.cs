@@ -44,11 +44,11 @@ namespace NORVITRO.ViewModels
                         null,
                         null,
                         null,
-                        isLoginUser: GlobalInstance.UserProfile != null,
+                        GlobalInstance.UserProfile != null,
                         null,
-                        joinAsHost: true,
-                        isBreakoutSwitch: false,
-                        isSwitch: true,
+                        true,
+                        false,
+                        true,
                         RoomDetails?.roomid?.ToString());
 
             if (response != null && response.HasError)
@@ -514,7 +514,7 @@ namespace NORVITRO.ViewModels
             {
                 // Loads the app config only when none is present yet, because the FAQ path comes
                 // from it.
-                await GAUtility.GetAppConfig(force: false, GlobalInstance.AppConfig == null);
+                await GAUtility.GetAppConfig(noCache: false, GlobalInstance.AppConfig == null);
                 string currentLanguage = GlobalInstance.UiCulture.Substring(0, 2);
 
                 string url = GlobalInstance.DomainName + GlobalInstance.AppConfig?.faq_url;

@@ -433,7 +433,7 @@ namespace NORVITRO.ViewModels
         {
             try
             {
-                if (!IsConnectedToInternet(ShowDisclaimerClosedWindow: true))
+                if (!IsConnectedToInternet(notifyNoInternet: true))
                 {
                     return;
                 }
@@ -529,7 +529,7 @@ namespace NORVITRO.ViewModels
             // Loads app config on demand, since the privacy path comes from it.
             if (GlobalInstance.AppConfig == null)
             {
-                await _serviceUtility.GetAppConfig(ShowLoader: false, TrackGA: true);
+                await _serviceUtility.GetAppConfig();
             }
             // If config is still missing, the path is null and only the domain name is opened.
             var privacyUrl = GlobalInstance.DomainName + GlobalInstance.AppConfig?.privacy_url;

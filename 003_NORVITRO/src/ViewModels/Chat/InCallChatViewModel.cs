@@ -769,7 +769,7 @@ namespace NORVITRO.ViewModels.Chat
         {
             // The result is ignored. The call only refreshes connectivity state without showing a
             // dialog.
-            IsConnectedToInternet(dispalyMessageDialog: false);
+            IsConnectedToInternet(notifyNoInternet: false);
             MessageText = string.Empty;
             ChatList = new ObservableCollection<ChatMessageDto>();
             _attachments = new List<Attachments>();

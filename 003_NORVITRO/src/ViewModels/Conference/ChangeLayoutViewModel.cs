@@ -581,8 +581,8 @@ namespace NORVITRO.ViewModels.Conference
 
             this._layout.SetMaxTilesPerPage(this._layout.GetCurrentMaxTiles() - 1);
             GAUtility.TrackGAEvent(
-                gALable: GAConstants.GA_InsideCall,
-                subGALable: string.Format(GAConstants.GA_NumberOfTiles, this._layout.GetCurrentMaxTiles()));
+                Eventcategory: GAConstants.GA_InsideCall,
+                Eventaction: string.Format(GAConstants.GA_NumberOfTiles, this._layout.GetCurrentMaxTiles()));
         }
 
         public void DisplaySpeakingLabel(string participantId, bool left = false, bool featureToggled = false)
@@ -660,9 +660,9 @@ namespace NORVITRO.ViewModels.Conference
 
         private void TrackGAEventForTilesChange()
         {
-            GAUtility.TrackGAEvent(gALable: GAConstants.GA_InsideCall,
-                subGALable: string.Format(GAConstants.GA_NumberOfTiles, this._layout.GetCurrentMaxTiles()),
-                loggedUser: GetGASuccessLable);
+            GAUtility.TrackGAEvent(Eventcategory: GAConstants.GA_InsideCall,
+                Eventaction: string.Format(GAConstants.GA_NumberOfTiles, this._layout.GetCurrentMaxTiles()),
+                eventlabel: GetGASuccessLable);
         }
 
         /// <summary>Resets the non video participants.</summary>

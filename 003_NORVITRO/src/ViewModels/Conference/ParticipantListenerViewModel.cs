@@ -227,7 +227,7 @@ namespace NORVITRO.ViewModels.Conference
             if (!roomSwitch && !movedToAudience && ViewModel.IsOnetoOneCall && !ViewModel.IsBRSessionStart && participantLeft)
             {
                 Logger.Instance.Info(_entityIdentification, "EndCall: Direct Call, you are alone!", isLogInRelease: true, nameof(EventLeave));
-                await ViewModel.EventLeave(isRoomLeave: true);
+                await ViewModel.EventLeave(isUnlockRoomCheckRequired: true);
             }
         }
         public void OnDynamicParticipantChanged(List<IDorriVoParticipant> participants)

@@ -589,7 +589,7 @@ namespace NORVITRO.ViewModels.Contacts
 
                 // The recents model is sent before the thread itself, so the chat screen is set up
                 // before the thread arrives.
-                Messenger.Default.Send(new RecentsModel(isChatInitOrCreateGroup: false, isMessageInitiate: false));
+                Messenger.Default.Send(new RecentsModel(refresh: false, rtcCheck: false));
                 Messenger.Default.Send(chatUser);
 
                 LogGoogleAnalytics(chatUser.IsGroupChat);
@@ -653,7 +653,7 @@ namespace NORVITRO.ViewModels.Contacts
             {
                 try
                 {
-                    if (!IsConnectedToInternet(isShowToast: false))
+                    if (!IsConnectedToInternet(notifyNoInternet: false))
                     {
                         return;
                     }
@@ -675,7 +675,7 @@ namespace NORVITRO.ViewModels.Contacts
                     DirectoryText = GlobalInstance.NORVITROLogin ? Resources.Directory : Resources.PhoneContaccts;
                     IsPhoneContactsTabVisible = GlobalInstance.NORVITROLogin;
                     LoaderStartInBackground();
-                    SearchVCRoomsMethod(isFromRefresh: false);
+                    SearchVCRoomsMethod(isLoaderRequired: false);
 
                     // Only this login type loads the full contact list. Other logins rely on
                     // groups, rooms and favourites.
@@ -769,7 +769,7 @@ namespace NORVITRO.ViewModels.Contacts
                     break;
 
                 case "external":
-                    await SearchExternalContactsMethod(isForceToLoad: true);
+                    await SearchExternalContactsMethod(loader: true);
                     break;
 
                 case "groups":
@@ -1190,9 +1190,9 @@ namespace NORVITRO.ViewModels.Contacts
                 { Constants.MeetWithoutVideo, async () => await DirectCallingMethod(true) },
                 { Constants.RemoveMember, async () => await RemoveUserFromGroup() },
                 { Constants.ViewProfile, () =>  ProfileCommand() },
-                { Constants.MeetGroupWithoutVideo, async () => await GroupCalling(isRandomMeetingId: true) },
-                { Constants.MeetGroupWithVideo ,async () => await GroupCalling(isRandomMeetingId: false) },
-                { Constants.GroupMemberCallWithoutVideo ,async () => await GroupMemberCalling(isRandomMeetingId: true) }
+                { Constants.MeetGroupWithoutVideo, async () => await GroupCalling(audio: true) },
+                { Constants.MeetGroupWithVideo ,async () => await GroupCalling(audio: false) },
+                { Constants.GroupMemberCallWithoutVideo ,async () => await GroupMemberCalling(audio: true) }
             };
         }
 

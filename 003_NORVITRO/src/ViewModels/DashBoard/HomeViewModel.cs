@@ -368,7 +368,7 @@ namespace NORVITRO.ViewModels.DashBoard
             if (SelectedMeetingItem.IsWebinar)
             {
                 await IsWebinar();
-                ServiceUtility.BringAppToForeGround(mainWindow: null);
+                ServiceUtility.BringAppToForeGround(window: null);
             }
             else
             {

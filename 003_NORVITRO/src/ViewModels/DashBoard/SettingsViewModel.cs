@@ -181,10 +181,10 @@ namespace NORVITRO.ViewModels.DashBoard
             switch (toastAttributes.ToastType)
             {
                 case ToastType.Success:
-                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, showSuccessImage: true, showErrorImage: false);
+                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, isInfo: true, isWarning: false);
                     break;
                 case ToastType.Failure:
-                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, showSuccessImage: false, showErrorImage: true);
+                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, isInfo: false, isWarning: true);
                     break;
                 default:
                     break;
