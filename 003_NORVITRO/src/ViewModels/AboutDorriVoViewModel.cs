@@ -25,7 +25,7 @@ namespace NORVITRO.ViewModels
             }
         }
 
-        private string _copyrightLabel = string.Format(Resources.strCopyright2021TaltalixPlatformsLimited, DateTime.Now.Year);
+        private string _copyrightLabel = string.Format(DorriVo.Common.Properties.Resources.strCopyright2021TaltalixPlatformsLimited, DateTime.Now.Year);
         public string CopyrightLabel
         {
             get { return _copyrightLabel; }

@@ -256,8 +256,8 @@ namespace NORVITRO.ViewModels
         private bool _micEnergyRegistered = true;
         private bool _showTurnOffVideoEnabled = false;
         private bool _isAudioProcessingDisabled = false;
-        private string _testSpeakerButtonContent = Resources.strTestSpeaker;
-        private string _testMicButtonContent = Resources.strTestMic;
+        private string _testSpeakerButtonContent = DorriVo.Common.Properties.Resources.strTestSpeaker;
+        private string _testMicButtonContent = DorriVo.Common.Properties.Resources.strTestMic;
 
         #endregion
 

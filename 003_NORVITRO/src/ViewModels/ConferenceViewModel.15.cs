@@ -52,6 +52,7 @@ namespace NORVITRO.ViewModels
     using WMPLib;
     using DorriVoConstants = DorriVo.Constant.DorriVoConstant;
     using AppResources = DorriVo.Common.Properties.Resources;
+    using Rect = System.Windows.Rect;
 
     public partial class ConferenceViewModel : BaseViewModel, IConferenceViewModel
     {

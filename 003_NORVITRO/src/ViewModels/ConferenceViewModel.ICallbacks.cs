@@ -36,6 +36,7 @@ using NORVITRO.Services;
 using Microsoft.Web.WebView2.Core;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents;
+using Rect = System.Windows.Rect;
 
 namespace NORVITRO.ViewModels
 {

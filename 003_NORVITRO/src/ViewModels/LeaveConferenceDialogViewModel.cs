@@ -18,8 +18,8 @@ namespace NORVITRO.ViewModels
         /*** Variables ***/
         private readonly IServiceUtility _serviceUtility;
         private bool _isCaller;
-        private string _buttonLeaveLabel = Resources.strLeaveMeeting;
-        private string _buttonEndLabel = Resources.strMeetingEndAllLabel;
+        private string _buttonLeaveLabel = DorriVo.Common.Properties.Resources.strLeaveMeeting;
+        private string _buttonEndLabel = DorriVo.Common.Properties.Resources.strMeetingEndAllLabel;
         private string _displayMessage;
 
         /*** Public Variables ***/

@@ -31,7 +31,7 @@ namespace NORVITRO.ViewModels
         private DateTime problemOccurredOn = DateTime.Now;
         private DateTime currentDate = DateTime.Now;
         private DateTime problemOccurredTime = DateTime.Now;
-        private string sendButtonText = Resources.strSend;
+        private string sendButtonText = DorriVo.Common.Properties.Resources.strSend;
         private string reportSentMessage;
         private bool isSendReportPopup;
         private ListOfProducts feature;
@@ -49,7 +49,7 @@ namespace NORVITRO.ViewModels
         private bool isTicketSelected;
         private ObservableCollection<string> problemList;
         private ObservableCollection<string> productList;
-        private string selectedProduct = Resources.FeatureSelectionValidation;
+        private string selectedProduct = DorriVo.Common.Properties.Resources.FeatureSelectionValidation;
         private bool imageProgressVisibility;
         /// <summary>
         /// Remaining characters for the description; starts at the 500 limit.

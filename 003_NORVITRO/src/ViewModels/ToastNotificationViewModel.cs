@@ -156,7 +156,7 @@ namespace NORVITRO.ViewModels
         /// Marshalled to the UI dispatcher so callers on any thread can show a toast. It is dropped
         /// when the main window is not active.
         /// </summary>
-        public void DisplayToastMessage(string message, bool isInfo, bool isWarning, string title = null)
+        public void DisplayToastMessage(string message, bool isInfo = true, bool isWarning = false, string title = null)
         {
             App.Current?.Dispatcher.BeginInvoke((Action)(() =>
             {
@@ -195,7 +195,7 @@ namespace NORVITRO.ViewModels
         /// Unlike DisplayToastMessage, this runs on the caller's thread, ignores the main-window
         /// check, and leaves the warning state, header row and timer unchanged.
         /// </summary>
-        public void DisplayToastMessageWithTitle(string title, string message, bool isInfo)
+        public void DisplayToastMessageWithTitle(string title, string message, bool isInfo = true)
         {
             NotificationVerticalOffset = 20;
             NotificationToastsTitle = title;

@@ -233,7 +233,7 @@ namespace NORVITRO.ViewModels.Conference
 
         #region HideShowNonVideoParticipantsLabel
 
-        private string _hideShowNonVideoParticipantsLabel = Resources.lblHideNonVideoPtps;
+        private string _hideShowNonVideoParticipantsLabel = DorriVo.Common.Properties.Resources.lblHideNonVideoPtps;
 
         /// <summary>Gets or sets the hide show non video participants label.</summary>
         /// <value>The hide show non video participants label.</value>

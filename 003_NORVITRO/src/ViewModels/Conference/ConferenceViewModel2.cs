@@ -975,7 +975,7 @@ namespace NORVITRO.ViewModels.Conference
                     displayCropped = false;
                     view.ChangeVideoVisibility(Visibility.Visible);
                     Logger.Instance.Info(_entityIdentification,"CameraToViewAssignmentManager.AssignCamera CreateAssignWindowShareDelegate > connector.RequestVideoForRemoteWindowShare() >>");
-                    connector.AssignViewToRemoteWindowShare(handle, remoteWindowShare, displayCropped);
+                    connector.AssignViewToRemoteWindowShare(handle, remoteWindowShare, displayCropped, true);
                     return;
                 };
         }

@@ -62,7 +62,7 @@ namespace NORVITRO.ViewModels.Conference
         private bool _networkState = true;
         private bool _isRoomLocked;
         private bool _playChime;
-        private string forceMuteUnmuteAllBtnContent = Resources.strForceMute;
+        private string forceMuteUnmuteAllBtnContent = DorriVo.Common.Properties.Resources.strForceMute;
         private bool isForceMuted;
         private bool _isRecording = false, _isRecorderEnabled = false, isLiveStreamPopVisible = false;
         private string nextButtonText;
@@ -711,7 +711,7 @@ namespace NORVITRO.ViewModels.Conference
                     // Set before the server call, so it stays true even if AudioAll throws.
                     Context.IsSoftMuteAll = true;
                     message = Resources.strAllParticipantsMuted;
-                    await _roomConnectService.AudioAll(Context.RoomDetails.dorrivoId, Context.RoomDetails.roomid.ToString(), false);
+                    await _roomConnectService.AudioAll(Context.RoomDetails.dorrivoId, Context.RoomDetails.roomid.ToString(), false, false);
                     if (Context.MicStatus)
                     {
                         Context.MicStatus = false;

@@ -26,7 +26,7 @@ namespace NORVITRO.ViewModels.Conference
     {
         private readonly IServiceUtility _serviceUtility;
         public string SelectedUserId { get; set; }
-        private string _yesBtntext = Resources.StrYes;
+        private string _yesBtntext = DorriVo.Common.Properties.Resources.StrYes;
 
         public string YesBtntext
         {
@@ -38,7 +38,7 @@ namespace NORVITRO.ViewModels.Conference
             }
         }
 
-        private string _noBtntext = Resources.strNo;
+        private string _noBtntext = DorriVo.Common.Properties.Resources.strNo;
         private bool _isDeleteRecur;
 
         public string NoBtntext

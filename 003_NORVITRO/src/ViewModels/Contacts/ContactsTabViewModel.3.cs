@@ -683,7 +683,7 @@ namespace NORVITRO.ViewModels.Contacts
                 if (meetingList is not null)
                 {
                     //Close the preparation room window
-                    Messenger.Default.Send(new PreparationRoomModel(false));
+                    Messenger.Default.Send(new PreparationRoomModel(false, false));
 
                     // The first prepared meeting supplies the name, id and selection. First()
                     // throws on an empty list, and the catch below logs that.

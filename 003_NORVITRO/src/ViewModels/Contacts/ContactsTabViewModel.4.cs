@@ -44,7 +44,7 @@ namespace NORVITRO.ViewModels.Contacts
         private bool _isPhoneContactTabVisible = true;
         private bool _isNoContactSvgVisible = true;
         private bool _isGroupsEmptyVisible = true;
-        private string _directoryText = Resources.Directory;
+        private string _directoryText = DorriVo.Common.Properties.Resources.Directory;
         private string _mailAddress = string.Empty;
         private string _userSearchText = string.Empty;
         private bool _isMultipleButtonVisible = true;

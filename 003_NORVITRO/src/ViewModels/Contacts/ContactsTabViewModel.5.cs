@@ -239,7 +239,7 @@ namespace NORVITRO.ViewModels.Contacts
         #endregion
 
         #region Contacts Load more scroller
-        private async Task LoadFavouritesMethod()
+        protected async Task LoadFavouritesMethod()
         {
             try
             {

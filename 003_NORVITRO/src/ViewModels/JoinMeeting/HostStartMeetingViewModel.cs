@@ -579,9 +579,7 @@ namespace NORVITRO.ViewModels.JoinMeeting
         {
             try
             {
-                // Fire-and-forget: faults from the returned task are not caught here, only
-                // synchronous throws.
-                _ = LoadDevicesList(true);
+                LoadDevicesList(true);
             }
             catch (Exception ex)
             {

@@ -131,7 +131,7 @@ namespace NORVITRO.ViewModels.Login
         private string password;
         private bool isChanged;
         private string passwordChar = "*";
-        private string passwordWaterMark = Resources.PasswordMsg;
+        private string passwordWaterMark = DorriVo.Common.Properties.Resources.PasswordMsg;
         private string toastMessage;
         private bool isToastVisible;
         private bool isLongToastVisible;

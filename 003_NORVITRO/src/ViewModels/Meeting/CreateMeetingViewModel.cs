@@ -28,6 +28,8 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Input;
 using DorriVo.Entities.Ui;
+using Entities = DorriVo.Entities;
+using AdvancedOptions = DorriVo.Entities.AdvancedOptions;
 
 namespace NORVITRO.ViewModels.Meeting
 {

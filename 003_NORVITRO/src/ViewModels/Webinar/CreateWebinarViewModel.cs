@@ -25,6 +25,11 @@ namespace NORVITRO.ViewModels.Webinar
   using System.Windows;
   using System.Windows.Documents;
   using System.Windows.Input;
+  using Webinar = DorriVo.Entities.Webinar;
+  using Ticker = DorriVo.Entities.Ticker;
+  using Options = DorriVo.Entities.Options;
+  using Registration = DorriVo.Entities.Registration;
+  using WebinarPortal = DorriVo.Entities.WebinarPortal;
 
   #endregion
 
@@ -141,7 +146,7 @@ namespace NORVITRO.ViewModels.Webinar
     /// <summary>
     /// Maxtagslabel
     /// </summary>
-    private string _maxtagslabel = string.Format(Resources.StrMaxTags, BaseGlobalVariables.Instance.AppConfig?.MaxTags ?? 5);
+    private string _maxtagslabel = string.Format(DorriVo.Common.Properties.Resources.StrMaxTags, BaseGlobalVariables.Instance.AppConfig?.MaxTags ?? 5);
 
     /// <summary>
     /// Tag SearchText

@@ -27,7 +27,7 @@ namespace NORVITRO.ViewModels.Webinar
     }
     public class VideoPreViewModel : RootViewModel
     {
-        private string _previewWindowTitle = Resources.StrVideoPreview;
+        private string _previewWindowTitle = DorriVo.Common.Properties.Resources.StrVideoPreview;
         public string PreviewWindowTitle
         {
             get => this._previewWindowTitle;
