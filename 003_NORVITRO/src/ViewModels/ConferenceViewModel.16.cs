@@ -185,12 +185,24 @@ namespace NORVITRO.ViewModels
             // Participants flagged as sharing have isBeingShared cleared before the list update,
             // so the list does not show them as the shared source while the whiteboard is
             // rendered.
-            var busyParticipants = meeting.GetParticipantList.Where(x => x.isSharingScreen).ToList();
+            var busyParticipants = meeting.participants.Where(x => x.isSharingScreen).ToList();
             if (busyParticipants.Count > 0)
             {
                 busyParticipants.ForEach(p => p.isBeingShared = false);
             }
             await UpdateParticipantList(meeting);
+        }
+
+        /// <summary>
+        /// Takes the server's participant list into the participant map and refreshes the list
+        /// and the layout.
+        /// </summary>
+        private Task UpdateParticipantList(DorriVoParticipants meeting)
+        {
+            AddToParticipantMap(meeting?.participants);
+            RefreshParticipants();
+            UpdateLayout();
+            return Task.CompletedTask;
         }
 
         #endregion
