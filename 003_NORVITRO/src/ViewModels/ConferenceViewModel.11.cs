@@ -41,6 +41,7 @@ using DorriVo.Entities.Enums.Webinar;
 using DorriVo.Entities.Interfaces;
 using NORVITRO.Commands;
 using NORVITRO.Services.Models;
+using Common = DorriVo.Common;
 
 
 namespace NORVITRO.ViewModels
@@ -451,7 +452,7 @@ namespace NORVITRO.ViewModels
             if (IsRoomSwitch == false)
                 return;
 
-            Common.Logger.Instance.Info(_entityIdentification, $"Room Switch Completed : {ParticipantsRoomName}", enableLogging: true);
+            Common.Logger.Instance.Info(_entityIdentification, $"Room Switch Completed : {ParticipantsRoomName}", isLogInRelease: true);
             IsRoomSwitch = false;
             IsRoomSwitchMethod(false);
             IsHostRoomChange = false;

@@ -51,6 +51,7 @@ using static DorriVo.Util.ShareScreenHelper;
 
 using Conversation = NORVITRO.Models.Conference.Conversation;
 using Timer = System.Timers.Timer;
+using Constant = DorriVo.Constant;
 
 namespace NORVITRO.ViewModels
 {

@@ -44,6 +44,7 @@ using Connector.Model;
 using Telerik.Windows.Controls;
 using FrameworkElement = System.Windows.FrameworkElement;
 using Telerik.Windows.Controls.RichTextBoxUI;
+using JioCallWrapper = DorriVo.MediaEngine.Conference.TaltalixCallWrapper;
 
 namespace NORVITRO.ViewModels
 {

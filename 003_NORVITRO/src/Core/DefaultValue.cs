@@ -1,0 +1,7 @@
+namespace NORVITRO.Core
+{
+    public static class DefaultValue
+    {
+        public const int Zero = 0;
+    }
+}
