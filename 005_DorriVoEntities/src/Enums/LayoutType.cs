@@ -14,6 +14,9 @@ namespace DorriVo.Entities.Enums
         Tile,
         Side,
         Dynamic,
-        Presentation
+        Presentation,
+        WhiteBoard,
+        TOGGLE,
+        CONTACT_LIST
     }
 }

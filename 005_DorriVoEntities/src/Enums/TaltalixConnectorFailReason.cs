@@ -33,6 +33,20 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorfailreasonBrowserVersionNotSupported,
         OperationFailed,
         InvalidAccessToken,
-        ExpiredToken
+        ExpiredToken,
+        TaltalixConnectorFailReasonTokenExpired,
+        TaltalixConnectorFailReasonRoomKeyError,
+        TaltalixConnectorFailReasonServiceUnavailableError,
+        TaltalixConnectorFailReasonSignInFailed,
+        TaltalixConnectorFailReasonSignInTimeOut,
+        TaltalixConnectorFailReasonNoCameraAccess,
+        TaltalixConnectorFailReasonNoMicrophoneAccess,
+        TaltalixConnectorFailReasonInvalidAppId,
+        TaltalixConnectorFailReasonInvalidAppIdOrToken,
+        TaltalixConnectorFailReasonPermissionDenied,
+        TaltalixConnectorFailReasonLeaveChannelRejected,
+        TaltalixConnectorFailReasonAlreadyInUse,
+        TaltalixConnectorFailReasonNotSupported,
+        TaltalixConnectorFailReasonNoPermission
     }
 }
