@@ -574,7 +574,7 @@ namespace NORVITRO.Core
                 {
                     if (_mDeviceManager.SelectedCamera != null)
                     {
-                        Logger.Instance.Info(_entityIdentification, $"BaseViewModel::SelectedCamera.set({_mDeviceManager.SelectedCamera.DisplayName})", functionName: nameof(DeviceManager_onCameraSelected));
+                        Logger.Instance.Info(_entityIdentification, $"BaseViewModel::SelectedCamera.set({_mDeviceManager.SelectedCamera.DisplayName})", methodName: nameof(DeviceManager_onCameraSelected));
                         _mDeviceManager.SelectedCamera.SetPreviewLabel(GetPreviewLable());
                     }
                 }

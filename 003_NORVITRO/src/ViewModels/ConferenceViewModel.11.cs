@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
-using DorriVo.Common.Logging;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
@@ -116,7 +115,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(UnregisterMessengerNotifications)}");
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(UnregisterMessengerNotifications)}");
             }
         }
 
@@ -164,7 +163,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(ParticipantsScrollChangedCommand)}");
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(ParticipantsScrollChangedCommand)}");
             }
         }
 
@@ -210,7 +209,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(AddParticipantUI), ex);
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(AddParticipantUI), ex);
             }
         }
 
@@ -294,7 +293,7 @@ namespace NORVITRO.ViewModels
             // hard-muted. The button text follows that combined state.
             HostControlsVM.IsForceMuted = data?.isHardMute == true || CurrentParticipant?.isHardMute == true;
             IsVideoForceMuted = CurrentParticipant?.isHardVideoMute ?? false;
-            HostControlsVM.ForceMuteUnmuteAllBtnContent = HostControlsVM.IsForceMuted ? Common.Properties.Resources.UnmuteAll : Common.Properties.Resources.strForceMute;
+            HostControlsVM.ForceMuteUnmuteAllBtnContent = HostControlsVM.IsForceMuted ? DorriVo.Common.Properties.Resources.UnmuteAll : DorriVo.Common.Properties.Resources.strForceMute;
             IsSoftMuteAll = data?.isSoftMute ?? false;
         }
 
@@ -497,7 +496,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(BreakoutRoomCallback)}");
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(BreakoutRoomCallback)}");
             }
         }
         #endregion

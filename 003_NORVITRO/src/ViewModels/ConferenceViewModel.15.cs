@@ -374,7 +374,7 @@ namespace NORVITRO.ViewModels
             UpdatePipActiveSpeaker();
             PipBackground = IsInPIPMode ? "#34363C" : "#000000";
             ServiceUtility.WindowSize(PIPWidth, PIPHeight, ConfWindow);
-            Rect workingArea1 = SystemParameters.WorkArea;
+            System.Windows.Rect workingArea1 = SystemParameters.WorkArea;
             // Pins the window to the bottom-right of the work area. For example, a 1040 high work
             // area with PIPHeight 90 gives Top 950.
             ConfWindow.Top = workingArea1.Height - Convert.ToInt32(PIPHeight);

@@ -1352,7 +1352,7 @@ namespace NORVITRO.ViewModels.Chat
                 }
                 catch (Exception ex)
                 {
-                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(ChatThreadRefresh), ex, actionName: nameof(ChatThreadRefresh));
+                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(ChatThreadRefresh), ex, methodName: nameof(ChatThreadRefresh));
                 }
             });
         }
@@ -1406,7 +1406,7 @@ namespace NORVITRO.ViewModels.Chat
                 }
                 catch (Exception ex)
                 {
-                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(ChatThreadRemoved), ex, actionName: nameof(ChatThreadRemoved));
+                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(ChatThreadRemoved), ex, methodName: nameof(ChatThreadRemoved));
                 }
             });
             // This check runs on the caller's thread after the dispatched removal, because Invoke
@@ -1752,7 +1752,7 @@ namespace NORVITRO.ViewModels.Chat
                 }
                 catch (Exception ex)
                 {
-                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(ChatThreadRefresh), ex, actionName: nameof(RefreshChatThreadDto));
+                    Logger.Instance.Error(_entityIdentification, GAConstants.GA_Chat, nameof(ChatThreadRefresh), ex, methodName: nameof(RefreshChatThreadDto));
                 }
             });
         }

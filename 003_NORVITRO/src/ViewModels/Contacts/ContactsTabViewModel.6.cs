@@ -15,9 +15,7 @@ using NORVITRO.ViewModels.Groups;
 using NORVITRO.ViewModels.Meet;
 using NORVITRO.ViewModels.RichTextEditor;
 using DorriVo.Common;
-using DorriVo.Common.Helpers;
 using DorriVo.Common.Properties;
-using DorriVo.Common.Utilities;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.DTOs;
@@ -271,7 +269,7 @@ namespace NORVITRO.ViewModels.Contacts
             {
                 this.LoaderVisibility = false;
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_SearchRecentCallHistory,
-                    GAConstants.GA_SearchRecentCallHistory, ex, caller: nameof(RecentHistoryCollection));
+                    GAConstants.GA_SearchRecentCallHistory, ex, methodName: nameof(RecentHistoryCollection));
             }
         }
         private async Task GetAllContacts(bool isLoaderRequired)
