@@ -23,7 +23,7 @@ using DorriVo.Entities.Messages;
 using DorriVo.Entities.Meetings;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Structs;
-using DorriVo.MediaEngine.Connector.Model;
+using Connector.Model;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.MediaEngine.Listeners;
 using DorriVo.MediaEngine.Models;
@@ -1494,7 +1494,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
             {
                 _dorriVoConnectionListener.UnRegisterNotifications();
             }
-            _dorriVoConnectionListener = new DorriVoConnectionListener(connectToRoomDTO.ConnectionEventReceiver);
+            _dorriVoConnectionListener = new DorriVoConnectionListener(connectToRoomDTO.ConnectionEventReceiver, null);
             _dorriVoConnectionListener.RegisterNotifications();
             _roomDetail = connectToRoomDTO;
 
@@ -3250,7 +3250,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
                 Bitmap captureBitmap = new Bitmap(screen.ScreenWidth, screen.ScreenHeight, PixelFormat.Format32bppArgb);
 
                 //Creating a Rectangle object which will capture our Current Screen
-                Rectangle captureRectangle = new Rectangle(0, 0, screen.ScreenWidth, screen.ScreenHeight);
+                System.Drawing.Rectangle captureRectangle = new System.Drawing.Rectangle(0, 0, screen.ScreenWidth, screen.ScreenHeight);
 
                 //Creating a New Graphics Object
                 Graphics captureGraphics = Graphics.FromImage(captureBitmap);

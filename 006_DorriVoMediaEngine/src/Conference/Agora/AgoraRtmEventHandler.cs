@@ -5,7 +5,7 @@ using DorriVo.Entities.Messages;
 using DorriVo.MediaEngine.ListenerInterface;
 using Newtonsoft.Json;
 using agorartm;
-using DorriVo.Constants;
+using DorriVo.Constant;
 
 namespace DorriVo.MediaEngine.Conference.Agora
 {

@@ -1,0 +1,28 @@
+using DorriVo.MediaEngine.Interfaces;
+
+namespace Connector.Model
+{
+    /// <summary>
+    /// A monitor offered for sharing, with its preview image.
+    /// </summary>
+    public class LocalMonitorModel
+    {
+        public LocalMonitorModel(IDorriVoLocalMonitor localMonitor)
+        {
+            Object = localMonitor;
+        }
+
+        public IDorriVoLocalMonitor Object { get; }
+
+        public string Id => Object?.GetId();
+
+        public string DisplayName => Object?.GetName();
+
+        public string Image => Object?.GetImage();
+
+        public void GetMonitorPreview(ulong maxWidth, ulong maxHeight)
+        {
+            Object?.GetMonitorPreview(maxWidth, maxHeight);
+        }
+    }
+}
