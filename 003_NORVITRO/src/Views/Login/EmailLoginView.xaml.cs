@@ -29,6 +29,15 @@ namespace NORVITRO.Views.Login
                 PwdWaterMark.Visibility = Visibility.Visible;
             }
         }
+
+        // PasswordBox.Password cannot be bound, so the typed password is handed to the view model here.
+        private void LoginPwd_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is ViewModels.Login.EmailLoginViewModel context)
+            {
+                context.Password = LoginPwd.Password;
+            }
+        }
         #endregion
     }
 }
