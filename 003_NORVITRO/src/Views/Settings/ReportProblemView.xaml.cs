@@ -19,7 +19,7 @@ namespace NORVITRO.Views.Settings
             this.Cld.BlackoutDates.Add(new DateRangeHelper(DateTime.Now, DateTime.Now.AddYears(10)));
         }
 
-        private void Cld_SelectedDateChanged(object sender, TaltalixCalendar.SelectedDateChangedEventArgs e)
+        private void Cld_SelectedDateChanged(object sender, SelectedDateChangedEventArgs e)
         {
             // The DataContext must be a ReportProblemViewModel, otherwise this cast throws.
             ReportProblemViewModel dataContext = (ReportProblemViewModel)this.DataContext;
