@@ -1172,7 +1172,7 @@ namespace NORVITRO.Services
 
                     switch (hitType)
                     {
-                        case HitType.EVENT:
+                        case HitType.Event:
                         {
                             analyticsModel.Eventcategory = eventcategory;
                             analyticsModel.Eventaction = eventaction;
@@ -1182,14 +1182,14 @@ namespace NORVITRO.Services
                             analyticsModel.uri = uri;
                             break;
                         }
-                        case HitType.SCREENVIEW:
+                        case HitType.Screenview:
                         {
                             analyticsModel.ScreenName = screenName;
                             analyticsModel.HitType = GAConstants.GA_screenview;
                             break;
                         }
 
-                        case HitType.TIMING:
+                        case HitType.Timing:
                         {
                             analyticsModel.UserTime = userTime;
                             analyticsModel.TimingVariable = eventaction;
@@ -2505,7 +2505,7 @@ namespace NORVITRO.Services
 
                 var requestContent = new StringContent(new JObject(new JProperty("featureName", featureName)).ToString(), Encoding.UTF8, "application/json");
                 var url = Constants.BaseEndPoint + Constants.Updatefeaturediscoverability;
-                var httpResponse = await _restClient.PostAsync(url, requestContent);
+                var httpResponse = await _restClient.PostAsync(url, requestContent, await requestContent.ReadAsStringAsync());
                 // The success check has already passed, so EnsureSuccessStatusCode cannot throw at
                 // this point.
                 if (httpResponse != null && httpResponse.IsSuccessStatusCode)
