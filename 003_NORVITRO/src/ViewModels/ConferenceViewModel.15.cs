@@ -24,6 +24,7 @@ namespace NORVITRO.ViewModels
     using DorriVo.Entities.Messages;
     using DorriVo.Entities.RequestModels;
     using DorriVo.Entities.ResponseModels;
+    using HostInfo = DorriVo.Entities.ResponseModels.HostInfo;
     using DorriVo.Entities.Ui;
     using DorriVo.Entities.Ui.Admin;
     using DorriVo.Entities.Ui.Conference;
@@ -243,116 +244,6 @@ namespace NORVITRO.ViewModels
 
                 IsShareLabelVisible = !SmallPipBottomBar;
                 IsConferenceBottonBarVisible = !SmallPipBottomBar;
-            }
-        }
-
-        private async Task UpdateShareScreenLabel(ServiceResult<DorriVoParticipants> serviceResult, bool isReconnect)
-        {
-            // Waits half a second before reading the participant list, so this pass runs after
-            // local share state from the same event has settled. The list itself was fetched
-            // before the wait, so it can be up to that much older than the local flags.
-            await Task.Delay(500);
-
-            if (serviceResult.Success && (serviceResult.Result?.participants?.Any() ?? false))
-            {
-                var participants = serviceResult.Result.participants;
-                var iswhiteboardshared = serviceResult.Result.isWhiteboardShared;
-                if (IsScreenShareUpdateRequired(isReconnect, participants))
-                {
-                    ResetShareFlagOnReconnect(isReconnect, participants, iswhiteboardshared);
-
-                    // Prefers the local participant when several entries report sharing, so a
-                    // reconnecting sharer gets their own share back instead of adopting a remote
-                    // one. Otherwise takes the first sharer, or null when nobody shares.
-                    var participant = participants.FirstOrDefault(t => t.isSharingScreen && t.participantUri == CurrentParticipantURI) ?? participants.FirstOrDefault(t => t.isSharingScreen);
-                    if (isReconnect)
-                    {
-                        // RestartScreenShare runs even when participant is null. With no sharer,
-                        // the null URI never equals CurrentParticipantURI, so the local share is
-                        // reset.
-                        await RestartScreenShare(participant, isReconnect);
-                    }
-
-                    if (participant != null)
-                    {
-                        // Only the local sharer switches to active-speaker layout, and only with
-                        // video on. Remote sharers and audio-only mode keep the current layout.
-                        if (string.Equals(participant?.participantUri, CurrentParticipantURI) &&
-                            !LayoutVM.IsAudioOnlyMode)
-                        {
-                            IsWhiteBoardShared = iswhiteboardshared;
-                            LayoutVM.ChangeLayout(LayoutType.ActiveSpeaker, GlobalInstance.ActiveSpeakerMaxTilesPerPage, true);
-                        }
-
-                        ShareParticipantId = participant.participantUri;
-                        ShareParticipantName = participant.displayName;
-
-                        Logger.Instance.Info(_entityIdentification, $"Update screen share label with id - {ShareParticipantId} and name - {ShareParticipantName}");
-                        ShareLabel shareLabel = new ShareLabel { label = true, stop = false, userName = ShareParticipantName, isWhiteBoard = IsWhiteBoardShared };
-                        ShowShareLabels(shareLabel);
-                    }
-                    else
-                    {
-                        // Nobody is sharing while a whiteboard is still flagged locally. Unless
-                        // the full-screen check passes, the window goes back to full screen and
-                        // IsFSStopWhiteBoard records why.
-                        if (IsWhiteBoardShared && !GlobalInstance.ValidateFSRequirement())
-                        {
-                            IsFSStopWhiteBoard = true;
-                            Normal2FullScreen();
-                        }
-                    }
-                }
-                else
-                {
-                    // Someone is sharing while the local whiteboard flag is set, so the whiteboard
-                    // flag is replaced with the server's value. The layout is then refreshed, or
-                    // in audio-only mode the 360p/720p view is adjusted.
-                    if ((participants.Any(t => t.isSharingScreen)) && IsWhiteBoardShared)
-                    {
-                        IsWhiteBoardShared = iswhiteboardshared;
-                        if (LayoutVM.IsAudioOnlyMode)
-                        {
-                            LayoutVM.ChangeTo360pFor720pView();
-                           
-                        }
-                        else
-                        {
-                            LayoutVM.ChangeLayout(LayoutVM.CurrentLayout, LayoutVM.CurrentTiles, true);
-                        }
-                    }
-                    else if (!participants.Any(t => t.isSharingScreen))
-                    {
-                        if (IsWhiteBoardShared && !GlobalInstance.ValidateFSRequirement())
-                        {
-                            IsFSStopWhiteBoard = true;
-                            Normal2FullScreen();
-                        }
-
-                        Logger.Instance.Info(_entityIdentification, "Clean local share details as no one is sharing");
-                        ClearSelection();
-                        _shareScreenItem = null;
-                        await StopSharedScreen(true, null, isReconnect, LayoutVM.IsAudioOnlyMode);
-                    }
-
-                    // The local user is sharing according to the server, but local sharing has not
-                    // finished starting, so the video size is still applied.
-                    if (participants.Any(t => t.isSharingScreen && t.participantUri == CurrentParticipantURI) && !SharingInProgress)
-                    {
-                        SetVideoSizeParams();
-                    }
-                }
-            }
-            else
-            {
-                // A failed or empty result is ignored unless it reports the host whiteboard timing
-                // out. In that case the share is stopped locally.
-                if (serviceResult.IsHostWhiteBoardSessionTimeOut)
-                {
-                    Logger.Instance.Warning(_entityIdentification, "Clean Host WhiteBoard share after auto timeout");
-                    ClearSelection();
-                    await StopSharedScreen(true, null, isReconnect);
-                }
             }
         }
 
