@@ -17,7 +17,7 @@ namespace DorriVo.Common.Properties
     {
         private static ResourceManager resourceMan;
 
-        internal Resources() { }
+        protected Resources() { }
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Advanced)]
         public static ResourceManager ResourceManager =>

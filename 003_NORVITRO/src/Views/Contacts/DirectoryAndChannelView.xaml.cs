@@ -64,7 +64,7 @@ namespace NORVITRO.Views.Contacts
                 viewModel.IsInviteHeaderVisible = !model.IsChannelCreate && !model.IsChannelEdit;
                 viewModel.IsAddMemberVisible = !model.IsChannelEdit;
                 viewModel.ChannelText = model.IsChannelCreate ? string.Empty : model.GroupDetails?.title;
-                viewModel.ChannelHeaderText = model.IsChannelCreate ? Common.Properties.Resources.strCreateGroup : Common.Properties.Resources.strEditGroup;
+                viewModel.ChannelHeaderText = model.IsChannelCreate ? DorriVo.Common.Properties.Resources.strCreateGroup : DorriVo.Common.Properties.Resources.strEditGroup;
                 viewModel.SaveBtnText = SetSaveBtnTextOfDirectory(model);
                 viewModel.IsFromRecentsPage = model.IsFromRecentsPage;
                 viewModel.SelectedGroupModel = Mapper.Map<UserGroupDto>(model.GroupDetails);
@@ -128,10 +128,10 @@ namespace NORVITRO.Views.Contacts
                 viewModel.SelectedGroupModel = Mapper.Map<UserGroupDto>(model.GroupDetails);
                 // The title comes through a null-conditional, so a missing group formats as an
                 // empty title.
-                viewModel.ChannelText = model.IsChannelForDelete ?  string.Format(Common.Properties.Resources.StrChanalDelete, viewModel.SelectedGroupModel?.Title) :
-                    string.Format(Common.Properties.Resources.StrChanalLeave, viewModel.SelectedGroupModel?.Title);
-                viewModel.ActionDescription = model.IsChannelForDelete ? string.Format(Common.Properties.Resources.ChannelDeleteMsg, model.GroupDetails.title) : Common.Properties.Resources.ChannelLeaveMsg;
-                viewModel.DeleteBtnContent = Common.Properties.Resources.strDeleteGroup;
+                viewModel.ChannelText = model.IsChannelForDelete ?  string.Format(DorriVo.Common.Properties.Resources.StrChanalDelete, viewModel.SelectedGroupModel?.Title) :
+                    string.Format(DorriVo.Common.Properties.Resources.StrChanalLeave, viewModel.SelectedGroupModel?.Title);
+                viewModel.ActionDescription = model.IsChannelForDelete ? string.Format(DorriVo.Common.Properties.Resources.ChannelDeleteMsg, model.GroupDetails.title) : DorriVo.Common.Properties.Resources.ChannelLeaveMsg;
+                viewModel.DeleteBtnContent = DorriVo.Common.Properties.Resources.strDeleteGroup;
                 viewModel.SubDescription = string.Empty;
                 viewModel.OpenOverlayViews(view, true);
 
@@ -153,7 +153,7 @@ namespace NORVITRO.Views.Contacts
             // dereferenced here.
             if (!model.IsChannelCreate)
             {
-                var inviteHeaderText = $"{model.GroupDetails.title} {Common.Properties.Resources.strgroup}";
+                var inviteHeaderText = $"{model.GroupDetails.title} {DorriVo.Common.Properties.Resources.strgroup}";
                 latestViewModel.InviteHeader = inviteHeaderText;
             }
 
@@ -186,8 +186,8 @@ namespace NORVITRO.Views.Contacts
         {
             // Create gives strCreate and edit gives strSaveChanges. Neither, which is adding
             // members, gives strAdd.
-            var text = model.IsChannelCreate ? Common.Properties.Resources.strCreate : Common.Properties.Resources.strSaveChanges;
-            return !model.IsChannelCreate && !model.IsChannelEdit ? Common.Properties.Resources.strAdd : text;
+            var text = model.IsChannelCreate ? DorriVo.Common.Properties.Resources.strCreate : DorriVo.Common.Properties.Resources.strSaveChanges;
+            return !model.IsChannelCreate && !model.IsChannelEdit ? DorriVo.Common.Properties.Resources.strAdd : text;
         }
 
         private void OnSearchBoxPreviewTextInput(object sender, TextCompositionEventArgs e)
