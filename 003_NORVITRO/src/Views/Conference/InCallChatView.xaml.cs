@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace NORVITRO.Views.Conference
+{
+    public partial class InCallChatView : UserControl
+    {
+        public InCallChatView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Windows;
+using DorriVo.Entities.Enums;
+
+namespace NORVITRO.Views.Conference
+{
+    /// <summary>
+    /// The side window beside the meeting window that holds one panel at a time (participants,
+    /// chat, settings, host controls, more options, layout or background).
+    /// </summary>
+    public partial class MeetingRightSideWindow : Window
+    {
+        public MeetingRightSideWindow()
+        {
+            InitializeComponent();
+        }
+
+        public ulong WindowID { get; internal set; }
+
+        public BottomPanleViews OpenedView { get; set; }
+    }
+}
