@@ -744,7 +744,7 @@ namespace NORVITRO.Core
                     return;
                 }
 
-                TaltalixCallWrapper.GetInstance().AssignViewToLocalCamera(IntPtr.Zero, SelectedCamera, bReset: true, webinar: true);
+                TaltalixCallWrapper.GetInstance().AssignViewToLocalCamera(IntPtr.Zero, SelectedCamera, displayCropped: true, allowZoom: true);
             }
             catch (Exception ex)
             {

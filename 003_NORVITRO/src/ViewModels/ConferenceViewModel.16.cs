@@ -315,7 +315,7 @@ namespace NORVITRO.ViewModels
             };
 
             TaltalixCallWrapper.GetInstance().
-                ShowLocalSettingsPreview(selectedWebCamPreview.Handle, viewResolution, SelectedCamera);
+                ShowLocalSettingsPreview(selectedWebCamPreview.Handle, viewResolution, SelectedCamera, false);
         }
 
         /// <summary>

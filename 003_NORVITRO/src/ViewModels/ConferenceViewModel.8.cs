@@ -84,7 +84,7 @@ namespace NORVITRO.ViewModels
             {
                 // In PIP mode only a question toast is shown. The mic status is not changed here;
                 // the toast actions carry the answer.
-                DisplayToastMessage(CommonResources.strMicRequest, string.Format(CommonResources.MicUnmute, hostName), type: ToastType.Dialog, toastAction1: ToastAction.MicAllow, toastAction2: ToastAction.MicLater);
+                DisplayToastMessage(CommonResources.strMicRequest, string.Format(CommonResources.MicUnmute, hostName), toastType: ToastType.Dialog, toastAction1: ToastAction.MicAllow, toastAction2: ToastAction.MicLater);
             }
             else
             {
@@ -242,7 +242,7 @@ namespace NORVITRO.ViewModels
         {
             if (IsInPIPMode)
             {
-                DisplayToastMessage(toastModel.Title, string.Format(toastModel.Message, toastModel.HostName), type: ToastType.Dialog, toastAction1: toastModel.ToastAction1, toastAction2: toastModel.ToastAction2);
+                DisplayToastMessage(toastModel.Title, string.Format(toastModel.Message, toastModel.HostName), toastType: ToastType.Dialog, toastAction1: toastModel.ToastAction1, toastAction2: toastModel.ToastAction2);
             }
             else
             {

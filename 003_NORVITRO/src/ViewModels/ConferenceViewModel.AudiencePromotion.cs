@@ -237,7 +237,7 @@ namespace NORVITRO.ViewModels
                     return;
                 }
 
-                GlobalInstance.CloseMeetingOverlayView();
+                GlobalInstance.CloseMeetingOverlayView(false);
 
                 // Check if downgrading a co-host, then revoke the right before
                 if (selectedParticipant.IsCoHost) await ParticipantRevokeHostRightsMethod(selectedParticipant);

@@ -907,7 +907,7 @@ namespace NORVITRO.ViewModels.Conference
                 {
                     // The incoming crop flag is ignored; local video is always cropped.
                     displayCropped = true;
-                    connector.AssignViewToLocalCamera(handle, localCamera, displayCropped);
+                    connector.AssignViewToLocalCamera(handle, localCamera, displayCropped, true);
                     return;
                 };
 

@@ -1140,7 +1140,7 @@ namespace NORVITRO.ViewModels.Conference
                 }
 
                 // Any open meeting overlay is closed before the result is applied.
-                GlobalInstance.CloseMeetingOverlayView();
+                GlobalInstance.CloseMeetingOverlayView(false);
                 IsLiveStreaming = streamingStatusmodel.IsSuccess;
                 if (streamingStatusmodel.IsSuccess)
                 {

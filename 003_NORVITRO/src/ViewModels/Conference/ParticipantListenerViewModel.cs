@@ -351,7 +351,7 @@ namespace NORVITRO.ViewModels.Conference
                         ViewModel.ParticipantSpeaking = participantName;
                         ViewModel.SpeakingParticipantId = participant?.GetId();
                     }
-                    ViewModel.OnLoudestParticipantChanged(participant);
+                    ViewModel.OnLoudestParticipantChanged(participant, false);
                 }
                 catch (Exception ex)
                 {

@@ -610,7 +610,7 @@ namespace NORVITRO.ViewModels.Conference
                 // success event below is tracked before dialing completes.
                 App.Current?.Dispatcher.Invoke(async () =>
                 {
-                    await _directCallingModel.StartConferenceMethod(DialogService, true, "Contacts", prepareMeetingDetails: PrepapreMeetingDetails());
+                    await _directCallingModel.StartConferenceMethod(DialogService, true, "Contacts", meetingDetails: PrepapreMeetingDetails());
                     AddToConferenceUsersList();
                     AddtoInviteList();
                     RefreshCallingList();
@@ -2247,7 +2247,7 @@ namespace NORVITRO.ViewModels.Conference
 
         private void ShowVCDialPadPopUpMethod(object obj)
         {
-            GlobalInstance.CloseMeetingOverlayView();
+            GlobalInstance.CloseMeetingOverlayView(false);
             ShowCurrentPopUp(obj);
             IsVCDialPadVisible = true;
             // Uses the currently selected participant's URI to reset the pin.
