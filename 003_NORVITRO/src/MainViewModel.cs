@@ -51,7 +51,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
-using ProfileUpdate = DorriVo.Entities.Ui.ProfileUpdate;
 using ResourceDictionary = System.Windows.ResourceDictionary;
 using Properties = DorriVo.Common.Properties;
 using NORVITRO.Models.Ui;

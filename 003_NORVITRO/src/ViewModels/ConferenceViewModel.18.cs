@@ -21,38 +21,18 @@ using DorriVo.Entities.RequestModels.Conference;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
-using DorriVo.Entities.Ui.Dialogs.Conference;
-using DorriVo.Entities.Ui.Scheduling;
 using DorriVo.MediaEngine;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.MediaEngine.Models;
 using DorriVo.ModelLayer;
 using DorriVo.Services;
-using NORVITRO.Core.Audios;
-using NORVITRO.Core.BizWrappers;
-using NORVITRO.Core.CalendarBotLogic;
-using NORVITRO.Core.Interfaces;
-using NORVITRO.Core.Webview;
 using NORVITRO.Services;
-using NORVITRO.Services.CommunicationService;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Services.Models;
-using NORVITRO.Services.WSEngine;
-using NORVITRO.Services.WSEngine.WSModels.Messaging;
-using NORVITRO.Services.WSEngine.WSParticipants;
 using NORVITRO.Views;
 using NORVITRO.Views.Conference;
-using NORVITRO.Views.Conference.HostControls;
-using NORVITRO.Views.Conference.SubControls;
-using NORVITRO.Views.Conference.SubControls.FileUpload;
-using NORVITRO.Views.Conference.Whiteboard;
-using NORVITRO.Views.Dialogs;
 using Telerik.Windows.Controls;
-using static DorriVo.Entities.Enums.EnumMethods;
 using TaltalixCalendar;
-using DorriVo.Services.ShareViewer;
-using NORVITRO.Helpers.TaltalixEngageFeature;
-using DorriVo.Entities.Models.TaltalixEngage.Polls;
 
 namespace NORVITRO.ViewModels
 {

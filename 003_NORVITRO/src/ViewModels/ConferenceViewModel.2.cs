@@ -4,7 +4,6 @@ using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.Constants;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;

@@ -9,7 +9,6 @@ using DorriVo.Entities.Socket;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.Entities.Ui.Meetings;
-using DorriVo.Entities.Ui.Users;
 using DorriVo.MediaEngine.Conference;
 using NORVITRO.ModelLayer.Conference.DTOs;
 using NORVITRO.Services;

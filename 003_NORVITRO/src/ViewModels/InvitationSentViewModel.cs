@@ -9,7 +9,6 @@ using NORVITRO.Core;
 using DorriVo.Common.Properties;
 using DorriVo.Common;
 using System.Windows;
-using DorriVo.Utility;
 using DorriVo.Entities;
 using DorriVo.Constant;
 

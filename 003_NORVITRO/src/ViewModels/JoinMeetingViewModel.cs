@@ -1,15 +1,12 @@
 using NORVITRO.Core;
 using NORVITRO.ModelLayer.Interfaces;
-using NORVITRO.ModelLayer.Model;
 using NORVITRO.Services;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Services.Models;
 using NORVITRO.Utilities;
-using NORVITRO.ViewModels.ApiResponseWrappers;
 using DorriVo.Common;
 using DorriVo.Constant;
 using DorriVo.Entities;
-using DorriVo.Entities.CiscoCalendar;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Meetings;
 using DorriVo.Entities.RequestModels;

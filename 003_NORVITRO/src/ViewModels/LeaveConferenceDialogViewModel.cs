@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Dorrivo.Core.Utils;
 using DorriVo.Common.Properties;
 using DorriVo.Common;
 using DorriVo.Constant;

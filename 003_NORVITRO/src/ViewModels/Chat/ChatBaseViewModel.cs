@@ -8,7 +8,6 @@ using DorriVo.Entities.Messages;
 using DorriVo.Entities.RequestModels;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.ModelLayer.Chat.Interfaces;
-using DorriVo.ViewModels.Commands;
 using NORVITRO.Core;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Models;

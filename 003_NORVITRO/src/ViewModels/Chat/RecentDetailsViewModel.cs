@@ -15,7 +15,6 @@ using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Meetings;
 using DorriVo.ModelLayer.Chat.Interfaces;
 using DorriVo.ModelLayer.Shared;
-using DorriVo.Services.WCF;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services;
 using NORVITRO.Services.Interfaces;

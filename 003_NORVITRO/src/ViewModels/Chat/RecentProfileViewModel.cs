@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using NORVITRO.Core;
 using NORVITRO.ModelLayer.Interfaces;
-using NORVITRO.ModelLayer.Models;
 using NORVITRO.Services.Interfaces;
 using DorriVo.Common;
 using DorriVo.Constant;

@@ -18,7 +18,6 @@ namespace NORVITRO.ViewModels.Conference
     using DorriVo.Entities.Enums;
     using DorriVo.Constant;
     using DorriVo.Entities.Messages;
-    using DorriVo.Entities.Ui.Meeting;
     using DorriVo.MediaEngine.Conference;
     using ViewModels.Conference.Customlayout;
 

@@ -3,7 +3,6 @@ using DorriVo.Common;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.DTOs.Conference;
-using DorriVo.Entities.DTOs.Directory;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Structs;

@@ -19,7 +19,6 @@ using DorriVo.Entities.Ui.Meetings;
 using NORVITRO.ViewModels.Conference.Customlayout;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using NORVITRO.Services.VideoEngine;
 
 namespace NORVITRO.ViewModels.Conference
 {

@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.Constants;
 using DorriVo.Entities.DTOs.Conference;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;

@@ -6,7 +6,6 @@ using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
-using NORVITRO.ViewModels.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,12 +7,10 @@ using DorriVo.Entities;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
-using DorriVo.Entities.Ui.ExtentionProperties;
 using DorriVo.Entities.Ui.Login;
 using DorriVo.Entities.Ui.Meetings;
 using DorriVo.ModelLayer.Meetings;
 using NORVITRO.Core;
-using NORVITRO.Externals.FileCaching;
 using NORVITRO.Services;
 using NORVITRO.Utilities;
 using NORVITRO.Views.Contacts;
@@ -24,14 +22,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using DorriVo.Entities.ResponseModels;
-using DorriVo.Entities.Ui.VCRooms;
 using DorriVo.Common.Properties;
 using System.Windows.Controls;
 using System.Net.NetworkInformation;
 using DorriVo.Entities.Meetings;
 using System.Windows.Documents;
 using Microsoft.AppCenter.Crashes;
-using NORVITRO.Views.Dialog;
 
 namespace NORVITRO.ViewModels.Contacts
 {

@@ -7,20 +7,10 @@ using System.Windows.Controls;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.Constants;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Ui.Meetings;
-using DorriVo.Entities.WebSocketEvents.WebSocketResult;
-using DorriVo.Entities.WebSocketEvents.WebSocketResult.Calls;
-using DorriVo.Entities.WebSocketEvents.WebSocketResult.Channels;
-using DorriVo.Entities.WebSocketEvents.WebSocketResult.Meetings;
 using DorriVo.Services;
-using DorriVo.Services.Calls;
-using NORVITRO.GlobalEvents;
-using NORVITRO.Services.GlobalSearch;
-using NORVITRO.Services.SignalR;
-using NORVITRO.Utilities.Extensions;
 
 namespace NORVITRO.ViewModels.Contacts
 {

@@ -23,19 +23,11 @@ using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services.Interfaces;
 using System.Windows.Controls.Primitives;
 using DorriVo.Entities;
-using DorriVo.Entities.Settings;
 using DorriVo.Entities.Meetings;
 using NORVITRO.Services.Models;
-using DorriVo.Entities.Enums.SearchFilter;
-using DorriVo.Entities.Ui.UpcomingMeetings;
-using DorriVo.Entities.Mapper;
-using DorriVo.Entities.Ui.Directory;
 using DorriVo.Entities.Ui;
-using DorriVo.Entities.Groups;
 using System.Windows;
 using System.Windows.Threading;
-using DorriVo.Entities.Contacts;
-using DorriVo.Entities.Decorator;
 
 namespace NORVITRO.ViewModels.Contacts
 {

@@ -16,7 +16,6 @@ using DorriVo.Entities.Messages;
 using DorriVo.Entities.RequestModels;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Ui;
-using DorriVo.Entities.Ui.Chat.Socket;
 using DorriVo.Entities.Ui.Contacts;
 using Microsoft.AppCenter.Analytics;
 using System;

@@ -15,13 +15,10 @@ using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.Ui;
-using DorriVo.Entities.Ui.Chats;
 using DorriVo.Entities.Ui.Meetings;
-using DorriVo.Entities.CallDirecting;
 using DorriVo.Entities.ResponseModels;
 
 using NORVITRO.Services;
-using NORVITRO.Services.Analytics;
 using NORVITRO.Services.Interfaces;
 
 using NORVITRO.ModelLayer.Interfaces;

@@ -25,7 +25,6 @@ using NORVITRO.Models.Ui;
 using NORVITRO.Services;
 using NORVITRO.Services.Models;
 using NORVITRO.Utilities;
-using NORVITRO.ViewModels.Settings;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

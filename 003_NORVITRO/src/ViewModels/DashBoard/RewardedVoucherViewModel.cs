@@ -4,8 +4,6 @@ using NORVITRO.Core;
 using NORVITRO.Services.Interfaces;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
-using DorriVo.Entities.Interfaces.Login;
-using DorriVo.Entities.Models.Data;
 using DorriVo.Entities.Ui.Login;
 using System;
 using System.Diagnostics;

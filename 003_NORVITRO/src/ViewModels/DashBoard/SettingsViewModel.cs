@@ -21,7 +21,6 @@ using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.MediaEngine;
 using DorriVo.MediaEngine.Conference;
-using DorriVo.MediaEngine.Connector;
 using NORVITRO.Core;
 using NORVITRO.Services;
 using NORVITRO.Services.Interfaces;

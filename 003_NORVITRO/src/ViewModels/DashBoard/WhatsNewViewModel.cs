@@ -1,9 +1,7 @@
 using NORVITRO.Core;
 using DorriVo.Common;
 using DorriVo.Constant;
-using DorriVo.Entities.Interfaces.Login;
 using DorriVo.Entities.Ui.Login;
-using DorriVo.Entities.ViewProperties.Common;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -13,7 +13,6 @@ using System.Windows.Input;
 using NORVITRO.Core;
 using GalaSoft.MvvmLight.Command;
 using NORVITRO.Utilities;
-using DorriVo.ModelLayer.LiveStream;
 using System.Linq;
 using System.Net.Http;
 

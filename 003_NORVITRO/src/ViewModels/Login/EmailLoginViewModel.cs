@@ -4,8 +4,6 @@ using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities.Ui.Login;
-using DorriVo.Entities.Ui.Login.Object;
-using DorriVo.Entities.Ui.Update;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Core;

@@ -1,13 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Core;
-using NORVITRO.ModelLayer.BusinessModel;
-using NORVITRO.Services.Extensions;
 using NORVITRO.Services.Interfaces;
-using NORVITRO.ViewModels.Home;
-using NORVITRO.ViewModels.Preference;
-using NORVITRO.ViewModels.Shared;
-using NORVITRO.ViewModels.Sidebar;
 using NORVITRO.Utilities;
 using System;
 using System.Threading.Tasks;
@@ -15,12 +9,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
-using NORVITRO.ViewModels.Equalizer;
 using log4net;
 using Telerik.Windows.Controls;
 using System.Net.NetworkInformation;
 using DorriVo.Entities.Ui.Login;
-using NORVITRO.Resource;
 using DorriVo.Constant;
 using DorriVo.Common;
 

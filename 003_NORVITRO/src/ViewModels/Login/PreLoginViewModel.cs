@@ -11,7 +11,6 @@ using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Utilities;
-using NORVITRO.ViewModels.Shared;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using GalaSoft.MvvmLight.Command;
 using DorriVo.Common.Properties;
 using DorriVo.Entities.Ui.Login;
-using DorriVo.Utilities;
 using NORVITRO.Core;
 using NORVITRO.Services.Interfaces;
 using System.Windows.Input;

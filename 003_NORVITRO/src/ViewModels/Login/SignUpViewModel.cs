@@ -6,7 +6,6 @@ using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Ui.Login;
-using DorriVo.Utilities;
 using NORVITRO.Core;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Services.Models;

@@ -16,7 +16,6 @@ using GalaSoft.MvvmLight.Ioc;
 using DorriVo.Common;
 using DorriVo.Constant;
 using DorriVo.Entities;
-using DorriVo.Entities.Constants;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui.Meetings;

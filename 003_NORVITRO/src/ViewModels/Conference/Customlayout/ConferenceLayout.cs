@@ -1,5 +1,4 @@
 using DorriVo.Common;
-using DorriVo.Constants;
 using DorriVo.Common.Properties;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;

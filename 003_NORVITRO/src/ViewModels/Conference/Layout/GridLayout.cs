@@ -6,7 +6,6 @@ using DorriVo.Entities.Enums;
 
 using NORVITRO.Utilities;
 
-using NORVITRO.ViewModels.Common;
 
 using NORVITRO.ViewModels.Conference.Customlayout;
 
@@ -14,9 +13,7 @@ using NORVITRO.ViewModels.Conference.Customlayout.Assignments;
 
 using NORVITRO.ViewModels.Conference.Customlayout.AssignmentVisitors;
 
-using NORVITRO.ViewModels.Conference.Customlayout.ContactListVisitors;
 
-using NORVITRO.Views.Effects;
 
 
 

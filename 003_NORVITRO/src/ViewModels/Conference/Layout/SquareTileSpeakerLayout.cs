@@ -11,7 +11,6 @@ namespace NORVITRO.ViewModels.Conference.Layout
     using Customlayout;
     using Customlayout.Assignments;
     using Customlayout.AssignmentVisitors;
-    using DorriVo.Constants;
     using DorriVo.MediaEngine.Conference;
     using System.Diagnostics.CodeAnalysis;
     using System.Reflection;
