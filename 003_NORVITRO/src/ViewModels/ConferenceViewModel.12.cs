@@ -36,6 +36,7 @@ using System.Windows.Controls;
 
 using Timer = System.Timers.Timer;
 using Constant = DorriVo.Constant;
+using Entities = DorriVo.Entities;
 
 namespace NORVITRO.ViewModels
 {

@@ -115,7 +115,7 @@ namespace NORVITRO.ViewModels
 			if (IsRemoteSharingOn())
 				SendVidyoGroupChatMessage("KJHEGUYGTUYGJHGBMABJIHJKJANMB@OVERRIDE", DisplayName, ShareParticipantId);
 			// This closes the remote whiteboard first when it belongs to someone else.
-			if (IsWhiteBoardShared && ShareParticipantId != CurrentParticipantURI) MessengerInstance.Send(new NotificationMessageForConference(FlyoutName.StopWhiteBoard.ToString()));
+			if (IsWhiteBoardShared && ShareParticipantId != CurrentParticipantURI) MessengerInstance.Send(new NotificationMessageForConference("StopWhiteBoard"));
 			await HandleUIForScreenShare(Resources.PreparingYourWhiteBoard, true);
 			await _screenShareModel.StartWhiteBoardShare(CurrentParticipantURI);
 			Logger.Instance.Info(_entityIdentification,"Whiteboard share completed.");
