@@ -9,6 +9,7 @@ namespace NORVITRO.ViewModels
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Forms;
+    using NORVITRO.Views;
     using NORVITRO.Views.Conference;
     using NORVITRO.ViewModels.Conference;
     using NORVITRO.Services;
