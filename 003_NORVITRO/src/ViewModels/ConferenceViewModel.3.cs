@@ -3,7 +3,6 @@ using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.EDGE;
 using DorriVo.Entities;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.RequestModels;
@@ -13,20 +12,11 @@ using DorriVo.Entities.Ui;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.MediaEngine.Models;
-using DorriVo.Services.Providers;
-using DorriVo.TranslationLanguage;
-using NORVITRO.Common;
-using NORVITRO.Common.Extensions;
-using NORVITRO.Common.Properties;
 using NORVITRO.Core;
-using NORVITRO.Entities.Common;
 using NORVITRO.ModelLayer;
-using NORVITRO.ModelLayer.Conference.DataMangers;
 using NORVITRO.ModelLayer.Conference.DTOs;
 using NORVITRO.Services;
-using NORVITRO.Services.Contracts;
 using NORVITRO.Services.Models;
-using NORVITRO.ViewModels.Common.CaptionLanguages;
 using NORVITRO.ViewModels.Conference;
 using System;
 using System.Collections.Concurrent;
@@ -42,6 +32,7 @@ using Connector.Model;
 using Telerik.Windows.Controls;
 using FrameworkElement = System.Windows.FrameworkElement;
 using Telerik.Windows.Controls.RichTextBoxUI;
+using JioCallWrapper = DorriVo.MediaEngine.Conference.TaltalixCallWrapper;
 
 namespace NORVITRO.ViewModels
 {

@@ -5,19 +5,13 @@ namespace NORVITRO.ViewModels
     using DorriVo.Constant;
     using DorriVo.Entities;
     using DorriVo.MediaEngine.Conference;
-    using NORVITRO.Constants;
     using NORVITRO.Core;
-    using NORVITRO.Entities;
-    using NORVITRO.Entities.DTOs;
     using DorriVo.Entities.DTOs.Conference;
     using DorriVo.Entities.Enums;
     using DorriVo.Entities.Ui;
-    using NORVITRO.Messages;
     using NORVITRO.ModelLayer.Conference.DTOs;
     using DorriVo.ModelLayer.Conference.Interfaces;
     using NORVITRO.Services.Models;
-    using NORVITRO.Services.Models.Conference;
-    using NORVITRO.Utility;
     using NORVITRO.ViewModels.Conference;
     using Newtonsoft.Json;
     using System;
@@ -28,19 +22,13 @@ namespace NORVITRO.ViewModels
     using System.Windows.Controls;
     using System.Windows.Input;
     using static DorriVo.MediaEngine.Conference.TaltalixCallWrapper;
-    using static NORVITRO.Core.ComLink;
-    using static NORVITRO.Entities.DTOs.Conference.JoinResponseInfo;
     using static DorriVo.Entities.Ui.Conference.PwdUpdatePmiModel;
     using log4net.DateFormatter;
     using NORVITRO.Services;
     using NORVITRO.Services.Interfaces;
     using DorriVo.MediaEngine.Interfaces;
-    using static NORVITRO.Entities.WinNativeMethods;
     using System.Collections.Generic;
-    using DorriVo.Log;
     using System.Security.Cryptography.X509Certificates;
-    using NORVITRO.Entities.Mediamodels;
-    using NORVITRO.ModelLayer.DTOs;
     using DorriVo.Entities.Ui.Conference;
     using DorriVo.Entities.Messages;
 
@@ -178,12 +166,11 @@ namespace NORVITRO.ViewModels
                     // only the private message carries the start or stop choice.
                     await  RoomConnectService.VideoMute(RoomDetails?.dorrivoId,RoomDetails?.roomid.ToString(),currentSelectedParticipant.Id,true);
                     SendPrivateChatMessage(videoMessage, GlobalInstance.UserProfile?._id, currentSelectedParticipant.Uri, currentSelectedParticipant.Id);
-                    // The remote request and the private message go out before the local model is
-                    // updated, so a failure in either skips the local update and lands in the
+                    // The remote request and the private message go out before the participant
+                    // map is updated, so a failure in either skips that update and lands in the
                     // catch.
-                    await UpdateParticipantVideo(currentSelectedParticipant);
-                    // This reads the video flag after UpdateParticipantVideo has run, so the
-                    // tracked event reflects the state after that update.
+                    await ToggleParticipantVideo(currentSelectedParticipant);
+                    // This reads the video flag after ToggleParticipantVideo has run.
                     GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, currentSelectedParticipant.IsVideoStatus ? GAConstants.GA_ParticipantVideoStop : GAConstants.GA_ParticipantVideoStart, GAConstants.GA_Success);
                 }
             }

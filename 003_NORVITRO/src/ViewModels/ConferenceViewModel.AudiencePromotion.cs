@@ -5,12 +5,8 @@ using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.DTOs.Conference;
-using DorriVo.Entities.DTOs.Whiteboard;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
-using DorriVo.MediaEngine.Media;
-using DorriVo.ModelLayer.Conference.DTOs;
-using DorriVo.Socket;
 using NORVITRO.ModelLayer.Conference.DTOs;
 using NORVITRO.ViewModels.Conference;
 using System;
@@ -237,13 +233,13 @@ namespace NORVITRO.ViewModels
                     return;
                 }
 
-                GlobalInstance.CloseMeetingOverlayView();
+                GlobalInstance.CloseMeetingOverlayView(false);
 
                 // Check if downgrading a co-host, then revoke the right before
                 if (selectedParticipant.IsCoHost) await ParticipantRevokeHostRightsMethod(selectedParticipant);
 
                 // send chat message [start]
-                SendPrivateChatMessage("HOSTSTASDDAHJDKDMNASBMADASHW@DOWNGRADE_PARTICIPANT", selectedParticipant.UserId, selectedParticipant.Uri, id: selectedParticipant.Id);
+                SendPrivateChatMessage("HOSTSTASDDAHJDKDMNASBMADASHW@DOWNGRADE_PARTICIPANT", selectedParticipant.UserId, selectedParticipant.Uri, participantId: selectedParticipant.Id);
                 // send chat message [end]
 
                 ParticipantsVM.ParticipantsList?.Remove(selectedParticipant);
@@ -300,13 +296,13 @@ namespace NORVITRO.ViewModels
                 Logger.Instance.Info(_entityIdentification, hostAction ? "Host" : "Self downgraded to audience mode");
 
                 // If this user is the one sharing, the share is stopped before the role changes.
-                if (string.Equals(CurrentParticipantURI, ShareParticipantId)) await StopSharedScreen(hostAction: hostAction);
+                if (string.Equals(CurrentParticipantURI, ShareParticipantId)) await StopSharedScreen(isHostStop: hostAction);
 
                 Messenger.Default.Send(new NotificationMessageForConference("CloseShareScreenView"));
                 TaltalixCallWrapper.GetInstance().SetClientProfileType(TaltalixClientRoleType.CLIENT_ROLE_AUDIENCE);
 
                 // Server update -[START]
-                await UpdateCurrentParticipant(CurrentParticipant, setMute: false, setDownGrade: true);
+                await UpdateCurrentParticipant(CurrentParticipant);
                 // Server update -[END]
 
                 IsSpeaker = false;

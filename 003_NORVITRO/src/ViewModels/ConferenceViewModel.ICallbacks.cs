@@ -10,25 +10,15 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using agora.rtc;
-using DorriVo.APILayer;
-using DorriVo.APILayer.Implementation;
-using DorriVo.APILayer.Implementation.Conference;
-using DorriVo.APILayer.Interfaces.Conference;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
-using DorriVo.Entities.Request.Conference;
-using DorriVo.Entities.Response;
-using DorriVo.Entities.Response.Conference;
 using DorriVo.MediaEngine;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.ModelLayer;
-using DorriVo.ModelLayer.Implementation;
-using DorriVo.ModelLayer.Interface;
-using DorriVo.ModelLayer.Interface.Conference;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.Services;
 using DorriVo.Entities.Ui;
@@ -36,6 +26,7 @@ using NORVITRO.Services;
 using Microsoft.Web.WebView2.Core;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents;
+using Rect = System.Windows.Rect;
 
 namespace NORVITRO.ViewModels
 {

@@ -10,6 +10,11 @@ namespace DorriVo.Entities.Enums
         ActiveSpeakerView,
         PiPView,
         None,
+        Single,
+        Tile,
+        Side,
+        Dynamic,
+        Presentation,
         WhiteBoard,
         TOGGLE,
         CONTACT_LIST

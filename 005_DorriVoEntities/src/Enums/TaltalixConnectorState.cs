@@ -16,6 +16,9 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorstateDisconnecting,
         TaltalixConnectorstateDisabling,
         TaltalixConnectorstateDead,
+        FailBack,
+        Idle = TaltalixConnectorstateIdle,
+        Connected = TaltalixConnectorstateConnected,
         CONNECTOR_NOT_INITIALISED
     }
 }

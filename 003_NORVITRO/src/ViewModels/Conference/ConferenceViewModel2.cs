@@ -3,7 +3,6 @@ using DorriVo.Common;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.DTOs.Conference;
-using DorriVo.Entities.DTOs.Directory;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Structs;
@@ -907,7 +906,7 @@ namespace NORVITRO.ViewModels.Conference
                 {
                     // The incoming crop flag is ignored; local video is always cropped.
                     displayCropped = true;
-                    connector.AssignViewToLocalCamera(handle, localCamera, displayCropped);
+                    connector.AssignViewToLocalCamera(handle, localCamera, displayCropped, true);
                     return;
                 };
 
@@ -975,7 +974,7 @@ namespace NORVITRO.ViewModels.Conference
                     displayCropped = false;
                     view.ChangeVideoVisibility(Visibility.Visible);
                     Logger.Instance.Info(_entityIdentification,"CameraToViewAssignmentManager.AssignCamera CreateAssignWindowShareDelegate > connector.RequestVideoForRemoteWindowShare() >>");
-                    connector.AssignViewToRemoteWindowShare(handle, remoteWindowShare, displayCropped);
+                    connector.AssignViewToRemoteWindowShare(handle, remoteWindowShare, displayCropped, true);
                     return;
                 };
         }

@@ -7,17 +7,10 @@ using NORVITRO.Core;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Services.Models;
 using NORVITRO.Utilities;
-using NORVITRO.ViewModels.Conference.CallInformation;
 using NORVITRO.ViewModels.Conference.Customlayout;
-using NORVITRO.ViewModels.Conference.HMS;
 using NORVITRO.ViewModels.LiveStreaming;
-using NORVITRO.ViewModels.ParticipantsPanel;
 using NORVITRO.Views.Conference;
-using NORVITRO.Views.Conference.Customlayout;
-using NORVITRO.Views.Conference.HMS;
-using NORVITRO.Views.Global;
 using NORVITRO.Views.LiveStreaming;
-using NORVITRO.Views.ParticipantsPanel;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
@@ -62,7 +55,7 @@ namespace NORVITRO.ViewModels.Conference
         private bool _networkState = true;
         private bool _isRoomLocked;
         private bool _playChime;
-        private string forceMuteUnmuteAllBtnContent = Resources.strForceMute;
+        private string forceMuteUnmuteAllBtnContent = DorriVo.Common.Properties.Resources.strForceMute;
         private bool isForceMuted;
         private bool _isRecording = false, _isRecorderEnabled = false, isLiveStreamPopVisible = false;
         private string nextButtonText;
@@ -711,7 +704,7 @@ namespace NORVITRO.ViewModels.Conference
                     // Set before the server call, so it stays true even if AudioAll throws.
                     Context.IsSoftMuteAll = true;
                     message = Resources.strAllParticipantsMuted;
-                    await _roomConnectService.AudioAll(Context.RoomDetails.dorrivoId, Context.RoomDetails.roomid.ToString(), false);
+                    await _roomConnectService.AudioAll(Context.RoomDetails.dorrivoId, Context.RoomDetails.roomid.ToString(), false, false);
                     if (Context.MicStatus)
                     {
                         Context.MicStatus = false;
@@ -1140,7 +1133,7 @@ namespace NORVITRO.ViewModels.Conference
                 }
 
                 // Any open meeting overlay is closed before the result is applied.
-                GlobalInstance.CloseMeetingOverlayView();
+                GlobalInstance.CloseMeetingOverlayView(false);
                 IsLiveStreaming = streamingStatusmodel.IsSuccess;
                 if (streamingStatusmodel.IsSuccess)
                 {

@@ -7,12 +7,10 @@ using DorriVo.Entities;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
-using DorriVo.Entities.Ui.ExtentionProperties;
 using DorriVo.Entities.Ui.Login;
 using DorriVo.Entities.Ui.Meetings;
 using DorriVo.ModelLayer.Meetings;
 using NORVITRO.Core;
-using NORVITRO.Externals.FileCaching;
 using NORVITRO.Services;
 using NORVITRO.Utilities;
 using NORVITRO.Views.Contacts;
@@ -24,14 +22,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using DorriVo.Entities.ResponseModels;
-using DorriVo.Entities.Ui.VCRooms;
 using DorriVo.Common.Properties;
 using System.Windows.Controls;
 using System.Net.NetworkInformation;
 using DorriVo.Entities.Meetings;
 using System.Windows.Documents;
 using Microsoft.AppCenter.Crashes;
-using NORVITRO.Views.Dialog;
 
 namespace NORVITRO.ViewModels.Contacts
 {
@@ -45,7 +41,6 @@ namespace NORVITRO.ViewModels.Contacts
 
         #region Property
 
-        private bool _inviteFromMeeting;
         public bool InviteFromMeeting
         {
             get => _inviteFromMeeting;
@@ -57,7 +52,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isVCRoomTabVisible;
         public bool IsVCRoomTabVisible
         {
             get => _isVCRoomTabVisible;
@@ -69,7 +63,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isDirectoryTabVisible;
         public bool IsDirectoryTabVisible
         {
             get => _isDirectoryTabVisible;
@@ -81,7 +74,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isPhoneContactTabVisible;
         public bool IsPhoneContactTabVisible
         {
             get => _isPhoneContactTabVisible;
@@ -93,7 +85,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isNoContactSvgVisible;
         public bool IsNoContactSvgVisible
         {
             get => _isNoContactSvgVisible;
@@ -105,7 +96,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isFavouriteTabVisible;
         public bool IsFavouriteTabVisible
         {
             get => _isFavouriteTabVisible;
@@ -117,7 +107,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isGroupsTabVisible;
         public bool IsGroupsTabVisible
         {
             get => _isGroupsTabVisible;
@@ -129,7 +118,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isGroupsEmptyVisible;
         public bool IsGroupsEmptyVisible
         {
             get => _isGroupsEmptyVisible;
@@ -141,7 +129,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isExternalTabVisible;
         public bool IsExternalTabVisible
         {
             get => _isExternalTabVisible;
@@ -153,7 +140,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isChatDisable;
         public bool IsChatDisable
         {
             get => _isChatDisable;
@@ -165,7 +151,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isStartConferenceButtonVisible;
         public bool IsStartConferenceButtonVisible
         {
             get => _isStartConferenceButtonVisible;
@@ -177,7 +162,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isAddUsersVisible;
         public bool IsAddUsersVisible
         {
             get => _isAddUsersVisible;
@@ -189,7 +173,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private ObservableCollection<SelectedParticipantDto> _selectedUsers;
         public ObservableCollection<SelectedParticipantDto> SelectedUsers
         {
             get => _selectedUsers;
@@ -201,7 +184,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _contactsSvgVisibility;
         public bool ContactsSvgVisibility
         {
             get => _contactsSvgVisibility;
@@ -213,7 +195,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private ObservableCollection<UserNodeDto> _usersList;
         public ObservableCollection<UserNodeDto> UserNodeList
         {
             get => _usersList;
@@ -225,7 +206,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isAutoFillPanelOpen;
         public bool IsAutoFillPanelOpen
         {
             get => _isAutoFillPanelOpen;
@@ -237,7 +217,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isVCRoomTextVisible;
         public bool IsVCRoomTextVisible
         {
             get => _isVCRoomTextVisible;
@@ -249,7 +228,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isVCRoomCreateSelectionVisible;
         public bool IsVCRoomCreateSelectionVisible
         {
             get => _isVCRoomCreateSelectionVisible;
@@ -261,7 +239,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isChannelsVisible;
         public bool IsChannelsVisible
         {
             get => _isChannelsVisible;
@@ -286,7 +263,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isRecentIndividualItemVisible;
         public bool IsRecentIndividualItemVisible
         {
             get => _isRecentIndividualItemVisible;
@@ -321,7 +297,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isDirectoryVisible;
         public bool IsDirectoryVisible
         {
             get => _isDirectoryVisible;
@@ -333,7 +308,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private int _inviteTabSelectedIndex;
         public int InviteTabSelectedIndex
         {
             get => _inviteTabSelectedIndex;
@@ -360,7 +334,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private List<string> _totalParticipantsCount;
         public List<string> TotalParticipantsCount
         {
             get => _totalParticipantsCount;
@@ -372,7 +345,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private ObservableCollection<UserNodeDto> _phoneContactsNodeList;
         public ObservableCollection<UserNodeDto> PhoneContactsNodeList
         {
             get => _phoneContactsNodeList;
@@ -384,7 +356,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private UserNodeDto _selectedUserNodeModel;
         public UserNodeDto SelectedUserNodeModel
         {
             get => _selectedUserNodeModel;
@@ -432,7 +403,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private UserNodeDto _selectedPhoneContact;
         public UserNodeDto SelectedPhoneContact
         {
             get => _selectedPhoneContact;
@@ -457,7 +427,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private UserNodeDto _selectedExternalContact;
         public UserNodeDto SelectedExternalContact
         {
             get => _selectedExternalContact;
@@ -503,7 +472,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private string _mailAddress;
         public string MailAddress
         {
             get => _mailAddress;
@@ -515,7 +483,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isValidMailAddress;
         public bool IsValidMailAddress
         {
             get => _isValidMailAddress;
@@ -527,7 +494,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private bool _isExternalDetailsVisible;
         public bool IsExternalDetailsVisible
         {
             get => _isExternalDetailsVisible;
@@ -539,7 +505,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private string _directoryText;
         public string DirectoryText
         {
             get => _directoryText;
@@ -714,7 +679,7 @@ namespace NORVITRO.ViewModels.Contacts
                 if (meetingList is not null)
                 {
                     //Close the preparation room window
-                    Messenger.Default.Send(new PreparationRoomModel(false));
+                    Messenger.Default.Send(new PreparationRoomModel(false, false));
 
                     // The first prepared meeting supplies the name, id and selection. First()
                     // throws on an empty list, and the catch below logs that.

@@ -8,12 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using GalaSoft.MvvmLight.Messaging;
 using NORVITRO.Core;
-using NORVITRO.Handlers;
-using NORVITRO.ViewModels.Calendar;
-using NORVITRO.ViewModels.CommonModule;
-using NORVITRO.ViewModels.Groups;
-using NORVITRO.ViewModels.Meet;
-using NORVITRO.ViewModels.RichTextEditor;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
@@ -21,14 +15,9 @@ using DorriVo.Entities;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.DTOs.Chat;
 using DorriVo.Entities.Enums;
-using DorriVo.Entities.Events;
-using DorriVo.Entities.Interfaces;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Ui.Contacts;
-using DorriVo.ExternalService.SignalR.Dto;
-using DorriVo.Models;
-using DorriVo.Models.Interfaces;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
@@ -49,25 +38,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private void GroupMembersOnlineMessageReceived(ResponseUserStatusDetail usersList)
-        {
-            try
-            {
-                // Each status entry updates the matching group member; entries with no matching
-                // member are skipped, and any exception ends the loop and is logged.
-                foreach (var user in usersList.data)
-                {
-                    if (DisplayGroupModel?.Members?.FirstOrDefault(x => x.UserId == user.userId) is { } member)
-                    {
-                        member.Status = user.status;
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_Home, nameof(GroupMembersOnlineMessageReceived), ex, methodName: nameof(GroupMembersOnlineMessageReceived));
-            }
-        }
         private async Task SearchUserNodeMethod(bool isLoaderRequired)
         {
             try
@@ -268,14 +238,7 @@ namespace NORVITRO.ViewModels.Contacts
                 // the current SkipValue and LimitValue.
                 this.InitializePaging();
                 this.VCRoomNodesList = new ObservableCollection<VcRoomNodesDto>();
-                _ = await _recentCallHistoryModel.GetMyRecentActivity(new RecentCallRequestParameters
-                {
-                    Skip = this.SkipValue,
-                    Limit = this.LimitValue,
-                    IsRequiredLastMessage = true,
-                    ShowAllUsers = true,
-                    TabType = (RecentsTypeEnum)4
-                }).ConfigureAwait(true);
+                _ = await _contactsModel.GetRecentCallHistoryAsync(this.SkipValue.ToString(), this.LimitValue.ToString()).ConfigureAwait(true);
                 Application.Current?.Dispatcher.Invoke(() =>
                 {
                     // vcRoomNodeList is a local list that is never filled, so this loop adds
@@ -305,11 +268,8 @@ namespace NORVITRO.ViewModels.Contacts
                 this.LoaderVisibility = isLoaderRequired;
                 List<UserNodeDto> userNodeListResult = new List<UserNodeDto>();
                 this.InitializePaging();
-                // GetContactsAddress is handed userNodeListResult and the results are read from
-                // that list, not from the return value, which is discarded.
-                _ = await this._userModel.GetContactsAddress(this.SkipValue,
-                    this.LimitValue,
-                    userNodeListResult).ConfigureAwait(true);
+                // The page of contacts at SkipValue is read into userNodeListResult.
+                userNodeListResult.AddRange(await this._contactsModel.LoadActiveUsersList(currentPage: this.SkipValue / this.LimitValue).ConfigureAwait(true));
                 Application.Current?.Dispatcher.Invoke(() =>
                 {
                     if (userNodeListResult?.Count > 0)
@@ -344,25 +304,25 @@ namespace NORVITRO.ViewModels.Contacts
                 {
                     // A call is started only when the client is online and no other call is
                     // active.
-                    if (!await this.IsOtherCallActive())
+                    if (!this.IsMeetingInProgress())
                     {
-                        // Both branches make the same StartOrJoinTempCall call, so
+                        // Both branches make the same CallFromRecents call, so
                         // CanProceedWithAddToVideoCall is evaluated only for its side effects and
                         // does not change which call is made.
                         if (isVideo && this.CanProceedWithAddToVideoCall())
                         {
-                            await this.StartOrJoinTempCall(this.SelectedRecentCallHistory.UserId, isVideo, this.SelectedRecentCallHistory.Name, false);
+                            await this.CallFromRecents(isVideo);
                         }
                         else
                         {
-                            await this.StartOrJoinTempCall(this.SelectedRecentCallHistory.UserId, isVideo, this.SelectedRecentCallHistory.Name, false);
+                            await this.CallFromRecents(isVideo);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(this._entityIdentification, GAConstants.GA_GroupProfile, GAConstants.GA_SearchClicked, ex, methodName: nameof(VideoAudioCallTimerStopped));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_GroupProfile, GAConstants.GA_SearchClicked, ex, methodName: nameof(VideoAudioCallTimerStopped));
             }
         }
     }
