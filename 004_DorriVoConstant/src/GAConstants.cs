@@ -174,6 +174,7 @@ namespace DorriVo.Constant
         public static readonly string GA_ScheduleMeetData = "Schedule Meeting Loading";
         public static readonly string GA_screenview = "screenview";
         public static readonly string GA_SearchClicked = "Search Clicked";
+        public static readonly string GA_SearchRecentCallHistory = "Search Recent Call History";
         public static readonly string GA_SendInvitation = "Send Meeting Invitation";
         public static readonly string GA_SendOTP = "Resend OTP";
         public static readonly string GA_Settings = "Settings";

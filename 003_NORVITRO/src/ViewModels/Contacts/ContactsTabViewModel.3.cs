@@ -732,7 +732,7 @@ namespace NORVITRO.ViewModels.Contacts
                     }
                     else
                     {
-                        user.Status = Constants.OFFLINE;
+                        user.Status = Constants.Offline;
                     }
                 }
             });
