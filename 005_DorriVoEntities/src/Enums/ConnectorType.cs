@@ -5,7 +5,6 @@ namespace DorriVo.Entities.Enums
     /// </summary>
     public enum ConnectorType
     {
-        AgoraConnector,
-        Agora = AgoraConnector
+        AgoraConnector
     }
 }

@@ -24,16 +24,6 @@ namespace DorriVo.Entities.Enums
         DorriVoDevicestateConfigureSuccess,
         DorriVoDevicestateConfigureError,
         DorriVoDevicestateConfigurationChanged,
-        DorriVoDevicestateError,
-        MUTED,
-        UNMUTED,
-        MUTED_BY_REMOTE,
-        Ok,
-        Fail,
-        Enabled,
-        Disabled,
-        Removed = DorriVoDevicestateRemoved,
-        Started = DorriVoDevicestateStarted,
-        Stopped = DorriVoDevicestateStopped
+        DorriVoDevicestateError
     }
 }

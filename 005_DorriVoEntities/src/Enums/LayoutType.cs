@@ -9,11 +9,6 @@ namespace DorriVo.Entities.Enums
         GalleryView,
         ActiveSpeakerView,
         PiPView,
-        None,
-        Single,
-        Tile,
-        Side,
-        Dynamic,
-        Presentation
+        None
     }
 }

@@ -7,7 +7,6 @@ namespace DorriVo.Entities.Enums
     {
         None = 0,
         Reconnecting,
-        Reconnected,
-        ReconnectingSuccess = Reconnected
+        Reconnected
     }
 }

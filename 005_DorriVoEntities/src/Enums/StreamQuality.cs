@@ -6,8 +6,6 @@ namespace DorriVo.Entities.Enums
     public enum StreamQuality
     {
         High,
-        Low,
-        STREAM_QUALITY_HIGH = High,
-        STREAM_QUALITY_LOW = Low
+        Low
     }
 }

@@ -6,7 +6,6 @@ namespace DorriVo.Entities.Enums
     public enum TaltalixClientRoleType
     {
         CLIENT_ROLE_BROADCASTER = 1,
-        CLIENT_ROLE_AUDIENCE = 2,
-        DORRIVO_CLIENT_ROLE_BROADCASTER = CLIENT_ROLE_BROADCASTER
+        CLIENT_ROLE_AUDIENCE = 2
     }
 }

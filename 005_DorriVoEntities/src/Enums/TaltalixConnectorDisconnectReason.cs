@@ -14,7 +14,6 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectordisconnectreasonMiscLocalError,
         TaltalixConnectordisconnectreasonMiscRemoteError,
         TaltalixConnectordisconnectreasonMiscError,
-        TaltalixConnectordisconnectreasonNone,
-        ByClient
+        TaltalixConnectordisconnectreasonNone
     }
 }

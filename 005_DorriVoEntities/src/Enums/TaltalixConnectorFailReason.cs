@@ -30,9 +30,6 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorfailreasonSeatLicenseExpired,
         TaltalixConnectorfailreasonNotLicensed,
         TaltalixConnectorfailreasonRejected,
-        TaltalixConnectorfailreasonBrowserVersionNotSupported,
-        OperationFailed,
-        InvalidAccessToken,
-        ExpiredToken
+        TaltalixConnectorfailreasonBrowserVersionNotSupported
     }
 }

@@ -15,9 +15,6 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorstateConnected,
         TaltalixConnectorstateDisconnecting,
         TaltalixConnectorstateDisabling,
-        TaltalixConnectorstateDead,
-        FailBack,
-        Idle = TaltalixConnectorstateIdle,
-        Connected = TaltalixConnectorstateConnected
+        TaltalixConnectorstateDead
     }
 }
