@@ -1,4 +1,3 @@
-using AgoraPlaygroundForCSharp;
 using agora.rtc;
 using agora.rtm;
 using AutoMapper;
@@ -15,7 +14,6 @@ using NORVITRO.ViewModels.Conference.BreakOutRoom;
 using NORVITRO.Views.Conference;
 using NORVITRO.Views.Conference.Recording;
 using NORVITRO.Views.Conference.Stats;
-using TaltalixCalendar.Provider;
 using DorriVo.Common;
 using DorriVo.Constant;
 using DorriVo.Entities;
@@ -141,7 +139,7 @@ namespace NORVITRO.ViewModels
         /// </summary>
         private Dictionary<int, string> _popActions = new Dictionary<int, string>();
         private int _currentPopValue = 1;
-        private NetworkQualityType _networkQualityBarMode = NetworkQualityType.NotApplicable;
+        private NetworkQualityType _networkQualityBarMode = NetworkQualityType.Unknown;
 
         #endregion private variables
 
@@ -522,7 +520,7 @@ namespace NORVITRO.ViewModels
         {
             // Logged with live events included, so construction start and end show up in the live
             // event stream.
-            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization started", includeInLiveEvents: true);
+            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization started", isLogInRelease: true);
             this.ParticipantMap = SimpleIoc.Default.GetInstance<IParticipantsMap>();
             this.GAUtility = SimpleIoc.Default.GetInstance<IServiceUtility>();
             _conferenceService = SimpleIoc.Default.GetInstance<IConferenceService>();
@@ -579,8 +577,8 @@ namespace NORVITRO.ViewModels
             NetworkDisplayIcon = Resources[ResourceConstants.GOODNETWORKICON];
             // The hash code is logged so each instance can be told apart in the logs when more
             // than one is created.
-            Logger.Instance.Info(_entityIdentification, $"ConferenceViewModel created {this.GetHashCode()}", includeInLiveEvents: true);
-            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization completed", includeInLiveEvents: true);
+            Logger.Instance.Info(_entityIdentification, $"ConferenceViewModel created {this.GetHashCode()}", isLogInRelease: true);
+            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization completed", isLogInRelease: true);
             // The side panel views are created once per view model and reused, rather than rebuilt
             // each time a panel is shown.
             this._participantPanelView = new ParticipantsTabControlView();

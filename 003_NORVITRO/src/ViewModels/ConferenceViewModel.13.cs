@@ -23,8 +23,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Telerik.Windows.Documents.Flow.Model;
-using Telerik.Windows.Documents.Flow.Model.Fields;
 using Telerik.Windows.Documents.FormatProviders;
 using Telerik.Windows.Documents.FormatProviders.Html;
 using static DorriVo.Entities.Enums.Chat.ChatEnums;
@@ -42,8 +40,6 @@ using Button = System.Windows.Controls.Button;
 using NORVITRO.Core;
 using NORVITRO.ViewModels.Conference;
 using DorriVo.Common;
-using DorriVo.Common.Cleaners;
-using DorriVo.Common.Helper;
 using DorriVo.Constant.PopUp;
 using DorriVo.Entities.DTOs.Conference;
 using DorriVo.Entities.Interfaces.Broadcaster;
@@ -839,7 +835,7 @@ namespace NORVITRO.ViewModels
         /// <returns></returns>
         public virtual Reactions GetReaction(string id)
         {
-            return Reactions.Empty;
+            return Reactions.None;
         }
         #region Discoverability Messaages
 

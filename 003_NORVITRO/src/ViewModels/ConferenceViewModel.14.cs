@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Connector.Model;
 using GalaSoft.MvvmLight.Messaging;
-using DorriVo.Common.Infra;
 using DorriVo.Entities.Ui;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.ViewModels.Conference;
@@ -19,7 +18,6 @@ using Microsoft.AppCenter.Crashes;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using GalaSoft.MvvmLight.Views;
-using Google.Apis.Calendar.v3.Data;
 using NORVITRO.Core;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
@@ -35,8 +33,6 @@ using DorriVo.ModelLayer.Conference.Interfaces.FullScreenShare;
 using NORVITRO.Utilities;
 using Microsoft.Extensions.Configuration;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Reporting.Shapes;
-using Constant = DorriVo.Common.Constant;
 using DorriVo.Entities.Events;
 using MicrosoftLogger = DorriVo.Entities.Enums.MicrosoftLogger;
 using WindowsInjection;
@@ -55,7 +51,6 @@ using DorriVo.Constants;
 using System.Web.UI;
 using ContentControl = System.Windows.Controls.ContentControl;
 using DorriVo.Entities.RequestModels.Conference;
-using Telerik.Windows.Controls.Primitives;
 using LocalWindowModel = Connector.Model.LocalWindowModel;
 
 namespace NORVITRO.ViewModels
@@ -94,7 +89,7 @@ namespace NORVITRO.ViewModels
 			// The stop is not awaited. The Failed outcome is reported at once, without waiting for
 			// the stop to finish.
 			_ = _screenShareModel.StopScreenShare();
-			ScreenShareInfo(ScreenShareState.Failed);
+			ScreenShareInfo(ScreenShareState.ShareFailed);
 		}
 		private void StopScreenShareTimer()
 		{
@@ -164,7 +159,7 @@ namespace NORVITRO.ViewModels
 				}
 				else
 				{
-					ScreenShareInfo(ScreenShareState.WhiteboardStopShareSuccess);
+					ScreenShareInfo(ScreenShareState.WBStopShareSuccess);
 				}
 				
 			}
@@ -280,11 +275,11 @@ namespace NORVITRO.ViewModels
 			// map, so it must be built before the first callback.
 			_screenShareHandler = new Dictionary<ScreenShareState, Action<object?>>
 			{
-				{ ScreenShareState.Stopped, ResetOnScreenShareStopped }, { ScreenShareState.Success, ScreenShareStateSuccess },
-				{ ScreenShareState.Failed, ScreenShareStateFailed }, { ScreenShareState.VideoError, ScreenShareStateVideoError },
-				{ ScreenShareState.ShareRejoin, ScreenShareStateShareRejoin }, { ScreenShareState.WhiteboardStartShareSuccess, ScreenShareWBStartShareSuccess },
-				{ ScreenShareState.WhiteboardStopShareSuccess, ScreenShareWBStopShareSuccess }, { ScreenShareState.WhiteboardStartShareFailed, ScreenShareWBStartShareFailed },
-				{ ScreenShareState.WhiteboardStopShareFailed, ScreenShareWBStopShareFailed }
+				{ ScreenShareState.ShareStopped, ResetOnScreenShareStopped }, { ScreenShareState.ShareSuccess, ScreenShareStateSuccess },
+				{ ScreenShareState.ShareFailed, ScreenShareStateFailed }, { ScreenShareState.ShareVideoError, ScreenShareStateVideoError },
+				{ ScreenShareState.ShareRejoin, ScreenShareStateShareRejoin }, { ScreenShareState.WBStartShareSuccess, ScreenShareWBStartShareSuccess },
+				{ ScreenShareState.WBStopShareSuccess, ScreenShareWBStopShareSuccess }, { ScreenShareState.WBStartShareFailed, ScreenShareWBStartShareFailed },
+				{ ScreenShareState.WBStopShareFailed, ScreenShareWBStopShareFailed }
 			};
 		}
 		private void ScreenShareInfo(ScreenShareState screenShareState, dynamic? data = null)
@@ -303,7 +298,7 @@ namespace NORVITRO.ViewModels
 
 			// This holds only while the latest outcome is VideoError. Any later callback clears
 			// it.
-			_intermediateShare = screenShareState == ScreenShareState.VideoError;
+			_intermediateShare = screenShareState == ScreenShareState.ShareVideoError;
 			RaisePropertyChanged(nameof(IsSharing));
 		}
 		public void ResetOnScreenShareStopped(object? data)
@@ -334,7 +329,7 @@ namespace NORVITRO.ViewModels
 			ParticipantsVM.RefreshParticipantsTimer(true);
 			IsWhiteBoardShared = false;
 			SetVideoSizeParams();
-			DisplayToastMessage(string.Empty, Resources.StartedScreenShare, ToastType.Success);
+			DisplayToastMessage(string.Empty, Resources.StartedScreenShare, ToastType.Good);
 			// data is bound at runtime and must carry IsScreenShare. A null data here throws at
 			// runtime.
 			GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, data.IsScreenShare ? GAConstants.GA_ShareScreen : GAConstants.GA_ShareScreenParticularApp, GetGASuccessLable);

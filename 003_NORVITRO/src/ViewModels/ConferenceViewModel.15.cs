@@ -281,7 +281,7 @@ namespace NORVITRO.ViewModels
                             !LayoutVM.IsAudioOnlyMode)
                         {
                             IsWhiteBoardShared = iswhiteboardshared;
-                            LayoutVM.ChangeLayout(LayoutType.ActiveSpeaker, GlobalInstance.ActiveSpeakerMaxTilesPerPage, true);
+                            LayoutVM.ChangeLayout(LayoutType.ActiveSpeakerView, GlobalInstance.ActiveSpeakerMaxTilesPerPage, true);
                         }
 
                         ShareParticipantId = participant.participantUri;
@@ -349,7 +349,7 @@ namespace NORVITRO.ViewModels
                 // out. In that case the share is stopped locally.
                 if (serviceResult.IsHostWhiteBoardSessionTimeOut)
                 {
-                    Logger.Instance.Warning(_entityIdentification, "Clean Host WhiteBoard share after auto timeout");
+                    Logger.Instance.LogWarningMessage(_entityIdentification, "Clean Host WhiteBoard share after auto timeout");
                     ClearSelection();
                     await StopSharedScreen(true, null, isReconnect);
                 }
@@ -482,7 +482,7 @@ namespace NORVITRO.ViewModels
             UpdatePipActiveSpeaker();
             PipBackground = IsInPIPMode ? "#34363C" : "#000000";
             ServiceUtility.WindowSize(PIPWidth, PIPHeight, ConfWindow);
-            Rect workingArea1 = SystemParameters.WorkArea;
+            System.Windows.Rect workingArea1 = SystemParameters.WorkArea;
             // Pins the window to the bottom-right of the work area. For example, a 1040 high work
             // area with PIPHeight 90 gives Top 950.
             ConfWindow.Top = workingArea1.Height - Convert.ToInt32(PIPHeight);
@@ -560,7 +560,7 @@ namespace NORVITRO.ViewModels
         {
             // participantInfo.Response is dereferenced before the null-conditional check below, so
             // that check does not cover a null participantInfo.
-            HostInfo hostInfo = participantInfo.Response.hostInfo;
+            DorriVo.Entities.ResponseModels.HostInfo hostInfo = participantInfo.Response.hostInfo;
             if (!string.IsNullOrEmpty(participantInfo?.ParticipantName))
             {
                 return participantInfo.ParticipantName;
@@ -574,7 +574,7 @@ namespace NORVITRO.ViewModels
             return string.Empty;
         }
 
-        private string GetShareParticipantId(HostInfo hostInfo)
+        private string GetShareParticipantId(DorriVo.Entities.ResponseModels.HostInfo hostInfo)
         {
             // The local user maps to CurrentParticipantURI. Anyone else is looked up in
             // ParticipantMap, and an unknown id gives an empty string.

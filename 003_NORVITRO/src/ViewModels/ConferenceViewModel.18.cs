@@ -12,9 +12,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
-using DorriVo.Common.Extensions;
 using DorriVo.Common.Properties;
-using DorriVo.Common.Settings;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
@@ -52,12 +50,8 @@ using NORVITRO.Views.Dialogs;
 using Telerik.Windows.Controls;
 using static DorriVo.Entities.Enums.EnumMethods;
 using TaltalixCalendar;
-using BugSplatDotNet;
 using DorriVo.Services.ShareViewer;
-using DorriVo.Common.KeyValueStorage;
 using NORVITRO.Helpers.TaltalixEngageFeature;
-using AxWMPLib;
-using DorriVo.Common.ScreenSharing;
 using DorriVo.Entities.Models.TaltalixEngage.Polls;
 
 namespace NORVITRO.ViewModels

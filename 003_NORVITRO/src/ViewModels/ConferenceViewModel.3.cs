@@ -1,9 +1,6 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using JioCalendar.JioCalendarEventArgs;
 using DorriVo.Common;
-using DorriVo.Common.Extensions;
-using DorriVo.Common.NORVITRODummyData;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.EDGE;
@@ -41,7 +38,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
-using Google.Apis.Auth.OAuth2.Requests;
 using Connector.Model;
 using Telerik.Windows.Controls;
 using FrameworkElement = System.Windows.FrameworkElement;
@@ -785,7 +781,7 @@ namespace NORVITRO.ViewModels
                 this.LeaveStarted(true);
                 JioCallWrapper.GetInstance()?.Disconnect();
                 this.LogInfo("Attempted to disconnect vidyo meeting.");
-                this.RoomConnectState = ConnectionState.Disconnected;
+                this.RoomConnectState = ConnectionState.NotConnected;
                 this.IsPoorLocalNetwork = false;
                 this.IsBetterLocalNetwork = false;
             }
