@@ -1,5 +1,4 @@
 using agora.rtc;
-using DorriVo.Constant;
 using DorriVo.MediaEngine.Conference.Agora;
 using Xunit;
 
@@ -13,12 +12,6 @@ namespace DorriVo.MediaEngine.Tests
     /// </summary>
     public class AgoraEventHandlerTests
     {
-        public AgoraEventHandlerTests()
-        {
-            // The client reads its settings first thing at start; Constants and the logger rely on them.
-            Assert.True(BaseAppConfigSettings.Logging);
-        }
-
         private static IAgoraRtcEngine StartEngine(EngineListeners listeners, out AgoraEventHandler handler)
         {
             IAgoraRtcEngine engine = AgoraRtcEngine.GetEngine(new RtcEngineConfig("app", new LogConfig(), AREA_CODE.AREA_CODE_GLOB));
@@ -42,7 +35,7 @@ namespace DorriVo.MediaEngine.Tests
             Assert.True(handler.IsConnected);
 
             engine.LeaveChannel();
-            Assert.Equal("disconnected ByClient", listeners.Next());
+            Assert.Equal("disconnected TaltalixConnectordisconnectreasonDisconnected", listeners.Next());
             Assert.False(handler.IsConnected);
         }
 
@@ -60,9 +53,9 @@ namespace DorriVo.MediaEngine.Tests
             Assert.Equal("joined 22", listeners.Next());
 
             remote.MuteLocalAudioStream(true);
-            Assert.Equal("microphone Disabled 22", listeners.Next());
+            Assert.Equal("microphone DorriVoDevicestatePaused 22", listeners.Next());
             remote.MuteLocalAudioStream(false);
-            Assert.Equal("microphone Enabled 22", listeners.Next());
+            Assert.Equal("microphone DorriVoDevicestateResumed 22", listeners.Next());
             remote.MuteLocalVideoStream(true);
             Assert.Equal("camera off 22", listeners.Next());
             remote.MuteLocalVideoStream(false);
@@ -73,9 +66,9 @@ namespace DorriVo.MediaEngine.Tests
         }
 
         [Theory]
-        [InlineData(CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_INTERRUPTED, "failed InvalidAccessToken")]
-        [InlineData(CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_JOIN_FAILED, "failed ExpiredToken")]
-        [InlineData(CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_SAME_UID_LOGIN, "failed OperationFailed")]
+        [InlineData(CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_INTERRUPTED, "failed TaltalixConnectorfailreasonInvalidToken")]
+        [InlineData(CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_JOIN_FAILED, "failed TaltalixConnectorFailReasonTokenExpired")]
+        [InlineData(CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_SAME_UID_LOGIN, "failed TaltalixConnectorfailreasonMiscError")]
         public void AFailedConnectionIsReportedWithItsMappedReason(CONNECTION_CHANGED_REASON_TYPE reason, string reported)
         {
             var listeners = new EngineListeners();

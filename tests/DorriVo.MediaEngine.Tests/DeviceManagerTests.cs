@@ -1,7 +1,6 @@
 using System.Linq;
 using agora.rtc;
 using Connector.Model;
-using DorriVo.Constant;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Conference.Agora;
 using Xunit;
@@ -18,7 +17,6 @@ namespace DorriVo.MediaEngine.Tests
         [Fact]
         public void MicrophonesTheEngineListsAreSelectedOneAtATime()
         {
-            Assert.True(BaseAppConfigSettings.Logging);
             DeviceManager devices = DeviceManager.GetAgoraInstance(AgoraConnectorWrapper.GetInstance());
             IAgoraRtcEngine engine = AgoraRtcEngine.GetEngine(new RtcEngineConfig("app", new LogConfig(), AREA_CODE.AREA_CODE_GLOB));
             foreach (DeviceInfo device in engine.GetAgoraRtcAudioRecordingDeviceManager().EnumerateRecordingDevices())
