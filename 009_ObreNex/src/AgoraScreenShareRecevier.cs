@@ -178,7 +178,7 @@ namespace ObreNex
 
         public void UpdateScreenShareParams(AgoraScreenShareData agoraScreenShareData)
         {
-            SendScreenShareMessage("CaptureParamsUpdateRequired", "Screen capture parameters update required"); 
+            SendScreenShareMessage("CaptureParamsUpdateRequired", "Screen capture parameters update required", agoraScreenShareData);
         }
 
         public void QuitScreenShareProcess()
@@ -190,7 +190,7 @@ namespace ObreNex
         /// Creates the timer once and reuses it until StopShareTimer clears it; a second call only
         /// restarts the same timer.
         /// </summary>
-        private void StartShareTimer()
+        public void StartShareTimer()
         {
             if (_shareHealthTimer == null)
             {

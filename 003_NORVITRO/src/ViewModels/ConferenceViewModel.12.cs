@@ -4,11 +4,9 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using DorriVo.ChatService;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.Constants;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Meetings;
@@ -19,17 +17,9 @@ using DorriVo.Entities.Ui.Conference;
 using DorriVo.MediaEngine;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
-using DorriVo.MediaEngine.TaltalixCallWrapper;
 using NORVITRO.ModelLayer.Conference.DTOs;
-using DorriVo.ModelLayer.RoomConnect;
-using DorriVo.RoomConnectSocket;
 using DorriVo.Services;
-using DorriVo.Util;
-using NORVITRO.Models.Conference;
 using NORVITRO.Views.Conference;
-using NORVITRO.Views.Conference.Chat;
-using NORVITRO.Views.Conference.HLS;
-using NORVITRO.Views.Conference.MeetingSetting;
 using log4net.Plugin;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
@@ -43,10 +33,10 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Windows;
 using System.Windows.Controls;
-using static DorriVo.Util.ShareScreenHelper;
 
-using Conversation = NORVITRO.Models.Conference.Conversation;
 using Timer = System.Timers.Timer;
+using Constant = DorriVo.Constant;
+using Entities = DorriVo.Entities;
 
 namespace NORVITRO.ViewModels
 {

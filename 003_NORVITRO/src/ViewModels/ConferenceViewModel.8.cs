@@ -6,27 +6,16 @@ using DorriVo.Entities;
 using DorriVo.Entities.Conference;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
-using DorriVo.Entities.ResourceEntity;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
-using DorriVo.Entities.Ui.Conference.Resolution;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Conference.Agora;
-using DorriVo.MediaEngine.Conference.Agora.Recorder;
-using DorriVo.MediaEngine.Conference.Agora.ScreenShare;
-using DorriVo.MediaEngine.Conference.Agora.VirtualBackground;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.Services;
-using DorriVo.View;
-using DorriVo.View.Controls;
-using DorriVo.View.UserControls;
-using DorriVo.View.UserControls.MeetingOverlayViews;
 using NORVITRO.Core;
 using NORVITRO.Services;
 using NORVITRO.Services.Models;
 using NORVITRO.Utilities;
-using NORVITRO.View.Conference;
-using NORVITRO.Windows;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Polly;
@@ -84,7 +73,7 @@ namespace NORVITRO.ViewModels
             {
                 // In PIP mode only a question toast is shown. The mic status is not changed here;
                 // the toast actions carry the answer.
-                DisplayToastMessage(CommonResources.strMicRequest, string.Format(CommonResources.MicUnmute, hostName), type: ToastType.Dialog, toastAction1: ToastAction.MicAllow, toastAction2: ToastAction.MicLater);
+                DisplayToastMessage(CommonResources.strMicRequest, string.Format(CommonResources.MicUnmute, hostName), toastType: ToastType.Dialog, toastAction1: ToastAction.MicAllow, toastAction2: ToastAction.MicLater);
             }
             else
             {
@@ -242,7 +231,7 @@ namespace NORVITRO.ViewModels
         {
             if (IsInPIPMode)
             {
-                DisplayToastMessage(toastModel.Title, string.Format(toastModel.Message, toastModel.HostName), type: ToastType.Dialog, toastAction1: toastModel.ToastAction1, toastAction2: toastModel.ToastAction2);
+                DisplayToastMessage(toastModel.Title, string.Format(toastModel.Message, toastModel.HostName), toastType: ToastType.Dialog, toastAction1: toastModel.ToastAction1, toastAction2: toastModel.ToastAction2);
             }
             else
             {

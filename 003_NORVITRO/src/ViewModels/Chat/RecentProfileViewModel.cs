@@ -2,7 +2,6 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using NORVITRO.Core;
 using NORVITRO.ModelLayer.Interfaces;
-using NORVITRO.ModelLayer.Models;
 using NORVITRO.Services.Interfaces;
 using DorriVo.Common;
 using DorriVo.Constant;
@@ -180,7 +179,7 @@ namespace NORVITRO.ViewModels.Chat
             };
             CloseOverlayViews();           
             // isAudio is true only from WithoutVideoCallCommand; the video command passes false.
-            await _directCallingModel.StartConferenceMethod(DialogService,isAudio,screen: "Recents");
+            await _directCallingModel.StartConferenceMethod(DialogService,isAudio,sourcePage: "Recents");
         }
 
         private static readonly IEntityIdentification _entityIdentification = new EntityIdentification

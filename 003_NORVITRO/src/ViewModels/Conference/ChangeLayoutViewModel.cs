@@ -18,7 +18,6 @@ namespace NORVITRO.ViewModels.Conference
     using DorriVo.Entities.Enums;
     using DorriVo.Constant;
     using DorriVo.Entities.Messages;
-    using DorriVo.Entities.Ui.Meeting;
     using DorriVo.MediaEngine.Conference;
     using ViewModels.Conference.Customlayout;
 
@@ -233,7 +232,7 @@ namespace NORVITRO.ViewModels.Conference
 
         #region HideShowNonVideoParticipantsLabel
 
-        private string _hideShowNonVideoParticipantsLabel = Resources.lblHideNonVideoPtps;
+        private string _hideShowNonVideoParticipantsLabel = DorriVo.Common.Properties.Resources.lblHideNonVideoPtps;
 
         /// <summary>Gets or sets the hide show non video participants label.</summary>
         /// <value>The hide show non video participants label.</value>
@@ -581,8 +580,8 @@ namespace NORVITRO.ViewModels.Conference
 
             this._layout.SetMaxTilesPerPage(this._layout.GetCurrentMaxTiles() - 1);
             GAUtility.TrackGAEvent(
-                gALable: GAConstants.GA_InsideCall,
-                subGALable: string.Format(GAConstants.GA_NumberOfTiles, this._layout.GetCurrentMaxTiles()));
+                Eventcategory: GAConstants.GA_InsideCall,
+                Eventaction: string.Format(GAConstants.GA_NumberOfTiles, this._layout.GetCurrentMaxTiles()));
         }
 
         public void DisplaySpeakingLabel(string participantId, bool left = false, bool featureToggled = false)
@@ -660,9 +659,9 @@ namespace NORVITRO.ViewModels.Conference
 
         private void TrackGAEventForTilesChange()
         {
-            GAUtility.TrackGAEvent(gALable: GAConstants.GA_InsideCall,
-                subGALable: string.Format(GAConstants.GA_NumberOfTiles, this._layout.GetCurrentMaxTiles()),
-                loggedUser: GetGASuccessLable);
+            GAUtility.TrackGAEvent(Eventcategory: GAConstants.GA_InsideCall,
+                Eventaction: string.Format(GAConstants.GA_NumberOfTiles, this._layout.GetCurrentMaxTiles()),
+                eventlabel: GetGASuccessLable);
         }
 
         /// <summary>Resets the non video participants.</summary>

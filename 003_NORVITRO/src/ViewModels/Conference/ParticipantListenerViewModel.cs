@@ -6,7 +6,6 @@ using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
-using NORVITRO.ViewModels.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -155,7 +154,7 @@ namespace NORVITRO.ViewModels.Conference
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(OnParticipantLeft), ex, methodName: nameof(ParticipantLeft));
+                Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(ParticipantLeft), ex, methodName: nameof(ParticipantLeft));
             }
         }
         /// <summary>
@@ -227,7 +226,7 @@ namespace NORVITRO.ViewModels.Conference
             if (!roomSwitch && !movedToAudience && ViewModel.IsOnetoOneCall && !ViewModel.IsBRSessionStart && participantLeft)
             {
                 Logger.Instance.Info(_entityIdentification, "EndCall: Direct Call, you are alone!", isLogInRelease: true, nameof(EventLeave));
-                await ViewModel.EventLeave(isRoomLeave: true);
+                await ViewModel.EventLeave(isUnlockRoomCheckRequired: true);
             }
         }
         public void OnDynamicParticipantChanged(List<IDorriVoParticipant> participants)
@@ -351,7 +350,7 @@ namespace NORVITRO.ViewModels.Conference
                         ViewModel.ParticipantSpeaking = participantName;
                         ViewModel.SpeakingParticipantId = participant?.GetId();
                     }
-                    ViewModel.OnLoudestParticipantChanged(participant);
+                    ViewModel.OnLoudestParticipantChanged(participant, false);
                 }
                 catch (Exception ex)
                 {

@@ -7,20 +7,10 @@ using System.Windows.Controls;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.Constants;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Ui.Meetings;
-using DorriVo.Entities.WebSocketEvents.WebSocketResult;
-using DorriVo.Entities.WebSocketEvents.WebSocketResult.Calls;
-using DorriVo.Entities.WebSocketEvents.WebSocketResult.Channels;
-using DorriVo.Entities.WebSocketEvents.WebSocketResult.Meetings;
 using DorriVo.Services;
-using DorriVo.Services.Calls;
-using NORVITRO.GlobalEvents;
-using NORVITRO.Services.GlobalSearch;
-using NORVITRO.Services.SignalR;
-using NORVITRO.Utilities.Extensions;
 
 namespace NORVITRO.ViewModels.Contacts
 {
@@ -112,7 +102,7 @@ namespace NORVITRO.ViewModels.Contacts
             LoaderVisibility = isLoaderRequired;
             // ConfigureAwait(true) resumes on the captured context, so the bound list and loader
             // flag are set back on the UI thread.
-            UserNodeList = await GlobalSearchService.GetSearchData(UserSearchText, GetSearchType()).ConfigureAwait(true);
+            UserNodeList = new ObservableCollection<UserNodeDto>((await _globalSearchModel.GlobalSearch(UserSearchText, GetSearchType()).ConfigureAwait(true))?.Contacts ?? new List<UserNodeDto>());
             PostUserSearchAction();
             LoaderVisibility = false;
         }
@@ -314,23 +304,6 @@ namespace NORVITRO.ViewModels.Contacts
             }
 
             return "contacts,users,contacts_ex";
-        }
-
-        private async Task GlobalSearchAction()
-        {
-            var globalSlist = await GlobalSearchService.GetGlobalSearchAction(ContactSearchText).ConfigureAwait(true);
-            if (globalSlist?.Count > 0)
-            {
-                GlobalSearchNodeList = globalSlist;
-                // The result panel shows only when the search returns at least one item. Otherwise
-                // the list is nulled and hidden.
-                SearchListVisibility = true;
-            }
-            else
-            {
-                GlobalSearchNodeList = null;
-                SearchListVisibility = false;
-            }
         }
 
         private void AddOrUpdateSelectedUserToList()

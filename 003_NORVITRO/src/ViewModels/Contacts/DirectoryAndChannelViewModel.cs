@@ -16,7 +16,6 @@ using DorriVo.Entities.Messages;
 using DorriVo.Entities.RequestModels;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Ui;
-using DorriVo.Entities.Ui.Chat.Socket;
 using DorriVo.Entities.Ui.Contacts;
 using Microsoft.AppCenter.Analytics;
 using System;
@@ -29,7 +28,7 @@ using System.Windows.Input;
 
 namespace NORVITRO.ViewModels.Contacts
 {
-    public class DirectoryAndChannelViewModel : ContactsTabViewModel
+    public partial class DirectoryAndChannelViewModel : ContactsTabViewModel
     {
         #region Properties
         /// <summary>
@@ -587,7 +586,7 @@ namespace NORVITRO.ViewModels.Contacts
 
                 // The recents model is sent before the thread itself, so the chat screen is set up
                 // before the thread arrives.
-                Messenger.Default.Send(new RecentsModel(isChatInitOrCreateGroup: false, isMessageInitiate: false));
+                Messenger.Default.Send(new RecentsModel(refresh: false, rtcCheck: false));
                 Messenger.Default.Send(chatUser);
 
                 LogGoogleAnalytics(chatUser.IsGroupChat);
@@ -651,7 +650,7 @@ namespace NORVITRO.ViewModels.Contacts
             {
                 try
                 {
-                    if (!IsConnectedToInternet(isShowToast: false))
+                    if (!IsConnectedToInternet(notifyNoInternet: false))
                     {
                         return;
                     }
@@ -673,7 +672,7 @@ namespace NORVITRO.ViewModels.Contacts
                     DirectoryText = GlobalInstance.NORVITROLogin ? Resources.Directory : Resources.PhoneContaccts;
                     IsPhoneContactsTabVisible = GlobalInstance.NORVITROLogin;
                     LoaderStartInBackground();
-                    SearchVCRoomsMethod(isFromRefresh: false);
+                    SearchVCRoomsMethod(isLoaderRequired: false);
 
                     // Only this login type loads the full contact list. Other logins rely on
                     // groups, rooms and favourites.
@@ -767,7 +766,7 @@ namespace NORVITRO.ViewModels.Contacts
                     break;
 
                 case "external":
-                    await SearchExternalContactsMethod(isForceToLoad: true);
+                    await SearchExternalContactsMethod(loader: true);
                     break;
 
                 case "groups":
@@ -1188,9 +1187,9 @@ namespace NORVITRO.ViewModels.Contacts
                 { Constants.MeetWithoutVideo, async () => await DirectCallingMethod(true) },
                 { Constants.RemoveMember, async () => await RemoveUserFromGroup() },
                 { Constants.ViewProfile, () =>  ProfileCommand() },
-                { Constants.MeetGroupWithoutVideo, async () => await GroupCalling(isRandomMeetingId: true) },
-                { Constants.MeetGroupWithVideo ,async () => await GroupCalling(isRandomMeetingId: false) },
-                { Constants.GroupMemberCallWithoutVideo ,async () => await GroupMemberCalling(isRandomMeetingId: true) }
+                { Constants.MeetGroupWithoutVideo, async () => await GroupCalling(audio: true) },
+                { Constants.MeetGroupWithVideo ,async () => await GroupCalling(audio: false) },
+                { Constants.GroupMemberCallWithoutVideo ,async () => await GroupMemberCalling(audio: true) }
             };
         }
 

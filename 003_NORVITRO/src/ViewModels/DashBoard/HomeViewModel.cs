@@ -25,7 +25,6 @@ using NORVITRO.Models.Ui;
 using NORVITRO.Services;
 using NORVITRO.Services.Models;
 using NORVITRO.Utilities;
-using NORVITRO.ViewModels.Settings;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -368,7 +367,7 @@ namespace NORVITRO.ViewModels.DashBoard
             if (SelectedMeetingItem.IsWebinar)
             {
                 await IsWebinar();
-                ServiceUtility.BringAppToForeGround(mainWindow: null);
+                ServiceUtility.BringAppToForeGround(window: null);
             }
             else
             {

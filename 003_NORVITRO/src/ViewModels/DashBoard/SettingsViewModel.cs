@@ -21,7 +21,6 @@ using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.MediaEngine;
 using DorriVo.MediaEngine.Conference;
-using DorriVo.MediaEngine.Connector;
 using NORVITRO.Core;
 using NORVITRO.Services;
 using NORVITRO.Services.Interfaces;
@@ -180,10 +179,10 @@ namespace NORVITRO.ViewModels.DashBoard
             switch (toastAttributes.ToastType)
             {
                 case ToastType.Good:
-                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, showSuccessImage: true, showErrorImage: false);
+                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, isInfo: true, isWarning: false);
                     break;
                 case ToastType.Failure:
-                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, showSuccessImage: false, showErrorImage: true);
+                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, isInfo: false, isWarning: true);
                     break;
                 default:
                     break;

@@ -4,8 +4,6 @@ using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities.Ui.Login;
-using DorriVo.Entities.Ui.Login.Object;
-using DorriVo.Entities.Ui.Update;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Core;
@@ -131,7 +129,7 @@ namespace NORVITRO.ViewModels.Login
         private string password;
         private bool isChanged;
         private string passwordChar = "*";
-        private string passwordWaterMark = Resources.PasswordMsg;
+        private string passwordWaterMark = DorriVo.Common.Properties.Resources.PasswordMsg;
         private string toastMessage;
         private bool isToastVisible;
         private bool isLongToastVisible;
