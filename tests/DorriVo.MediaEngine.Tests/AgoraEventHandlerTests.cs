@@ -6,16 +6,17 @@ namespace DorriVo.MediaEngine.Tests
 {
     /// <summary>
     /// The engine's callbacks joined as AgoraConnectorWrapper.InitializeAgora joins them: the
-    /// engine calls AgoraEventHandler, which reports to the registered listeners. The wrapper's
-    /// own Initialise, ConnectToRoom and privacy calls, and the client's listeners, run through the
-    /// WPF dispatcher, which Mono lacks.
+    /// engine calls AgoraEventHandler, which checks users with the wrapper and reports to the
+    /// registered listeners. The wrapper's own Initialise (and so ConnectToRoom and the privacy
+    /// calls, which need it initialised) and the client's listeners go through the WPF
+    /// dispatcher, which Mono lacks.
     /// </summary>
     public class AgoraEventHandlerTests
     {
         private static IAgoraRtcEngine StartEngine(EngineListeners listeners, out AgoraEventHandler handler)
         {
             IAgoraRtcEngine engine = AgoraRtcEngine.GetEngine(new RtcEngineConfig("app", new LogConfig(), AREA_CODE.AREA_CODE_GLOB));
-            handler = new AgoraEventHandler(listeners, new AgoraQualityManager());
+            handler = new AgoraEventHandler(AgoraConnectorWrapper.GetInstance(), new AgoraQualityManager());
             engine.InitEventHandler(handler);
             engine.Initialize(new RtcEngineContext("app", AREA_CODE.AREA_CODE_GLOB));
             handler.RegisterConnectionEventListener(listeners);

@@ -3,19 +3,16 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using DorriVo.Entities.Enums;
 using DorriVo.MediaEngine.Conference;
-using DorriVo.MediaEngine.Conference.Agora;
 using DorriVo.MediaEngine.ListenerInterface;
 
 namespace DorriVo.MediaEngine.Tests
 {
     /// <summary>
     /// Stands where the client's listeners stand (theirs hand every event to the WPF dispatcher)
-    /// and writes each event it hears as one line, for the tests to wait on. It also stands for
-    /// the wrapper's checks (IAgoraValidator), which read BaseGlobalVariables, whose Window
-    /// members Mono cannot load: here no one is a screen share.
+    /// and writes each event it hears as one line, for the tests to wait on.
     /// </summary>
     internal class EngineListeners : IDorriVoConnectionListener, IDorriVoParticipantListener,
-        IDorriVoRemoteCameraListener, IDorriVoRemoteMicrophoneListener, IDorriVoRemoteWindowShareListener, IAgoraValidator
+        IDorriVoRemoteCameraListener, IDorriVoRemoteMicrophoneListener, IDorriVoRemoteWindowShareListener
     {
         private readonly BlockingCollection<string> _events = new BlockingCollection<string>();
 
@@ -55,30 +52,5 @@ namespace DorriVo.MediaEngine.Tests
             _events.Add("share off");
         public void OnRemoteWindowShareStateUpdated(IDorriVoRemoteWindowShare remoteWindowShare, IDorriVoParticipant participant, DorriVoDeviceState state) =>
             _events.Add("share state");
-
-        public bool IsLocalScreenShareParticipant(uint userId) => false;
-        public bool IsRemoteScreenShareParticipant(uint userId) => false;
-        public bool IsLocalScreenShareOn() => false;
-        public bool GetAudioSpeakerDeviceName(string deviceId, out string deviceName)
-        {
-            deviceName = null;
-            return false;
-        }
-
-        public bool GetAudioMicDeviceName(string deviceId, out string deviceName)
-        {
-            deviceName = null;
-            return false;
-        }
-
-        public bool GetVideoDeviceName(string deviceId, out string deviceName)
-        {
-            deviceName = null;
-            return false;
-        }
-
-        public void OnLocalCameraCaptureStarted() => _events.Add("capturing");
-        public void UpdateVideoEncoderConfiguration(bool isScreenShare) => _events.Add("encoder");
-        public void PostLocalStopShare() => _events.Add("share stopped");
     }
 }
