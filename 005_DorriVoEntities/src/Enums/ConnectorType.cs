@@ -6,7 +6,6 @@ namespace DorriVo.Entities.Enums
     public enum ConnectorType
     {
         AgoraConnector,
-        Agora = AgoraConnector,
         native
     }
 }
