@@ -219,6 +219,7 @@ namespace NORVITRO
             SimpleIoc.Default.Register<ISignUpService, SignUpService>();
             SimpleIoc.Default.Register<ILiveStreamingService, LiveStreamingService>();
             SimpleIoc.Default.Register<IRoomConnectStatus, RoomConnectStatus>();
+            SimpleIoc.Default.Register<DorriVo.Common.InterProcess.IDorriVoClientMessaging, DorriVo.Services.DorriVoClientMessaging>();
             SimpleIoc.Default.Register<ITaltalixCloudService, TaltalixCloudService>();
             SimpleIoc.Default.Register<IRestClient, RestClient>();
             SimpleIoc.Default.Register<IWhiteBoardService, WhiteBoardService>();

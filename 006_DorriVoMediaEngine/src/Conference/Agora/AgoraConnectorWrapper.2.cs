@@ -1497,6 +1497,8 @@ namespace DorriVo.MediaEngine.Conference.Agora
             _dorriVoConnectionListener = new DorriVoConnectionListener(connectToRoomDTO.ConnectionEventReceiver, null);
             _dorriVoConnectionListener.RegisterNotifications();
             _roomDetail = connectToRoomDTO;
+            // Starts the screen-share process for this channel and opens the local host it calls back on.
+            _ = ServiceWireHelper.StartScreenShareProcess(_initData.AppId, connectToRoomDTO.ChannelName);
 
             _agoraEventHandler.RegisterConnectionEventListener(_dorriVoConnectionListener);
 
