@@ -15,7 +15,6 @@ using GalaSoft.MvvmLight.Messaging;
 
 using NORVITRO.Core;
 using NORVITRO.Views;
-using NORVITRO.Views.Calendar;
 using NORVITRO.Views.Contacts;
 using NORVITRO.Utilities;
 using NORVITRO.ViewModels;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using DorriVo.Common;
-using DorriVo.Common.Interface;
 using NORVITRO.Core;
 using NORVITRO.ViewModels;
 

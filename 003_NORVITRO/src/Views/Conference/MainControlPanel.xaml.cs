@@ -8,25 +8,17 @@ namespace NORVITRO.Views.Conference
     using System.Windows.Data;
     using DorriVo.Constant;
     using DorriVo.Entities.DTOs.Conference;
-    using DorriVo.Helper.Interface.Conference;
-    using DorriVo.Common.Services.Interface.Launcher;
     using log4net;
     using DorriVo.MediaEngine.Conference;
     using NORVITRO.ViewModels;
-    using ViewModels.Enum;
-    using ViewModels.ToastNotification;
     using Image = System.Windows.Controls.Image;
     using Binding = System.Windows.Data.Binding;
     using Button = System.Windows.Controls.Button;
     using RadioButton = System.Windows.Controls.RadioButton;
     using Timer = System.Windows.Forms.Timer;
     using System.Drawing;
-    using TelemetryConst = DorriVo.Telemetry.Common.Constant;
-    using DorriVo.Common.Services.Interface.Conference.Recording;
     using DorriVo.Common;
-    using DorriVo.Constant.Conference;
     using NORVITRO.Core;
-    using DorriVo.Common.Common;
     /// <summary>
     /// Interaction logic for MainControlPanel.xaml
     /// </summary>

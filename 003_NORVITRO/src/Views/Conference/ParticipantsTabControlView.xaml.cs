@@ -1,5 +1,4 @@
 using DorriVo.Entities.Messages;
-using NORVITRO.Infrastructure;
 using NORVITRO.ViewModels.Conference;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,7 +4,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using NORVITRO.Resources.CustomControls;
 using NORVITRO.ViewModels;
 using Telerik.Windows.Controls;
 using NORVITRO.ViewModels.Contacts;

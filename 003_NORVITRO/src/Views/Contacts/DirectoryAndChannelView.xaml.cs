@@ -5,7 +5,6 @@ using DorriVo.Constant;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.Ui;
 using NORVITRO.Core;
-using NORVITRO.Helpers;
 using NORVITRO.ViewModels;
 using NORVITRO.ViewModels.Contacts;
 using NORVITRO.Views;

@@ -8,17 +8,12 @@ using GalaSoft.MvvmLight.Messaging;
 using Microsoft.AppCenter.Crashes;
 using TaltalixCalendar;
 using DorriVo.Common;
-using DorriVo.Common.Helpers;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities;
-using DorriVo.Entities.Contacts;
-using DorriVo.Entities.Contacts.Responses;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
-using DorriVo.Entities.Ui.Contacts.Request;
-using DorriVo.Service;
 
 using NORVITRO.Core;
 using NORVITRO.Utilities;
@@ -28,15 +23,11 @@ using NORVITRO.ViewModels.DashBoard;
 using NORVITRO.ViewModels.Webinar;
 using DorriVo.ModelLayer;
 using NORVITRO.ViewModels.Meeting;
-using NORVITRO.ViewModels.Register;
 using NORVITRO.Views.Contacts;
 using NORVITRO.Views.Meeting;
 using NORVITRO.Views.Webinar;
 using MailBody = DorriVo.Entities.Ui.Meetings.MailBody;
 using MeetingsModel = DorriVo.Entities.Meetings.MeetingsModel;
-using SignInRequest = DorriVo.Entities.Account.SignInRequest;
-using StateNodeModel = DorriVo.Entities.Ui.Meetings.StateNodeModel;
-using ViewPrivilegesModel = DorriVo.Entities.ViewPrivilegesModel;
 
 namespace NORVITRO.Views.DashBoard
 {

@@ -1,13 +1,6 @@
 using NORVITRO.Core;
 using NORVITRO.ViewModels.JoinMeeting;
 using DorriVo.Common;
-using DorriVo.Common.IO;
-using DorriVo.Common.Services.Interface.Conference.Recording;
-using DorriVo.Constants.AppResource;
-using DorriVo.Entities.DTOs.Conference.Calendar;
-using DorriVo.Entities.DTOs.Conference.JoinMeeting;
-using DorriVo.Entities.Notification;
-using DorriVo.Entities.View.Host.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;

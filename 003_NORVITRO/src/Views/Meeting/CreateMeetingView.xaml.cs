@@ -4,7 +4,6 @@ using DorriVo.Common;
 using DorriVo.Entities;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.Enums;
-using DorriVo.Services.ServiceProvider.Interface;
 using NORVITRO.ViewModels.Meeting;
 using System;
 using System.Linq;

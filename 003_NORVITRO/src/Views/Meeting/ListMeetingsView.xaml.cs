@@ -7,7 +7,6 @@ using DorriVo.Common.Utilities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
-using DorriVo.Services.Utilities;
 using NORVITRO.Core;
 using NORVITRO.Utilities;
 using NORVITRO.ViewModels;

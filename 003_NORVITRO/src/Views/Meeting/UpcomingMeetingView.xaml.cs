@@ -6,7 +6,6 @@ using DorriVo.Common.Utilities;
 using DorriVo.Entities.Meetings;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
-using DorriVo.Services.Utilities;
 using NORVITRO.ViewModels;
 using NORVITRO.ViewModels.DashBoard;
 using NORVITRO.ViewModels.Meeting;

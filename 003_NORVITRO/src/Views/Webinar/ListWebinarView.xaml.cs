@@ -8,7 +8,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using TaltalixCalendar;
-using NORVITRO.Common;
 using NORVITRO.Core;
 using NORVITRO.Properties;
 using NORVITRO.Utilities;
