@@ -45,7 +45,7 @@ namespace NORVITRO.Views.Conference
             int searchMaxLength = txtNonSpeakersSearch.MaxLength;
             if (!string.IsNullOrEmpty(_viewModel.NonSpeakerSearch) && _viewModel.NonSpeakerSearch.Length == searchMaxLength && e.Key != Key.Tab && e.Key != Key.Return && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.LeftCtrl && e.Key != Key.RightCtrl)
             {
-                _viewModel.DialogService.ShowOkDialog(string.Format(Resources.msgMaxLengthLimit, searchMaxLength), Resources.GeneralErrorMessage);
+                _viewModel.DialogService.ShowOkDialog(string.Format(DorriVo.Common.Properties.Resources.msgMaxLengthLimit, searchMaxLength), DorriVo.Common.Properties.Resources.GeneralErrorMessage);
             }
         }
 
@@ -143,7 +143,7 @@ namespace NORVITRO.Views.Conference
         {
             if (!string.IsNullOrEmpty(_viewModel.ParticipantSearch) && _viewModel.ParticipantSearch.Length == txtParticipantsSearch.MaxLength)
             {
-                _viewModel.DialogService.ShowOkDialog(string.Format(Resources.msgMaxLengthLimit, txtParticipantsSearch.MaxLength), Resources.GeneralErrorMessage);
+                _viewModel.DialogService.ShowOkDialog(string.Format(DorriVo.Common.Properties.Resources.msgMaxLengthLimit, txtParticipantsSearch.MaxLength), DorriVo.Common.Properties.Resources.GeneralErrorMessage);
             }
         }
     }

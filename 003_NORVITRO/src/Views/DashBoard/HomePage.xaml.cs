@@ -294,7 +294,7 @@ namespace NORVITRO.Views.DashBoard
                 // The previous entry is cleared on every opening.
                 vm.ManulIpAddress = string.Empty;
                 vm.IsChanged = false;
-                vm.VcRoomTypeVisibility = GlobalVariables.Instance.ConnectorType != ConnecterType.Airtel;
+                vm.VcRoomTypeVisibility = GlobalVariables.Instance.ConnectorType != ConnectorType.Airtel;
                 view.Width = 400;
                 // The dialog is 280 tall with the room type choice and 210 without it.
                 view.Height = vm.VcRoomTypeVisibility ? 280 : 210;
