@@ -1,4 +1,4 @@
-using System.Windows;
+using MahApps.Metro.Controls;
 using DorriVo.Entities.Enums;
 
 namespace NORVITRO.Views.Conference
@@ -7,7 +7,7 @@ namespace NORVITRO.Views.Conference
     /// The side window beside the meeting window that holds one panel at a time (participants,
     /// chat, settings, host controls, more options, layout or background).
     /// </summary>
-    public partial class MeetingRightSideWindow : Window
+    public partial class MeetingRightSideWindow : MetroWindow
     {
         public MeetingRightSideWindow()
         {

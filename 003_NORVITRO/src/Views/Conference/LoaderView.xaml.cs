@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace NORVITRO.Views
+namespace NORVITRO.Views.Conference
 {
     public partial class LoaderView : UserControl
     {
