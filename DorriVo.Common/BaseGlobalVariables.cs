@@ -91,8 +91,10 @@ namespace DorriVo.Common
         public List<UserNodeDto> UserNodeListSelected { get; set; }
         public List<VcRoomNodesDto> VCListSelected { get; set; }
         public SutraClientWire SutraClientWire { get; set; }
-        public Window ConferenceWindow { get; set; }
-        public List<Window> IncomingWindows { get; set; }
+        // Windows are kept in object fields so the class loads where WPF is absent (the tests under Mono).
+        private object _conferenceWindow, _incomingWindows;
+        public Window ConferenceWindow { get => (Window)_conferenceWindow; set => _conferenceWindow = value; }
+        public List<Window> IncomingWindows { get => (List<Window>)_incomingWindows; set => _incomingWindows = value; }
         public TraceSource AgoraLog { get; set; }
 
         /// <summary>
@@ -222,10 +224,13 @@ namespace DorriVo.Common
         public bool IsRemoteScreenShareParticipant(string id) =>
             !string.IsNullOrEmpty(id) && RoomDetails?.agoraScreenShareInfo != null && RoomDetails.agoraScreenShareInfo.agoraUid.ToString() == id;
 
+        /// <summary>
+        /// The Agora media engine runs on the Agora connector, any other on the native one.
+        /// </summary>
         public void SetConnectorType(string mediaEngine)
         {
             var previous = ConnectorType;
-            ConnectorType = Enum.TryParse(mediaEngine, true, out ConnectorType selected) ? selected : previous;
+            ConnectorType = mediaEngine == Constants.Agora ? ConnectorType.AgoraConnector : ConnectorType.native;
             if (previous != ConnectorType)
             {
                 ConnectorSwitchEvent?.Invoke(previous, ConnectorType);

@@ -51,7 +51,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
-using ProfileUpdate = DorriVo.Entities.Ui.ProfileUpdate;
 using ResourceDictionary = System.Windows.ResourceDictionary;
 using Properties = DorriVo.Common.Properties;
 using NORVITRO.Models.Ui;
@@ -1488,7 +1487,7 @@ namespace NORVITRO
         {
             // In-call background selection needs both platform support and the Agora connector.
             // ValidateMeetingPreCondition selects Agora just before this is read.
-            return IsChangeBackgroundSupported() && (GlobalInstance.ConnectorType == ConnectorType.Agora);
+            return IsChangeBackgroundSupported() && (GlobalInstance.ConnectorType == ConnectorType.AgoraConnector);
         }
 
         private bool IsBackgroundSelectedOnJoin()
@@ -1973,7 +1972,7 @@ namespace NORVITRO
                 // request.
                 if (GlobalInstance.ShowFeedback && !GlobalInstance.ChangePasswordFlow && GlobalInstance.UserProfile != null)
                 {
-                    DialogService.ShowFeedbackDialog(isProfile: false);
+                    DialogService.ShowFeedbackDialog(autoClose: false);
 
                     GlobalInstance.FeedbackCount = 0;
                     GlobalInstance.ShowFeedback = false;
@@ -2524,7 +2523,7 @@ namespace NORVITRO
                 // Cancelling the confirmation leaves the session untouched, and only the loader is
                 // reset.
                 DialogResult result = await DialogService.ShowDialogYesNo(Properties.Resources.LogoutConfirmationText, Properties.Resources.LogoutHeaderLabel, Properties.Resources.strNo, Properties.Resources.StrYes);
-                if (result == DialogResult.OkOrYes)
+                if (result == DialogResult.Yes)
                 {
                     Logger.Instance.Info(_entityIdentification, "User log-out started", true);
                     // A waiting room is left and a running call is hung up before the socket

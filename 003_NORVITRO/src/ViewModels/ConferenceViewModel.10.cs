@@ -6,21 +6,15 @@ using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using NORVITRO.Core;
 using NORVITRO.ModelLayer.Interfaces;
-using NORVITRO.Models.Analytics;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Utilities;
 using NORVITRO.ViewModels.Conference;
-using NORVITRO.ViewModels.Conference.BreakOutRoom;
 using NORVITRO.Views.Conference;
-using NORVITRO.Views.Conference.Recording;
-using NORVITRO.Views.Conference.Stats;
 using DorriVo.Common;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.DTOs.Conference;
 using DorriVo.Entities.Enums;
-using DorriVo.Entities.Exceptions;
-using DorriVo.Entities.External;
 using DorriVo.Entities.Meetings;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Socket;
@@ -28,28 +22,13 @@ using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.Entities.Ui.Login;
 using DorriVo.MediaEngine.Conference;
-using DorriVo.MediaEngine.Conference.BreakOutRoom.Interface;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.ModelLayer.Chat;
 using DorriVo.ModelLayer.Chat.Interfaces;
 using DorriVo.ModelLayer.Conference;
-using DorriVo.ModelLayer.Conference.BreakOutRoom;
-using DorriVo.ModelLayer.Conference.BreakOutRoom.Interfaces;
 using DorriVo.ModelLayer.Conference.Interfaces;
-using DorriVo.ModelLayer.SocketLayer;
-using DorriVo.ModelLayer.SocketLayer.Languages;
 using NORVITRO.Core;
-using NORVITRO.Core.BreakoutHelpers;
 using NORVITRO.Services;
-using DorriVo.Entities.DTOs.Conference.BreakOutRoom;
-using NORVITRO.Services.Conference.BreakOutRoom;
-using NORVITRO.Services.Conference.External;
-using NORVITRO.Services.External;
-using NORVITRO.Validator;
-using NORVITRO.ViewModels.Conference.BreakOutRoom.RoomParticipants;
-using DorriVo.MediaEngine.Conference.BreakOutRoom;
-using DorriVo.MediaEngine.Conference.BreakOutRoom.BreakOutRoomMediaEngine;
-using DorriVo.ModelLayer.Conference.BreakOutRoom.Facade;
 using Microsoft.Win32;
 
 using System;
@@ -68,7 +47,6 @@ using Telerik.Windows.Controls;
 using Application = System.Windows.Application;
 using CheckBox = System.Windows.Controls.CheckBox;
 using Dispatcher = System.Windows.Threading.Dispatcher;
-using GA = DorriVo.ModelLayer.GoogleAnalytics.GoogleAnalytics4;
 using Screen = System.Windows.Forms.Screen;
 using System.Windows.Interop;
 using System.Linq.Expressions;
@@ -139,7 +117,7 @@ namespace NORVITRO.ViewModels
         /// </summary>
         private Dictionary<int, string> _popActions = new Dictionary<int, string>();
         private int _currentPopValue = 1;
-        private NetworkQualityType _networkQualityBarMode = NetworkQualityType.NotApplicable;
+        private NetworkQualityType _networkQualityBarMode = NetworkQualityType.Unknown;
 
         #endregion private variables
 
@@ -520,7 +498,7 @@ namespace NORVITRO.ViewModels
         {
             // Logged with live events included, so construction start and end show up in the live
             // event stream.
-            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization started", includeInLiveEvents: true);
+            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization started", isLogInRelease: true);
             this.ParticipantMap = SimpleIoc.Default.GetInstance<IParticipantsMap>();
             this.GAUtility = SimpleIoc.Default.GetInstance<IServiceUtility>();
             _conferenceService = SimpleIoc.Default.GetInstance<IConferenceService>();
@@ -577,8 +555,8 @@ namespace NORVITRO.ViewModels
             NetworkDisplayIcon = Resources[ResourceConstants.GOODNETWORKICON];
             // The hash code is logged so each instance can be told apart in the logs when more
             // than one is created.
-            Logger.Instance.Info(_entityIdentification, $"ConferenceViewModel created {this.GetHashCode()}", includeInLiveEvents: true);
-            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization completed", includeInLiveEvents: true);
+            Logger.Instance.Info(_entityIdentification, $"ConferenceViewModel created {this.GetHashCode()}", isLogInRelease: true);
+            Logger.Instance.Info(_entityIdentification, "ConferenceViewModel initialization completed", isLogInRelease: true);
             // The side panel views are created once per view model and reused, rather than rebuilt
             // each time a panel is shown.
             this._participantPanelView = new ParticipantsTabControlView();

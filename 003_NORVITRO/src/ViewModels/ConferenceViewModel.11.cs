@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
-using DorriVo.Common.Logging;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
@@ -19,28 +18,19 @@ using DorriVo.Entities.Socket;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.Entities.Ui.Webinar;
-using DorriVo.Entities.Ui.WebView;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.ModelLayer.Conference.Interfaces;
-using DorriVo.Services.Interfaces;
 using NORVITRO.Core;
 using NORVITRO.Utilities;
 using NORVITRO.ViewModels.Conference;
 using NORVITRO.ViewModels.Webinar;
-using NORVITRO.Views.Alerts;
-using NORVITRO.Views.CohostView;
-using NORVITRO.Views.CustomLayoutViews;
-using DorriVo.Services.HttpMessageData;
-using NORVITRO.Views.Pages;
 using NORVITRO.Views.Webinar;
 using DorriVo.Entities.DTOs;
 using System.Web;
 using DorriVo.Entities.DTOs.Conference;
-using DorriVo.Entities.Enums.Webinar;
-using DorriVo.Entities.Interfaces;
-using NORVITRO.Commands;
 using NORVITRO.Services.Models;
+using Common = DorriVo.Common;
 
 
 namespace NORVITRO.ViewModels
@@ -115,7 +105,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(UnregisterMessengerNotifications)}");
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(UnregisterMessengerNotifications)}");
             }
         }
 
@@ -163,7 +153,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(ParticipantsScrollChangedCommand)}");
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(ParticipantsScrollChangedCommand)}");
             }
         }
 
@@ -209,7 +199,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(AddParticipantUI), ex);
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, nameof(AddParticipantUI), ex);
             }
         }
 
@@ -234,7 +224,7 @@ namespace NORVITRO.ViewModels
             await LoadWhiteBoardDetailsFromServer(IsWhiteBoardShared);
 
             UpdateLayout("");
-            DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"Local Participant Added {newParticipant.participantId}", enableLogging: true);
+            DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"Local Participant Added {newParticipant.participantId}", isLogInRelease: true);
         }
 
         public DorriVoGetParticipant SetCurrentParticipant(IDorriVoParticipant participant)
@@ -293,7 +283,7 @@ namespace NORVITRO.ViewModels
             // hard-muted. The button text follows that combined state.
             HostControlsVM.IsForceMuted = data?.isHardMute == true || CurrentParticipant?.isHardMute == true;
             IsVideoForceMuted = CurrentParticipant?.isHardVideoMute ?? false;
-            HostControlsVM.ForceMuteUnmuteAllBtnContent = HostControlsVM.IsForceMuted ? Common.Properties.Resources.UnmuteAll : Common.Properties.Resources.strForceMute;
+            HostControlsVM.ForceMuteUnmuteAllBtnContent = HostControlsVM.IsForceMuted ? DorriVo.Common.Properties.Resources.UnmuteAll : DorriVo.Common.Properties.Resources.strForceMute;
             IsSoftMuteAll = data?.isSoftMute ?? false;
         }
 
@@ -321,7 +311,7 @@ namespace NORVITRO.ViewModels
             // Duplicates are only logged here. They are removed below by grouping.
             if (participants.Count != participants.Select(x => x.participantUri).Distinct().Count())
             {
-                DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"participants has duplicates UserId :{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantName))} participantUri:{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantUri))}", enableLogging: true);
+                DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"participants has duplicates UserId :{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantName))} participantUri:{string.Join(",", participants.GroupBy(g => g.participantUri).Where(g => g.Count() > 1).Select(x => x.First()).ToArray().AsQueryable().Select(p => p.participantUri))}", isLogInRelease: true);
             }
 
             // When the server list contains the local participant, the map is rebuilt wholly from
@@ -451,7 +441,7 @@ namespace NORVITRO.ViewModels
             if (IsRoomSwitch == false)
                 return;
 
-            Common.Logger.Instance.Info(_entityIdentification, $"Room Switch Completed : {ParticipantsRoomName}", enableLogging: true);
+            Common.Logger.Instance.Info(_entityIdentification, $"Room Switch Completed : {ParticipantsRoomName}", isLogInRelease: true);
             IsRoomSwitch = false;
             IsRoomSwitchMethod(false);
             IsHostRoomChange = false;
@@ -496,7 +486,7 @@ namespace NORVITRO.ViewModels
             }
             catch (Exception ex)
             {
-                Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(BreakoutRoomCallback)}");
+                DorriVo.Common.Logger.Instance.Error(_entityIdentification, ex, $"{nameof(BreakoutRoomCallback)}");
             }
         }
         #endregion

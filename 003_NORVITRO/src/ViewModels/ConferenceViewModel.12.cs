@@ -4,15 +4,9 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using DorriVo.ChatService;
 using DorriVo.Common;
-using DorriVo.Common.EventTracker;
-using DorriVo.Common.Helper;
-using DorriVo.Common.Interfaces;
-using DorriVo.Common.Managers;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.Constants;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Meetings;
@@ -23,17 +17,9 @@ using DorriVo.Entities.Ui.Conference;
 using DorriVo.MediaEngine;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
-using DorriVo.MediaEngine.TaltalixCallWrapper;
 using NORVITRO.ModelLayer.Conference.DTOs;
-using DorriVo.ModelLayer.RoomConnect;
-using DorriVo.RoomConnectSocket;
 using DorriVo.Services;
-using DorriVo.Util;
-using NORVITRO.Models.Conference;
 using NORVITRO.Views.Conference;
-using NORVITRO.Views.Conference.Chat;
-using NORVITRO.Views.Conference.HLS;
-using NORVITRO.Views.Conference.MeetingSetting;
 using log4net.Plugin;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
@@ -47,10 +33,10 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Windows;
 using System.Windows.Controls;
-using static DorriVo.Util.ShareScreenHelper;
 
-using Conversation = NORVITRO.Models.Conference.Conversation;
 using Timer = System.Timers.Timer;
+using Constant = DorriVo.Constant;
+using Entities = DorriVo.Entities;
 
 namespace NORVITRO.ViewModels
 {
@@ -420,8 +406,8 @@ namespace NORVITRO.ViewModels
                         // torn down and the call stopped locally. The order is uninitialise, mark
                         // Disconnected, then stop.
                         await UninitializeConnector();
-                        RoomConnectState = ConnectionState.Disconnected;
-                        await StopCall(Entities.Enums.TaltalixConnectorDisconnectReason.CALLENDEDDUETODISCONFORUSER);
+                        RoomConnectState = ConnectionState.NotConnected;
+                        await StopCall(Entities.Enums.TaltalixConnectorDisconnectReason.TaltalixConnectordisconnectreasonConnectionLost);
                     }
                     catch (Exception ex)
                     {
@@ -450,7 +436,7 @@ namespace NORVITRO.ViewModels
             Logger.Instance.Info(_entityIdentification, $"NetworkQualityMode changed to {networkQualityMode}", true);
             // On a transport error, records whether audio-only mode was already on. Any other
             // quality keeps the earlier value.
-            LayoutVM.IsAudioOnlyAtNetworkSwitch = networkQualityMode == NetworkQualityType.TransportError ? LayoutVM.IsAudioOnlyMode : LayoutVM.IsAudioOnlyAtNetworkSwitch;
+            LayoutVM.IsAudioOnlyAtNetworkSwitch = networkQualityMode == NetworkQualityType.Down ? LayoutVM.IsAudioOnlyMode : LayoutVM.IsAudioOnlyAtNetworkSwitch;
             DisplayNetworkToastMessage(networkQualityMode);
             // Video comes back automatically only at Excellent quality, and only if audio-only was
             // switched on by the network rather than already active before the error.
@@ -474,7 +460,7 @@ namespace NORVITRO.ViewModels
                     // shown and the cached state is left unchanged.
                     if(!IsCaller && HostControlsVM.IsForceMuted)
                     {
-                        DisplayToastMessage(DorriVo.Common.Properties.Resources.StrForceMuteTitle, GetMuteUnmuteMessage, ToastType.Success);
+                        DisplayToastMessage(DorriVo.Common.Properties.Resources.StrForceMuteTitle, GetMuteUnmuteMessage, ToastType.Good);
                         return;
                     }
                     await UnMuteMic();
@@ -646,7 +632,7 @@ namespace NORVITRO.ViewModels
                     // is exempt.
                     if(IsVideoForceMuted && !IsCaller)
                     {
-                        DisplayToastMessage(DorriVo.Common.Properties.Resources.StrForceMuteTitle, DorriVo.Common.Properties.Resources.StrAllparticipantsvideomute, ToastType.Success);
+                        DisplayToastMessage(DorriVo.Common.Properties.Resources.StrForceMuteTitle, DorriVo.Common.Properties.Resources.StrAllparticipantsvideomute, ToastType.Good);
                         return;
                     }
                     await MuteVideo();
@@ -837,7 +823,7 @@ namespace NORVITRO.ViewModels
                     // leaves immediately.
                     if(IsInPIPMode)
                     {
-                        DisplayToastMessage(DorriVo.Common.Properties.Resources.strMeetingleaveLbl, DorriVo.Common.Properties.Resources.LeaveMeetingConfirmation, ToastType.Success, ToastAction.Cancel, ToastAction.Leave);
+                        DisplayToastMessage(DorriVo.Common.Properties.Resources.strMeetingleaveLbl, DorriVo.Common.Properties.Resources.LeaveMeetingConfirmation, ToastType.Good, ToastAction.CancelMeeting, ToastAction.LeaveMeeting);
                     }
                     else
                     {
@@ -968,7 +954,7 @@ namespace NORVITRO.ViewModels
             MessengerInstance.Send(new ParticipantSpeaking { Text = string.Empty, Enable = false });
             CamerasCount = 0;
             _autoUpgrade = false;
-            LayoutVM.CurrentLayout = LayoutType.Speaker;
+            LayoutVM.CurrentLayout = LayoutType.ActiveSpeakerView;
             IsPoorLocalNetwork = false;
             IsBetterLocalNetwork = false;
             IsMaxParticipantCheckDone = false;

@@ -1,8 +1,6 @@
 using DorriVo.Entities;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using DorriVo.Constant.Utilities;
-using DorriVo.Entities.Enums.Conference;
 using DorriVo.Entities.Meetings;
 using DorriVo.Entities.Messages;
 using log4net;
@@ -25,35 +23,20 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Telerik.Windows.Documents.FormatProviders;
 using Telerik.Windows.Documents.FormatProviders.Html;
-using static DorriVo.Entities.Enums.Chat.ChatEnums;
-using static DorriVo.Entities.Enums.Conference.CallEnums;
-using static DorriVo.Entities.Rest.Request.Conference.ConferenceToggleRecording;
 using DorriVo.Constant;
 using DorriVo.Entities.Enums;
-using DorriVo.Entities.Interfaces.Conference;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
-using DorriVo.Calender;
 using System.Windows.Interop;
 using DorriVo.ModelLayer.Chat;
 using Button = System.Windows.Controls.Button;
 using NORVITRO.Core;
 using NORVITRO.ViewModels.Conference;
 using DorriVo.Common;
-using DorriVo.Common.Cleaners;
-using DorriVo.Common.Helper;
-using DorriVo.Constant.PopUp;
 using DorriVo.Entities.DTOs.Conference;
-using DorriVo.Entities.Interfaces.Broadcaster;
-using DorriVo.Entities.Rest.Request.Conference;
-using DorriVo.Entities.Rest.Request.File;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.Services;
-using NORVITRO.Utilities.Helper;
-using NORVITRO.Core.Helpers;
-using NORVITRO.Services.Conference;
-using NORVITRO.ViewModels.Conference.Whiteboard;
 using Application = System.Windows.Application;
 using ParticipantsViewModel = NORVITRO.ViewModels.Conference.ParticipantsViewModel;
 using Point = System.Windows.Point;
@@ -837,7 +820,7 @@ namespace NORVITRO.ViewModels
         /// <returns></returns>
         public virtual Reactions GetReaction(string id)
         {
-            return Reactions.Empty;
+            return Reactions.None;
         }
         #region Discoverability Messaages
 

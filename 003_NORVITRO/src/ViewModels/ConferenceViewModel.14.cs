@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Connector.Model;
 using GalaSoft.MvvmLight.Messaging;
-using DorriVo.Common.Infra;
 using DorriVo.Entities.Ui;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.ViewModels.Conference;
@@ -24,32 +23,19 @@ using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.ModelLayer.Conference;
 using DorriVo.ModelLayer.Conference.Interfaces;
-using DorriVo.Services.Interfaces;
-using DorriVo.API.Service;
 using DorriVo.Entities.Messages;
-using DorriVo.Entities.RequestModels.Host;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Common.Properties;
-using DorriVo.ModelLayer.Conference.Interfaces.FullScreenShare;
 using NORVITRO.Utilities;
-using Microsoft.Extensions.Configuration;
 using Telerik.Windows.Controls;
-using Constant = DorriVo.Common.Constant;
-using DorriVo.Entities.Events;
-using MicrosoftLogger = DorriVo.Entities.Enums.MicrosoftLogger;
-using WindowsInjection;
 using System.Net;
 using System.Windows.Media.Animation;
 using System.Windows.Resources;
 using System.Web;
-using DorriVo.Arguments.Argument.Conference;
-using FlyoutName = DorriVo.ModelLayer.Conference.FlyoutName;
 using DorriVo.Constant;
 using System.Drawing.Imaging;
 using static System.Net.WebRequestMethods;
-using Note = DorriVo.Entities.Ui.Note;
 using DorriVo.Services;
-using DorriVo.Constants;
 using System.Web.UI;
 using ContentControl = System.Windows.Controls.ContentControl;
 using DorriVo.Entities.RequestModels.Conference;
@@ -91,7 +77,7 @@ namespace NORVITRO.ViewModels
 			// The stop is not awaited. The Failed outcome is reported at once, without waiting for
 			// the stop to finish.
 			_ = _screenShareModel.StopScreenShare();
-			ScreenShareInfo(ScreenShareState.Failed);
+			ScreenShareInfo(ScreenShareState.ShareFailed);
 		}
 		private void StopScreenShareTimer()
 		{
@@ -129,7 +115,7 @@ namespace NORVITRO.ViewModels
 			if (IsRemoteSharingOn())
 				SendVidyoGroupChatMessage("KJHEGUYGTUYGJHGBMABJIHJKJANMB@OVERRIDE", DisplayName, ShareParticipantId);
 			// This closes the remote whiteboard first when it belongs to someone else.
-			if (IsWhiteBoardShared && ShareParticipantId != CurrentParticipantURI) MessengerInstance.Send(new NotificationMessageForConference(FlyoutName.StopWhiteBoard.ToString()));
+			if (IsWhiteBoardShared && ShareParticipantId != CurrentParticipantURI) MessengerInstance.Send(new NotificationMessageForConference("StopWhiteBoard"));
 			await HandleUIForScreenShare(Resources.PreparingYourWhiteBoard, true);
 			await _screenShareModel.StartWhiteBoardShare(CurrentParticipantURI);
 			Logger.Instance.Info(_entityIdentification,"Whiteboard share completed.");
@@ -161,7 +147,7 @@ namespace NORVITRO.ViewModels
 				}
 				else
 				{
-					ScreenShareInfo(ScreenShareState.WhiteboardStopShareSuccess);
+					ScreenShareInfo(ScreenShareState.WBStopShareSuccess);
 				}
 				
 			}
@@ -277,11 +263,11 @@ namespace NORVITRO.ViewModels
 			// map, so it must be built before the first callback.
 			_screenShareHandler = new Dictionary<ScreenShareState, Action<object?>>
 			{
-				{ ScreenShareState.Stopped, ResetOnScreenShareStopped }, { ScreenShareState.Success, ScreenShareStateSuccess },
-				{ ScreenShareState.Failed, ScreenShareStateFailed }, { ScreenShareState.VideoError, ScreenShareStateVideoError },
-				{ ScreenShareState.ShareRejoin, ScreenShareStateShareRejoin }, { ScreenShareState.WhiteboardStartShareSuccess, ScreenShareWBStartShareSuccess },
-				{ ScreenShareState.WhiteboardStopShareSuccess, ScreenShareWBStopShareSuccess }, { ScreenShareState.WhiteboardStartShareFailed, ScreenShareWBStartShareFailed },
-				{ ScreenShareState.WhiteboardStopShareFailed, ScreenShareWBStopShareFailed }
+				{ ScreenShareState.ShareStopped, ResetOnScreenShareStopped }, { ScreenShareState.ShareSuccess, ScreenShareStateSuccess },
+				{ ScreenShareState.ShareFailed, ScreenShareStateFailed }, { ScreenShareState.ShareVideoError, ScreenShareStateVideoError },
+				{ ScreenShareState.ShareRejoin, ScreenShareStateShareRejoin }, { ScreenShareState.WBStartShareSuccess, ScreenShareWBStartShareSuccess },
+				{ ScreenShareState.WBStopShareSuccess, ScreenShareWBStopShareSuccess }, { ScreenShareState.WBStartShareFailed, ScreenShareWBStartShareFailed },
+				{ ScreenShareState.WBStopShareFailed, ScreenShareWBStopShareFailed }
 			};
 		}
 		private void ScreenShareInfo(ScreenShareState screenShareState, dynamic? data = null)
@@ -300,7 +286,7 @@ namespace NORVITRO.ViewModels
 
 			// This holds only while the latest outcome is VideoError. Any later callback clears
 			// it.
-			_intermediateShare = screenShareState == ScreenShareState.VideoError;
+			_intermediateShare = screenShareState == ScreenShareState.ShareVideoError;
 			RaisePropertyChanged(nameof(IsSharing));
 		}
 		public void ResetOnScreenShareStopped(object? data)
@@ -331,7 +317,7 @@ namespace NORVITRO.ViewModels
 			ParticipantsVM.RefreshParticipantsTimer(true);
 			IsWhiteBoardShared = false;
 			SetVideoSizeParams();
-			DisplayToastMessage(string.Empty, Resources.StartedScreenShare, ToastType.Success);
+			DisplayToastMessage(string.Empty, Resources.StartedScreenShare, ToastType.Good);
 			// data is bound at runtime and must carry IsScreenShare. A null data here throws at
 			// runtime.
 			GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, data.IsScreenShare ? GAConstants.GA_ShareScreen : GAConstants.GA_ShareScreenParticularApp, GetGASuccessLable);

@@ -12,7 +12,6 @@ namespace NORVITRO.ViewModels
     using System.Windows;
     using System.Windows.Media;
     using System.Windows.Threading;
-    using ConferenceModule;
     using Connector.Model;
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Command;
@@ -26,32 +25,22 @@ namespace NORVITRO.ViewModels
     using DorriVo.Entities.ResponseModels;
     using HostInfo = DorriVo.Entities.ResponseModels.HostInfo;
     using DorriVo.Entities.Ui;
-    using DorriVo.Entities.Ui.Admin;
     using DorriVo.Entities.Ui.Conference;
     using DorriVo.Entities.Ui.Login;
-    using DorriVo.Entities.Ui.Settings;
-    using DorriVo.Entities.Ui.VideoEffects;
     using DorriVo.MediaEngine.Conference;
-    using DorriVo.MediaEngine.Constants;
-    using DorriVo.MediaEngine.Enums;
-    using DorriVo.MediaEngine.Helpers;
     using DorriVo.MediaEngine.Interfaces;
-    using NORVITRO.Controls;
     using NORVITRO.Core;
     using NORVITRO.Services;
     using NORVITRO.Services.Interfaces;
     using NORVITRO.Services.Models;
     using NORVITRO.Utilities;
-    using NORVITRO.Utilities.Commands;
-    using NORVITRO.Utilities.Helper;
-    using NORVITRO.Utilities.Managers;
-    using NORVITRO.ViewModels.Extensions;
     using NORVITRO.ViewModels.Login;
     using NORVITRO.Views.Conference;
     using Microsoft.Web.WebView2.Core;
     using WMPLib;
     using DorriVoConstants = DorriVo.Constant.DorriVoConstant;
     using AppResources = DorriVo.Common.Properties.Resources;
+    using Rect = System.Windows.Rect;
 
     public partial class ConferenceViewModel : BaseViewModel, IConferenceViewModel
     {
@@ -373,7 +362,7 @@ namespace NORVITRO.ViewModels
             UpdatePipActiveSpeaker();
             PipBackground = IsInPIPMode ? "#34363C" : "#000000";
             ServiceUtility.WindowSize(PIPWidth, PIPHeight, ConfWindow);
-            Rect workingArea1 = SystemParameters.WorkArea;
+            System.Windows.Rect workingArea1 = SystemParameters.WorkArea;
             // Pins the window to the bottom-right of the work area. For example, a 1040 high work
             // area with PIPHeight 90 gives Top 950.
             ConfWindow.Top = workingArea1.Height - Convert.ToInt32(PIPHeight);
@@ -451,7 +440,7 @@ namespace NORVITRO.ViewModels
         {
             // participantInfo.Response is dereferenced before the null-conditional check below, so
             // that check does not cover a null participantInfo.
-            HostInfo hostInfo = participantInfo.Response.hostInfo;
+            DorriVo.Entities.ResponseModels.HostInfo hostInfo = participantInfo.Response.hostInfo;
             if (!string.IsNullOrEmpty(participantInfo?.ParticipantName))
             {
                 return participantInfo.ParticipantName;
@@ -465,7 +454,7 @@ namespace NORVITRO.ViewModels
             return string.Empty;
         }
 
-        private string GetShareParticipantId(HostInfo hostInfo)
+        private string GetShareParticipantId(DorriVo.Entities.ResponseModels.HostInfo hostInfo)
         {
             // The local user maps to CurrentParticipantURI. Anyone else is looked up in
             // ParticipantMap, and an unknown id gives an empty string.

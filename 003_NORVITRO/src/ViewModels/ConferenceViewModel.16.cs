@@ -9,6 +9,7 @@ namespace NORVITRO.ViewModels
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Forms;
+    using NORVITRO.Views;
     using NORVITRO.Views.Conference;
     using NORVITRO.ViewModels.Conference;
     using NORVITRO.Services;
@@ -136,7 +137,7 @@ namespace NORVITRO.ViewModels
                 else
                 {
                     Logger.Instance.Info(_entityIdentification, $"Whiteboard stopped based on server flag {result.Data?.whiteboardshared}", true);
-                    ScreenShareInfo(ScreenShareState.STOP);
+                    ScreenShareInfo(ScreenShareState.ShareStopped);
                 }
 
                 // The lock status is applied whenever Data is present, whether or not the
@@ -152,7 +153,7 @@ namespace NORVITRO.ViewModels
                 // The toast must be shown before ScreenShareInfo(STOP), because it checks
                 // IsWhiteBoardShared and ShareParticipantId, which the stop may reset.
                 ShowWBUserDisconnectedToast();
-                ScreenShareInfo(ScreenShareState.STOP);
+                ScreenShareInfo(ScreenShareState.ShareStopped);
             }
         }
 
@@ -165,7 +166,7 @@ namespace NORVITRO.ViewModels
             // ShareParticipantId equals CurrentParticipantURI and nothing is shown.
             if (IsWhiteBoardShared && ShareParticipantId != CurrentParticipantURI)
             {
-                DisplayToastMessage(String.Empty, Resources.WBParticipantDisconnectMsg, ToastType.INFO);
+                DisplayToastMessage(String.Empty, Resources.WBParticipantDisconnectMsg, ToastType.Normal);
                 ShowShareLabels(new ShareLabel { stop = false, label = false, userName = String.Empty });
             }
         }
@@ -181,16 +182,28 @@ namespace NORVITRO.ViewModels
             IsWhiteBoardShared = GlobalInstance.EdgeBetaAvailable || IsWhiteBoardShared;
             // screenSharingState 1 means start; any other value, including 0 or unknown codes, is
             // treated as stop.
-            ScreenShareInfo(meeting.screenSharingState == 1 ? ScreenShareState.START : ScreenShareState.STOP, meeting.isShareParticipant);
+            ScreenShareInfo(meeting.screenSharingState == 1 ? ScreenShareState.START : ScreenShareState.ShareStopped, meeting.isShareParticipant);
             // Participants flagged as sharing have isBeingShared cleared before the list update,
             // so the list does not show them as the shared source while the whiteboard is
             // rendered.
-            var busyParticipants = meeting.GetParticipantList.Where(x => x.isSharingScreen).ToList();
+            var busyParticipants = meeting.participants.Where(x => x.isSharingScreen).ToList();
             if (busyParticipants.Count > 0)
             {
                 busyParticipants.ForEach(p => p.isBeingShared = false);
             }
             await UpdateParticipantList(meeting);
+        }
+
+        /// <summary>
+        /// Takes the server's participant list into the participant map and refreshes the list
+        /// and the layout.
+        /// </summary>
+        private Task UpdateParticipantList(DorriVoParticipants meeting)
+        {
+            AddToParticipantMap(meeting?.participants);
+            RefreshParticipants();
+            UpdateLayout();
+            return Task.CompletedTask;
         }
 
         #endregion
@@ -279,7 +292,7 @@ namespace NORVITRO.ViewModels
             catch (Exception exc)
             {
                 Logger.Instance.Error(_entityIdentification,
-                    GAConstants.GA_Settings, "InitVidyoSettings", exc, functionName: "InitVideoSettings");
+                    GAConstants.GA_Settings, "InitVidyoSettings", exc, methodName: "InitVideoSettings");
             }
         }
 
@@ -303,7 +316,7 @@ namespace NORVITRO.ViewModels
             };
 
             TaltalixCallWrapper.GetInstance().
-                ShowLocalSettingsPreview(selectedWebCamPreview.Handle, viewResolution, SelectedCamera);
+                ShowLocalSettingsPreview(selectedWebCamPreview.Handle, viewResolution, SelectedCamera, false);
         }
 
         /// <summary>
@@ -437,7 +450,7 @@ namespace NORVITRO.ViewModels
             catch (Exception exc)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_InsideCall, GAConstants.GA_ShareScreen,
-                    exc, functionName: "StartOrStopComputerAudioShare");
+                    exc, methodName: "StartOrStopComputerAudioShare");
             }
         }
 

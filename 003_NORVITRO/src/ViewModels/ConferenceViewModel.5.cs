@@ -108,7 +108,7 @@ namespace NORVITRO.ViewModels
                 ParticipantsVM.IsWaitingRoomMorePopOutVisible = false;
                 IsWaitingPopUp = false;
                 IsPIPWaitingPopUp = false;
-                GlobalInstance.CloseMeetingOverlayView();
+                GlobalInstance.CloseMeetingOverlayView(false);
                 // Same fallback as on removal. For a single admit with no match, this sends an
                 // array holding one null ID and one null room ID.
                 ParticipantsVM.SelectedWaitingParticipant = ParticipantsVM.SelectedWaitingParticipant ?? ParticipantsVM.WaitingParticipants.FirstOrDefault(x => x.UserId == WaitingParticipantId);
@@ -141,7 +141,7 @@ namespace NORVITRO.ViewModels
             {
                 ParticipantsVM.IsWaitingRoomMorePopOutVisible = false;
                 var dialogResult = await DialogService.ShowDialogYesNo(DorriVo.Common.Properties.Resources.WaitingRoomRemoveDialogTitle, DorriVo.Common.Properties.Resources.strRemoveParticipant, DorriVo.Common.Properties.Resources.strNo, DorriVo.Common.Properties.Resources.StrYes);
-                if (dialogResult == DorriVo.Entities.Enums.DialogResult.Accept)
+                if (dialogResult == DorriVo.Entities.Enums.DialogResult.Yes)
                 {
                     // Keeps an existing selection. Only when nothing is selected does it fall back
                     // to the waiting participant whose UserId equals WaitingParticipantId.
@@ -527,14 +527,14 @@ namespace NORVITRO.ViewModels
                 // The flag is set before the toast, so the host is told about the threshold only
                 // once per meeting.
                 _thresholdInformedToHost = true;
-                DisplayAudienceStickyBar(string.Format(DorriVo.Common.Properties.Resources.strLargeMeetingMessage, GlobalInstance.GetMaxParticipants()), showButton: true, isToast: true);
+                DisplayAudienceStickyBar(string.Format(DorriVo.Common.Properties.Resources.strLargeMeetingMessage, GlobalInstance.GetMaxParticipants()), isLargeMeeting: true, isInfo: true);
             }
             // On the first pass, when no slots are free and the user is not yet in the participant
             // list, devices are muted and the audience bar is shown.
             if (!_autoUpgrade && allowedCount <= 0 && currentParticipant == null)
             {
                 await MuteDevicesWhenMovedToAudienceMode();
-                DisplayAudienceStickyBar(DorriVo.Common.Properties.Resources.strAudienceWishToTalk, showButton: false, isToast: true);
+                DisplayAudienceStickyBar(DorriVo.Common.Properties.Resources.strAudienceWishToTalk, isLargeMeeting: false, isInfo: true);
             }
             // _autoUpgrade marks that the first pass is done. The layout is refreshed only once,
             // at that point.

@@ -8,18 +8,12 @@ using DorriVo.Entities.Calling;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.Entities.Ui.Login;
 using DorriVo.Entities.Ui.Meetings;
-using DorriVo.Entities.Ui.Settings;
 using DorriVo.Entities.Socket;
 using DorriVo.Entities.Ui;
-using DorriVo.Entities.Request;
-using DorriVo.Entities.Response;
-using DorriVo.Entities.Ui.Participant;
-using DorriVo.Entities.Ui.ViewModel;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.Services;
 using NORVITRO.Services;
-using DorriVo.Services.Offline;
 using Microsoft.Win32;
 using System;
 using System.Reflection;
@@ -31,19 +25,14 @@ using DorriVo.Entities.Messages;
 using DorriVo.Entities.Enums;
 using System.Linq;
 using DorriVo.Common.Properties;
-using NORVITRO.Core.Controls.Popups;
-using DorriVo.Constant.Utility;
 using Microsoft.AppCenter.Analytics;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using NORVITRO.Core.Controls.Participants;
-using NORVITRO.Core.Controls.Popups.Toast;
 using NORVITRO.Views;
 using log4net;
 using log4net.Repository.Hierarchy;
 using System.Linq.Expressions;
 using NORVITRO.Views.Conference;
-using NORVITRO.Utilities.V2;
 using Telerik.Windows.Controls;
 
 namespace NORVITRO.ViewModels
@@ -78,29 +67,29 @@ namespace NORVITRO.ViewModels
         {
             switch (actionToastType)
             {
-                case ActionToastType.device:
+                case ActionToastType.DeviceError:
                     CloseDeviceErrorsToastsMethod();
                     break;
-                case ActionToastType.mic:
+                case ActionToastType.MicAlert:
                     CloseMicAlertMessageToastsMethod(true);
                     break;
-                case ActionToastType.network:
+                case ActionToastType.NetworkAlert:
                     CloseNetworkMessageToastsMethod();
                     break;
             }
             // The call window is brought forward unless it is in picture-in-picture mode.
             if (!IsInPIPMode)
-                ServiceUtility.BringAppToForeGround(focus: true, ConfWindow, isPinned: false);
+                ServiceUtility.BringAppToForeGround(state: true, ConfWindow);
         }
 
         async Task UserActionMethod(ActionToastType type)
         {
             switch (type)
             {
-                case ActionToastType.network:
+                case ActionToastType.NetworkAlert:
                     await NetworkMessageActionMethod();
                     break;
-                case ActionToastType.mic:
+                case ActionToastType.MicAlert:
                     // The mic toast is closed with false before MicMethod runs, so it is gone
                     // before the mic state changes.
                     if (_micAlertsWindow != null)
@@ -272,7 +261,7 @@ namespace NORVITRO.ViewModels
 
                 // Set to Connecting before registering handlers, because registration can raise
                 // OnConferenceStarted, which must not see an older state.
-                this.RoomConnectState = ConnectionState.Connecting;
+                this.RoomConnectState = ConnectionState.OperationInProgress;
 
                 // Note: This call most likely will trigger OnConferenceStarted event.
                 TaltalixCallWrapper.GetInstance().RegisterEventHandlersAsync(this, PanelHandle());
@@ -550,7 +539,7 @@ namespace NORVITRO.ViewModels
 
         }
 
-        public async Task StopCall(TaltalixConnectorDisconnectReason reason = TaltalixConnectorDisconnectReason.DropCall)
+        public async Task StopCall(TaltalixConnectorDisconnectReason reason = TaltalixConnectorDisconnectReason.TaltalixConnectordisconnectreasonDisconnected)
         {
             try
             {
@@ -670,7 +659,7 @@ namespace NORVITRO.ViewModels
         private bool EndCallDialogDisplayCheck(TaltalixConnectorDisconnectReason reason)
         {
             // Host removal shows the dialog whatever EndType is.
-            return reason == TaltalixConnectorDisconnectReason.RemovedFromCallByHost || EndType == Constants.strParticipant
+            return reason == TaltalixConnectorDisconnectReason.TaltalixConnectordisconnectreasonTerminated || EndType == Constants.strParticipant
                 || EndType == Constants.strEndAll;
         }
 
@@ -792,7 +781,7 @@ namespace NORVITRO.ViewModels
             {
                 SendVidyoGroupChatMessage("WHHEGUYGTUYGJHGBMABJIHJKJANRD@STOP_WHITEBOARD", null, null);
             }
-            await StopSharedScreen(localUserInitiated: false);
+            await StopSharedScreen(isSelfStop: false);
             LeaveCall();
             if (MoreOptionsVM.IsFullScreen)
             {

@@ -5,12 +5,8 @@ using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.DTOs.Conference;
-using DorriVo.Entities.DTOs.Whiteboard;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
-using DorriVo.MediaEngine.Media;
-using DorriVo.ModelLayer.Conference.DTOs;
-using DorriVo.Socket;
 using NORVITRO.ModelLayer.Conference.DTOs;
 using NORVITRO.ViewModels.Conference;
 using System;
@@ -237,13 +233,13 @@ namespace NORVITRO.ViewModels
                     return;
                 }
 
-                GlobalInstance.CloseMeetingOverlayView();
+                GlobalInstance.CloseMeetingOverlayView(false);
 
                 // Check if downgrading a co-host, then revoke the right before
                 if (selectedParticipant.IsCoHost) await ParticipantRevokeHostRightsMethod(selectedParticipant);
 
                 // send chat message [start]
-                SendPrivateChatMessage("HOSTSTASDDAHJDKDMNASBMADASHW@DOWNGRADE_PARTICIPANT", selectedParticipant.UserId, selectedParticipant.Uri, id: selectedParticipant.Id);
+                SendPrivateChatMessage("HOSTSTASDDAHJDKDMNASBMADASHW@DOWNGRADE_PARTICIPANT", selectedParticipant.UserId, selectedParticipant.Uri, participantId: selectedParticipant.Id);
                 // send chat message [end]
 
                 ParticipantsVM.ParticipantsList?.Remove(selectedParticipant);
@@ -300,13 +296,13 @@ namespace NORVITRO.ViewModels
                 Logger.Instance.Info(_entityIdentification, hostAction ? "Host" : "Self downgraded to audience mode");
 
                 // If this user is the one sharing, the share is stopped before the role changes.
-                if (string.Equals(CurrentParticipantURI, ShareParticipantId)) await StopSharedScreen(hostAction: hostAction);
+                if (string.Equals(CurrentParticipantURI, ShareParticipantId)) await StopSharedScreen(isHostStop: hostAction);
 
                 Messenger.Default.Send(new NotificationMessageForConference("CloseShareScreenView"));
-                TaltalixCallWrapper.GetInstance().SetClientProfileType(TaltalixClientRoleType.AUDIENCE);
+                TaltalixCallWrapper.GetInstance().SetClientProfileType(TaltalixClientRoleType.CLIENT_ROLE_AUDIENCE);
 
                 // Server update -[START]
-                await UpdateCurrentParticipant(CurrentParticipant, setMute: false, setDownGrade: true);
+                await UpdateCurrentParticipant(CurrentParticipant);
                 // Server update -[END]
 
                 IsSpeaker = false;
@@ -377,7 +373,7 @@ namespace NORVITRO.ViewModels
                 if (ParticipantMap?.Count() >= GlobalInstance.GetMaxParticipants())
                 {
                     Logger.Instance.LogError(_cvmEntityIdentification, $"CurrentParticipant count {ParticipantMap?.Count()} & max allowed participants {GlobalInstance.GetMaxParticipants()}", nameof(UpgradeAudienceToParticipant));
-                    DisplayToastMessage(DorriVo.Common.Properties.Resources.strParticipantLimitTitle, string.Format(DorriVo.Common.Properties.Resources.strAudienceMakeSpeakerMsgAtMax, GlobalInstance.GetMaxParticipants()), ToastType.ERROR);
+                    DisplayToastMessage(DorriVo.Common.Properties.Resources.strParticipantLimitTitle, string.Format(DorriVo.Common.Properties.Resources.strAudienceMakeSpeakerMsgAtMax, GlobalInstance.GetMaxParticipants()), ToastType.Failure);
                     return;
                 }
 
@@ -414,7 +410,7 @@ namespace NORVITRO.ViewModels
 
                 // The client profile is switched to participant with mic and camera privacy on
                 // first, so the new speaker joins with devices off.
-                TaltalixCallWrapper.GetInstance().SetClientProfileType(TaltalixClientRoleType.PARTICIPANT);
+                TaltalixCallWrapper.GetInstance().SetClientProfileType(TaltalixClientRoleType.CLIENT_ROLE_BROADCASTER);
                 TaltalixCallWrapper.GetInstance().SetMicrophonePrivacy(true);
                 TaltalixCallWrapper.GetInstance().SetCameraPrivacyAsync(true);
 

@@ -10,25 +10,15 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using agora.rtc;
-using DorriVo.APILayer;
-using DorriVo.APILayer.Implementation;
-using DorriVo.APILayer.Implementation.Conference;
-using DorriVo.APILayer.Interfaces.Conference;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
-using DorriVo.Entities.Request.Conference;
-using DorriVo.Entities.Response;
-using DorriVo.Entities.Response.Conference;
 using DorriVo.MediaEngine;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.ModelLayer;
-using DorriVo.ModelLayer.Implementation;
-using DorriVo.ModelLayer.Interface;
-using DorriVo.ModelLayer.Interface.Conference;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.Services;
 using DorriVo.Entities.Ui;
@@ -36,6 +26,7 @@ using NORVITRO.Services;
 using Microsoft.Web.WebView2.Core;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents;
+using Rect = System.Windows.Rect;
 
 namespace NORVITRO.ViewModels
 {
@@ -128,7 +119,7 @@ namespace NORVITRO.ViewModels
                     GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, GAConstants.GA_CloseparticipantPanel, GAConstants.GA_Success, false);
 
                 if (IsWhiteBoardShared)
-                    UpdateLayout(string.Empty, CustomLayoutUpdateType.HandleSideTray);
+                    UpdateLayout(string.Empty, CustomLayoutUpdateType.RightSideWindowsChanged);
 
                 if (ParticipantsVM.IsNonSpeakerSearchVisible)
                     ParticipantsVM.NonSpeakerSearch = string.Empty;
@@ -187,14 +178,14 @@ namespace NORVITRO.ViewModels
                 EnableChatOptions();
 
                 if (IsWhiteBoardShared)
-                    UpdateLayout(string.Empty, CustomLayoutUpdateType.HandleSideTray);
+                    UpdateLayout(string.Empty, CustomLayoutUpdateType.RightSideWindowsChanged);
 
                 GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, GAConstants.GA_InsideCallChatClicked, GetGASuccessLable, false);
                 // This short pause lets the chat panel finish its layout before the popup tips are
                 // positioned against it.
                 await Task.Delay(100);
                 MessengerInstance.Send(new NotificationMessageForConference("SetPopupTipsPosition"));
-                HandleRightSideView(BottomPanleViews.ChatsPanelView);
+                HandleRightSideView(BottomPanleViews.Chat);
             }
             catch (Exception ex)
             {
@@ -347,7 +338,7 @@ namespace NORVITRO.ViewModels
         /// </summary>
         private double CalulateHeight(bool reAdjust)
         {
-            Rect WorkArea = SystemParameters.WorkArea;
+            System.Windows.Rect WorkArea = SystemParameters.WorkArea;
             if (!reAdjust)
                 return WorkArea.Height;
             return ConfWindow.Height;
@@ -648,7 +639,7 @@ namespace NORVITRO.ViewModels
             try
             {
                 // The device is unmuted only when the user confirms the dialog with OK.
-                if (selectedSpeakerMuted && (await DialogService.ShowUnmuteDialog() == DialogResult.OK))
+                if (selectedSpeakerMuted && (await DialogService.ShowUnmuteDialog() == DialogResult.Yes))
                     TaltalixCallWrapper.GetInstance().SetSelectedAudioDeviceMute(0, false);
             }
             catch (Exception ex)
@@ -706,7 +697,7 @@ namespace NORVITRO.ViewModels
         private void ShowBackgroundToast()
         {
             // The background warning applies only when the connector is not Agora.
-            if (isShowParticipants && IsBackgroundSelected && GlobalInstance.ConnectorType != ConnectorType.Agora)
+            if (isShowParticipants && IsBackgroundSelected && GlobalInstance.ConnectorType != ConnectorType.AgoraConnector)
                 DisplayToastMessage(string.Empty, Resources.BackgroundNotSupportedMsg);
         }
 

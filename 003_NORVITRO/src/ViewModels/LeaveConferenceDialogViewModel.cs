@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
-using Dorrivo.Core.Utils;
 using DorriVo.Common.Properties;
 using DorriVo.Common;
 using DorriVo.Constant;
@@ -18,8 +17,8 @@ namespace NORVITRO.ViewModels
         /*** Variables ***/
         private readonly IServiceUtility _serviceUtility;
         private bool _isCaller;
-        private string _buttonLeaveLabel = Resources.strLeaveMeeting;
-        private string _buttonEndLabel = Resources.strMeetingEndAllLabel;
+        private string _buttonLeaveLabel = DorriVo.Common.Properties.Resources.strLeaveMeeting;
+        private string _buttonEndLabel = DorriVo.Common.Properties.Resources.strMeetingEndAllLabel;
         private string _displayMessage;
 
         /*** Public Variables ***/

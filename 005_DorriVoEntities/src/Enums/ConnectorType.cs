@@ -6,6 +6,7 @@ namespace DorriVo.Entities.Enums
     public enum ConnectorType
     {
         AgoraConnector,
-        Agora = AgoraConnector
+        Agora = AgoraConnector,
+        native
     }
 }

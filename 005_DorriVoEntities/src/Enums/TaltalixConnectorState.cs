@@ -18,6 +18,7 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorstateDead,
         FailBack,
         Idle = TaltalixConnectorstateIdle,
-        Connected = TaltalixConnectorstateConnected
+        Connected = TaltalixConnectorstateConnected,
+        CONNECTOR_NOT_INITIALISED
     }
 }

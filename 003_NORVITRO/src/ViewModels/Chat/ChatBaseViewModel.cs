@@ -1,7 +1,5 @@
 using AutoMapper;
 using DorriVo.Common;
-using DorriVo.Common.Infrastructure;
-using DorriVo.Common.Utilities;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.DTOs;
@@ -10,7 +8,6 @@ using DorriVo.Entities.Messages;
 using DorriVo.Entities.RequestModels;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.ModelLayer.Chat.Interfaces;
-using DorriVo.ViewModels.Commands;
 using NORVITRO.Core;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Models;
@@ -2281,7 +2278,7 @@ namespace NORVITRO.ViewModels.Chat
                 case DorriVo.Entities.Enums.FileType.Image:
                     view = new Views.Chat.PreviewWindow();
                     break;
-                case DorriVo.Entities.Enums.FileType.PDF:
+                case DorriVo.Entities.Enums.FileType.Document:
                     view = new Views.Chat.DocumentPreviewWindow();
                     break;
             }

@@ -7,17 +7,10 @@ using NORVITRO.Core;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Services.Models;
 using NORVITRO.Utilities;
-using NORVITRO.ViewModels.Conference.CallInformation;
 using NORVITRO.ViewModels.Conference.Customlayout;
-using NORVITRO.ViewModels.Conference.HMS;
 using NORVITRO.ViewModels.LiveStreaming;
-using NORVITRO.ViewModels.ParticipantsPanel;
 using NORVITRO.Views.Conference;
-using NORVITRO.Views.Conference.Customlayout;
-using NORVITRO.Views.Conference.HMS;
-using NORVITRO.Views.Global;
 using NORVITRO.Views.LiveStreaming;
-using NORVITRO.Views.ParticipantsPanel;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
@@ -62,7 +55,7 @@ namespace NORVITRO.ViewModels.Conference
         private bool _networkState = true;
         private bool _isRoomLocked;
         private bool _playChime;
-        private string forceMuteUnmuteAllBtnContent = Resources.strForceMute;
+        private string forceMuteUnmuteAllBtnContent = DorriVo.Common.Properties.Resources.strForceMute;
         private bool isForceMuted;
         private bool _isRecording = false, _isRecorderEnabled = false, isLiveStreamPopVisible = false;
         private string nextButtonText;
@@ -711,7 +704,7 @@ namespace NORVITRO.ViewModels.Conference
                     // Set before the server call, so it stays true even if AudioAll throws.
                     Context.IsSoftMuteAll = true;
                     message = Resources.strAllParticipantsMuted;
-                    await _roomConnectService.AudioAll(Context.RoomDetails.dorrivoId, Context.RoomDetails.roomid.ToString(), false);
+                    await _roomConnectService.AudioAll(Context.RoomDetails.dorrivoId, Context.RoomDetails.roomid.ToString(), false, false);
                     if (Context.MicStatus)
                     {
                         Context.MicStatus = false;
@@ -767,7 +760,7 @@ namespace NORVITRO.ViewModels.Conference
                     await UpdateCoHostOrHandRaise(isSecretMessageRequired);
                 }
 
-                Context.UpdateLayout(string.Empty, CustomLayoutUpdateType.UpdateAll);
+                Context.UpdateLayout(string.Empty, CustomLayoutUpdateType.ReRender);
                 GAUtility.TrackGAEvent(GAConstants.GA_ParticipantPanel, GAConstants.GA_LowerAllHands, GAConstants.GA_Success);
             }
             catch (Exception e)
@@ -1017,7 +1010,7 @@ namespace NORVITRO.ViewModels.Conference
             // Platform settings are updated only if present, but the toast and option are set
             // regardless.
             DisplayLiveStreamToastMessage(Resources.StrFacebook);
-            _streamingOption = LiveStreamOption.FB;
+            _streamingOption = LiveStreamOption.Facebook;
         }
 
         private void YouTubeLiveStream(StreamingPortalInfoMessage message)
@@ -1028,7 +1021,7 @@ namespace NORVITRO.ViewModels.Conference
             }
 
             DisplayLiveStreamToastMessage(Resources.strYoutube);
-            _streamingOption = LiveStreamOption.YT;
+            _streamingOption = LiveStreamOption.Youtube;
         }
 
         private void CustomLiveStream(StreamingPortalInfoMessage message)
@@ -1079,7 +1072,7 @@ namespace NORVITRO.ViewModels.Conference
             // reports streaming.
             _streamingOption = GetAndUpdateLiveStreaming()
                 ? GetStreamingOption()
-                : LiveStreamOption.NoOption;
+                : LiveStreamOption.None;
         }
 
         private bool GetAndUpdateLiveStreaming()
@@ -1095,7 +1088,7 @@ namespace NORVITRO.ViewModels.Conference
         private LiveStreamOption GetStreamingOption()
         {
             return StreamingOptionsModel?.YoutubeSettings?.Streaming == true
-                                            ? LiveStreamOption.YT
+                                            ? LiveStreamOption.Youtube
                                             : StreamingTerinaryOperatorMethod();
         }
 
@@ -1104,7 +1097,7 @@ namespace NORVITRO.ViewModels.Conference
             // Reached only when YouTube is not streaming. Custom is the fallback here, because
             // GetAndUpdateLiveStreaming already confirmed that some platform is streaming.
             return StreamingOptionsModel?.FacebookSettings?.Streaming == true
-                ? LiveStreamOption.FB : LiveStreamOption.Custom;
+                ? LiveStreamOption.Facebook : LiveStreamOption.Custom;
         }
 
         /// <summary>
@@ -1116,10 +1109,10 @@ namespace NORVITRO.ViewModels.Conference
             var liveStreamOption = string.Empty;
             switch (_streamingOption)
             {
-                case LiveStreamOption.YT:
+                case LiveStreamOption.Youtube:
                     liveStreamOption = "yt";
                     break;
-                case LiveStreamOption.FB:
+                case LiveStreamOption.Facebook:
                     liveStreamOption = "fb";
                     break;
                 case LiveStreamOption.Custom:
@@ -1140,7 +1133,7 @@ namespace NORVITRO.ViewModels.Conference
                 }
 
                 // Any open meeting overlay is closed before the result is applied.
-                GlobalInstance.CloseMeetingOverlayView();
+                GlobalInstance.CloseMeetingOverlayView(false);
                 IsLiveStreaming = streamingStatusmodel.IsSuccess;
                 if (streamingStatusmodel.IsSuccess)
                 {
@@ -1156,7 +1149,7 @@ namespace NORVITRO.ViewModels.Conference
                 // reached.
                 if (!IsLiveStreaming)
                 {
-                    Context.DisplayToastMessage(string.Empty, Resources.EventLiveStreamingFailed, ToastType.Error);
+                    Context.DisplayToastMessage(string.Empty, Resources.EventLiveStreamingFailed, ToastType.Failure);
                 }
             }
             catch (Exception e)
@@ -1261,7 +1254,7 @@ namespace NORVITRO.ViewModels.Conference
                 }
 
                 IsLiveStreaming = false;
-                Context.DisplayToastMessage(string.Empty, Resources.EventLiveStreamingFailed, ToastType.Error);
+                Context.DisplayToastMessage(string.Empty, Resources.EventLiveStreamingFailed, ToastType.Failure);
             }
             catch (Exception e)
             {

@@ -2,19 +2,14 @@ using AutoMapper;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.Constants;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
-using DorriVo.Entities.Monitoring;
-using DorriVo.Entities.Request;
-using DorriVo.Entities.Response;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.Services;
-using DorriVo.Services.Interfaces;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -38,7 +33,7 @@ namespace NORVITRO.ViewModels.Conference
 
         private bool ProcessedMessage(IDorriVoParticipant participant, IDorriVoChatMessage chatMessage)
         {
-            if (GetConnectorState() != TaltalixConnectorState.Connected && (participant == null || chatMessage == null))
+            if (GetConnectorState() != TaltalixConnectorState.TaltalixConnectorstateConnected && (participant == null || chatMessage == null))
                 return false;
             if (string.IsNullOrEmpty(chatMessage.body) || !chatMessage.body.Contains("type"))
                 return false;

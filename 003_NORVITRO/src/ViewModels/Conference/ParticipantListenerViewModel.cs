@@ -6,7 +6,6 @@ using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
-using NORVITRO.ViewModels.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,7 +53,7 @@ namespace NORVITRO.ViewModels.Conference
             {
                 // Events that arrive outside an active call are ignored, so a late join event
                 // cannot touch the list after the call has ended.
-                if (GetConnectorState() != TaltalixConnectorState.InCall)
+                if (GetConnectorState() != TaltalixConnectorState.TaltalixConnectorstateConnected)
                 {
                     return;
                 }
@@ -66,11 +65,11 @@ namespace NORVITRO.ViewModels.Conference
                     // entry of a fresh list.
                     DorriVoConstant.ParticipantCount = 1;
                     ViewModel.SetCurrentParticipant(participant);
-                    Logger.Instance.Info(_entityIdentification, $"Local User Name:{userName}, Id:{participant.GetId()} joined", isLogSessionId: true, nameof(UpdateTaltalixParticipantListAsync));
+                    Logger.Instance.Info(_entityIdentification, $"Local User Name:{userName}, Id:{participant.GetId()} joined", isLogInRelease: true, nameof(UpdateTaltalixParticipantListAsync));
                 }
                 else
                 {
-                    Logger.Instance.Info(_entityIdentification, $"Name:{userName}, Id:{participant.GetId()} joined", isLogSessionId: true, nameof(UpdateTaltalixParticipantListAsync));
+                    Logger.Instance.Info(_entityIdentification, $"Name:{userName}, Id:{participant.GetId()} joined", isLogInRelease: true, nameof(UpdateTaltalixParticipantListAsync));
                 }
 
                 // This runs only when the caller is the host (not co-host) and force mute is on,
@@ -78,7 +77,7 @@ namespace NORVITRO.ViewModels.Conference
                 if (UpdateTaltalixParticipantChat())
                 {
                     ViewModel.SendPrivateChatMessage("SAGHKGHJAGJHGAYWTYDTDUY@FORCE_HARD_MUTE", null, participant.GetId(), participant.GetUserId());
-                    Logger.Instance.Info(_entityIdentification, "ForceMuted message sent", isLogSessionId: true, nameof(UpdateTaltalixParticipantListAsync));
+                    Logger.Instance.Info(_entityIdentification, "ForceMuted message sent", isLogInRelease: true, nameof(UpdateTaltalixParticipantListAsync));
                 }
 
                 if (participant.IsLocal())
@@ -124,7 +123,7 @@ namespace NORVITRO.ViewModels.Conference
                 // events at teardown produces no chimes and no list churn.
                 if (!ViewModel.GlobalInstance.CallIsClosing)
                 {
-                    Logger.Instance.Info(_entityIdentification, $"Name:{userName}, Id:{participant.GetId()} has left", isLogSessionId: true, nameof(ParticipantLeft));
+                    Logger.Instance.Info(_entityIdentification, $"Name:{userName}, Id:{participant.GetId()} has left", isLogInRelease: true, nameof(ParticipantLeft));
 
                     // The local participant is not removed during a room switch, because they stay
                     // in the meeting and only change rooms.
@@ -163,7 +162,7 @@ namespace NORVITRO.ViewModels.Conference
         /// </summary>
         private bool ParticipantLeftNullCheck(IDorriVoParticipant participant, bool roomSwitch = false)
         {
-            return (!roomSwitch && (GetConnectorState() != TaltalixConnectorState.InCall)) ||
+            return (!roomSwitch && (GetConnectorState() != TaltalixConnectorState.TaltalixConnectorstateConnected)) ||
                     participant == null;
         }        
         
@@ -220,21 +219,21 @@ namespace NORVITRO.ViewModels.Conference
             }
             // Every flag except IsOnetoOneCall and participantLeft is logged negated. Read the
             // values with that in mind.
-            Logger.Instance.Info(_entityIdentification, $"roomSwitch:{!roomSwitch}, movedToAudience : {!movedToAudience} _isOnetoOneCall: {ViewModel.IsOnetoOneCall}  BRSessionStart: {!ViewModel.IsBRSessionStart} participantLeft :{participantLeft}", isLogSessionId: true, nameof(EventLeave));
+            Logger.Instance.Info(_entityIdentification, $"roomSwitch:{!roomSwitch}, movedToAudience : {!movedToAudience} _isOnetoOneCall: {ViewModel.IsOnetoOneCall}  BRSessionStart: {!ViewModel.IsBRSessionStart} participantLeft :{participantLeft}", isLogInRelease: true, nameof(EventLeave));
 
             // A one-to-one call ends automatically when the other side truly leaves. This does not
             // happen for room switches, audience moves, or while breakout sessions are running.
             if (!roomSwitch && !movedToAudience && ViewModel.IsOnetoOneCall && !ViewModel.IsBRSessionStart && participantLeft)
             {
-                Logger.Instance.Info(_entityIdentification, "EndCall: Direct Call, you are alone!", isLogSessionId: true, nameof(EventLeave));
-                await ViewModel.EventLeave(isRoomLeave: true);
+                Logger.Instance.Info(_entityIdentification, "EndCall: Direct Call, you are alone!", isLogInRelease: true, nameof(EventLeave));
+                await ViewModel.EventLeave(isUnlockRoomCheckRequired: true);
             }
         }
         public void OnDynamicParticipantChanged(List<IDorriVoParticipant> participants)
         {
             try
             {
-                if ((GetConnectorState() != TaltalixConnectorState.InCall) ||
+                if ((GetConnectorState() != TaltalixConnectorState.TaltalixConnectorstateConnected) ||
                     participants == null)
                 {
                     return;
@@ -256,7 +255,7 @@ namespace NORVITRO.ViewModels.Conference
         {
             try
             {
-                if (GetConnectorState() != TaltalixConnectorState.InCall)
+                if (GetConnectorState() != TaltalixConnectorState.TaltalixConnectorstateConnected)
                 {
                     return;
                 }
@@ -351,7 +350,7 @@ namespace NORVITRO.ViewModels.Conference
                         ViewModel.ParticipantSpeaking = participantName;
                         ViewModel.SpeakingParticipantId = participant?.GetId();
                     }
-                    ViewModel.OnLoudestParticipantChanged(participant);
+                    ViewModel.OnLoudestParticipantChanged(participant, false);
                 }
                 catch (Exception ex)
                 {

@@ -6,15 +6,11 @@ using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities;
-using DorriVo.Entities.AADEntities;
 using DorriVo.Entities.Conference;
 using DorriVo.Entities.DTOs;
-using DorriVo.Entities.MediaSettings;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.RequestModels;
 using DorriVo.Entities.ResponseModels;
-using DorriVo.Entities.Rules;
-using DorriVo.Entities.ScheduleMeeting;
 using DorriVo.Entities.Ui;
 using NORVITRO.Core;
 using NORVITRO.ModelLayer.Interfaces;
@@ -44,7 +40,7 @@ namespace NORVITRO.ViewModels.Contacts
         private bool _isPhoneContactTabVisible = true;
         private bool _isNoContactSvgVisible = true;
         private bool _isGroupsEmptyVisible = true;
-        private string _directoryText = Resources.Directory;
+        private string _directoryText = DorriVo.Common.Properties.Resources.Directory;
         private string _mailAddress = string.Empty;
         private string _userSearchText = string.Empty;
         private bool _isMultipleButtonVisible = true;
@@ -153,7 +149,7 @@ namespace NORVITRO.ViewModels.Contacts
         {
             get => new RelayCommand(async () =>
             {
-                await RecentHistoyCallMethodAsync(false);
+                await CallFromRecents(false);
             });
         }
 
@@ -164,7 +160,7 @@ namespace NORVITRO.ViewModels.Contacts
         {
             get => new RelayCommand(async () =>
             {
-                await RecentHistoyCallMethodAsync(true);
+                await CallFromRecents(true);
             });
         }
 

@@ -15,13 +15,10 @@ using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.Ui;
-using DorriVo.Entities.Ui.Chats;
 using DorriVo.Entities.Ui.Meetings;
-using DorriVo.Entities.CallDirecting;
 using DorriVo.Entities.ResponseModels;
 
 using NORVITRO.Services;
-using NORVITRO.Services.Analytics;
 using NORVITRO.Services.Interfaces;
 
 using NORVITRO.ModelLayer.Interfaces;
@@ -341,7 +338,7 @@ namespace NORVITRO.ViewModels.Contacts
                 Clipboard.SetText(!string.IsNullOrEmpty(DorriVoConstant.ShareLink) ? DorriVoConstant.ShareLink : url);
                 IsCopiedUrlPopupOpen = true;
                 // The copied popup's arrow points up from the anchor.
-                PlacementOfArrowEnum = ArrowPlacement.Top.ToString();
+                PlacementOfArrowEnum = ArrowPlacement.Up.ToString();
                 CopiedMessage = Resources.strCopied;
 
                 _serviceUtility.TrackGAEvent(GAConstants.GA_Meetings, GAConstants.GA_InvitationClicked);

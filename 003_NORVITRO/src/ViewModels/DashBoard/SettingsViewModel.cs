@@ -10,7 +10,6 @@ using System.Windows.Input;
 using agora.rtc;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
-using DorriVo.Common.Helpers;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
@@ -22,7 +21,6 @@ using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.MediaEngine;
 using DorriVo.MediaEngine.Conference;
-using DorriVo.MediaEngine.Connector;
 using NORVITRO.Core;
 using NORVITRO.Services;
 using NORVITRO.Services.Interfaces;
@@ -180,11 +178,11 @@ namespace NORVITRO.ViewModels.DashBoard
 
             switch (toastAttributes.ToastType)
             {
-                case ToastType.Success:
-                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, showSuccessImage: true, showErrorImage: false);
+                case ToastType.Good:
+                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, isInfo: true, isWarning: false);
                     break;
                 case ToastType.Failure:
-                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, showSuccessImage: false, showErrorImage: true);
+                    ToastNotificationViewModel.DisplayToastMessage(toastAttributes.ToastDescription, isInfo: false, isWarning: true);
                     break;
                 default:
                     break;
@@ -1896,7 +1894,7 @@ namespace NORVITRO.ViewModels.DashBoard
                     Resources.RestartAppForExclusiveAudioCapturedisabled;
             }
             var dialogResult = await DialogService.ShowDialogYesNo(message, Resources.RestartAppForExclusiveAudioCaptureTitle, Resources.strNo, Resources.StrYes, false);
-            if (dialogResult == DialogResult.OK)
+            if (dialogResult == DialogResult.Yes)
             {
                 // On OK the value is saved and the app relaunches, since the capture mode is read
                 // at startup.
@@ -1906,7 +1904,7 @@ namespace NORVITRO.ViewModels.DashBoard
             }
             // Cancel from the toggle reverts the checkbox. A result other than OK or Cancel leaves
             // it as it is.
-            if (dialogResult == DialogResult.Cancel && toggle == true)
+            if (dialogResult == DialogResult.No && toggle == true)
             {
                 IsExclusiveCaptureEnabled = !IsExclusiveCaptureEnabled;
             }

@@ -13,7 +13,6 @@ using System.Windows.Input;
 using NORVITRO.Core;
 using GalaSoft.MvvmLight.Command;
 using NORVITRO.Utilities;
-using DorriVo.ModelLayer.LiveStream;
 using System.Linq;
 using System.Net.Http;
 
@@ -181,7 +180,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
 
                     // Only an explicit Ok deletes the channel; cancelling or closing the dialog
                     // leaves the list unchanged.
-                    if (confirmationResult == DialogResult.Ok)
+                    if (confirmationResult == DialogResult.Yes)
                         await DeleteLiveStreamMethod(selectedLiveStreaming);
                 }
                 InProgress = false;
@@ -313,7 +312,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
                 new LiveStreamingOptions
                 {
                     Description = Properties.Resources.StrCustom,
-                    LiveStreamOption = LiveStreamOption.CustomUrl
+                    LiveStreamOption = LiveStreamOption.Custom
                 });
         }
 

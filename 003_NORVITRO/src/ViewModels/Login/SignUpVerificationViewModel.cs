@@ -3,12 +3,9 @@ using GalaSoft.MvvmLight.Ioc;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.Constants;
 using DorriVo.Entities;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Ui.Login;
-using DorriVo.Entities.Ui.Login.Object;
-using DorriVo.Entities.Ui.Update;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Core;
 using NORVITRO.Services;
@@ -350,7 +347,7 @@ namespace NORVITRO.ViewModels.Login
                 }; 
                 var loginInfo = ServiceUtility.CreateLoginDTOModel(loginDto);
                 MessengerInstance.Send(loginInfo);
-                _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.App, GAConstants.GA_SignUp, GAConstants.GA_SignupMobile, UserName, $"{DorriVo.Constant.Constants.BaseEndPoint}{DorriVo.Constant.Constants.SingUpFromPhone}", GAConstants.GA_Sign);
+                _serviceUtility.GoogleAnalytics(DorriVo.Entities.Enums.HitType.Screenview, GAConstants.GA_SignUp, GAConstants.GA_SignupMobile, UserName, $"{DorriVo.Constant.Constants.BaseEndPoint}{DorriVo.Constant.Constants.SingUpFromPhone}", GAConstants.GA_Sign);
             }
             catch (Exception ex)
             {

@@ -3,7 +3,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using TaltalixCalendar;
 using DorriVo.Common;
-using DorriVo.Common.Utilities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
@@ -82,11 +81,11 @@ namespace NORVITRO.Views.Meeting
         {
             switch (CldMeeting.DisplayMode)
             {
-                case DisplayType.WEEK:
+                case DisplayType.Week:
                     CldMeeting.Theme = CalendarThemes.BLUELIGHT.ToString();
                     CldMeeting.Height = 90;
                     break;
-                case DisplayType.MONTH:
+                case DisplayType.Month:
                     CldMeeting.Theme = CalendarThemes.BLUEGRAY.ToString();
                     CldMeeting.Height = 200;
                     break;
