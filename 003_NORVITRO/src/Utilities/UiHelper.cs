@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace DorriVo.Common.Utilities
+namespace DorriVo.Common
 {
     public static class UiHelper
     {
