@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace NORVITRO.Views.Conference
+namespace NORVITRO.Views
 {
     public partial class LoaderView : UserControl
     {
