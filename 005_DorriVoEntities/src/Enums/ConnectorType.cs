@@ -6,6 +6,10 @@ namespace DorriVo.Entities.Enums
     public enum ConnectorType
     {
         AgoraConnector,
+<<<<<<< HEAD
         native
+=======
+        Agora = AgoraConnector
+>>>>>>> agora
     }
 }

@@ -10,8 +10,16 @@ namespace DorriVo.Entities.Enums
         ActiveSpeakerView,
         PiPView,
         None,
+<<<<<<< HEAD
         WhiteBoard,
         TOGGLE,
         CONTACT_LIST
+=======
+        Single,
+        Tile,
+        Side,
+        Dynamic,
+        Presentation
+>>>>>>> agora
     }
 }

@@ -31,6 +31,7 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorfailreasonNotLicensed,
         TaltalixConnectorfailreasonRejected,
         TaltalixConnectorfailreasonBrowserVersionNotSupported,
+<<<<<<< HEAD
         TaltalixConnectorFailReasonTokenExpired,
         TaltalixConnectorFailReasonRoomKeyError,
         TaltalixConnectorFailReasonServiceUnavailableError,
@@ -45,5 +46,10 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorFailReasonAlreadyInUse,
         TaltalixConnectorFailReasonNotSupported,
         TaltalixConnectorFailReasonNoPermission
+=======
+        OperationFailed,
+        InvalidAccessToken,
+        ExpiredToken
+>>>>>>> agora
     }
 }

@@ -16,6 +16,9 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorstateDisconnecting,
         TaltalixConnectorstateDisabling,
         TaltalixConnectorstateDead,
-        CONNECTOR_NOT_INITIALISED
+        CONNECTOR_NOT_INITIALISED,
+        FailBack,
+        Idle = TaltalixConnectorstateIdle,
+        Connected = TaltalixConnectorstateConnected
     }
 }
