@@ -6,10 +6,7 @@ namespace DorriVo.Entities.Enums
     public enum ConnectorType
     {
         AgoraConnector,
-<<<<<<< HEAD
-        native
-=======
+        native,
         Agora = AgoraConnector
->>>>>>> agora
     }
 }

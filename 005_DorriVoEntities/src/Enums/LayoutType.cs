@@ -10,16 +10,13 @@ namespace DorriVo.Entities.Enums
         ActiveSpeakerView,
         PiPView,
         None,
-<<<<<<< HEAD
         WhiteBoard,
         TOGGLE,
-        CONTACT_LIST
-=======
+        CONTACT_LIST,
         Single,
         Tile,
         Side,
         Dynamic,
         Presentation
->>>>>>> agora
     }
 }

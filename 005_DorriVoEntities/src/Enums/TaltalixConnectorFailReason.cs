@@ -31,7 +31,6 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorfailreasonNotLicensed,
         TaltalixConnectorfailreasonRejected,
         TaltalixConnectorfailreasonBrowserVersionNotSupported,
-<<<<<<< HEAD
         TaltalixConnectorFailReasonTokenExpired,
         TaltalixConnectorFailReasonRoomKeyError,
         TaltalixConnectorFailReasonServiceUnavailableError,
@@ -45,11 +44,9 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorFailReasonLeaveChannelRejected,
         TaltalixConnectorFailReasonAlreadyInUse,
         TaltalixConnectorFailReasonNotSupported,
-        TaltalixConnectorFailReasonNoPermission
-=======
+        TaltalixConnectorFailReasonNoPermission,
         OperationFailed,
         InvalidAccessToken,
         ExpiredToken
->>>>>>> agora
     }
 }
