@@ -14,6 +14,7 @@ namespace DorriVo.Constant
         public const string ShareScreenView = "ShareScreenView";
         #endregion
         #region Public/Private constants
+        public const string Undefined = "undefined";
 
         /// <summary>
         /// Page size for chat lists. ContactsSize, VcsSize and GroupsSize below use the same count

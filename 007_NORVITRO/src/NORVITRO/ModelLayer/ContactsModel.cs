@@ -441,7 +441,7 @@ namespace NORVITRO.ModelLayer
                         // space from the name join is also blank and is skipped.
                         if (!string.IsNullOrWhiteSpace(recentCallDetailsModel.Name) && recentCallDetailsModel.Name.Trim().Length > 0)
                         {
-                            recentCallDetailsModel.UpdateProfilePicData(isFromCallbackHistory: false);
+                            recentCallDetailsModel.UpdateProfilePicData(false);
                             observableCollection.Add(recentCallDetailsModel);
                         }
                     }

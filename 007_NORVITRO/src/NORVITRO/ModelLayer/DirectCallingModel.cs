@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Messaging;
-using NORVITRO.ModelLayer.Factories.CallFlow;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services;
 using NORVITRO.Services.Interfaces;

@@ -131,7 +131,7 @@ namespace NORVITRO.ModelLayer
                         IpAddress = contact.Ipaddress,
                         IsActivated = true
                     };
-                    contactData.UpdateProfilePicData(triggerProfilePic: false);
+                    contactData.UpdateProfilePicData(false);
                     _globalSearchNodeList.Add(contactData);
                 }
             }
@@ -161,7 +161,7 @@ namespace NORVITRO.ModelLayer
                         IsContactInList = true,
                         Members = contact.Members
                     };
-                    contactData.UpdateProfilePicData(triggerProfilePic: false);
+                    contactData.UpdateProfilePicData(false);
                     _globalSearchNodeList.Add(contactData);
                 }
             }
@@ -205,7 +205,7 @@ namespace NORVITRO.ModelLayer
                 IsExternalContact = !string.IsNullOrEmpty(contact.ContactType) && contact.ContactType.Contains("EX"),
                 IsPhoneContact = !string.IsNullOrEmpty(contact.ContactType) && contact.ContactType.Contains("PH"),
             };
-            contactData.UpdateProfilePicData(triggerProfilePic: false);
+            contactData.UpdateProfilePicData(false);
             return contactData;
         }
 
@@ -372,7 +372,7 @@ namespace NORVITRO.ModelLayer
                         ProfilePicture = NORVITRO.Services.ServiceUtility.GetProfilePictureFromImageMeta(member.imageMeta),
                         ImageMeta = member.imageMeta
                     };
-                    result.UpdateProfilePicData(triggerProfilePic: false);
+                    result.UpdateProfilePicData(false);
                     callUserDetails.Add(result);
                 }
             }
@@ -383,7 +383,7 @@ namespace NORVITRO.ModelLayer
                 // A null group still yields an empty UserGroupDto rather than null.
                 callGroups = UpdateGroupDetails(groupModel,callUserDetails);
             }
-            callGroups.UpdateProfilePicData(triggerProfilePic: false);
+            callGroups.UpdateProfilePicData(false);
             return callGroups;
         }
 
@@ -473,7 +473,7 @@ namespace NORVITRO.ModelLayer
                 ContactType = contactType,
                 AcceptedBySelf = people.acceptedBySelf,
             };
-            user.UpdateProfilePicData(triggerProfilePic: false);
+            user.UpdateProfilePicData(false);
             return user;
         }
 

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Linq;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services.Interfaces;
+using NORVITRO.Services.Models;
 using DorriVo.Common;
 using DorriVo.Constant;
 using DorriVo.Entities;

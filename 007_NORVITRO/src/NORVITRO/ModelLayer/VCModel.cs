@@ -3,6 +3,7 @@ using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.DTOs;
+using DorriVo.Entities.RequestModels;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services.Interfaces;
 using NORVITRO.Services.Models;

@@ -1937,7 +1937,7 @@ namespace DorriVo.ModelLayer.Chat
                 JObject jBody = JObject.FromObject(groupPostModel,
                             new JsonSerializer { NullValueHandling = NullValueHandling.Ignore });
                 string eventAction = EventActionForGroupChat(existingThread);
-                ServiceResult<bool> res = await _groupsService.CreateGroupNodeAPI($"{jBody}", existingThread.Context, GAConstants.GA_Chat, eventAction).ConfigureAwait(true);
+                ServiceResult<UserGroupModel> res = await _groupsService.CreateGroupNodeAPI($"{jBody}", existingThread.Context, GAConstants.GA_Chat, eventAction).ConfigureAwait(true);
                 if (!res.HasError)
                 {
                     // The thread is refreshed only after the group node update succeeds.

@@ -23,7 +23,7 @@ namespace DorriVo.ModelLayer.Meetings.Interfaces
         /// defaults to false.
         /// </summary>
         Task<HttpResponseMessage> StartStopLiveStream(string dorrivoId, string liveStreamType, bool stop = false);
-        Task<HttpResponseMessage> UpdateLiveStream(string dorrivoId, LiveStreamingModel model, string liveStreamType);
+        Task<HttpResponseMessage> UpdateLiveStream(string dorrivoId, DorriVo.Entities.Ui.Webinar.LiveStreamingModel model, string liveStreamType);
         /// <summary>
         /// The id parameter only needs a value when isUpdate is true, because both default to
         /// creating a new stream.
