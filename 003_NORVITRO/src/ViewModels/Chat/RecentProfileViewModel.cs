@@ -180,7 +180,7 @@ namespace NORVITRO.ViewModels.Chat
             };
             CloseOverlayViews();           
             // isAudio is true only from WithoutVideoCallCommand; the video command passes false.
-            await _directCallingModel.StartConferenceMethod(DialogService,isAudio,screen: "Recents");
+            await _directCallingModel.StartConferenceMethod(DialogService,isAudio,sourcePage: "Recents");
         }
 
         private static readonly IEntityIdentification _entityIdentification = new EntityIdentification
