@@ -73,17 +73,24 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
-        public async Task SignInFromAnotherDeviceSwitchesOnlyWhenTheUserAgrees()
+        public async Task SignInHeldByAnotherDeviceMovesHereWhenTheUserAgrees()
         {
-            _server.Reply(429, "{\"errors\":\"Signed in on another device\",\"token\":\"switch-1\"}");
+            LoginDto announced = null;
+            Messenger.Default.Register<LoginDto>(this, dto => announced = dto);
+            _server.Reply(200, "{}")
+                .Reply(429, "{\"errors\":\"Signed in on another device\",\"token\":\"switch-1\"}")
+                .Reply(200, "{\"jwt\":\"access-2\",\"refToken\":\"refresh-2\"}");
             _dialogService.Setup(d => d.ShowDialogYesNo("Signed in on another device", It.IsAny<string>(), It.IsAny<string>(),
-                It.IsAny<string>(), false, false, "")).ReturnsAsync(DialogResult.No);
+                It.IsAny<string>(), false, false, "")).ReturnsAsync(DialogResult.Yes);
 
+            await _model.GetOTPMethod("9000000001", true);
             Assert.Equal(string.Empty, await _model.MobileLogin("9000000001", "123456"));
 
-            Assert.Equal("/api/verifyotp", _server.Requests.Single().Path);
-            Assert.Null(DorriVoConstant.Accesstoken);
-            _serviceUtility.Verify(s => s.GetUserProfile(null, false), Times.Never());
+            var switchRequest = _server.Requests.Last();
+            Assert.Equal("/api/login/switch", switchRequest.Path);
+            Assert.Equal("switch-1", (string)JObject.Parse(switchRequest.Body)["token"]);
+            Assert.Equal("access-2", DorriVoConstant.Accesstoken);
+            Assert.True(announced.LoginFlow);
         }
     }
 }
