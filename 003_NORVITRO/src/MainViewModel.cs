@@ -51,7 +51,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
-using ProfileUpdate = DorriVo.Entities.Ui.ProfileUpdate;
 using ResourceDictionary = System.Windows.ResourceDictionary;
 using Properties = DorriVo.Common.Properties;
 using NORVITRO.Models.Ui;
@@ -1973,7 +1972,7 @@ namespace NORVITRO
                 // request.
                 if (GlobalInstance.ShowFeedback && !GlobalInstance.ChangePasswordFlow && GlobalInstance.UserProfile != null)
                 {
-                    DialogService.ShowFeedbackDialog(isProfile: false);
+                    DialogService.ShowFeedbackDialog(autoClose: false);
 
                     GlobalInstance.FeedbackCount = 0;
                     GlobalInstance.ShowFeedback = false;

@@ -18,29 +18,19 @@ using DorriVo.Entities.Socket;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.Entities.Ui.Webinar;
-using DorriVo.Entities.Ui.WebView;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.ModelLayer.Conference.Interfaces;
-using DorriVo.Services.Interfaces;
 using NORVITRO.Core;
 using NORVITRO.Utilities;
 using NORVITRO.ViewModels.Conference;
 using NORVITRO.ViewModels.Webinar;
-using NORVITRO.Views.Alerts;
-using NORVITRO.Views.CohostView;
-using NORVITRO.Views.CustomLayoutViews;
-using DorriVo.Services.HttpMessageData;
-using NORVITRO.Views.Pages;
 using NORVITRO.Views.Webinar;
 using DorriVo.Entities.DTOs;
-using DorriVo.Entities.Webinar;
 using System.Web;
 using DorriVo.Entities.DTOs.Conference;
-using DorriVo.Entities.Enums.Webinar;
-using DorriVo.Entities.Interfaces;
-using NORVITRO.Commands;
 using NORVITRO.Services.Models;
+using Common = DorriVo.Common;
 
 
 namespace NORVITRO.ViewModels
@@ -451,7 +441,7 @@ namespace NORVITRO.ViewModels
             if (IsRoomSwitch == false)
                 return;
 
-            DorriVo.Common.Logger.Instance.Info(_entityIdentification, $"Room Switch Completed : {ParticipantsRoomName}", isLogInRelease: true);
+            Common.Logger.Instance.Info(_entityIdentification, $"Room Switch Completed : {ParticipantsRoomName}", isLogInRelease: true);
             IsRoomSwitch = false;
             IsRoomSwitchMethod(false);
             IsHostRoomChange = false;

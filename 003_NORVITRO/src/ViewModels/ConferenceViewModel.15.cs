@@ -12,7 +12,6 @@ namespace NORVITRO.ViewModels
     using System.Windows;
     using System.Windows.Media;
     using System.Windows.Threading;
-    using ConferenceModule;
     using Connector.Model;
     using GalaSoft.MvvmLight;
     using GalaSoft.MvvmLight.Command;
@@ -24,33 +23,24 @@ namespace NORVITRO.ViewModels
     using DorriVo.Entities.Messages;
     using DorriVo.Entities.RequestModels;
     using DorriVo.Entities.ResponseModels;
+    using HostInfo = DorriVo.Entities.ResponseModels.HostInfo;
     using DorriVo.Entities.Ui;
-    using DorriVo.Entities.Ui.Admin;
     using DorriVo.Entities.Ui.Conference;
     using DorriVo.Entities.Ui.Login;
-    using DorriVo.Entities.Ui.Settings;
-    using DorriVo.Entities.Ui.VideoEffects;
     using DorriVo.MediaEngine.Conference;
-    using DorriVo.MediaEngine.Constants;
-    using DorriVo.MediaEngine.Enums;
-    using DorriVo.MediaEngine.Helpers;
     using DorriVo.MediaEngine.Interfaces;
-    using NORVITRO.Controls;
     using NORVITRO.Core;
     using NORVITRO.Services;
     using NORVITRO.Services.Interfaces;
     using NORVITRO.Services.Models;
     using NORVITRO.Utilities;
-    using NORVITRO.Utilities.Commands;
-    using NORVITRO.Utilities.Helper;
-    using NORVITRO.Utilities.Managers;
-    using NORVITRO.ViewModels.Extensions;
     using NORVITRO.ViewModels.Login;
     using NORVITRO.Views.Conference;
     using Microsoft.Web.WebView2.Core;
     using WMPLib;
     using DorriVoConstants = DorriVo.Constant.DorriVoConstant;
     using AppResources = DorriVo.Common.Properties.Resources;
+    using Rect = System.Windows.Rect;
 
     public partial class ConferenceViewModel : BaseViewModel, IConferenceViewModel
     {
@@ -243,116 +233,6 @@ namespace NORVITRO.ViewModels
 
                 IsShareLabelVisible = !SmallPipBottomBar;
                 IsConferenceBottonBarVisible = !SmallPipBottomBar;
-            }
-        }
-
-        private async Task UpdateShareScreenLabel(ServiceResult<DorriVoParticipants> serviceResult, bool isReconnect)
-        {
-            // Waits half a second before reading the participant list, so this pass runs after
-            // local share state from the same event has settled. The list itself was fetched
-            // before the wait, so it can be up to that much older than the local flags.
-            await Task.Delay(500);
-
-            if (serviceResult.Success && (serviceResult.Result?.participants?.Any() ?? false))
-            {
-                var participants = serviceResult.Result.participants;
-                var iswhiteboardshared = serviceResult.Result.isWhiteboardShared;
-                if (IsScreenShareUpdateRequired(isReconnect, participants))
-                {
-                    ResetShareFlagOnReconnect(isReconnect, participants, iswhiteboardshared);
-
-                    // Prefers the local participant when several entries report sharing, so a
-                    // reconnecting sharer gets their own share back instead of adopting a remote
-                    // one. Otherwise takes the first sharer, or null when nobody shares.
-                    var participant = participants.FirstOrDefault(t => t.isSharingScreen && t.participantUri == CurrentParticipantURI) ?? participants.FirstOrDefault(t => t.isSharingScreen);
-                    if (isReconnect)
-                    {
-                        // RestartScreenShare runs even when participant is null. With no sharer,
-                        // the null URI never equals CurrentParticipantURI, so the local share is
-                        // reset.
-                        await RestartScreenShare(participant, isReconnect);
-                    }
-
-                    if (participant != null)
-                    {
-                        // Only the local sharer switches to active-speaker layout, and only with
-                        // video on. Remote sharers and audio-only mode keep the current layout.
-                        if (string.Equals(participant?.participantUri, CurrentParticipantURI) &&
-                            !LayoutVM.IsAudioOnlyMode)
-                        {
-                            IsWhiteBoardShared = iswhiteboardshared;
-                            LayoutVM.ChangeLayout(LayoutType.ActiveSpeakerView, GlobalInstance.ActiveSpeakerMaxTilesPerPage, true);
-                        }
-
-                        ShareParticipantId = participant.participantUri;
-                        ShareParticipantName = participant.displayName;
-
-                        Logger.Instance.Info(_entityIdentification, $"Update screen share label with id - {ShareParticipantId} and name - {ShareParticipantName}");
-                        ShareLabel shareLabel = new ShareLabel { label = true, stop = false, userName = ShareParticipantName, isWhiteBoard = IsWhiteBoardShared };
-                        ShowShareLabels(shareLabel);
-                    }
-                    else
-                    {
-                        // Nobody is sharing while a whiteboard is still flagged locally. Unless
-                        // the full-screen check passes, the window goes back to full screen and
-                        // IsFSStopWhiteBoard records why.
-                        if (IsWhiteBoardShared && !GlobalInstance.ValidateFSRequirement())
-                        {
-                            IsFSStopWhiteBoard = true;
-                            Normal2FullScreen();
-                        }
-                    }
-                }
-                else
-                {
-                    // Someone is sharing while the local whiteboard flag is set, so the whiteboard
-                    // flag is replaced with the server's value. The layout is then refreshed, or
-                    // in audio-only mode the 360p/720p view is adjusted.
-                    if ((participants.Any(t => t.isSharingScreen)) && IsWhiteBoardShared)
-                    {
-                        IsWhiteBoardShared = iswhiteboardshared;
-                        if (LayoutVM.IsAudioOnlyMode)
-                        {
-                            LayoutVM.ChangeTo360pFor720pView();
-                           
-                        }
-                        else
-                        {
-                            LayoutVM.ChangeLayout(LayoutVM.CurrentLayout, LayoutVM.CurrentTiles, true);
-                        }
-                    }
-                    else if (!participants.Any(t => t.isSharingScreen))
-                    {
-                        if (IsWhiteBoardShared && !GlobalInstance.ValidateFSRequirement())
-                        {
-                            IsFSStopWhiteBoard = true;
-                            Normal2FullScreen();
-                        }
-
-                        Logger.Instance.Info(_entityIdentification, "Clean local share details as no one is sharing");
-                        ClearSelection();
-                        _shareScreenItem = null;
-                        await StopSharedScreen(true, null, isReconnect, LayoutVM.IsAudioOnlyMode);
-                    }
-
-                    // The local user is sharing according to the server, but local sharing has not
-                    // finished starting, so the video size is still applied.
-                    if (participants.Any(t => t.isSharingScreen && t.participantUri == CurrentParticipantURI) && !SharingInProgress)
-                    {
-                        SetVideoSizeParams();
-                    }
-                }
-            }
-            else
-            {
-                // A failed or empty result is ignored unless it reports the host whiteboard timing
-                // out. In that case the share is stopped locally.
-                if (serviceResult.IsHostWhiteBoardSessionTimeOut)
-                {
-                    Logger.Instance.LogWarningMessage(_entityIdentification, "Clean Host WhiteBoard share after auto timeout");
-                    ClearSelection();
-                    await StopSharedScreen(true, null, isReconnect);
-                }
             }
         }
 

@@ -4,7 +4,6 @@ using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.Constants;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
@@ -525,6 +524,22 @@ namespace NORVITRO.ViewModels
             await LayoutVM.ResetNonVideoParticipantsAsync();
             ParticipantsVM.AddConferenceUsersToInvitee();
             GAUtility.TrackGAEvent(GAConstants.GA_InsideCall, GAConstants.GA_SuccessfullyJoinedBR);
+        }
+
+        private async Task ParticipantBreakoutRoomActions(RoomDetailRefresh roomDetail)
+        {
+            switch (roomDetail.@event)
+            {
+                case "breakoutRoomStart":
+                    await ParticipantBreakoutRoomStart(roomDetail);
+                    break;
+                case "breakoutRoomMove":
+                    await ParticipantBreakoutRoomMove(roomDetail);
+                    break;
+                case "breakoutRoomEnd":
+                    await ParticipantBreakoutRoomEnd(roomDetail);
+                    break;
+            }
         }
 
         private async Task HostBreakoutRoomActions(RoomDetailRefresh roomDetail)

@@ -8,17 +8,12 @@ using DorriVo.Entities.Calling;
 using DorriVo.Entities.Ui.Conference;
 using DorriVo.Entities.Ui.Login;
 using DorriVo.Entities.Ui.Meetings;
-using DorriVo.Entities.Ui.Settings;
 using DorriVo.Entities.Socket;
 using DorriVo.Entities.Ui;
-using DorriVo.Entities.Request;
-using DorriVo.Entities.Response;
-using DorriVo.Entities.Ui.Participant;
-using DorriVo.Entities.Ui.ViewModel;
 using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Interfaces;
 using DorriVo.Services;
-using DorriVo.Services.Offline;
+using NORVITRO.Services;
 using Microsoft.Win32;
 using System;
 using System.Reflection;
@@ -30,19 +25,14 @@ using DorriVo.Entities.Messages;
 using DorriVo.Entities.Enums;
 using System.Linq;
 using DorriVo.Common.Properties;
-using NORVITRO.Core.Controls.Popups;
-using DorriVo.Constant.Utility;
 using Microsoft.AppCenter.Analytics;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using NORVITRO.Core.Controls.Participants;
-using NORVITRO.Core.Controls.Popups.Toast;
 using NORVITRO.Views;
 using log4net;
 using log4net.Repository.Hierarchy;
 using System.Linq.Expressions;
 using NORVITRO.Views.Conference;
-using NORVITRO.Utilities.V2;
 using Telerik.Windows.Controls;
 
 namespace NORVITRO.ViewModels
@@ -89,7 +79,7 @@ namespace NORVITRO.ViewModels
             }
             // The call window is brought forward unless it is in picture-in-picture mode.
             if (!IsInPIPMode)
-                ServiceUtility.BringAppToForeGround(focus: true, ConfWindow, isPinned: false);
+                ServiceUtility.BringAppToForeGround(state: true, ConfWindow);
         }
 
         async Task UserActionMethod(ActionToastType type)
@@ -791,7 +781,7 @@ namespace NORVITRO.ViewModels
             {
                 SendVidyoGroupChatMessage("WHHEGUYGTUYGJHGBMABJIHJKJANRD@STOP_WHITEBOARD", null, null);
             }
-            await StopSharedScreen(localUserInitiated: false);
+            await StopSharedScreen(isSelfStop: false);
             LeaveCall();
             if (MoreOptionsVM.IsFullScreen)
             {

@@ -12,11 +12,6 @@ namespace DorriVo.Entities.Enums
         None,
         WhiteBoard,
         TOGGLE,
-        CONTACT_LIST,
-        Single,
-        Tile,
-        Side,
-        Dynamic,
-        Presentation
+        CONTACT_LIST
     }
 }

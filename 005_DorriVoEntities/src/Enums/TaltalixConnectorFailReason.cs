@@ -44,9 +44,6 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorFailReasonLeaveChannelRejected,
         TaltalixConnectorFailReasonAlreadyInUse,
         TaltalixConnectorFailReasonNotSupported,
-        TaltalixConnectorFailReasonNoPermission,
-        OperationFailed,
-        InvalidAccessToken,
-        ExpiredToken
+        TaltalixConnectorFailReasonNoPermission
     }
 }

@@ -7,7 +7,6 @@ using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
-using DorriVo.Constants;
 using DorriVo.Entities.DTOs.Conference;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
@@ -26,7 +25,7 @@ namespace NORVITRO.ViewModels.Conference
     {
         private readonly IServiceUtility _serviceUtility;
         public string SelectedUserId { get; set; }
-        private string _yesBtntext = Resources.StrYes;
+        private string _yesBtntext = DorriVo.Common.Properties.Resources.StrYes;
 
         public string YesBtntext
         {
@@ -38,7 +37,7 @@ namespace NORVITRO.ViewModels.Conference
             }
         }
 
-        private string _noBtntext = Resources.strNo;
+        private string _noBtntext = DorriVo.Common.Properties.Resources.strNo;
         private bool _isDeleteRecur;
 
         public string NoBtntext

@@ -610,7 +610,7 @@ namespace NORVITRO.ViewModels.Conference
                 // success event below is tracked before dialing completes.
                 App.Current?.Dispatcher.Invoke(async () =>
                 {
-                    await _directCallingModel.StartConferenceMethod(DialogService, true, "Contacts", prepareMeetingDetails: PrepapreMeetingDetails());
+                    await _directCallingModel.StartConferenceMethod(DialogService, true, "Contacts", meetingDetails: PrepapreMeetingDetails());
                     AddToConferenceUsersList();
                     AddtoInviteList();
                     RefreshCallingList();
@@ -1441,7 +1441,7 @@ namespace NORVITRO.ViewModels.Conference
                     // the current participant; it changes no state.
                     LogForceMuteFlag(serviceResult?.Data);
                     Context.RoomConnectionStatusSync(serviceResult?.Data);
-                    await Context.CurrentParpticpantStateSync(serviceResult, isReconnect);
+                    await Context.CurrentParticpantStateSync(serviceResult, isReconnect);
                     // Releasing here, before ParticpantsListSync, lets a queued fetch proceed
                     // during the slower list and layout sync. ResetParticipantFetchLock checks
                     // CurrentCount, so the finally block in ParticipantsReFetchMethod does not
@@ -2247,7 +2247,7 @@ namespace NORVITRO.ViewModels.Conference
 
         private void ShowVCDialPadPopUpMethod(object obj)
         {
-            GlobalInstance.CloseMeetingOverlayView();
+            GlobalInstance.CloseMeetingOverlayView(false);
             ShowCurrentPopUp(obj);
             IsVCDialPadVisible = true;
             // Uses the currently selected participant's URI to reset the pin.

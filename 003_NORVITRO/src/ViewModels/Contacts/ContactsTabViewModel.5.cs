@@ -1,32 +1,18 @@
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.CommandWpf;
-using DorriVo.BusinessLayer.BusinessModel.Interfaces;
-using DorriVo.BusinessLayer.BusinessModel.Services.ChatService;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities;
-using DorriVo.Entities.Constants;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.DTOs.Chat;
-using DorriVo.Entities.Partners.Responses;
-using DorriVo.Entities.Requests.Calls;
-using DorriVo.Entities.Requests.Chat;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Ui;
-using DorriVo.Entities.Ui.Chat;
 using DorriVo.Entities.Ui.Contacts;
 using DorriVo.Entities.Ui.Login;
-using DorriVo.Entities.Ui.Schedule;
 using NORVITRO.Core;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Models;
-using NORVITRO.Views.PopUps;
-using NORVITRO.Views.SubTabs;
-using NorviTroServices.Interface.IParticipantService;
-using NorviTroServices.Service.CoreServices.ChatService;
-using NorviTroServices.Service.CoreServices.InviteService;
-using NorviTroServices.Service.CoreServices.ParticipantService;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -36,7 +22,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using DorriVo.Entities.Ui.Meetings;
-using NorviTroServices.Service.CoreServices.ChatService.Interfaces;
 using Timer = System.Windows.Forms.Timer;
 using Constants = DorriVo.Constant.Constants;
 
@@ -239,7 +224,7 @@ namespace NORVITRO.ViewModels.Contacts
         #endregion
 
         #region Contacts Load more scroller
-        private async Task LoadFavouritesMethod()
+        protected async Task LoadFavouritesMethod()
         {
             try
             {

@@ -11,13 +11,9 @@ using DorriVo.Common;
 using DorriVo.Common.Properties;
 using DorriVo.Constant;
 using DorriVo.Entities;
-using DorriVo.Entities.Contacts;
-using DorriVo.Entities.Contacts.Responses;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
-using DorriVo.Entities.Ui.Contacts.Request;
-using DorriVo.Service;
 
 using NORVITRO.Core;
 using NORVITRO.Utilities;
@@ -27,15 +23,11 @@ using NORVITRO.ViewModels.DashBoard;
 using NORVITRO.ViewModels.Webinar;
 using DorriVo.ModelLayer;
 using NORVITRO.ViewModels.Meeting;
-using NORVITRO.ViewModels.Register;
 using NORVITRO.Views.Contacts;
 using NORVITRO.Views.Meeting;
 using NORVITRO.Views.Webinar;
 using MailBody = DorriVo.Entities.Ui.Meetings.MailBody;
 using MeetingsModel = DorriVo.Entities.Meetings.MeetingsModel;
-using SignInRequest = DorriVo.Entities.Account.SignInRequest;
-using StateNodeModel = DorriVo.Entities.Ui.Meetings.StateNodeModel;
-using ViewPrivilegesModel = DorriVo.Entities.ViewPrivilegesModel;
 
 namespace NORVITRO.Views.DashBoard
 {
@@ -302,7 +294,7 @@ namespace NORVITRO.Views.DashBoard
                 // The previous entry is cleared on every opening.
                 vm.ManulIpAddress = string.Empty;
                 vm.IsChanged = false;
-                vm.VcRoomTypeVisibility = GlobalVariables.Instance.ConnectorType != ConnecterType.Airtel;
+                vm.VcRoomTypeVisibility = GlobalVariables.Instance.ConnectorType != ConnectorType.Airtel;
                 view.Width = 400;
                 // The dialog is 280 tall with the room type choice and 210 without it.
                 view.Height = vm.VcRoomTypeVisibility ? 280 : 210;

@@ -6,7 +6,6 @@ using DorriVo.Common;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
-using DorriVo.Services.Utilities;
 using NORVITRO.Core;
 using NORVITRO.Utilities;
 using NORVITRO.ViewModels;

@@ -5,7 +5,6 @@ using DorriVo.Common;
 using DorriVo.Entities.Meetings;
 using DorriVo.Entities.Messages;
 using DorriVo.Entities.Ui;
-using DorriVo.Services.Utilities;
 using NORVITRO.ViewModels;
 using NORVITRO.ViewModels.DashBoard;
 using NORVITRO.ViewModels.Meeting;
