@@ -69,6 +69,7 @@ namespace NORVITRO.Utilities
         public UserGroupDto CreatedOrUpdatedGroupModel { get; set; }
         public ObservableCollection<UserNodeDto> ExternalContactsRequests { get; set; }
         public bool ChannelCreationOn { get; set; }
+        public bool IsMiniMizedScheduleMeetingScreen { get; set; }
         public ObservableCollection<ChatThreadDto> ChatThreadCollection { get; set; }
         public int TotalChatThreadCount { get; set; }
         public string ChatName { get; set; }

@@ -18,6 +18,16 @@ namespace NORVITRO.ViewModels.Contacts
     {
         #region Search
 
+        public bool IsMultipleButtonVisible
+        {
+            get => _isMultipleButtonVisible;
+            set
+            {
+                _isMultipleButtonVisible = value;
+                RaisePropertyChanged(nameof(IsMultipleButtonVisible));
+            }
+        }
+
         /// <summary>
         /// Typing a name searches the people list; clearing it shows the whole list again.
         /// </summary>

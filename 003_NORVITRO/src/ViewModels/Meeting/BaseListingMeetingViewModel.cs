@@ -282,7 +282,7 @@ namespace NORVITRO.ViewModels.Meeting
         /// The meeting running on the given day, or else the next one to start, or else the first
         /// listed. The kind says which entries count: "meeting" leaves webinars out.
         /// </summary>
-        protected BindableMeetingDto GetCurrentMeeting(string date, string kind)
+        public BindableMeetingDto GetCurrentMeeting(string date, string kind)
         {
             var meetings = MeetingsBindingList?.Where(x => kind != "meeting" || !x.IsWebinar).ToList();
             if (meetings == null || !meetings.Any())

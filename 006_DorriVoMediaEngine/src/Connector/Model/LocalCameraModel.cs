@@ -9,8 +9,6 @@ namespace Connector.Model
     /// </summary>
     public class LocalCameraModel : ObservableObject
     {
-        private bool _isStreamingVideo;
-
         public LocalCameraModel(IDorriVoLocalCamera localCamera)
         {
             Object = localCamera;
@@ -22,12 +20,8 @@ namespace Connector.Model
 
         public string DisplayName => Object?.GetName();
 
-        /// <summary>True for the one selected camera.</summary>
-        public bool IsStreamingVideo
-        {
-            get => _isStreamingVideo;
-            set => Set(ref _isStreamingVideo, value);
-        }
+        /// <summary>True when the model holds an engine camera that can send video.</summary>
+        public bool CanStreamVideo => Object != null;
 
         public void SetPreviewLabel(string preview)
         {

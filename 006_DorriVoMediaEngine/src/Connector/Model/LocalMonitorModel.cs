@@ -20,6 +20,9 @@ namespace Connector.Model
 
         public string Image => Object?.GetImage();
 
+        /// <summary>Set while the monitor is the one being shared.</summary>
+        public bool IsSelected { get; set; }
+
         public void GetMonitorPreview(ulong maxWidth, ulong maxHeight)
         {
             Object?.GetMonitorPreview(maxWidth, maxHeight);
