@@ -421,9 +421,9 @@ namespace DorriVo.MediaEngine
                 if (camToSelect != null)
                 {
                     LocalCameras.ToList().ForEach(x => {
-                        x.IsStreamingVideo = false;
+                        x.CanStreamVideo = false;
                     });
-                    camToSelect.IsStreamingVideo = true;
+                    camToSelect.CanStreamVideo = true;
                     _selectedCamera = camToSelect;
 
                     Logger.Instance.Info(entityIdentification, $"Local camera selected: name={camToSelect.DisplayName} id={camToSelect.Id}", false, nameof(SetSelectedLocalCameraInternal));

@@ -9,6 +9,8 @@ namespace Connector.Model
     /// </summary>
     public class LocalCameraModel : ObservableObject
     {
+        private bool _canStreamVideo;
+
         public LocalCameraModel(IDorriVoLocalCamera localCamera)
         {
             Object = localCamera;
@@ -20,8 +22,12 @@ namespace Connector.Model
 
         public string DisplayName => Object?.GetName();
 
-        /// <summary>True when the model holds an engine camera that can send video.</summary>
-        public bool CanStreamVideo => Object != null;
+        /// <summary>True for the one selected camera.</summary>
+        public bool CanStreamVideo
+        {
+            get => _canStreamVideo;
+            set => Set(ref _canStreamVideo, value);
+        }
 
         public void SetPreviewLabel(string preview)
         {
