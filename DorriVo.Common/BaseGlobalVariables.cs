@@ -154,8 +154,8 @@ namespace DorriVo.Common
         public int AgoraSpeakerVolume { get; set; } = 25;
         public int Volume { get; set; } = 100;
         public int MaxParticipants { get; set; }
-        public int MaxTilesPerPage { get; set; }
-        public int WhiteBoardMaxTilesPerPage { get; set; } = 4;
+        public uint MaxTilesPerPage { get; set; }
+        public uint WhiteBoardMaxTilesPerPage { get; set; } = 4;
         public int InitialHeight { get; set; }
         public int TotalUnreadCount { get; set; }
         public int WhatupBannerShowCount { get; set; }
@@ -208,7 +208,7 @@ namespace DorriVo.Common
         /// <summary>
         /// Enterprise accounts get the larger layout.
         /// </summary>
-        public int GetMaxTilesPerPage() => (int)(NORVITROLogin ? AppConfig?.MaxEnterpriseLayoutTiles ?? 24 : AppConfig?.MaxConsumerLayoutTiles ?? 15);
+        public uint GetMaxTilesPerPage() => NORVITROLogin ? AppConfig?.MaxEnterpriseLayoutTiles ?? 24 : AppConfig?.MaxConsumerLayoutTiles ?? 15;
 
         public bool IsShowVCList() => NORVITROLogin && (AppConfig?.IsVCEnabledForAgoraMeetings ?? true);
 
@@ -276,7 +276,7 @@ namespace DorriVo.Common
         public void CloseOverlayView(bool shouldCloseDynamicWindow = false, bool skipWebViewCheck = false)
             => Messenger.Default.Send(new CloseOverlayView { IsClearAll = shouldCloseDynamicWindow });
 
-        public void CloseMeetingOverlayView(bool isClearAll)
+        public void CloseMeetingOverlayView(bool isClearAll = false)
             => Messenger.Default.Send(new CloseMeetingOverlayView { IsClearAll = isClearAll });
     }
 }

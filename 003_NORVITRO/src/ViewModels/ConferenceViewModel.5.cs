@@ -108,7 +108,7 @@ namespace NORVITRO.ViewModels
                 ParticipantsVM.IsWaitingRoomMorePopOutVisible = false;
                 IsWaitingPopUp = false;
                 IsPIPWaitingPopUp = false;
-                GlobalInstance.CloseMeetingOverlayView(false);
+                GlobalInstance.CloseMeetingOverlayView();
                 // Same fallback as on removal. For a single admit with no match, this sends an
                 // array holding one null ID and one null room ID.
                 ParticipantsVM.SelectedWaitingParticipant = ParticipantsVM.SelectedWaitingParticipant ?? ParticipantsVM.WaitingParticipants.FirstOrDefault(x => x.UserId == WaitingParticipantId);

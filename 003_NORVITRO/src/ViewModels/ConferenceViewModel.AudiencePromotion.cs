@@ -233,7 +233,7 @@ namespace NORVITRO.ViewModels
                     return;
                 }
 
-                GlobalInstance.CloseMeetingOverlayView(false);
+                GlobalInstance.CloseMeetingOverlayView();
 
                 // Check if downgrading a co-host, then revoke the right before
                 if (selectedParticipant.IsCoHost) await ParticipantRevokeHostRightsMethod(selectedParticipant);

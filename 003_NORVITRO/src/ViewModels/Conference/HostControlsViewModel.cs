@@ -1133,7 +1133,7 @@ namespace NORVITRO.ViewModels.Conference
                 }
 
                 // Any open meeting overlay is closed before the result is applied.
-                GlobalInstance.CloseMeetingOverlayView(false);
+                GlobalInstance.CloseMeetingOverlayView();
                 IsLiveStreaming = streamingStatusmodel.IsSuccess;
                 if (streamingStatusmodel.IsSuccess)
                 {

@@ -2247,7 +2247,7 @@ namespace NORVITRO.ViewModels.Conference
 
         private void ShowVCDialPadPopUpMethod(object obj)
         {
-            GlobalInstance.CloseMeetingOverlayView(false);
+            GlobalInstance.CloseMeetingOverlayView();
             ShowCurrentPopUp(obj);
             IsVCDialPadVisible = true;
             // Uses the currently selected participant's URI to reset the pin.
