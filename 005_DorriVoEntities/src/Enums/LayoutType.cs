@@ -10,11 +10,6 @@ namespace DorriVo.Entities.Enums
         ActiveSpeakerView,
         PiPView,
         None,
-        Single,
-        Tile,
-        Side,
-        Dynamic,
-        Presentation,
         WhiteBoard,
         TOGGLE,
         CONTACT_LIST

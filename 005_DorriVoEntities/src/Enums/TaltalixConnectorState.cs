@@ -16,9 +16,6 @@ namespace DorriVo.Entities.Enums
         TaltalixConnectorstateDisconnecting,
         TaltalixConnectorstateDisabling,
         TaltalixConnectorstateDead,
-        FailBack,
-        Idle = TaltalixConnectorstateIdle,
-        Connected = TaltalixConnectorstateConnected,
         CONNECTOR_NOT_INITIALISED
     }
 }

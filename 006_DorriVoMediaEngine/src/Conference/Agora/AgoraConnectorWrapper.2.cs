@@ -1497,6 +1497,8 @@ namespace DorriVo.MediaEngine.Conference.Agora
             _dorriVoConnectionListener = new DorriVoConnectionListener(connectToRoomDTO.ConnectionEventReceiver, null);
             _dorriVoConnectionListener.RegisterNotifications();
             _roomDetail = connectToRoomDTO;
+            // Starts the screen-share process for this channel and opens the local host it calls back on.
+            _ = ServiceWireHelper.StartScreenShareProcess(_initData.AppId, connectToRoomDTO.ChannelName);
 
             _agoraEventHandler.RegisterConnectionEventListener(_dorriVoConnectionListener);
 
@@ -3273,7 +3275,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
 
         private AgoraLocalWindow GetAgoraLocalWindow(DisplayInfo window)
         {
-            return new AgoraLocalWindow(window.ID.ToString(), window.DisplayName, window.ProcessId);
+            return new AgoraLocalWindow(window.ID.ToString(), window.DisplayName, (uint)window.ProcessId);
         }
 
         public bool IsEndCallRequired()
