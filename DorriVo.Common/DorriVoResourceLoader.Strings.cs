@@ -13,9 +13,11 @@ namespace DorriVo.Common
         public string BackgroundNotSupportedMsg => this[nameof(BackgroundNotSupportedMsg)];
         public string BreakoutRoom => this[nameof(BreakoutRoom)];
         public string CameraOnErrorMsg => this[nameof(CameraOnErrorMsg)];
+        public string CannotUpdatePastMeetingMsg => this[nameof(CannotUpdatePastMeetingMsg)];
         public string ChatUserExists => this[nameof(ChatUserExists)];
         public string CoHostUnsuccessfullToastLabel => this[nameof(CoHostUnsuccessfullToastLabel)];
         public string CoHostUnsuccessfullToastMsg => this[nameof(CoHostUnsuccessfullToastMsg)];
+        public string ConferenceParticipantText => this[nameof(ConferenceParticipantText)];
         public string CreateGroupFailedUserNotExists => this[nameof(CreateGroupFailedUserNotExists)];
         public string CreateGroupLabel => this[nameof(CreateGroupLabel)];
         public string CreateGroupSuccessMsg => this[nameof(CreateGroupSuccessMsg)];
@@ -28,6 +30,7 @@ namespace DorriVo.Common
         public string DeleteGroupSuccessMsg => this[nameof(DeleteGroupSuccessMsg)];
         public string DeleteSubDescription => this[nameof(DeleteSubDescription)];
         public string Directory => this[nameof(Directory)];
+        public string DoneMsg => this[nameof(DoneMsg)];
         public string DorriVoMeetingTitle => this[nameof(DorriVoMeetingTitle)];
         public string DorriVoTitle => this[nameof(DorriVoTitle)];
         public string EditwebinarText => this[nameof(EditwebinarText)];
@@ -88,7 +91,10 @@ namespace DorriVo.Common
         public string LiveStreamingSetupMessage => this[nameof(LiveStreamingSetupMessage)];
         public string LiveStreamingonMettingMessage => this[nameof(LiveStreamingonMettingMessage)];
         public string LoginCheckInternetConnectionMsg => this[nameof(LoginCheckInternetConnectionMsg)];
+        public string LoginHeaderLabel => this[nameof(LoginHeaderLabel)];
         public string LoginPhoneWrongMsg => this[nameof(LoginPhoneWrongMsg)];
+        public string MakeCoHostMsg => this[nameof(MakeCoHostMsg)];
+        public string MakeCoHostToastMsg => this[nameof(MakeCoHostToastMsg)];
         public string MassMeetingToast => this[nameof(MassMeetingToast)];
         public string MaxInterval => this[nameof(MaxInterval)];
         public string MeetingEnded => this[nameof(MeetingEnded)];
@@ -105,6 +111,7 @@ namespace DorriVo.Common
         public string OtherLayoutMessage => this[nameof(OtherLayoutMessage)];
         public string PMISettings => this[nameof(PMISettings)];
         public string ParticipantAlreadyinvited => this[nameof(ParticipantAlreadyinvited)];
+        public string ParticipantsForceText => this[nameof(ParticipantsForceText)];
         public string ParticipantsRoomChange => this[nameof(ParticipantsRoomChange)];
         public string PasswordValidation => this[nameof(PasswordValidation)];
         public string PastDateWarning => this[nameof(PastDateWarning)];
@@ -114,7 +121,12 @@ namespace DorriVo.Common
         public string PreparingYourWhiteBoard => this[nameof(PreparingYourWhiteBoard)];
         public string ProblemSelectValidation => this[nameof(ProblemSelectValidation)];
         public string ProfilePicAdded => this[nameof(ProfilePicAdded)];
+        public string PubnubConnectError => this[nameof(PubnubConnectError)];
+        public string RecordMeetingcopiedMsg => this[nameof(RecordMeetingcopiedMsg)];
         public string RecurringEndDate => this[nameof(RecurringEndDate)];
+        public string RemoveCoHost => this[nameof(RemoveCoHost)];
+        public string RemoveCoHostMsg => this[nameof(RemoveCoHostMsg)];
+        public string RemoveCoHostToastMsg => this[nameof(RemoveCoHostToastMsg)];
         public string RemoveGroupsSelectedMembersMsg => this[nameof(RemoveGroupsSelectedMembersMsg)];
         public string ReportProblemDescValidation => this[nameof(ReportProblemDescValidation)];
         public string ReportSentStatus => this[nameof(ReportSentStatus)];
@@ -134,10 +146,13 @@ namespace DorriVo.Common
         public string SettingPassword_Dialog => this[nameof(SettingPassword_Dialog)];
         public string SettingsLabel => this[nameof(SettingsLabel)];
         public string ShareLabel => this[nameof(ShareLabel)];
+        public string ShareMeetingDetails => this[nameof(ShareMeetingDetails)];
+        public string SharePMIMeeting => this[nameof(SharePMIMeeting)];
         public string ShareScreenAppNotExist => this[nameof(ShareScreenAppNotExist)];
         public string ShareScreenLabel => this[nameof(ShareScreenLabel)];
         public string ShareScreenLayoutMessage => this[nameof(ShareScreenLayoutMessage)];
         public string ShareViewLabel => this[nameof(ShareViewLabel)];
+        public string ShareWindowMaximizedMsg => this[nameof(ShareWindowMaximizedMsg)];
         public string SignValidinvitecode => this[nameof(SignValidinvitecode)];
         public string SignupInvitationnotvalid => this[nameof(SignupInvitationnotvalid)];
         public string SpcChrCheckMsg => this[nameof(SpcChrCheckMsg)];
@@ -154,10 +169,12 @@ namespace DorriVo.Common
         public string StrAddedToGrpTitle => this[nameof(StrAddedToGrpTitle)];
         public string StrAll => this[nameof(StrAll)];
         public string StrCall => this[nameof(StrCall)];
+        public string StrCoHost => this[nameof(StrCoHost)];
         public string StrCoHostAlready => this[nameof(StrCoHostAlready)];
         public string StrDesktop1 => this[nameof(StrDesktop1)];
         public string StrEnterpassword => this[nameof(StrEnterpassword)];
         public string StrFacebook => this[nameof(StrFacebook)];
+        public string StrFailedToStarContactMsg => this[nameof(StrFailedToStarContactMsg)];
         public string StrFirstnameAlphaNumaric => this[nameof(StrFirstnameAlphaNumaric)];
         public string StrFirstnameMinimucharacter => this[nameof(StrFirstnameMinimucharacter)];
         public string StrForceMuteTitle => this[nameof(StrForceMuteTitle)];
@@ -174,8 +191,12 @@ namespace DorriVo.Common
         public string StrMultipleMemberAddedToGrp => this[nameof(StrMultipleMemberAddedToGrp)];
         public string StrParticipantAlready => this[nameof(StrParticipantAlready)];
         public string StrParticipantMultiple => this[nameof(StrParticipantMultiple)];
+        public string StrReleaseCameraInsidecall => this[nameof(StrReleaseCameraInsidecall)];
+        public string StrReleaseCameraInsidecall1 => this[nameof(StrReleaseCameraInsidecall1)];
+        public string StrSignhere => this[nameof(StrSignhere)];
         public string StrSingleMemberAddedToGrp => this[nameof(StrSingleMemberAddedToGrp)];
         public string StrStopMic => this[nameof(StrStopMic)];
+        public string StrUnmuteAll => this[nameof(StrUnmuteAll)];
         public string StrYes => this[nameof(StrYes)];
         public string Strhours => this[nameof(Strhours)];
         public string Strsayhi => this[nameof(Strsayhi)];
@@ -206,6 +227,7 @@ namespace DorriVo.Common
         public string lblAddParticipants => this[nameof(lblAddParticipants)];
         public string lblDialOutRoom => this[nameof(lblDialOutRoom)];
         public string lblHideNonVideoPtps => this[nameof(lblHideNonVideoPtps)];
+        public string lblMeetingTodayText => this[nameof(lblMeetingTodayText)];
         public string lblMute => this[nameof(lblMute)];
         public string lblSchedulePin => this[nameof(lblSchedulePin)];
         public string lblScreenShareStopped => this[nameof(lblScreenShareStopped)];
@@ -274,6 +296,7 @@ namespace DorriVo.Common
         public string strPleaseContactHostAnyMistake => this[nameof(strPleaseContactHostAnyMistake)];
         public string strPleaseselectreason => this[nameof(strPleaseselectreason)];
         public string strPopUpOkLabel => this[nameof(strPopUpOkLabel)];
+        public string strPreviousMeetings => this[nameof(strPreviousMeetings)];
         public string strProd => this[nameof(strProd)];
         public string strPwd5CharMin => this[nameof(strPwd5CharMin)];
         public string strRecording => this[nameof(strRecording)];
@@ -282,6 +305,8 @@ namespace DorriVo.Common
         public string strRemoveMember => this[nameof(strRemoveMember)];
         public string strRemoveMemberGroupHeader => this[nameof(strRemoveMemberGroupHeader)];
         public string strRemoveMemberGroupMessage => this[nameof(strRemoveMemberGroupMessage)];
+        public string strRemoveParticipant => this[nameof(strRemoveParticipant)];
+        public string strRemoveParticipantConfirmation => this[nameof(strRemoveParticipantConfirmation)];
         public string strRemovedfromGroupMessage => this[nameof(strRemovedfromGroupMessage)];
         public string strReplica => this[nameof(strReplica)];
         public string strRoomPreferencesUpdateMsg => this[nameof(strRoomPreferencesUpdateMsg)];
@@ -297,8 +322,11 @@ namespace DorriVo.Common
         public string strStage1 => this[nameof(strStage1)];
         public string strStage2 => this[nameof(strStage2)];
         public string strStarRatings => this[nameof(strStarRatings)];
+        public string strTaltalixCloudProvision => this[nameof(strTaltalixCloudProvision)];
+        public string strTaltalixCloudUserProvising => this[nameof(strTaltalixCloudUserProvising)];
         public string strTestMic => this[nameof(strTestMic)];
         public string strTestSpeaker => this[nameof(strTestSpeaker)];
+        public string strUpgradeToWindows => this[nameof(strUpgradeToWindows)];
         public string strVC => this[nameof(strVC)];
         public string strVCRooms => this[nameof(strVCRooms)];
         public string strVideoQuality => this[nameof(strVideoQuality)];
@@ -308,6 +336,7 @@ namespace DorriVo.Common
         public string strWhiteBoard => this[nameof(strWhiteBoard)];
         public string strYouHave => this[nameof(strYouHave)];
         public string strYoutube => this[nameof(strYoutube)];
+        public string strallmetting => this[nameof(strallmetting)];
         public string strgroup => this[nameof(strgroup)];
         public string strloweredhandTitle => this[nameof(strloweredhandTitle)];
         public string strparticipant => this[nameof(strparticipant)];

@@ -54,6 +54,7 @@ namespace DorriVo.Common.Properties
         public static string BreakoutroomEmptyMsg => Get(nameof(BreakoutroomEmptyMsg));
         public static string CallErrorNotification => Get(nameof(CallErrorNotification));
         public static string CallNotification => Get(nameof(CallNotification));
+        public static string CallSwitched => Get(nameof(CallSwitched));
         public static string CameraOnErrorMsg => Get(nameof(CameraOnErrorMsg));
         public static string CancelMeeting => Get(nameof(CancelMeeting));
         public static string CancelWebinarHeader => Get(nameof(CancelWebinarHeader));
@@ -70,6 +71,7 @@ namespace DorriVo.Common.Properties
         public static string ChatUserExists => Get(nameof(ChatUserExists));
         public static string CoHostUnsuccessfullToastLabel => Get(nameof(CoHostUnsuccessfullToastLabel));
         public static string CoHostUnsuccessfullToastMsg => Get(nameof(CoHostUnsuccessfullToastMsg));
+        public static string ConferenceParticipantText => Get(nameof(ConferenceParticipantText));
         public static string CreateGroupEmptyTitleMsg => Get(nameof(CreateGroupEmptyTitleMsg));
         public static string CreateGroupFailedUserNotExists => Get(nameof(CreateGroupFailedUserNotExists));
         public static string CreateGroupLabel => Get(nameof(CreateGroupLabel));
@@ -255,6 +257,7 @@ namespace DorriVo.Common.Properties
         public static string OtherLayoutMessage => Get(nameof(OtherLayoutMessage));
         public static string PMISettings => Get(nameof(PMISettings));
         public static string ParticipantAlreadyinvited => Get(nameof(ParticipantAlreadyinvited));
+        public static string ParticipantsForceText => Get(nameof(ParticipantsForceText));
         public static string ParticipantsRoomChange => Get(nameof(ParticipantsRoomChange));
         public static string ParticipantsTab => Get(nameof(ParticipantsTab));
         public static string PasswordChangeSuccess => Get(nameof(PasswordChangeSuccess));
@@ -337,6 +340,7 @@ namespace DorriVo.Common.Properties
         public static string ShareViewLabel => Get(nameof(ShareViewLabel));
         public static string ShareWhiteBoard => Get(nameof(ShareWhiteBoard));
         public static string ShareWindow => Get(nameof(ShareWindow));
+        public static string ShareWindowMaximizedMsg => Get(nameof(ShareWindowMaximizedMsg));
         public static string ShortenText => Get(nameof(ShortenText));
         public static string SignValidinvitecode => Get(nameof(SignValidinvitecode));
         public static string SignupInvitationnotvalid => Get(nameof(SignupInvitationnotvalid));
@@ -404,6 +408,7 @@ namespace DorriVo.Common.Properties
         public static string StrLivestreamingsettingsUpdatesuccessfully => Get(nameof(StrLivestreamingsettingsUpdatesuccessfully));
         public static string StrLocationForAttendees => Get(nameof(StrLocationForAttendees));
         public static string StrLower => Get(nameof(StrLower));
+        public static string StrMaxTags => Get(nameof(StrMaxTags));
         public static string StrMaxTagsHeader => Get(nameof(StrMaxTagsHeader));
         public static string StrMaxselectTags => Get(nameof(StrMaxselectTags));
         public static string StrMeetingCoHost => Get(nameof(StrMeetingCoHost));
@@ -434,6 +439,7 @@ namespace DorriVo.Common.Properties
         public static string StrStopMic => Get(nameof(StrStopMic));
         public static string StrSubjectForAttendees => Get(nameof(StrSubjectForAttendees));
         public static string StrTransferCall => Get(nameof(StrTransferCall));
+        public static string StrUnmuteAll => Get(nameof(StrUnmuteAll));
         public static string StrUserInCallMsg => Get(nameof(StrUserInCallMsg));
         public static string StrUserInCallMsgHeader => Get(nameof(StrUserInCallMsgHeader));
         public static string StrUserInWaitingRoomMsg => Get(nameof(StrUserInWaitingRoomMsg));
@@ -601,6 +607,7 @@ namespace DorriVo.Common.Properties
         public static string strContacts => Get(nameof(strContacts));
         public static string strCopied => Get(nameof(strCopied));
         public static string strCopyPanelistInvite => Get(nameof(strCopyPanelistInvite));
+        public static string strCopyright2021TaltalixPlatformsLimited => Get(nameof(strCopyright2021TaltalixPlatformsLimited));
         public static string strCopyurl => Get(nameof(strCopyurl));
         public static string strCreate => Get(nameof(strCreate));
         public static string strCreateGroup => Get(nameof(strCreateGroup));
@@ -672,11 +679,13 @@ namespace DorriVo.Common.Properties
         public static string strLargeMeetingMessage => Get(nameof(strLargeMeetingMessage));
         public static string strLastNameShouldBeAlphaNumeric => Get(nameof(strLastNameShouldBeAlphaNumeric));
         public static string strLeaveGroup => Get(nameof(strLeaveGroup));
+        public static string strLeaveMeeting => Get(nameof(strLeaveMeeting));
         public static string strLiveStream => Get(nameof(strLiveStream));
         public static string strMainRoom => Get(nameof(strMainRoom));
         public static string strMeetWithoutVideo => Get(nameof(strMeetWithoutVideo));
         public static string strMeetingDeleteSuccessMsg => Get(nameof(strMeetingDeleteSuccessMsg));
         public static string strMeetingDetailscolon => Get(nameof(strMeetingDetailscolon));
+        public static string strMeetingEndAllLabel => Get(nameof(strMeetingEndAllLabel));
         public static string strMeetingEndAllLbl => Get(nameof(strMeetingEndAllLbl));
         public static string strMeetingID1 => Get(nameof(strMeetingID1));
         public static string strMeetingIdWithSpaceColon => Get(nameof(strMeetingIdWithSpaceColon));
@@ -695,6 +704,9 @@ namespace DorriVo.Common.Properties
         public static string strNetworkMessage => Get(nameof(strNetworkMessage));
         public static string strNewUpdatingDorrivoDesc => Get(nameof(strNewUpdatingDorrivoDesc));
         public static string strNo => Get(nameof(strNo));
+        public static string strNoMeetingsToday => Get(nameof(strNoMeetingsToday));
+        public static string strNoPreviousMeetings => Get(nameof(strNoPreviousMeetings));
+        public static string strNoUpcomingMeetings => Get(nameof(strNoUpcomingMeetings));
         public static string strNone => Get(nameof(strNone));
         public static string strON => Get(nameof(strON));
         public static string strOccursevery => Get(nameof(strOccursevery));
@@ -743,6 +755,7 @@ namespace DorriVo.Common.Properties
         public static string strScreenSharing => Get(nameof(strScreenSharing));
         public static string strSearchResults => Get(nameof(strSearchResults));
         public static string strSelectAProblem => Get(nameof(strSelectAProblem));
+        public static string strSend => Get(nameof(strSend));
         public static string strShareInvitation => Get(nameof(strShareInvitation));
         public static string strSharedBy => Get(nameof(strSharedBy));
         public static string strSignIn => Get(nameof(strSignIn));

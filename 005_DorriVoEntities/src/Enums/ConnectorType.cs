@@ -6,6 +6,7 @@ namespace DorriVo.Entities.Enums
     public enum ConnectorType
     {
         AgoraConnector,
-        native
+        native,
+        Airtel
     }
 }

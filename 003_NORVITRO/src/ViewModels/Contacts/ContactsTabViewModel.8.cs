@@ -214,7 +214,7 @@ namespace NORVITRO.ViewModels.Contacts
         {
             string name = UserNodeList?.FirstOrDefault(x => x.Id == userId || x.UserId == userId)?.Name
                 ?? DisplayGroupModel?.Members?.FirstOrDefault(x => x.UserId == userId)?.Name;
-            await AddFavouriteInvoke(userId, FavouritesResourceType.CONTACT, name);
+            await AddFavouriteInvoke(userId, FavouritesResourceType.Contact, name);
         }
 
         /// <summary>

@@ -354,7 +354,7 @@ namespace NORVITRO.ViewModels.Meeting
                 return;
             }
 
-            var error = await ScheduleModel.CancelMeeting(DialogResult.CancelCurrentMeeting, meetingDetail, meetingsBindingList, GlobalInstance.CurrentPage == "Meetings");
+            var error = await ScheduleModel.CancelMeeting(DialogResult.JustThis, meetingDetail, meetingsBindingList, GlobalInstance.CurrentPage == "Meetings");
             if (!string.IsNullOrEmpty(error))
             {
                 HandleMeetingApiFailure(error);
@@ -375,7 +375,7 @@ namespace NORVITRO.ViewModels.Meeting
                 return;
             }
 
-            var error = await ScheduleModel.DeclineMeeting(DialogResult.CancelCurrentMeeting, meetingDetail);
+            var error = await ScheduleModel.DeclineMeeting(DialogResult.JustThis, meetingDetail);
             if (!string.IsNullOrEmpty(error))
             {
                 HandleMeetingApiFailure(error);
