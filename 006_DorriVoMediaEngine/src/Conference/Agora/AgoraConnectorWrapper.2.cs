@@ -3275,7 +3275,7 @@ namespace DorriVo.MediaEngine.Conference.Agora
 
         private AgoraLocalWindow GetAgoraLocalWindow(DisplayInfo window)
         {
-            return new AgoraLocalWindow(window.ID.ToString(), window.DisplayName, (uint)window.ProcessId);
+            return new AgoraLocalWindow(window.ID.ToString(), window.DisplayName, window.ProcessId);
         }
 
         public bool IsEndCallRequired()
