@@ -1,3 +1,4 @@
+using NORVITRO.Services.Tests;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
