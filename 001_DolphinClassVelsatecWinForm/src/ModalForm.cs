@@ -174,7 +174,7 @@ public class ModalForm : Form
         {
             if (this.InvokeRequired)
             {
-                action();
+                Invoke(action);
                 return;
             }
             action();
