@@ -1,5 +1,3 @@
-using DolphinClass.Velsatec.WinForm.Common;
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -9,18 +7,16 @@ namespace DolphinClass.Velsatec.WinForm;
 /// The toolbar's menu page, {HostUrlPrefix}toolBarMain, shown above the toolbar by a click on it.
 /// One window serves the whole run, so closing it only hides it.
 /// </summary>
-public class ToolBarMain : ModalForm
+public class ToolBarMain : WebForm
 {
     public static readonly ToolBarMain singleton = new ToolBarMain();
 
-    private ToolBarMain()
+    private ToolBarMain() : base("工具栏", "toolBarMain")
     {
-        FormTitle = "工具栏";
         TopMost = true;
         ShowInTaskbar = false;
         StartPosition = FormStartPosition.Manual;
         ClientSize = new Size(300, 400);
-        webview.Source = new Uri($"{GlobalConfig.HostUrlPrefix}toolBarMain");
         FormClosing += (a, b) =>
         {
             if (b.CloseReason == CloseReason.UserClosing)
@@ -36,7 +32,7 @@ public class ToolBarMain : ModalForm
     /// </summary>
     public void AskQuestion()
     {
-        ExecuteJSAsync("askQuestion()");
+        CallAsync("askQuestion");
     }
 
     /// <summary>
@@ -44,6 +40,6 @@ public class ToolBarMain : ModalForm
     /// </summary>
     public void RaiseHand()
     {
-        ExecuteJSAsync("raiseHand()");
+        CallAsync("raiseHand");
     }
 }

@@ -20,7 +20,9 @@ public class WebForm : ModalForm
     public WebForm(string title, string page)
     {
         FormTitle = title;
-        webview.Source = new Uri($"{GlobalConfig.HostUrlPrefix}{page}");
+        // Also built on the hub's thread: the page's browser starts on the UI thread, the thread of
+        // the login window, which runs the program's message loop.
+        LoginForm.Instance.Invoke(new Action(() => webview.Source = new Uri($"{GlobalConfig.HostUrlPrefix}{page}")));
     }
 
     public Task PulishQuestionAsync(long pushId, int count, bool isQuestion)
@@ -72,8 +74,6 @@ public class WebForm : ModalForm
 
     internal async Task OpenAsync(string function, params object[] args)
     {
-        // Hub events arrive off the UI thread, so the window is shown on the thread of the login
-        // window, which runs the program's message loop.
         LoginForm.Instance.Invoke(new Action(() =>
         {
             this.FormCenter();
