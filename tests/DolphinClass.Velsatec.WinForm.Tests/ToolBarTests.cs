@@ -16,7 +16,7 @@ namespace DolphinClass.Velsatec.WinForm.Tests
     /// </summary>
     public class ToolBarTests
     {
-        private const string Student = "{\"id\":1,\"userName\":\"张三\",\"schoolName\":\"一中\"}";
+        private const string Student = "{\"userName\":\"张三\",\"schoolName\":\"一中\"}";
 
         [Theory]
         [InlineData("PulishQuestion", "[5,3,true]", "answer", "answerIng")]

@@ -5,8 +5,6 @@ namespace DolphinClass.Velsatec.WinForm.Entity;
 /// </summary>
 public class StudentViewDto
 {
-    public long Id { get; set; }
-
     public string UserName { get; set; }
 
     public string SchoolName { get; set; }
