@@ -30,6 +30,10 @@ namespace DolphinClass.Velsatec.WinForm.Tests
 
         static TestProgram()
         {
+            // The program reports errors to its chat bot's outside host: in the tests any request
+            // off this machine goes to a closed local port instead.
+            Environment.SetEnvironmentVariable("https_proxy", "http://127.0.0.1:9");
+            Environment.SetEnvironmentVariable("no_proxy", "127.0.0.1");
             var queue = uiWork;
             var thread = new Thread(() =>
             {
