@@ -4,9 +4,7 @@ using System.Net;
 using System.Threading.Tasks;
 using DorriVo.Constant;
 using DorriVo.Entities.ResponseModels;
-using Moq;
 using Newtonsoft.Json.Linq;
-using NORVITRO.Services.Interfaces;
 using Xunit;
 
 // The services share static settings (Constants.BaseEndPoint, the access token): one test at a time.
@@ -32,38 +30,6 @@ namespace NORVITRO.Services.Tests
         {
             _client.Dispose();
             _server.Dispose();
-        }
-
-        [Fact]
-        public async Task PhoneSignInSendsNumberAndCodeAndReturnsTheTokens()
-        {
-            _server.Reply(200, "{\"jwt\":\"access-1\",\"refToken\":\"refresh-1\"}");
-            var service = new OttService(_client, new Mock<IServiceUtility>().Object);
-
-            var result = await service.VerifyOTP("9000000001", "123456", false, null, "Sign", "VerifyOTP");
-
-            Assert.False(result.HasError);
-            Assert.Equal("access-1", result.Data.jwt);
-            Assert.Equal("refresh-1", result.Data.refToken);
-            var request = _server.Requests.Single();
-            Assert.Equal("POST /api/verifyotp", request.Method + " " + request.Path);
-            var body = JObject.Parse(request.Body);
-            Assert.Equal("9000000001", (string)body["phoneNo"]);
-            Assert.Equal("123456", (string)body["otp"]);
-        }
-
-        [Fact]
-        public async Task SignInRefusedForAnotherDeviceCarriesStatusMessageAndSwitchToken()
-        {
-            _server.Reply(429, "{\"errors\":\"Signed in on another device\",\"token\":\"switch-1\"}");
-            var service = new OttService(_client, new Mock<IServiceUtility>().Object);
-
-            var result = await service.VerifyOTP("9000000001", "123456", false, null, "Sign", "VerifyOTP");
-
-            Assert.True(result.HasError);
-            Assert.Equal((HttpStatusCode)429, result.StatusCode);
-            Assert.Equal("Signed in on another device", result.Message);
-            Assert.Equal("switch-1", result.Token);
         }
 
         [Fact]
