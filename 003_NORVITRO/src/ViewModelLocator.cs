@@ -228,7 +228,7 @@ namespace NORVITRO
             SimpleIoc.Default.Register<IGroupsService, GroupsService>();
             SimpleIoc.Default.Register<INotificationsService, NotificationsService>();
             SimpleIoc.Default.Register<IElkLoggingService, ElkLoggingService>();
-            SimpleIoc.Default.Register<IBulkLoggingService, BulkLoggingService>();
+            SimpleIoc.Default.Register<IBulkLoggingService, BulkLoggingService>(true);
             // The socket implementation is chosen once, at registration time. Changing the setting
             // afterwards has no effect until this runs again.
             if (BaseGlobalVariables.Instance.UsePubnub())
