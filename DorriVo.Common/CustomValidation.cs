@@ -48,9 +48,10 @@ namespace DorriVo.Common
             string.IsNullOrEmpty(text) ? text : Regex.Replace(text, @"\p{Cs}|[\u2600-\u27BF]|[\uFE0F\u200D]", string.Empty);
 
         /// <summary>
-        /// A meeting may be scheduled up to one year ahead.
+        /// A meeting starts at least one minute from now (the error it raises is
+        /// Schedule1MinuteFromNow).
         /// </summary>
-        public static bool IsStartDateValid(DateTime startDate) => startDate <= DateTime.Now.AddYears(1);
+        public static bool IsStartDateValid(DateTime startDate) => startDate >= DateTime.Now.AddMinutes(1);
 
         /// <summary>
         /// A meeting lasts at most 24 hours.

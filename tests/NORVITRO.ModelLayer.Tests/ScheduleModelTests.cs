@@ -43,9 +43,9 @@ namespace NORVITRO.ModelLayer.Tests
             _server.Dispose();
         }
 
-        private static MeetingFormData Form(string hours, string minutes)
+        private static MeetingFormData Form(string hours, string minutes, int days = 1)
         {
-            var start = DateTime.Today.AddDays(1).AddHours(10);
+            var start = DateTime.Today.AddDays(days).AddHours(10);
             return new MeetingFormData
             {
                 TopicText = "Weekly review",
@@ -76,6 +76,15 @@ namespace NORVITRO.ModelLayer.Tests
 
             Assert.False(result.Successful);
             Assert.Equal(CommonValidationErrors.MaxInterval, result.ErrorMessage);
+        }
+
+        [Fact]
+        public void MeetingStartingInThePastIsRefused()
+        {
+            var result = _model.FormValidation(Form("1 hr", "0 min", -1));
+
+            Assert.False(result.Successful);
+            Assert.Equal(CommonValidationErrors.Schedule1MinuteFromNow, result.ErrorMessage);
         }
 
         [Fact]
