@@ -8,30 +8,10 @@ namespace DorriVo.MediaEngine.Conference
     /// suppression, audio dumps and DTMF go through the engine as a whole (AgoraConnectorWrapper),
     /// so the per-device calls report that they are not supported.
     /// </summary>
-    internal class AgoraLocalMicrophone : IDorriVoLocalMicrophone
+    internal class AgoraLocalMicrophone : AgoraLocalDevice, IDorriVoLocalMicrophone
     {
-        private readonly string _id;
-        private readonly string _name;
-
-        public AgoraLocalMicrophone(string id, string name)
+        public AgoraLocalMicrophone(string id, string name) : base(id, name)
         {
-            _id = id;
-            _name = name;
-        }
-
-        public string GetId()
-        {
-            return _id;
-        }
-
-        public string GetName()
-        {
-            return _name;
-        }
-
-        public object GetNativeObject()
-        {
-            return null;
         }
 
         public bool EnableDebugRecording(string dir)
