@@ -105,7 +105,7 @@ namespace NORVITRO
             }
             bool isGuest = BaseGlobalVariables.Instance.UserProfile == null;
             Messenger.Default.Send(new PreparationRoomModel(false, isGuest));
-            Messenger.Default.Send(new StartMeeting { isDeepLinking = true, MeetingUrl = link, isGuestUser = isGuest });
+            Messenger.Default.Send(new StartMeeting { isJoinMeeting = true, isDeepLinking = true, MeetingUrl = link, isGuestUser = isGuest });
         }
     }
 }

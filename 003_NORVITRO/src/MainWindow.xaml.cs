@@ -74,7 +74,7 @@ namespace NORVITRO
         private static void JoinAsGuest()
         {
             Messenger.Default.Send(new PreparationRoomModel(false, true));
-            Messenger.Default.Send(new StartMeeting { isGuestUser = true });
+            Messenger.Default.Send(new StartMeeting { isJoinMeeting = true, isGuestUser = true });
         }
 
         private static void OpenSettings(OpenSettingsPage page)
