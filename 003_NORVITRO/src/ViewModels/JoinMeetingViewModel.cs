@@ -1437,7 +1437,7 @@ namespace NORVITRO.ViewModels
                         // The model decodes the base64 text into its own image property, which is
                         // then copied to this view model's binding.
                         _joinMeetingModel.ConvertBase64ToImage(GlobalInstance.CaptchaText);
-                        this.CaptchaImageSource = _joinMeetingModel.CaptchaImageSource;
+                        this.CaptchaImageSource = _joinMeetingModel.CaptchaImageSource as ImageSource;
                     }
                 }
             }

@@ -311,6 +311,17 @@ namespace DorriVo.ModelLayer.IncomingCall
         {
             try
             {
+                // The window work sits in a local function, so where WPF is absent (the tests under
+                // Mono) its failure to load is caught and logged here like any other.
+                CloseWindow();
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.Error(_entityIdentification, ex);
+            }
+
+            void CloseWindow()
+            {
                 var incomingCallWindow = GlobalInstance.IncomingWindows?.FirstOrDefault(x => x.Tag.ToString().Equals(Tag));
                 if (incomingCallWindow != null)
                 {
@@ -321,10 +332,6 @@ namespace DorriVo.ModelLayer.IncomingCall
                 {
                     Logger.Instance.Info(_entityIdentification, "Incoming Call Close Failed :" + Tag, false);
                 }
-            }
-            catch (Exception ex)
-            {
-                Logger.Instance.Error(_entityIdentification, ex);
             }
         }
 

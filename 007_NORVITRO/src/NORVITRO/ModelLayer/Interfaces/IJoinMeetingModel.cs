@@ -18,9 +18,9 @@ namespace NORVITRO.ModelLayer.Interfaces
     public interface IJoinMeetingModel
     {
         /// <summary>
-        /// CaptchaImageSource
+        /// CaptchaImageSource: a BitmapImage, typed object so the model loads where WPF is absent
         /// </summary>
-        BitmapImage CaptchaImageSource { get; }
+        object CaptchaImageSource { get; }
 
         /// <summary>
         /// The last room lookup response, held so later join steps can reuse it without another

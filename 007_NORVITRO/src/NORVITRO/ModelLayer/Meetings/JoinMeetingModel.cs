@@ -51,7 +51,8 @@ namespace NORVITRO.ModelLayer.Meetings
         private bool _isOnAddTransferScreen;
         private bool _isBlockedToRestrictedMeeting;
 
-        public BitmapImage CaptchaImageSource { get; private set; }
+        // A BitmapImage, typed object so the model loads where WPF is absent (the tests under Mono).
+        public object CaptchaImageSource { get; private set; }
 
         public ServiceResult<UrlDecodeResponse> RoomDetailsResponse { get; private set; }
 

@@ -1,0 +1,94 @@
+using NORVITRO.Services.Tests;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using DorriVo.Common;
+using DorriVo.Constant;
+using DorriVo.Entities;
+using DorriVo.Entities.DTOs;
+using DorriVo.Entities.ResponseModels;
+using DorriVo.ModelLayer.IncomingCall;
+using GalaSoft.MvvmLight.Messaging;
+using Moq;
+using Newtonsoft.Json.Linq;
+using NORVITRO.ModelLayer.Interfaces;
+using NORVITRO.Services;
+using NORVITRO.Services.Interfaces;
+using Xunit;
+
+namespace NORVITRO.ModelLayer.Tests
+{
+    /// <summary>
+    /// One-to-one calls against the test backend: accepting an incoming call as its window does,
+    /// and calling a contact as the contacts screen does. Each ends in the conference it opens.
+    /// </summary>
+    public class CallModelTests : IDisposable
+    {
+        private readonly TestServer _server = new TestServer();
+        private readonly RestClient _client = new RestClient();
+        private ConferenceModel _conference;
+
+        public CallModelTests()
+        {
+            Constants.BaseEndPoint = _server.Url + "api/";
+            DorriVoConstant.Accesstoken = "access-1";
+            BaseGlobalVariables.Instance.AppConfig = new AppConfig();
+            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "me", name = "Asha" };
+            Messenger.Default.Register<ConferenceModel>(this, c => _conference = c);
+        }
+
+        public void Dispose()
+        {
+            Messenger.Reset();
+            BaseGlobalVariables.Instance.UserProfile = null;
+            BaseGlobalVariables.Instance.AppConfig = null;
+            BaseGlobalVariables.Instance.RoomDetails = null;
+            BaseGlobalVariables.Instance.HistoryId = null;
+            BaseGlobalVariables.Instance.InComingCall = false;
+            DorriVoConstant.Accesstoken = null;
+            _client.Dispose();
+            _server.Dispose();
+        }
+
+        [Fact]
+        public async Task AcceptedCallTellsTheCallerAndOpensItsRoom()
+        {
+            var call = new PostRoomDetailsModel
+            {
+                data = new CallDataModel { owner = "Ravi", title = "Ravi's call", room = "key-3", roomPIN = "Ab1cd", historyId = "h-3", users = new List<CallUser> { new CallUser { userId = "me" } } }
+            };
+            var model = new InComingCallModel(new Mock<IDialogService>().Object, new CallingService(_client), new Mock<IJoinMeetingModel>().Object);
+
+            Assert.Equal("key-3", model.InitializeCalling(call).roomkey);
+            await model.AcceptCall(call, call.data, false);
+
+            var requests = _server.Requests.ToArray();
+            Assert.Equal("/api/callAccept", requests[0].Path);
+            var accept = JObject.Parse(requests[0].Body)["data"];
+            Assert.Equal(new[] { "True", "me", "h-3" }, new[] { (string)accept["status"], (string)accept["userId"], (string)accept["historyId"] });
+            Assert.Equal("/api/calls/invitedParticipants/h-3", requests[1].Path);
+            Assert.False(BaseGlobalVariables.Instance.InComingCall);
+            Assert.True(_conference.IsIncomingCall);
+            Assert.Equal(new object[] { "Ravi's call", false }, new object[] { _conference.Topic, _conference.MuteCamera });
+        }
+
+        [Fact]
+        public async Task CallingAContactTakesARoomAndOpensTheCallWithTheContact()
+        {
+            BaseGlobalVariables.Instance.UserNodeListSelected = new List<UserNodeDto> { new UserNodeDto { Id = "u-2" } };
+            _server.Reply(200, "{\"roomid\":9,\"roomkey\":\"key-9\",\"gatewayip\":\"127.0.0.1\"}");
+            var model = new DirectCallingModel(new ConferenceService(_client), null, new CallingService(_client), new Mock<IServiceUtility>().Object);
+
+            Assert.True(await model.StartConferenceMethod(new Mock<IDialogService>().Object, audio: true));
+
+            var room = _server.Requests.First();
+            Assert.Equal("POST /api/getroom/", room.Method + " " + room.Path);
+            Assert.False((bool)JObject.Parse(room.Body)["usePersonal"]);
+            Assert.True(_conference.IsCaller);
+            Assert.True(_conference.MuteCamera);
+            Assert.Equal("key-9", _conference.callData.room);
+            Assert.Equal("u-2", _conference.callData.users.Single().userId);
+        }
+    }
+}
