@@ -2141,6 +2141,14 @@ namespace NORVITRO.ViewModels
                 // The error fields of the response (message text, meeting ID and password errors,
                 // visibility flags) are copied onto this view model by the configured mapping.
                 AutoMapper.Mapper.Map(responseDTO, this);
+                // A refusal that carries a captcha leaves it stored (ConferenceService): it is
+                // shown, and the next join sends the answer for VerifyCapcha.
+                IsCaptchaVisible = !string.IsNullOrWhiteSpace(GlobalInstance.CaptchaText);
+                if (IsCaptchaVisible)
+                {
+                    _joinMeetingModel.ConvertBase64ToImage(GlobalInstance.CaptchaText);
+                    CaptchaImageSource = _joinMeetingModel.CaptchaImageSource as ImageSource;
+                }
                 // The concatenation is non-empty if any one of the three error texts is present,
                 // and then the inline error replaces the popup.
                 if (!string.IsNullOrEmpty(responseDTO.ErrorMessageText + responseDTO.ErrorMeetingID + responseDTO.ErrorPasswordID))
