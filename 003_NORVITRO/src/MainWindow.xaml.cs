@@ -18,6 +18,7 @@ using NORVITRO.ViewModels;
 using NORVITRO.ViewModels.Chat;
 using NORVITRO.ViewModels.Contacts;
 using NORVITRO.ViewModels.DashBoard;
+using NORVITRO.ViewModels.JoinMeeting;
 using NORVITRO.Views;
 
 namespace NORVITRO
@@ -44,6 +45,7 @@ namespace NORVITRO
             Messenger.Default.Register<NotificationRefresh>(this, o => OnUiThread(CountNotification));
             Messenger.Default.Register<CancelUploadFiles>(this, o => OnUiThread(() => SimpleIoc.Default.GetInstance<InCallChatViewModel>().CancelUploading()));
             Messenger.Default.Register<NotificationMessageForConference>(this, async o => await LeaveMeeting(o.Type));
+            Messenger.Default.Register<WaitingRoomDialogModel>(this, o => OnUiThread(() => OpenWaitingRoom(o)));
         }
 
         private MainViewModel _viewModel => DataContext as MainViewModel;
@@ -98,6 +100,34 @@ namespace NORVITRO
             viewModel.RoomTitle = invite.RoomTitle;
             viewModel.InCallInviteContactViewModel.UpdateRoomDetails(invite);
             viewModel.OpenOverlayViews(view);
+        }
+
+        /// <summary>
+        /// A participant held in the lobby: the waiting room window, polling the room until the host
+        /// admits (then the meeting is joined), denies or ends it.
+        /// </summary>
+        private static void OpenWaitingRoom(WaitingRoomDialogModel model)
+        {
+            var view = ViewModelLocator.GetView<HostStartMeetingViewModel>();
+            var viewModel = (HostStartMeetingViewModel)view.DataContext;
+            viewModel.Extension = model.Extension;
+            viewModel.Pin = model.Pin;
+            viewModel.Hash = model.Hash;
+            viewModel.UserId = model.UserId;
+            viewModel.WaitingRoomId = model.WaitingRoomId;
+            viewModel.DisplayName = model.DisplayName;
+            viewModel.ShareScreen = model.ShareScreen;
+            viewModel.TransferCall = model.TransferCall;
+            viewModel.MeetingTitle = model.Topic;
+            viewModel.IsWaiting = model.IsWaitingEnabled;
+            viewModel.DialogMessage = DorriVo.Common.Properties.Resources.WaitingRoomDialogTitle;
+            // The camera and microphone choices made on the join screen carry over.
+            viewModel.CameraStatus = model.Video;
+            viewModel.AudioStatus = model.Audio;
+            GlobalVariables.Instance.InWaitingRoom = GlobalVariables.Instance.IsWaitingRoomInProgress = true;
+            viewModel.InitilizeCamera();
+            viewModel.OpenWaitingRoomInSeparateWindow(view);
+            viewModel.CheckRefreshTimer();
         }
 
         /// <summary>A notification was added for the user: one more on the badge.</summary>
