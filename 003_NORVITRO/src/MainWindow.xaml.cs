@@ -130,6 +130,15 @@ namespace NORVITRO
             viewModel.CheckRefreshTimer();
         }
 
+        /// <summary>The signed-in user's picture beside the name (as the participants list shows one).</summary>
+        private void OnProfilePicDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (sender is CustomControls.CachedProfilePic picControl && picControl.DataContext is ProfilePicInfo profilePicInfo)
+            {
+                picControl.ValidateUrl(profilePicInfo);
+            }
+        }
+
         /// <summary>A notification was added for the user: one more on the badge.</summary>
         private void CountNotification()
         {
