@@ -296,12 +296,20 @@ namespace NORVITRO.ViewModels.Meeting
         }
 
         /// <summary>
-        /// Opens the preparation room to join the selected meeting.
+        /// Opens the preparation room to start or join the selected meeting: the join screen offers
+        /// it by name and joins it by id.
         /// </summary>
         protected void OpenJoinMeeting()
         {
             MessengerInstance.Send(new PreparationRoomModel(false, false));
-            MessengerInstance.Send(new StartMeeting { isJoinMeeting = true, SelectedMeetingItem = SelectedMeetingItem });
+            MessengerInstance.Send(new StartMeeting
+            {
+                joinMeetingviaCalendar = true,
+                meetingName = SelectedMeetingItem?.Name,
+                isParticipant = SelectedMeetingItem?.IsParticipant ?? false,
+                _id = SelectedMeetingItem?.Id,
+                SelectedMeetingItem = SelectedMeetingItem
+            });
         }
 
         /// <summary>
