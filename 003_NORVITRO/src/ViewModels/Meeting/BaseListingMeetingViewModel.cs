@@ -9,6 +9,7 @@ using DorriVo.Entities.Meetings;
 using DorriVo.Entities.Ui;
 using NORVITRO.Core;
 using NORVITRO.ModelLayer.Interfaces;
+using NORVITRO.ViewModels.Conference;
 using NORVITRO.Services.Interfaces;
 using AppResources = DorriVo.Common.Properties.Resources;
 
@@ -348,17 +349,42 @@ namespace NORVITRO.ViewModels.Meeting
             }
 
             string header = meetingDetail.Webinar?.enabled == true ? AppResources.CancelWebinarHeader : AppResources.CancelMeeting;
-            var answer = await DialogService.ShowConfirmDialog(AppResources.CancelMeeting, header);
-            if (answer != DialogResult.Yes)
+            // A recurring meeting asks whether this occurrence or the whole series is cancelled.
+            var answer = SelectedMeetingItem?.IsRepeatMeeting == true
+                ? await AskRecurringCancel(header)
+                : await DialogService.ShowConfirmDialog(AppResources.CancelMeeting, header) == DialogResult.Yes ? DialogResult.JustThis : DialogResult.No;
+            if (answer != DialogResult.JustThis && answer != DialogResult.EntireSeries)
             {
                 return;
             }
 
-            var error = await ScheduleModel.CancelMeeting(DialogResult.JustThis, meetingDetail, meetingsBindingList, GlobalInstance.CurrentPage == "Meetings");
+            var error = await ScheduleModel.CancelMeeting(answer, meetingDetail, meetingsBindingList, GlobalInstance.CurrentPage == "Meetings");
             if (!string.IsNullOrEmpty(error))
             {
                 HandleMeetingApiFailure(error);
             }
+        }
+
+        /// <summary>
+        /// Shows the this-or-all chooser and waits for it to close: JustThis, EntireSeries or No.
+        /// </summary>
+        private async Task<DialogResult> AskRecurringCancel(string header)
+        {
+            var view = GetView<MuteDialogViewModel>();
+            var chooser = (MuteDialogViewModel)view.DataContext;
+            chooser.Header = header;
+            chooser.Message = AppResources.CancelMeeting;
+            chooser.IsDeleteRecur = chooser.IsJustThis = true;
+            chooser.UserDialogResult = DialogResult.No;
+            chooser.UpdateDialogService(DialogService);
+            chooser.OpenOverlayViews(view, true);
+            while (chooser.WaitingForConfirmation)
+            {
+                await Task.Delay(50);
+            }
+
+            chooser.IsDeleteRecur = false;
+            return chooser.UserDialogResult;
         }
 
         protected async Task DeclineMeeting()
