@@ -27,6 +27,7 @@ using NORVITRO.Services.Interfaces;
 using NORVITRO.Services.Models;
 using NORVITRO.Utilities;
 using NORVITRO.ViewModels.Conference;
+using NORVITRO.ViewModels.LiveStreaming;
 using NORVITRO.ViewModels.Profile;
 using NORVITRO.Views;
 using DorriVo.ModelLayer.Login.Interfaces;
@@ -146,6 +147,11 @@ namespace NORVITRO.ViewModels.DashBoard
                 this.RaisePropertyChanged(nameof(VirtualBackgroundVM));
             }
         }
+
+        /// <summary>
+        /// The saved live streams, shown in the live streaming tab (index 8).
+        /// </summary>
+        public ListLiveStreamingViewModel ListLiveStreamingVM { get; }
 
         private AudioVideoSettingsViewModel _audioVideoSettingsVM;
         public AudioVideoSettingsViewModel AudioVideoSettingsVM
@@ -1344,6 +1350,7 @@ namespace NORVITRO.ViewModels.DashBoard
             _conferenceViewModel = conferenceViewModel;
             VirtualBackgroundVM = new VirtualBackgroundViewModel(dialogService, serviceUtility);
             AudioVideoSettingsVM = new AudioVideoSettingsViewModel(dialogService, serviceUtility);
+            ListLiveStreamingVM = new ListLiveStreamingViewModel(dialogService, liveStreamingModel);
             // These two registrations live for the whole life of the view model. The per-open
             // registrations are made in SettingsLoadedMethod and removed in CloseSettingsMethod.
             MessengerInstance.Register<ProfileUpdate>(this, OnProfileUpdateMessageReceived);
@@ -1435,7 +1442,7 @@ namespace NORVITRO.ViewModels.DashBoard
                     await Task.Delay(1000);
 
                 OnTabIndexChangedMethod(bVidyoInitialisation);
-                GetLiveStreams();
+                await GetLiveStreams();
 
                 _virtualBackgroundVM.UpdateBackgroundMethod(_tabSelectedIndex);
                 TrackGoogleAnalyticsOnTabSelection();
@@ -1493,12 +1500,14 @@ namespace NORVITRO.ViewModels.DashBoard
             }
         }
 
-        private void GetLiveStreams()
+        private async Task GetLiveStreams()
         {
-            // Tab index 8 closes the meeting overlay.
+            // Tab index 8 closes the meeting overlay and loads the saved live streams.
             if (_tabSelectedIndex == 8)
             {
                 MessengerInstance.Send(new CloseMeetingOverlayView());
+                ListLiveStreamingVM.InitLiveStream();
+                await ListLiveStreamingVM.GetLiveStreamingAsync();
             }
         }
 
