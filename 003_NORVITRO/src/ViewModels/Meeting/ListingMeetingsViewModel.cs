@@ -572,9 +572,9 @@ namespace NORVITRO.ViewModels.Meeting
 
         protected virtual void RefreshMessageReceived(MeetingMessage model)
         {
-            // Only webinar messages trigger a reload, and the reload always refreshes from the
-            // service.
-            if (!model.IsWebinar || App.Current == null)
+            // Only meeting messages trigger a reload (the webinar list takes the webinar ones), and
+            // the reload always refreshes from the service.
+            if (model.IsWebinar || App.Current == null)
                 return;
             App.Current.Dispatcher.Invoke(async () => {
                 try
