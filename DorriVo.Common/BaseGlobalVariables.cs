@@ -271,6 +271,8 @@ namespace DorriVo.Common
             AuthorizationToken = string.Empty;
             EncryptDecryptToken = string.Empty;
             SessoinToken = string.Empty;
+            // A forced sign-out ends with the tokens; left set, it refuses the next sign-in's calls.
+            ForceLogOut = false;
         }
 
         public void CloseOverlayView(bool shouldCloseDynamicWindow = false, bool skipWebViewCheck = false)

@@ -52,12 +52,15 @@ namespace NORVITRO.Services
         public async Task<ServiceResult<OttUserCheckResponseModel>> IsOTTValidUser(UserValidationModel UserValidation)
         {
             var payLoad = JObject.FromObject(UserValidation, new JsonSerializer { NullValueHandling = NullValueHandling.Ignore });
-            return await PostAsync<OttUserCheckResponseModel>(Constants.IsOTTUser, payLoad, GAConstants.GA_Sign, nameof(IsOTTValidUser), nameof(IsOTTValidUser));
+            var result = await PostAsync<OttUserCheckResponseModel>(Constants.IsOTTUser, payLoad, GAConstants.GA_Sign, nameof(IsOTTValidUser), nameof(IsOTTValidUser));
+            // The callers read isOTT whatever the reply (an unknown account gets a 404).
+            result.Data = result.Data ?? new OttUserCheckResponseModel();
+            return result;
         }
 
         /// <summary>
-        /// A 200 reply is read into Data; any other reply gives HasError with the server's error
-        /// text, status code and switch token (a 429 reply offers to sign out another device).
+        /// Every reply sets StatusCode. A 200 reply is read into Data; any other reply gives HasError
+        /// with the server's error text and switch token (a 429 reply offers to sign out another device).
         /// </summary>
         private async Task<ServiceResult<T>> PostAsync<T>(string endPoint, JObject payLoad, string eventCategory, string eventAction, string methodName)
         {
@@ -69,6 +72,7 @@ namespace NORVITRO.Services
                 var content = new StringContent(payLoad.ToString(), Encoding.UTF8, "application/json");
                 var response = await _client.PostAsync(uri, content, payLoad.ToString(), eventCategory, eventAction, preLogin: true);
                 var responseString = response != null ? await response.Content.ReadAsStringAsync() : string.Empty;
+                result.StatusCode = response != null ? response.StatusCode : result.StatusCode;
                 if (response != null && response.StatusCode == HttpStatusCode.OK)
                 {
                     if (typeof(T) != typeof(bool))
@@ -81,7 +85,6 @@ namespace NORVITRO.Services
                 {
                     var error = CommonUtility.ParseError(responseString);
                     result.HasError = true;
-                    result.StatusCode = response != null ? response.StatusCode : result.StatusCode;
                     result.Message = error?.errors ?? Resources.GeneralErrorMsg;
                     result.Token = error?.token;
                 }

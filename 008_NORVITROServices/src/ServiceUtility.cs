@@ -293,7 +293,9 @@ namespace NORVITRO.Services
             };
 
             request.Headers.Authorization = new AuthenticationHeaderValue(DorriVoConstant.Accesstoken);
-            bool isSuccess = await ValidateRefreshTokenApiResponse(await _restClient.SendAsync(request), uri, initialize);
+            // Sent as a refresh, so the client does not start another refresh for the expired token
+            // while this one holds the lock.
+            bool isSuccess = await ValidateRefreshTokenApiResponse(await _restClient.SendAsync(request, uri, refresh: true), uri, initialize);
 
             Logger.Instance.Info(_entityIdentification, "Ended", isLogInRelease: true, methodName: nameof(RefreshTokenRequest));
             return isSuccess;

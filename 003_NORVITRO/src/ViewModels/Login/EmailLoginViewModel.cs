@@ -386,7 +386,7 @@ namespace NORVITRO.ViewModels.Login
         #region "Method Implementation "
 
         /// <summary>
-        /// to open pwd change link
+        /// to open the in-app password reset page
         /// </summary>
         private void ForgotPasswordMethod()
         {
@@ -394,9 +394,7 @@ namespace NORVITRO.ViewModels.Login
             {
 
                 _serviceUtility.TrackGAEvent(GAConstants.GA_Sign, GAConstants.GA_ForgotPassword);
-                // The host name is put into the forgot password format text, which is then opened
-                // with the system's default handler.
-                Process.Start(string.Format(AppConfigSettings.ForgotPassword, AppConfigSettings.HostName));
+                MessengerInstance.Send(new DorriVo.Entities.Ui.ForgotPasswordModel());
 
             }
             catch (Exception ex)
