@@ -1581,6 +1581,8 @@ namespace NORVITRO.Services
 
         public void CenterMainWindow()
         {
+            // Restored here rather than by the model layer, which stays free of WPF types.
+            Application.Current.MainWindow.WindowState = WindowState.Normal;
             CenterAlignMainWindow();
         }
 

@@ -39,7 +39,7 @@ namespace NORVITRO.Services.Interfaces
 
         Task ResetValues();
         /// <summary>
-        /// Used to Center the Main Window 
+        /// Restores the main window from minimized or maximized and centres it.
         /// </summary>       
         void CenterMainWindow();
 

@@ -427,7 +427,6 @@ namespace NORVITRO.ModelLayer
                 }
                 else
                 {
-                    Application.Current.MainWindow.WindowState = WindowState.Normal;
                     _serviceUtilities.CenterMainWindow();
                     Messenger.Default.Send(new PreLoginModel { IsReset = true });
                 }
