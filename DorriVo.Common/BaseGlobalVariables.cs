@@ -111,14 +111,17 @@ namespace DorriVo.Common
 
         public string CurrentEnvironment { get; set; }
         public string CurrentPage { get; set; }
-        public string UiCulture { get; set; }
+        public string UiCulture { get; set; } = Constants.DefaultEnglishLangCode;
         public string DeviceType { get; set; }
         public string DeviceUUid { get; set; }
         public string HashDeviceUid { get; set; }
         public string HashUserId { get; set; }
         public string IpAddress { get; set; }
         public string OSVersion { get; set; }
-        public string DomainName { get; set; }
+        /// <summary>
+        /// The site of the environment in use, as the upload and network probe address it.
+        /// </summary>
+        public string DomainName => "https://" + AppConfigSettings.HostName;
         public string GuestName { get; set; }
         public string UserStatus { get; set; }
         public string DorriVoTune { get; set; }
@@ -173,7 +176,10 @@ namespace DorriVo.Common
         public bool ChangePasswordFlow { get; set; }
         public bool RequirementClose { get; set; }
         public bool ShowFeedback { get; set; }
-        public bool ShowMSIUpdate { get; set; }
+        /// <summary>
+        /// Only an installed MSI can be upgraded by its updater.
+        /// </summary>
+        public bool ShowMSIUpdate => MsiInstalled;
         public bool MsiInstalled { get; set; }
         public bool NORVITROLogin { get; set; }
         public bool SSOLogin { get; set; }
