@@ -42,7 +42,7 @@ namespace NORVITRO.Services
         protected readonly IJournalService journalService;
         protected bool pollingStarted;
         protected readonly IMessageProcesser messageProcesser;
-        private bool _networkState;
+        private bool _networkState = true;
         private IPAddress _ipAddress;
         private bool _eventsSubscribed;
         /// <summary>
