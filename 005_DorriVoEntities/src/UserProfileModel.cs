@@ -91,10 +91,10 @@ namespace DorriVo.Entities
         /// <summary>
         /// Microphone off
         /// </summary>
-        public bool microphoneOff { get; set; }
+        public bool? microphoneOff { get; set; }
         /// <summary>
         /// Video off
         /// </summary>
-        public bool videoOff { get; set; }
+        public bool? videoOff { get; set; }
     }
 }
