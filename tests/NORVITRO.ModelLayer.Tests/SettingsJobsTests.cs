@@ -1,0 +1,170 @@
+using NORVITRO.Services.Tests;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using DorriVo.Common;
+using DorriVo.Constant;
+using DorriVo.Entities;
+using DorriVo.Entities.RequestModels;
+using DorriVo.Entities.ResponseModels;
+using GalaSoft.MvvmLight.Ioc;
+using Moq;
+using Newtonsoft.Json.Linq;
+using NORVITRO.Services;
+using NORVITRO.Services.Interfaces;
+using NORVITRO.Services.Socket_Layer;
+using Xunit;
+
+namespace NORVITRO.ModelLayer.Tests
+{
+    /// <summary>
+    /// The profile menu's and settings' jobs as their view models call them: profile save,
+    /// presence, report a problem with its logs, the update check, and feedback after a call,
+    /// against the test backend.
+    /// </summary>
+    public class SettingsJobsTests : IDisposable
+    {
+        private readonly TestServer _server = new TestServer();
+        private readonly RestClient _client = new RestClient();
+        private readonly string _hostName = AppConfigSettings.HostName;
+
+        public SettingsJobsTests()
+        {
+            Constants.BaseEndPoint = _server.Url + "api/";
+            DorriVoConstant.Accesstoken = "access-1";
+        }
+
+        public void Dispose()
+        {
+            SimpleIoc.Default.Reset();
+            AppConfigSettings.HostName = _hostName;
+            BaseGlobalVariables.Instance.UserProfile = null;
+            BaseGlobalVariables.Instance.AppConfig = null;
+            BaseGlobalVariables.Instance.MsiInstalled = false;
+            BaseGlobalVariables.Instance.NORVITROLogin = false;
+            DorriVoConstant.Accesstoken = null;
+            _client.Dispose();
+            _server.Dispose();
+        }
+
+        [Fact]
+        public async Task SavedProfileSendsOnlyTheFormsFieldsAndKeepsTheReloadedProfile()
+        {
+            _server.Reply(200, "{}").Reply(200, "{\"_id\":\"me\",\"name\":\"Asha\",\"department\":\"Sales\"}");
+            var service = new ProfileService(_client, new Mock<IServiceUtility>().Object);
+
+            // As ProfileSettingsViewModel saves and then reloads the profile.
+            Assert.True((await service.UpdateProfile(new UpdateProfileModel { name = "Asha", lname = "Rao", department = "Sales" })).Data);
+            await service.GetUserProfileFromNodeAPI(false);
+
+            var save = _server.Requests.First();
+            Assert.Equal("PUT /api/my_profile/update", save.Method + " " + save.Path);
+            var body = JObject.Parse(save.Body);
+            Assert.Equal("Rao", (string)body["lname"]);
+            // The join defaults (microphone, video) are not the form's to reset.
+            Assert.Equal(new[] { "name", "lname", "department" }, body.Properties().Select(p => p.Name));
+            Assert.Equal("/api/my_profile", _server.Requests.Last().Path);
+            Assert.Equal("Sales", BaseGlobalVariables.Instance.UserProfile.department);
+        }
+
+        [Fact]
+        public async Task ChosenPresenceIsSentWithoutWaitingForANetworkChange()
+        {
+            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "me" };
+            SimpleIoc.Default.Register(() => new Mock<IJournalService>().Object);
+            SimpleIoc.Default.Register(() => new Mock<IMessageProcesser>().Object);
+
+            // MainViewModel's UserStatus hands the status picked in the profile menu to the socket service.
+            await new SocketService(_client).SetPresenceState("busy");
+
+            var request = _server.Requests.Single();
+            Assert.Equal("PUT /api/notifications/setuserstatus", request.Method + " " + request.Path);
+            Assert.Equal("busy", (string)JObject.Parse(request.Body)["status"]);
+        }
+
+        [Fact]
+        public async Task ReportWithLogsUploadsTheArchiveToTheHostThenSendsTheReportWithItsFileId()
+        {
+            DorriVoConstant.Accesstoken = null;
+            var appData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            var logs = Path.Combine(appData, "NORVITRO", "NORVITROLogs");
+            var hadLogs = Directory.Exists(logs);
+            Directory.CreateDirectory(logs);
+            var problemTime = DateTime.Now.AddMinutes(-5);
+            _server.Reply(200, "{\"id\":\"file-1\"}");
+            try
+            {
+                using (var https = new TlsFront(_server))
+                {
+                    AppConfigSettings.HostName = "127.0.0.1:" + https.Port;
+                    var report = new ReportProblemModel { feature = "Chat", problemType = "Other", problemDescription = "No sound", IsIncludeFile = true };
+
+                    Assert.True((await new ReportProblemService(_client).SendReport(report, problemTime)).Data);
+                }
+            }
+            finally
+            {
+                Directory.Delete(Path.Combine(appData, "NORVITRO", "ReportLog" + problemTime.ToString("yyyy-MM-dd-HH-mm-ss-fff")), true);
+                if (!hadLogs) Directory.Delete(logs);
+            }
+
+            var upload = _server.Requests.First();
+            Assert.Equal("POST /upload/stream", upload.Method + " " + upload.Path);
+            Assert.Contains("name=\"myfile\"; filename=\"ReportLog", upload.Body);
+            // The zip holds the report folder (its entries are named in the clear).
+            Assert.Contains("ReportLog" + problemTime.ToString("yyyy-MM-dd-HH-mm-ss-fff") + "/AgoraLogs/", upload.Body);
+            var sent = _server.Requests.Last();
+            Assert.Equal("POST /api/logs/upload", sent.Method + " " + sent.Path);
+            Assert.Equal("file-1", (string)JObject.Parse(sent.Body)["fileId"]);
+            Assert.True((bool)JObject.Parse(sent.Body)["IsIncludeFile"]);
+        }
+
+        [Fact]
+        public async Task InstalledMsiAsksItsUpdaterAboutTheFeedOnTheHostAndOffersTheUpdate()
+        {
+            // The updater the installer puts beside the app, here one that records its arguments and finds an update.
+            var updater = Path.Combine(BaseGlobalVariables.Instance.AssemblyDirectoryPath, "DorriVoUpdater.exe");
+            File.WriteAllText(updater, "#!/bin/sh\necho \"$@\" >> \"$0.args\"\n");
+            Process.Start("chmod", "+x \"" + updater + "\"").WaitForExit();
+            AppConfigSettings.HostName = "127.0.0.1:" + new Uri(_server.Url).Port;
+            BaseGlobalVariables.Instance.MsiInstalled = true;
+            BaseGlobalVariables.Instance.NORVITROLogin = true;
+            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "me" };
+            BaseGlobalVariables.Instance.AppConfig = new AppConfig();
+            var model = new MsiUpdateModel();
+            var checkedUpdate = new TaskCompletionSource<bool>();
+            model.OnUpdateCheckCompleted += () => checkedUpdate.TrySetResult(model.UpdateAvailable);
+            try
+            {
+                model.VersionCheck();
+
+                Assert.Same(checkedUpdate.Task, await Task.WhenAny(checkedUpdate.Task, Task.Delay(20000)));
+                Assert.True(checkedUpdate.Task.Result);
+                Assert.Contains("/justcheck -url https://" + AppConfigSettings.HostName + "/download/windows/updates/enterprise/dorrivoupdater.ini",
+                    File.ReadAllText(updater + ".args"));
+            }
+            finally
+            {
+                File.Delete(updater);
+                File.Delete(updater + ".args");
+            }
+        }
+
+        [Fact]
+        public async Task FeedbackRatingAndReasonsArePosted()
+        {
+            // As FeedbackViewModel's Submit builds it from the stars and the reasons picked.
+            var feedback = new Feedback { client = "Windows", star = 3, reason = new Dictionary<string, string> { ["audio"] = "Audio issue" } };
+
+            Assert.False((await new ConferenceService(_client).PostFeedback(feedback, "Feedback", "Submit")).HasError);
+
+            var request = _server.Requests.Single();
+            Assert.Equal("POST /api/feedback/capture", request.Method + " " + request.Path);
+            Assert.Equal(3, (int)JObject.Parse(request.Body)["star"]);
+            Assert.Equal("Audio issue", (string)JObject.Parse(request.Body)["reason"]["audio"]);
+        }
+    }
+}
