@@ -17,7 +17,8 @@ namespace DorriVo.Entities.Ui
         private string _userId;
         private string _name;
         private string _profilePicture = "noprofilepic";
-        private Brush _fillBrush;
+        // A Brush, kept in an object field so the class loads where WPF is absent (the tests under Mono).
+        private object _fillBrush;
         private string _initials;
         private bool _isGuest;
         private ProfilePicInfo _profilePicData;
@@ -62,7 +63,7 @@ namespace DorriVo.Entities.Ui
         }
         public Brush FillBrush
         {
-            get => _fillBrush;
+            get => (Brush)_fillBrush;
             set
             {
                 _fillBrush = value;
