@@ -1,0 +1,109 @@
+using NORVITRO.Services.Tests;
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using DorriVo.Common;
+using DorriVo.Constant;
+using DorriVo.Entities.RequestModels;
+using DorriVo.ModelLayer.Chat;
+using Moq;
+using Newtonsoft.Json.Linq;
+using NORVITRO.ModelLayer.Interfaces;
+using NORVITRO.Services;
+using NORVITRO.Services.Interfaces;
+using Xunit;
+
+namespace NORVITRO.ModelLayer.Tests
+{
+    /// <summary>
+    /// The chat editor's jobs against the test backend: sending a message as the chat view models
+    /// post it, and the attachment's upload and download through the cloud service.
+    /// </summary>
+    public class ChatAttachmentTests : IDisposable
+    {
+        private readonly TestServer _server = new TestServer();
+        private readonly RestClient _client = new RestClient();
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+        private readonly AttachmentModel _attachments;
+
+        public ChatAttachmentTests()
+        {
+            Constants.BaseEndPoint = _server.Url + "api/";
+            Constants.UploadTejDriveCloudApiBaseUrl = _server.Url;
+            DorriVoConstant.Accesstoken = "access-1";
+            BaseGlobalVariables.Instance.JcId = "jc-1";
+            BaseGlobalVariables.Instance.SessoinToken = "session-1";
+            var login = new Mock<ITaltalixCloudLoginModel>();
+            login.Setup(l => l.GetAuthorizationToken()).ReturnsAsync("auth-1");
+            var serviceUtility = new Mock<IServiceUtility>().Object;
+            _attachments = new AttachmentModel(new ChatService(_client), new Mock<IDialogService>().Object, serviceUtility,
+                new TaltalixCloudService(_client, serviceUtility), login.Object);
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            DorriVoConstant.Accesstoken = null;
+            BaseGlobalVariables.Instance.JcId = null;
+            BaseGlobalVariables.Instance.SessoinToken = null;
+            BaseGlobalVariables.Instance.AuthorizationToken = null;
+            Directory.Delete(_folder, true);
+            _client.Dispose();
+            _server.Dispose();
+        }
+
+        [Fact]
+        public async Task MessageGoesToItsThreadAndAnInCallGroupMessageToTheMeetingChat()
+        {
+            _server.Reply(200, "{\"_id\":\"m-9\"}");
+            var chat = new ChatService(_client);
+            var message = new ChatMessagePostModel { messageComponent = new MessageComponent { text = "Hello" } };
+
+            var sent = await chat.PostMessage(message, "t-1", isIncall: true);
+            message.dorrivoId = "dv-1";
+            await chat.PostMessage(message, "t-1", isIncall: true, isGroup: true);
+
+            var requests = _server.Requests.ToArray();
+            Assert.Equal("m-9", sent.Data._id);
+            Assert.Equal("POST /api/chat/thread/t-1/messages", requests[0].Method + " " + requests[0].Path);
+            Assert.Equal("Hello", (string)JObject.Parse(requests[0].Body)["messageComponent"]["text"]);
+            Assert.Equal("/api/chat/getThreadForChat/postmessage", requests[1].Path);
+            Assert.Equal("dv-1", (string)JObject.Parse(requests[1].Body)["dorrivoId"]);
+        }
+
+        [Fact]
+        public async Task UploadedFileBecomesTheAttachmentTheNextMessageCarries()
+        {
+            var file = Path.Combine(_folder, "notes.txt");
+            File.WriteAllText(file, "file body");
+            // Two clock reads (not parsed: the local clock is used), then the upload's reply.
+            _server.Reply(200, "{}").Reply(200, "{}")
+                .Reply(201, "{\"objectKey\":\"k-1\",\"objectName\":\"notes.txt\",\"meetingFileUrl\":\"http://127.0.0.1/f/k-1\"}");
+
+            var result = await _attachments.UploadAttachedFiles("t-1", file, "notes.txt", CancellationToken.None);
+
+            var upload = _server.Requests.Last();
+            Assert.Equal("POST /upload/files", upload.Method + " " + upload.Path);
+            Assert.Equal("Basic auth-1", upload.Authorization);
+            Assert.Contains("file body", upload.Body);
+            Assert.True(result.IsFileUploadSucceed);
+            Assert.Equal(new[] { "k-1", "notes.txt", "http://127.0.0.1/f/k-1", "9" },
+                new[] { result.Attachments.fileID, result.Attachments.fileName, result.Attachments.downloadURL, result.Attachments.fileSize });
+        }
+
+        [Fact]
+        public async Task DownloadSavesTheFileAndANameTakenAlreadyGetsANumberedCopy()
+        {
+            _server.Reply(200, "{}").Reply(200, "first").Reply(200, "{}").Reply(200, "second");
+
+            Assert.True(await _attachments.DownloadFile(_folder, "notes.txt", _server.Url + "f/k-1", "t-1"));
+            Assert.True(await _attachments.DownloadFile(_folder, "notes.txt", _server.Url + "f/k-1", "t-1"));
+
+            Assert.Equal("/f/k-1", _server.Requests.Last().Path);
+            Assert.Equal("first", File.ReadAllText(Path.Combine(_folder, "notes.txt")));
+            Assert.Equal("second", File.ReadAllText(Path.Combine(_folder, "notes(1).txt")));
+        }
+    }
+}

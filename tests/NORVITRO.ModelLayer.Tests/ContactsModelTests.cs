@@ -1,0 +1,126 @@
+using NORVITRO.Services.Tests;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using DorriVo.Common;
+using DorriVo.Common.Properties;
+using DorriVo.Constant;
+using DorriVo.Entities;
+using DorriVo.Entities.DTOs;
+using DorriVo.Entities.RequestModels;
+using GalaSoft.MvvmLight.Messaging;
+using Moq;
+using Newtonsoft.Json.Linq;
+using NORVITRO.ModelLayer.Interfaces;
+using NORVITRO.Services;
+using NORVITRO.Services.Interfaces;
+using Xunit;
+
+namespace NORVITRO.ModelLayer.Tests
+{
+    /// <summary>
+    /// The contacts screens' jobs against the test backend: starring a contact, creating a group,
+    /// dialling a VC room from a call and the search. "UnitTest" is the name the DTOs take without
+    /// drawing initials, whose brushes need WPF.
+    /// </summary>
+    public class ContactsModelTests : IDisposable
+    {
+        private readonly TestServer _server = new TestServer();
+        private readonly RestClient _client = new RestClient();
+        private readonly Mock<IDialogService> _dialogService = new Mock<IDialogService>();
+        private readonly Mock<IServiceUtility> _serviceUtility = new Mock<IServiceUtility>();
+
+        public ContactsModelTests()
+        {
+            Constants.BaseEndPoint = _server.Url + "api/";
+            DorriVoConstant.Accesstoken = "access-1";
+            DorriVoConstant.Uid = "me";
+        }
+
+        public void Dispose()
+        {
+            Messenger.Reset();
+            DorriVoConstant.Accesstoken = null;
+            DorriVoConstant.Uid = null;
+            BaseGlobalVariables.Instance.NORVITROLogin = false;
+            BaseGlobalVariables.Instance.GlobalSearchResponse = null;
+            _client.Dispose();
+            _server.Dispose();
+        }
+
+        [Fact]
+        public async Task StarringAContactPostsItsIdAndUnstarringDeletesItsFavourite()
+        {
+            // A refusal, as the starred reply's DTO can't be read where WPF is absent.
+            _server.Reply(409, "{\"errors\":\"Already starred\"}");
+            var model = new FavouriteModel(new FavouriteService(_client));
+
+            var starred = await model.CreateFavourite("u-2", FavouritesResourceType.STAR.ToString().ToLower(), null, null);
+            var unstarred = await model.RemoveFavourite(new FavouriteDto { FabId = "fav-9", SingleCall = true }, null, null);
+
+            var requests = _server.Requests.ToArray();
+            Assert.Equal("Already starred", starred.Message);
+            Assert.False(unstarred.HasError);
+            Assert.Equal("POST /api/favourites/star", requests[0].Method + " " + requests[0].Path);
+            Assert.Equal("u-2", (string)JObject.Parse(requests[0].Body)["resourceId"]);
+            Assert.Equal("DELETE /api/favourites/singlecall", requests[1].Method + " " + requests[1].Path);
+            Assert.Equal("fav-9", (string)JObject.Parse(requests[1].Body)["resourceId"]);
+        }
+
+        [Fact]
+        public async Task NewGroupNeedsTwoOthersAndIsCreatedWithoutItsOwner()
+        {
+            _server.Reply(200, "{\"_id\":\"g-1\",\"title\":\"UnitTest\"}");
+            var model = new GroupsModel(_dialogService.Object, new GroupsService(_client), new Mock<IGlobalSearchModel>().Object, _serviceUtility.Object);
+            CallUserDto Member(string id) => new CallUserDto { UserId = id };
+
+            var refused = await model.CreateOrEditGroupDetails(new UserGroupDto { Title = "UnitTest", Members = new List<CallUserDto> { Member("u-2") } }, false);
+            Assert.Equal(Resources.CreateGroupsSelectedMembersMsg, refused.Message);
+            Assert.Empty(_server.Requests);
+
+            var created = await model.CreateOrEditGroupDetails(new UserGroupDto { Title = "UnitTest", Members = new List<CallUserDto> { Member("me"), Member("u-2"), Member("u-3") } }, false);
+
+            var request = _server.Requests.Single();
+            Assert.Equal("POST /api/groups/", request.Method + " " + request.Path);
+            Assert.Equal(new[] { "u-2", "u-3" }, JObject.Parse(request.Body)["members"].ToObject<string[]>());
+            Assert.Equal("g-1", created.Data._id);
+        }
+
+        [Fact]
+        public async Task DiallingARoomSendsItsAddressAndARefusalIsShown()
+        {
+            var model = new VCModel(_dialogService.Object, new Mock<IGlobalSearchModel>().Object, new Mock<IVCService>().Object,
+                new Mock<IConfigService>().Object, new ConferenceService(_client), _serviceUtility.Object);
+            VCInviteDtl Dial() => new VCInviteDtl
+            {
+                roomID = "9", vcIds = new List<string>(), manualIps = new List<ManualIps> { new ManualIps { type = "SIP", ipaddress = "10.0.0.5" } }
+            };
+            _server.Reply(200, "{}").Reply(400, "{\"errors\":\"Room is busy\"}");
+
+            Assert.True(await model.InviteVC(Dial(), _dialogService.Object));
+            Assert.False(await model.InviteVC(Dial(), _dialogService.Object));
+
+            var dial = _server.Requests.First();
+            Assert.Equal("POST /api/vc/invite/", dial.Method + " " + dial.Path);
+            Assert.Equal("9", (string)JObject.Parse(dial.Body)["roomID"]);
+            Assert.Equal("10.0.0.5", (string)JObject.Parse(dial.Body)["manualIps"][0]["ipaddress"]);
+            _dialogService.Verify(d => d.ShowOkDialog("Room is busy", It.IsAny<string>(), true, ""), Times.Once());
+        }
+
+        [Fact]
+        public async Task SearchReturnsTheRoomsFoundAndAnUnknownEmailIsLookedUpInTheDirectory()
+        {
+            BaseGlobalVariables.Instance.NORVITROLogin = true;
+            _server.Reply(200, "{\"vcs\":[{\"_id\":\"vc-1\",\"name\":\"UnitTest\",\"ipaddress\":\"10.0.0.5\"}]}");
+            var model = new GlobalSearchModel(new GlobalSearchService(_client), _dialogService.Object, new Mock<ISocketService>().Object, _serviceUtility.Object);
+
+            var found = await model.GlobalSearch("board", "vcs");
+            await model.GlobalSearch("asha@example.com");
+
+            Assert.Equal("10.0.0.5", found.VCS.Single().Ipaddress);
+            Assert.Equal(new[] { "/api/search/v1?limit=50&offset=0&keyword=board&type=vcs", "/api/search/v1?limit=50&offset=0&keyword=asha@example.com",
+                "/api/contacts/search?keyword=asha@example.com&offset=0&limit=20" }, _server.Requests.Select(r => r.Path));
+        }
+    }
+}
