@@ -9,6 +9,8 @@ using DorriVo.Entities;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Ui;
 using DorriVo.Entities.Ui.Login;
+using DorriVo.MediaEngine;
+using DorriVo.MediaEngine.Conference;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -54,6 +56,9 @@ namespace NORVITRO
             // The container picks the socket service from the app config, so it is fetched first.
             var appConfig = await ConfigService.GetAppConfigAtStart();
             BaseGlobalVariables.Instance.AppConfig = appConfig.Data ?? BaseGlobalVariables.Instance.AppConfig ?? new AppConfig();
+            // The media engine and its device manager, before any view model reads them.
+            TaltalixCallWrapper.Initialize();
+            DeviceManager.GetAgoraInstance(TaltalixCallWrapper.GetInstance());
             ViewModelLocator.RegisterDependencies();
             _viewModelLocator = new ViewModelLocator();
             if (BaseAppConfigSettings.AppAnalyticsEnabled)

@@ -37,6 +37,8 @@ namespace DorriVo.Constant
         public static readonly string SignUp;
         public static readonly string ForgotPassword;
         public static readonly string EditProfile;
+        /// <summary>The shared whiteboard's page: host, whiteboard id and token fill {0}, {1} and {2}.</summary>
+        public static readonly string WhiteBoardPage;
         public static readonly string SSOLoginLink;
         public static readonly string pageSize;
         public static readonly bool AppAnalyticsEnabled;
@@ -86,6 +88,7 @@ namespace DorriVo.Constant
                 SignUp = ConfigurationManager.AppSettings[Constants.SignUp];
                 ForgotPassword = ConfigurationManager.AppSettings[Constants.Forgotpassword];
                 EditProfile = ConfigurationManager.AppSettings[Constants.EditProfile];
+                WhiteBoardPage = ConfigurationManager.AppSettings[Constants.WhiteBoardPage];
                 SSOLoginLink = ConfigurationManager.AppSettings[Constants.SSOLoginLink];
                 ApiBaseUrl = ConfigurationManager.AppSettings[Constants.ApiBaseUrl];
                 SocketBaseUrl = ConfigurationManager.AppSettings[Constants.SocketBaseUrl];

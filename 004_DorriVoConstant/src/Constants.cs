@@ -623,6 +623,7 @@ namespace DorriVo.Constant
         public static readonly string SignUp = "SignUp";
         public static readonly string Forgotpassword = "ForgotPassword";
         public static readonly string EditProfile = "EditProfile";
+        public static readonly string WhiteBoardPage = "WhiteBoardPage";
         public static readonly string SSOLoginLink = "SSOLoginLink";
         public static readonly string ApiBaseUrl = "ApiBaseUrl";
         public static readonly string SocketBaseUrl = "SocketBaseUrl";

@@ -18,7 +18,7 @@ namespace ObreNex.Tests
     /// index 0, reached by the receiver's DorriVoClientWire, and ScreenShareClientWire calling the
     /// receiver that ScreenShareHostWire serves on port index 1.
     /// </summary>
-    public class ScreenShareWireTests : IDisposable
+    public partial class ScreenShareWireTests : IDisposable
     {
         private readonly ClientMessaging _client = new ClientMessaging();
         private readonly TcpHost _clientHost;
@@ -111,7 +111,8 @@ namespace ObreNex.Tests
             public void InitializeScreenShare() => Initialized.Set();
             public void ScreenShareFailedNotification() => Failed.Set();
             public bool ReceivedHealthCheckNotification() => true;
-            public void ScreenShareSuccessNotification(bool isScreenShare, int userId) { }
+            public BlockingCollection<string> Succeeded { get; } = new BlockingCollection<string>();
+            public void ScreenShareSuccessNotification(bool isScreenShare, int userId) => Succeeded.Add($"{isScreenShare} {userId}");
             public void ScreenShareReJoinSuccessNotification() { }
             public void ScreenShareStoppedNotification() { }
             public void ScreenShareReStartedNotification() { }

@@ -914,6 +914,7 @@ namespace NORVITRO.ViewModels
             MessengerInstance.Register<SharedScreenItem>(this, async (o) => { await StartShareSelectedItem(o); });
 
             MessengerInstance.Register<ToastAttributes>(this, DisplayToastOnAttributes);
+            MessengerInstance.Register<NotificationMessageForConference>(this, async o => await BreakoutOrWhiteBoardRequestReceived(o));
 
 
 

@@ -79,6 +79,7 @@ namespace NORVITRO.ViewModels
                 MessengerInstance.Unregister<CloseNotificationToast>(this);
                 MessengerInstance.Unregister<SharedScreenItem>(this);
                 MessengerInstance.Unregister<ToastAttributes>(this);
+                MessengerInstance.Unregister<NotificationMessageForConference>(this);
                 // C# event removal with a handler that was never attached does nothing, so this
                 // line is harmless when registration was partial.
                 _screenShareModel.ScreenShareInfo -= ScreenShareInfo;

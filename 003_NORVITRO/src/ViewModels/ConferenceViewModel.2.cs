@@ -36,7 +36,8 @@ namespace NORVITRO.ViewModels
                 // reply, so a null result or an exception leaves it disabled.
                 IsStartBreakoutEnable = false;
                 var result = await _breakoutRoomService.StartBreakout(GlobalInstance.HistoryId);
-                if (result != null && result.Data)
+                // The service's Data stays true on failure; HasError tells a refused start.
+                if (result != null && !result.HasError)
                 {
                     IsBRSessionStart = true;
                     // Rooms are fetched two seconds after the server confirms the start.
@@ -132,8 +133,8 @@ namespace NORVITRO.ViewModels
                     return;
                 }
                 var result = await _breakoutRoomService.EndBreakout(GlobalInstance.HistoryId);
-                // A reply that is neither success nor error leaves the UI unchanged.
-                if (result?.Data == true)
+                // The service's Data stays true on failure; HasError tells a refused end.
+                if (result?.HasError == false)
                 {
                     await EndBreakoutRoomSession();
                 }

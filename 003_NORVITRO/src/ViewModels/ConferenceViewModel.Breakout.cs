@@ -1,5 +1,6 @@
 using DorriVo.Common;
 using DorriVo.Constant;
+using DorriVo.Entities.Messages;
 using DorriVo.Entities.RequestModels;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Ui;
@@ -486,9 +487,8 @@ namespace NORVITRO.ViewModels
             try
             {
                 var serviceResult = await _breakoutRoomService.UnassignAll(GlobalInstance.HistoryId);
-                // Success is read from Data being true. When Data is false with no error, nothing
-                // happens.
-                if (serviceResult != null && serviceResult.Data)
+                // The service's Data stays true on failure; HasError tells a refused unassign.
+                if (serviceResult != null && !serviceResult.HasError)
                 {
                     await GetBreakoutRooms(isBreakRoomRefresh: true);
                     IsStartBreakoutEnable = false;
@@ -508,5 +508,43 @@ namespace NORVITRO.ViewModels
         }
 
         #endregion UnassignCommand Command
+
+        /// <summary>
+        /// The breakout dialogs' and the hang-up's requests, and a whiteboard's stop, reach the
+        /// method that does each. Other types are for other receivers.
+        /// </summary>
+        private async Task BreakoutOrWhiteBoardRequestReceived(NotificationMessageForConference notification)
+        {
+            switch (notification.Type)
+            {
+                case "DeleteBreakoutRoom":
+                    CloseOverlayViews();
+                    await DeleteBreakoutRoomMethod();
+                    break;
+                case "EndBreakoutRoom":
+                    CloseOverlayViews();
+                    await EndBreakoutRoomMethod();
+                    break;
+                case "LeaveBreakoutRoom":
+                    CloseOverlayViews();
+                    await LeaveBreakoutRoom();
+                    break;
+                case "HostJoinMainRoom":
+                    await JoinMainRoomMethod();
+                    break;
+                case "LeaveBreakoutPopUp":
+                    OpenDeleteBreakoutRoomMethod(false, false);
+                    break;
+                case "GetBreakoutRooms":
+                    CloseOverlayViews();
+                    await GetBreakoutRooms(isBreakRoomRefresh: true);
+                    break;
+                case "StopWhiteBoard":
+                    // The whiteboard's page hides and the tiles return to the layout they had.
+                    IsWhiteBoardShared = false;
+                    LayoutVM.ChangeLayout(LayoutVM.CurrentLayout, LayoutVM.CurrentTiles, true);
+                    break;
+            }
+        }
     }
 }

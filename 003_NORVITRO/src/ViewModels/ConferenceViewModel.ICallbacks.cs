@@ -136,7 +136,7 @@ namespace NORVITRO.ViewModels
                 await ParticipantsVM.ParticipantsReFetchMethod(true);
                 GAEParticipantsClickedStatus(GAConstants.GA_SuccessBreakoutRoom, GAConstants.GA_Success);
                 MessengerInstance.Send(new NotificationMessageForConference("SetPopupTipsPosition"));
-                HandleRightSideView(BottomPanleViews.None);
+                HandleRightSideView(BottomPanleViews.Partcipant);
             }
             catch (Exception ex)
             {

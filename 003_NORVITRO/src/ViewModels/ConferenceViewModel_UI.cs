@@ -45,6 +45,9 @@ namespace NORVITRO.ViewModels
             {
                 case BottomPanleViews.Partcipant:
                     viewToShow = _participantPanelView;
+                    // Its tabs (the participants list, the invite search) read the participants
+                    // view model.
+                    viewToShow.DataContext = ParticipantsVM;
                     break;
                 case BottomPanleViews.Settings:
                     viewToShow = _inCallSettingsView;
@@ -55,7 +58,7 @@ namespace NORVITRO.ViewModels
                 case BottomPanleViews.HostControl:
                     // Host controls, more options and layout views come from the locator and get
                     // their DataContext set on every call. The participant, settings, chat and
-                    // virtual background views are the cached fields, returned unchanged.
+                    // virtual background views are the cached fields.
                     viewToShow = ViewModelLocator.GetView<HostControlsViewModel>(false) as HostOptionsView;
                     viewToShow.DataContext = HostControlsVM;
                     break;

@@ -7,6 +7,7 @@ namespace DorriVo.Entities.Enums
     {
         Share,
         AudioShare,
-        METRICS
+        /// <summary>The screen share under the name ObreNex's window checks before reporting it started.</summary>
+        METRICS = Share
     }
 }

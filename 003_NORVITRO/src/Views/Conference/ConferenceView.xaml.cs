@@ -1,4 +1,8 @@
+using System;
 using System.Windows.Controls;
+using DorriVo.Common;
+using DorriVo.Entities.ResponseModels;
+using GalaSoft.MvvmLight.Messaging;
 using NORVITRO.Core;
 
 namespace NORVITRO.Views.Conference
@@ -11,6 +15,9 @@ namespace NORVITRO.Views.Conference
         public ConferenceView()
         {
             InitializeComponent();
+            // A whiteboard that starts (ours or another's) opens its page beside the tiles.
+            Messenger.Default.Register<WhiteBoardResponse>(this, o => whiteBoard.Source =
+                new Uri(string.Format(AppConfigSettings.WhiteBoardPage, AppConfigSettings.HostName, o.whiteboardId, o.jwt)));
         }
     }
 }

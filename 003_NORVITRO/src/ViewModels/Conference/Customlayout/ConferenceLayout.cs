@@ -57,6 +57,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
         private ILayoutCalculator _gridLayout;
         private ILayoutCalculator _pipLayout;
         private ILayoutCalculator _bigTileLayout;
+        private ILayoutCalculator _whiteBoardLayout;
         private ILayoutCalculator _currentLayout;
         private readonly NORVITRO.Views.Conference.ConferenceLayoutView _view;
         private ConferenceElementsPool _videoViewPool;
@@ -91,6 +92,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
             _gridLayout = new SquareTileGridLayout(context, view.Resources);
             _pipLayout = new PipLayout(context, view.Resources);
             _bigTileLayout = new BigTileLayout(context, view.Resources);
+            _whiteBoardLayout = new WhiteBoardLayout(context, view.Resources);
 
             _layouts.Add(
                 new SquareTileSpeakerLayout(
@@ -420,13 +422,13 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
 
             ILayoutCalculator newLayout;
 
-            // A named layout must be in _layouts; First throws otherwise. That holds for the
-            // speaker and grid types; PIP, big tile and whiteboard are chosen through
-            // GetCurrentLayout or the fallback checks.
+            // A named layout must be in _layouts or be the whiteboard's; First throws otherwise.
+            // That holds for the speaker, grid and whiteboard types; PIP and big tile are chosen
+            // through GetCurrentLayout or the fallback checks. The toggle cycles _layouts only.
             if (layout != LayoutType.TOGGLE)
             {
                 newLayout =
-                    layouts.First(x => x.GetLayoutType() == layout);
+                    layouts.Append(_whiteBoardLayout).First(x => x.GetLayoutType() == layout);
 
                 if (maxTiles > 0)
                 {
