@@ -540,9 +540,10 @@ namespace NORVITRO.ViewModels
                     await GetBreakoutRooms(isBreakRoomRefresh: true);
                     break;
                 case "StopWhiteBoard":
-                    // The whiteboard's page hides and the tiles return to the layout they had.
+                    // The whiteboard's page hides and the tiles return to the layout they had before
+                    // it (kept as CurrentLayout when the whiteboard layout was applied).
                     IsWhiteBoardShared = false;
-                    LayoutVM.ChangeLayout(LayoutVM.CurrentLayout, LayoutVM.CurrentTiles, true);
+                    LayoutVM.ChangeLayout(LayoutVM.CurrentLayout, LayoutVM.CurrentTiles, false);
                     break;
             }
         }
