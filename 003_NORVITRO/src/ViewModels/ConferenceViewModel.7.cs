@@ -603,6 +603,9 @@ namespace NORVITRO.ViewModels
             try
             {
                 CloseConfWindow();
+                // The closed window keeps this view as its content: the next call gets a fresh
+                // conference view model and view from the locator.
+                base.MessengerInstance.Send(new ResetConferenceViewsModels());
                 // On app exit the main window is closed instead of returning to the source page.
                 if (GlobalInstance.AppExit)
                 {
