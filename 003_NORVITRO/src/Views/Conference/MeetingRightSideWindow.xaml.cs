@@ -12,6 +12,8 @@ namespace NORVITRO.Views.Conference
         public MeetingRightSideWindow()
         {
             InitializeComponent();
+            // The panels are kept and shown again in the next side window, so a closed one lets go of its panel.
+            Closed += (sender, e) => Content = null;
         }
 
         public ulong WindowID { get; internal set; }
