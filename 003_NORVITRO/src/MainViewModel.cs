@@ -1510,6 +1510,11 @@ namespace NORVITRO
                 CloseInComingWindows(incomingViewModel);
                 incomingViewModel.IncomingCallDetails = model.CallDetails;
                 incomingViewModel.SetTag(number);
+                // The view is the locator's one instance: a closed incoming window still holds it.
+                if (incomingView.Parent is Window closedWindow)
+                {
+                    closedWindow.Content = null;
+                }
                 incomingView.Height = Constants.PopUpHeight;
                 incomingView.Width = 420;
                 MahApps.Metro.Controls.MetroWindow incomingWindow = new MahApps.Metro.Controls.MetroWindow()

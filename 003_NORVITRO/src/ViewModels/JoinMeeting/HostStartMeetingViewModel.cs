@@ -705,6 +705,11 @@ namespace NORVITRO.ViewModels.JoinMeeting
 
         public void OpenWaitingRoomInSeparateWindow(IView waitingRoomView)
         {
+            // The view is the locator's one instance: a closed waiting window still holds it.
+            if ((waitingRoomView as FrameworkElement)?.Parent is Window closedWindow)
+            {
+                closedWindow.Content = null;
+            }
             _waitingRoomWindow = new()
             {
                 Content = waitingRoomView,
