@@ -422,13 +422,13 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
 
             ILayoutCalculator newLayout;
 
-            // A named layout must be in _layouts or be the whiteboard's; First throws otherwise.
-            // That holds for the speaker, grid and whiteboard types; PIP and big tile are chosen
-            // through GetCurrentLayout or the fallback checks. The toggle cycles _layouts only.
+            // A named layout is one of _layouts, the whiteboard's or the PIP one (a remote share,
+            // from the fallback checks); big tile is chosen through GetCurrentLayout. The toggle
+            // cycles _layouts only.
             if (layout != LayoutType.TOGGLE)
             {
                 newLayout =
-                    layouts.Append(_whiteBoardLayout).First(x => x.GetLayoutType() == layout);
+                    layouts.Append(_whiteBoardLayout).Append(_pipLayout).First(x => x.GetLayoutType() == layout);
 
                 if (maxTiles > 0)
                 {
