@@ -84,6 +84,8 @@ namespace NORVITRO
             var view = ViewModelLocator.GetView<SettingsViewModel>();
             var viewModel = (SettingsViewModel)view.DataContext;
             viewModel.SetOpeningView(page.SettingsOpenLocation);
+            // The background list the tab change and the close apply the saved background from.
+            viewModel.RefreshBackgroundImages();
             viewModel.TabSelectedIndex = page.OpenedTab;
             viewModel.OpenOverlayViews(view);
         }

@@ -1697,7 +1697,8 @@ namespace NORVITRO.ViewModels.DashBoard
             IsShowConnectedTime = GlobalInstance.IsShowConnectedTime;
             IsTurnOffVideoEnabled = GlobalInstance.IsTurnOffVideoEnabled;
             IsMuteMicrophoneEnabled = GlobalInstance.IsMuteMicrophoneEnabled;
-            IsAudioProcessingDisabled = GlobalInstance.IsAudioProcessingDisabled;
+            // The audio tab's box is AudioVideoSettingsVM's, whose value the close writes back.
+            IsAudioProcessingDisabled = AudioVideoSettingsVM.IsAudioProcessingDisabled = GlobalInstance.IsAudioProcessingDisabled;
             LoggedInUser = GlobalInstance.UserProfile != null;
             IsLiveStreamingEnabled = GetLiveStreamingEnabled();
             AudioVideoSettingsVM.ShowTurnOffVideoEnabled = GlobalInstance.UserProfile != null;
