@@ -10,6 +10,7 @@ using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.RequestModels;
 using DorriVo.Entities.ResponseModels;
+using DorriVo.Entities.Ui.Login;
 using GalaSoft.MvvmLight.Ioc;
 using Moq;
 using Newtonsoft.Json.Linq;
@@ -22,8 +23,9 @@ namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
     /// The profile menu's and settings' jobs as their view models call them: profile save,
-    /// presence, report a problem with its logs, the update check, and feedback after a call,
-    /// against the test backend.
+    /// presence, report a problem with its logs, the update check, feedback after a call, the
+    /// profile photo, WhatsApp notifications, the voucher and the meeting preferences, against the
+    /// test backend.
     /// </summary>
     public class SettingsJobsTests : IDisposable
     {
@@ -42,6 +44,7 @@ namespace NORVITRO.ModelLayer.Tests
             SimpleIoc.Default.Reset();
             AppConfigSettings.HostName = _hostName;
             BaseGlobalVariables.Instance.UserProfile = null;
+            BaseGlobalVariables.Instance.VoucherDetails = null;
             BaseGlobalVariables.Instance.AppConfig = null;
             BaseGlobalVariables.Instance.MsiInstalled = false;
             BaseGlobalVariables.Instance.NORVITROLogin = false;
@@ -165,6 +168,89 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("POST /api/feedback/capture", request.Method + " " + request.Path);
             Assert.Equal(3, (int)JObject.Parse(request.Body)["star"]);
             Assert.Equal("Audio issue", (string)JObject.Parse(request.Body)["reason"]["audio"]);
+        }
+
+        [Fact]
+        public async Task ProfilePhotoIsUploadedWithTheTokenAsAPngFile()
+        {
+            var photo = Path.GetTempFileName();
+            File.WriteAllText(photo, "png-bytes");
+            try
+            {
+                // As CropProfilePicViewModel's save uploads the cropped ProfilePic.png.
+                Assert.True((await new ProfileService(_client, new Mock<IServiceUtility>().Object).UploadProfilePic(photo, "profilePic.png")).Data);
+            }
+            finally
+            {
+                File.Delete(photo);
+            }
+
+            var upload = _server.Requests.Single();
+            Assert.Equal("POST /api/my_profile/uploadPic", upload.Method + " " + upload.Path);
+            Assert.Equal("access-1", upload.Authorization);
+            Assert.Contains("name=\"profilePic.png\"", upload.Body);
+            Assert.Contains("Content-Type: image/png", upload.Body);
+            Assert.Contains("png-bytes", upload.Body);
+        }
+
+        [Fact]
+        public async Task WhatsAppNotificationsAreKeptOnOnlyOnceTheServerTakesThem()
+        {
+            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "me" };
+            var dialogs = new Mock<IDialogService>();
+            _server.Reply(200, "{}").Reply(400, "{\"message\":\"Number not verified\"}");
+            var model = new DorriVo.ModelLayer.Login.NotificationsModel(dialogs.Object, new DorriVo.Services.Login.NotificationsService(_client));
+
+            // As the settings' WhatsApp box turns the notifications on, then off.
+            Assert.False((await model.SubscribeToWhatsappNotifications(true)).HasError);
+            Assert.True(BaseGlobalVariables.Instance.UserProfile.whatsappNotification.enabled);
+            Assert.True((await model.SubscribeToWhatsappNotifications(false)).HasError);
+
+            var first = _server.Requests.First();
+            Assert.Equal("POST /api/profile/whatsapp", first.Method + " " + first.Path);
+            Assert.True((bool)JObject.Parse(first.Body)["enabled"]);
+            // Refused: the profile keeps them on and the user is told why.
+            Assert.True(BaseGlobalVariables.Instance.UserProfile.whatsappNotification.enabled);
+            dialogs.Verify(d => d.ShowOkDialog("Number not verified", It.IsAny<string>(), It.IsAny<bool>(), It.IsAny<string>()), Times.Once);
+        }
+
+        [Fact]
+        public async Task VoucherIsFetchedForTheBannerAndItsOpeningCounted()
+        {
+            _server.Reply(200, "{\"couponCode\":\"SAVE20\",\"description\":\"20% off\",\"expiryDate\":\"2030-01-31\"}");
+            var service = new ProfileService(_client, new Mock<IServiceUtility>().Object);
+
+            // As the home page fetches the voucher, and RewardedVoucherViewModel counts its detail's opening.
+            await service.GetVoucherDetails();
+            var voucher = BaseGlobalVariables.Instance.VoucherDetails;
+            Assert.True((await service.UpdateVoucherMetrics(new VouchersMetricsModel { couponCode = voucher.couponCode, clickedVoucher = true })).Data);
+
+            Assert.Equal("GET /api/my_profile/voucher", _server.Requests.First().Method + " " + _server.Requests.First().Path);
+            var metric = _server.Requests.Last();
+            Assert.Equal("POST /api/vouchers/metrics", metric.Method + " " + metric.Path);
+            Assert.Equal("SAVE20", (string)JObject.Parse(metric.Body)["couponCode"]);
+            Assert.True((bool)JObject.Parse(metric.Body)["clickedVoucher"]);
+            Assert.False((bool)JObject.Parse(metric.Body)["clickedCopyCouponCode"]);
+        }
+
+        [Fact]
+        public async Task MeetingPreferencesSaveThePinAndTheOwnRoomsOptions()
+        {
+            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "me", dorrivoId = "1234567890" };
+            var service = new ProfileService(_client, new Mock<IServiceUtility>().Object);
+
+            // As SettingsViewModel's save sends the room PIN, then the options for the user's own room.
+            Assert.True((await service.SaveRoomPreferences(true, "Ab1xy")).Data);
+            var options = new AdvancedMeetingOptions { participantAudio = false, waitingRoom = true, hostVideo = true };
+            Assert.True((await service.SaveAdvancedMeetingsOptions(options, "1234567890")).Data);
+
+            var pin = _server.Requests.First();
+            Assert.Equal("PUT /api/user/personalroompreferences", pin.Method + " " + pin.Path);
+            Assert.Equal("Ab1xy", (string)JObject.Parse(pin.Body)["roomPIN"]);
+            var saved = _server.Requests.Last();
+            Assert.Equal("PUT /api/user/meetingpreferences", saved.Method + " " + saved.Path);
+            Assert.True((bool)JObject.Parse(saved.Body)["waitingRoom"]);
+            Assert.False((bool)JObject.Parse(saved.Body)["participantAudio"]);
         }
     }
 }
