@@ -43,10 +43,8 @@ namespace NORVITRO.Services
         /// <returns>ServiceResult bool</returns>
         public async Task<ServiceResult<bool>> EmailSignup(SignupModel signupModel, string eventCategory, string eventAction)
         {
-            // Data is initialised to true and stays true on every failure path; HasError is the
-            // only reliable failure signal.
+            // Data stays false unless the server accepts the sign-up, so a refusal reads as one.
             ServiceResult<bool> result = new ServiceResult<bool>();
-            result.Data = true;
             Logger.Instance.Info(entityIdentification, "Log Email Sign up Start", false, "EmailSignup");
             try
             {
@@ -103,7 +101,6 @@ namespace NORVITRO.Services
         public async Task<ServiceResult<bool>> ReSendEmail(string email, string eventCategory, string eventAction)
         {
             ServiceResult<bool> result = new ServiceResult<bool>();
-            result.Data = true;
             Logger.Instance.Info(entityIdentification, @"Start", false, "ReSendEmail");
             try
             {
