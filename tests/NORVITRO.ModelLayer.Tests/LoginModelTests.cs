@@ -7,6 +7,7 @@ using DorriVo.Common;
 using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
+using DorriVo.Entities.ResponseModels;
 using DorriVo.Entities.Ui.Login;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
@@ -50,6 +51,7 @@ namespace NORVITRO.ModelLayer.Tests
             SimpleIoc.Default.Reset();
             BaseGlobalVariables.Instance.ResetToken();
             BaseGlobalVariables.Instance.UserProfile = null;
+            BaseGlobalVariables.Instance.AppConfig = null;
             _client.Dispose();
             _server.Dispose();
         }
@@ -123,6 +125,20 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal(new[] { "/api/authorize/corp.test", "/api/isottuser", "/cfg/utils/wtc", "/api/user/login" }, Paths);
             Assert.Equal("access-1", DorriVoConstant.Accesstoken);
             Assert.True(announced.LoginFlow);
+        }
+
+        [Fact]
+        public async Task CompanyEmailOnTheSamlListOpensTheSamlPageTheBackendNames()
+        {
+            SamlViewDto samlPage = null;
+            Messenger.Default.Register<SamlViewDto>(this, dto => samlPage = dto);
+            BaseGlobalVariables.Instance.AppConfig = new AppConfig();
+            _server.Reply(200, "{\"authUrl\":\"http://127.0.0.1/idp/login\"}");
+
+            Assert.Equal(string.Empty, await _model.Login("Ann@Group-Corp.example"));
+
+            Assert.Equal(new[] { "/api/authorize/saml?email=ann%40group-corp.example" }, Paths);
+            Assert.Equal("http://127.0.0.1/idp/login", samlPage.SourceURL);
         }
 
         [Fact]
