@@ -98,6 +98,8 @@ namespace NORVITRO
             }
             viewModel.InviteFromMeeting = invite.InviteFromMeetings;
             viewModel.RoomTitle = invite.RoomTitle;
+            viewModel.InCallInviteContactViewModel.InviteFromMeeting = invite.InviteFromMeetings;
+            viewModel.InCallInviteContactViewModel.RoomTitle = invite.RoomTitle;
             viewModel.InCallInviteContactViewModel.UpdateRoomDetails(invite);
             viewModel.OpenOverlayViews(view);
         }

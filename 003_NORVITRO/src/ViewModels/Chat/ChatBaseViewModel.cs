@@ -1613,7 +1613,7 @@ namespace NORVITRO.ViewModels.Chat
         {
             NoChatHistoryFound = false;
             ChatList = ChatList ?? new ObservableCollection<ChatMessageDto>();
-            var isAvailableThread = GlobalInstance.ChatThreadCollection.Any(x => x.Id == currentThreadId);
+            var isAvailableThread = GlobalInstance.ChatThreadCollection?.Any(x => x.Id == currentThreadId) == true;
 
             // An unknown thread after a normal send was newly created on the server, so the thread
             // list is asked to reload. Sends with a dorriVoId skip this.
@@ -2172,7 +2172,7 @@ namespace NORVITRO.ViewModels.Chat
 
         private void UpdateChatThreadCollection(string currentThreadId, DateTime mOn, string lastMessageId)
         {
-            var chatThread = GlobalInstance.ChatThreadCollection.FirstOrDefault(x => x.Id == currentThreadId);
+            var chatThread = GlobalInstance.ChatThreadCollection?.FirstOrDefault(x => x.Id == currentThreadId);
             if (chatThread != null)
             {
                 chatThread.MOn = mOn;
