@@ -90,5 +90,22 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("key-9", _conference.callData.room);
             Assert.Equal("u-2", _conference.callData.users.Single().userId);
         }
+
+        [Fact]
+        public async Task CallFromAGroupChatRingsTheGroupsOwnerAndMembersButNotTheCaller()
+        {
+            _server.Reply(200, "{\"roomid\":9,\"roomkey\":\"key-9\",\"gatewayip\":\"127.0.0.1\"}");
+            var model = new DirectCallingModel(new ConferenceService(_client), null, new CallingService(_client), new Mock<IServiceUtility>().Object);
+            // The chat's group, as OutSideChatViewModel finds it for a "g-" thread.
+            var group = new UserGroupDto { Id = "g-1", UserId = "u-9", Title = "UnitTest", Members = new List<CallUserDto>
+                { new CallUserDto { UserId = "me" }, new CallUserDto { UserId = "u-2" } } };
+
+            await model.InitiateGroupCallAsync(new Mock<IDialogService>().Object, group, true, "Recents");
+
+            Assert.Equal("POST /api/getroom/", _server.Requests.First().Method + " " + _server.Requests.First().Path);
+            Assert.True(_conference.IsCaller);
+            Assert.Equal("g-1", _conference.callData.group_id);
+            Assert.Equal(new[] { "u-9", "u-2" }, _conference.callData.users.Select(u => u.userId));
+        }
     }
 }

@@ -7,8 +7,12 @@ using System.Threading.Tasks;
 using DorriVo.Common;
 using DorriVo.Constant;
 using DorriVo.Entities;
+using DorriVo.Entities.DTOs;
+using DorriVo.Entities.DTOs.Chat;
 using DorriVo.Entities.Messages;
+using DorriVo.Entities.RequestModels;
 using DorriVo.Entities.ResponseModels;
+using DorriVo.Entities.Structs;
 using DorriVo.ModelLayer.Chat;
 using DorriVo.ModelLayer.Chat.Interfaces;
 using GalaSoft.MvvmLight.Messaging;
@@ -17,18 +21,21 @@ using Newtonsoft.Json.Linq;
 using NORVITRO.ModelLayer.Interfaces;
 using NORVITRO.Services;
 using NORVITRO.Services.Interfaces;
+using NORVITRO.Services.Models;
 using Xunit;
 
 namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
-    /// Chat as the chat view uses it: marking an opened thread read against the test backend, and
-    /// the data-protection rule on attachments.
+    /// Chat as the chat views use it against the test backend: the recent chats' pages, a thread's
+    /// history and marking it read, the in-call chat's thread, a chat with several people, and the
+    /// data-protection rule on attachments.
     /// </summary>
     public class ChatModelTests : IDisposable
     {
         private readonly TestServer _server = new TestServer();
         private readonly RestClient _client = new RestClient();
+        private readonly Mock<IServiceUtility> _serviceUtility = new Mock<IServiceUtility>();
         private readonly ChatModel _model;
 
         public ChatModelTests()
@@ -36,8 +43,11 @@ namespace NORVITRO.ModelLayer.Tests
             Constants.BaseEndPoint = _server.Url + "api/";
             DorriVoConstant.Accesstoken = "access-1";
             BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "me", tenantId = "tenant-a" };
+            // A reply without error hands on its data, as ServiceUtility.ParseResult does.
+            _serviceUtility.Setup(s => s.ParseResult(It.IsAny<ServiceResult<ChatThread>>(), It.IsAny<IDialogService>(), It.IsAny<bool>()))
+                .Returns((ServiceResult<ChatThread> r, IDialogService d, bool p) => Task.FromResult(r.Data));
             _model = new ChatModel(new ChatService(_client), new Mock<IDialogService>().Object, new Mock<ITaltalixCloudService>().Object,
-                new Mock<ITaltalixCloudLoginModel>().Object, new Mock<IServiceUtility>().Object, new Mock<IAttachmentModel>().Object,
+                new Mock<ITaltalixCloudLoginModel>().Object, _serviceUtility.Object, new Mock<IAttachmentModel>().Object,
                 new Mock<IGroupsService>().Object);
         }
 
@@ -46,6 +56,8 @@ namespace NORVITRO.ModelLayer.Tests
             Messenger.Reset();
             BaseGlobalVariables.Instance.UserProfile = null;
             BaseGlobalVariables.Instance.AppConfig = null;
+            BaseGlobalVariables.Instance.AllChatMessagesModelList = null;
+            BaseGlobalVariables.Instance.RoomDetails = null;
             DorriVoConstant.Accesstoken = null;
             _client.Dispose();
             _server.Dispose();
@@ -70,6 +82,66 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal(new[] { "m-2" }, JObject.Parse(requests[0].Body)["messageIds"].ToObject<string[]>());
             Assert.Equal("/api/chat/thread/t-1/messages?limit=10&offset=0", requests[1].Path);
             Assert.Equal("ChatNotification", notice.Type);
+        }
+
+        [Fact]
+        public async Task RecentChatsArriveAPageOfThreadsAtATime()
+        {
+            // The page ChatModel.LoadChatsList asks for; the list it returns is a JSON copy of the
+            // thread DTOs, which Json.NET can't make where WPF is absent, so the service is read here.
+            _server.Reply(200, "{\"moreAvailable\":true,\"threads\":[{\"_id\":\"t-1\",\"context\":\"u-2\",\"members\":[{\"_id\":\"u-2\"}]}]}");
+
+            var page = await new ChatService(_client).GetChatThreads(1);
+
+            Assert.Equal("GET /api/chat/thread?limit=100&offset=100", _server.Requests.Single().Method + " " + _server.Requests.Single().Path);
+            Assert.True(page.Data.moreAvailable);
+            Assert.Equal("u-2", page.Data.threads.Single().members.Single()._id);
+        }
+
+        [Fact]
+        public async Task ThreadHistoryIsAskedForByPageAndThePageIsKeptForTheMarkReadRefetch()
+        {
+            // An empty page: grouping messages by day reaches WPF's CollectionViewSource.
+            _server.Reply(200, "{\"totalCount\":0,\"messages\":[]}");
+
+            await _model.GetChatHistoryByThreadId(null, new ChatRelatedDetails { ChatThreadId = "t-1" }, 1);
+
+            Assert.Equal("/api/chat/thread/t-1/messages?limit=10&offset=10", _server.Requests.Single().Path);
+            Assert.Equal(1, _model.HistoryCurrentPage);
+        }
+
+        [Fact]
+        public async Task InCallChatThreadIsTheMeetingsThread()
+        {
+            BaseGlobalVariables.Instance.RoomDetails = new CallRoomDetailsModel { dorrivoId = "dv-1" };
+            _server.Reply(200, "{\"_id\":\"t-9\",\"name\":\"UnitTest\",\"members\":[{\"_id\":\"u-2\",\"name\":\"UnitTest\"}]}");
+
+            var reply = await new ChatService(_client).CreateInCallChatThread();
+            var thread = _model.ConvertChatThreadToChatViewModel(reply.Data);
+
+            var request = _server.Requests.Single();
+            Assert.Equal("POST /api/chat/getThreadForChat", request.Method + " " + request.Path);
+            Assert.Equal("dv-1", (string)JObject.Parse(request.Body)["dorrivoId"]);
+            Assert.Equal("t-9", thread.Id);
+            Assert.Equal("u-2", thread.Members.Single().Id);
+        }
+
+        [Fact]
+        public async Task MultiPartyChatIsCreatedWithThePickedMembersAndOpensAsTheSearchedThread()
+        {
+            _server.Reply(200, "{\"_id\":\"t-5\",\"name\":\"UnitTest\",\"context\":\"c-5\",\"members\":[{\"_id\":\"me\",\"name\":\"UnitTest\"},{\"_id\":\"u-2\",\"name\":\"UnitTest\"},{\"_id\":\"u-3\",\"name\":\"UnitTest\"}]}");
+            // As the global search's Chat builds it from the people picked.
+            var picked = new ChatThreadDto { IsGroupChat = true, Name = "UnitTest", Members = new ObservableCollection<CallUserDto>
+                { new CallUserDto { Id = "me" }, new CallUserDto { Id = "u-2" }, new CallUserDto { Id = "u-3" } } };
+
+            var created = await _model.CreateNewThread(null, new CreateNewChat { model = picked, chatThreadCollection = new ObservableCollection<ChatThreadDto>() });
+
+            var request = _server.Requests.Single();
+            Assert.Equal("POST /api/chat/thread", request.Method + " " + request.Path);
+            var body = JObject.Parse(request.Body);
+            Assert.Equal(new[] { "me", "u-2", "u-3" }, body["members"].ToObject<string[]>());
+            Assert.Equal(new[] { "me" }, body["admins"].ToObject<string[]>());
+            Assert.Equal("t-5", created.SearchedchatThread._id);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using NORVITRO.Services.Tests;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using DorriVo.Common;
 using DorriVo.Common.Properties;
@@ -45,6 +46,7 @@ namespace NORVITRO.ModelLayer.Tests
             DorriVoConstant.Uid = null;
             BaseGlobalVariables.Instance.NORVITROLogin = false;
             BaseGlobalVariables.Instance.GlobalSearchResponse = null;
+            BaseGlobalVariables.Instance.HistoryId = null;
             _client.Dispose();
             _server.Dispose();
         }
@@ -85,6 +87,44 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("POST /api/groups/", request.Method + " " + request.Path);
             Assert.Equal(new[] { "u-2", "u-3" }, JObject.Parse(request.Body)["members"].ToObject<string[]>());
             Assert.Equal("g-1", created.Data._id);
+        }
+
+        [Fact]
+        public async Task EditedGroupIsSavedUnderItsIdAndDeleteAndLeaveGoToTheirOwnRequests()
+        {
+            var model = new GroupsModel(_dialogService.Object, new GroupsService(_client), new Mock<IGlobalSearchModel>().Object, _serviceUtility.Object);
+            CallUserDto Member(string id) => new CallUserDto { UserId = id };
+            // The body DeleteChannelViewModel sends for both.
+            var group = new JObject { new JProperty("group_id", "g-1") }.ToString();
+
+            await model.CreateOrEditGroupDetails(new UserGroupDto { Id = "g-1", Title = "UnitTest", Members = new List<CallUserDto> { Member("me"), Member("u-2"), Member("u-3") } }, false);
+            Assert.True((await model.DeleteGroupNodeAPI(group, Constants.DeleteGroupEndPoint, null, null)).Data);
+            Assert.True((await model.DeleteGroupNodeAPI(group, Constants.LeaveGroupEndPoint, null, null)).Data);
+
+            var requests = _server.Requests.ToArray();
+            Assert.Equal(new[] { "PUT /api/groups/", "POST /api/groups/delete/", "PUT /api/groups/leave" }, requests.Select(r => r.Method + " " + r.Path));
+            var edit = JObject.Parse(requests[0].Body);
+            Assert.Equal("g-1", (string)edit["group_id"]);
+            Assert.Equal(new[] { "u-2", "u-3" }, edit["members"].ToObject<string[]>());
+            Assert.Equal("g-1", (string)JObject.Parse(requests[2].Body)["group_id"]);
+        }
+
+        [Fact]
+        public async Task InteroperableVtcJoinsTheCallByConferenceIdAndARefusalKeepsTheServersText()
+        {
+            BaseGlobalVariables.Instance.HistoryId = "h-3";
+            _server.Reply(200, "{}").Reply(400, "{\"errors\":\"Unknown conference\"}");
+            var service = new ConferenceService(_client);
+
+            var joined = await service.InsideCallInviteVC("81234");
+            var refused = await service.InsideCallInviteVC("81234");
+
+            var request = _server.Requests.First();
+            Assert.Equal("POST /api/externalmeetings/teams/join", request.Method + " " + request.Path);
+            Assert.Equal(new[] { "h-3", "81234" }, new[] { (string)JObject.Parse(request.Body)["historyId"], (string)JObject.Parse(request.Body)["confId"] });
+            Assert.Equal(HttpStatusCode.OK, joined.Data.StatusCode);
+            // What AddInteroperabilityVtcViewModel shows in its message popup.
+            Assert.Equal("Unknown conference", CommonUtility.GetErrorMessage(await refused.Data.Content.ReadAsStringAsync()));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using NORVITRO.Services.Tests;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DorriVo.Common;
@@ -176,6 +177,29 @@ namespace NORVITRO.ModelLayer.Tests
                 _server.Requests.Select(r => r.Path));
             Assert.Equal("w-1", BaseGlobalVariables.Instance.ScheduledMeetingId);
             Assert.True(BaseGlobalVariables.Instance.SelectedMeeting.Webinar.enabled);
+        }
+
+        [Fact]
+        public async Task ContactInvitedToAScheduledMeetingIsSavedWithItsParticipantsAndCoHosts()
+        {
+            var start = DateTime.Today.AddDays(1).AddHours(10);
+            BaseGlobalVariables.Instance.UpcomingMeetingDetails = new List<MeetingDetailDto>
+            {
+                new MeetingDetailDto { _id = "mt-1", topic = "Weekly review", startTime = start, endTime = start.AddHours(1),
+                    advancedOptions = new DorriVo.Entities.AdvancedOptions { waitingRoom = true } }
+            };
+
+            // The meeting's participants and then the contact picked, as InviteContactViewModel passes them.
+            Assert.True(await _model.UpdateMeetingDetails(new List<string> { "u-1", "u-2" }, "mt-1",
+                new List<string> { "u-1" }));
+
+            var request = _server.Requests.Single();
+            Assert.Equal("PUT /api/meeting/meetingDetails/mt-1", request.Method + " " + request.Path);
+            var body = JObject.Parse(request.Body);
+            Assert.Equal(new[] { "u-1", "u-2" }, body["participants"].ToObject<string[]>());
+            Assert.Equal(new[] { "u-1" }, body["cohosts"].ToObject<string[]>());
+            Assert.Equal("Weekly review", (string)body["topic"]);
+            Assert.True((bool)body["advancedOptions"]["waitingRoom"]);
         }
     }
 }
