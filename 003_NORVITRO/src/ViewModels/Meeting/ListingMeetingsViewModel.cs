@@ -976,6 +976,9 @@ namespace NORVITRO.ViewModels.Meeting
                 case "RevokeCoHost":
                     await RemoveCoHostMethod();
                     break;
+                case "ViewMeetingDetails":
+                    IsSelectedMeetingDetailsVisible = true;
+                    break;
             }
         }
 
