@@ -13,8 +13,9 @@ using StreamTarget = DorriVo.Entities.Ui.Webinar.LiveStreamingModel;
 namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
-    /// Going live from a call and stopping, as the in-call live streaming view does it: the
-    /// chosen channel is set on the meeting, then the stream is started, later stopped.
+    /// Going live from a call and stopping, as the in-call live streaming view does it: the saved
+    /// channels are listed, the chosen one is set on the meeting, then the stream is started, later
+    /// stopped.
     /// </summary>
     public class LiveStreamingModelTests : IDisposable
     {
@@ -48,6 +49,18 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal(new[] { "PUT /api/livestream/room-1/yt", "POST /api/livestream/room-1/yt/start", "POST /api/livestream/room-1/yt/stop" },
                 _server.Requests.Select(r => r.Method + " " + r.Path));
             Assert.Equal("key-1", (string)JObject.Parse(_server.Requests.First().Body)["streamKey"]);
+        }
+
+        [Fact]
+        public async Task SavedStreamsAreListedForTheChannelPicker()
+        {
+            _server.Reply(200, "[{\"_id\":\"ls-1\",\"streamName\":\"Town hall\",\"streamPlatform\":\"yt\",\"streamingUrl\":\"rtmp://127.0.0.1/live\",\"streamKey\":\"key-1\"}]");
+
+            var streams = await _model.GetLiveStreams();
+
+            Assert.Equal("GET /api/livestream", _server.Requests.Single().Method + " " + _server.Requests.Single().Path);
+            var stream = streams.Single();
+            Assert.Equal(new[] { "ls-1", "Town hall", "yt", "key-1" }, new[] { stream._id, stream.streamName, stream.streamPlatform, stream.streamKey });
         }
     }
 }

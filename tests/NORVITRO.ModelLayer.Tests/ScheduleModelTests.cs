@@ -20,9 +20,9 @@ using Xunit;
 namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
-    /// Scheduling a meeting as the create-meeting view does it (the form rules, then the request
-    /// to the test backend), and the meeting and webinar lists' jobs after it: edit, cancel of a
-    /// whole series, and the day's webinars with one selected.
+    /// Scheduling a meeting or a webinar as the create views do it (the form rules, then the
+    /// requests to the test backend), and the meeting and webinar lists' jobs after it: edit,
+    /// cancel of a whole series, decline, share, the chosen webinar and its report.
     /// </summary>
     public class ScheduleModelTests : IDisposable
     {
@@ -162,20 +162,81 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
-        public async Task WebinarListFetchesTheDaysWebinarsAndSelectsTheChosenOne()
+        public async Task WebinarListSelectsTheChosenWebinarFromTheUpcomingOnes()
         {
             BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "u-1" };
-            _server.Reply(200, "{\"dashboardMeetings\":[{\"_id\":\"w-1\",\"webinar\":{\"enabled\":true}}]}")
-                .Reply(200, "{\"meetingDetails\":[{\"_id\":\"w-1\",\"webinar\":{\"enabled\":true}}]}");
+            _server.Reply(200, "{\"meetingDetails\":[{\"_id\":\"w-1\",\"topic\":\"Launch\",\"webinar\":{\"enabled\":true}}]}");
 
-            var day = await _service.GetDashboardMeetings("2030-01-02", "true");
             BaseGlobalVariables.Instance.UpcomingMeetingDetails = (await _service.LoadUpcomingEvents()).meetingDetails.ToList();
-            _model.SelectedMeetingMethod(new BindableMeetingDto { Id = day.dashboardMeetings.Single(x => x.webinar.enabled)._id });
+            _model.SelectedMeetingMethod(new BindableMeetingDto { Id = "w-1" });
 
-            Assert.Equal(new[] { "/api/dashboardmeetings/v1?date=2030-01-02&fetchWebinar=true", "/api/meeting/u-1?type=all" },
-                _server.Requests.Select(r => r.Path));
+            Assert.Equal("/api/meeting/u-1?type=all", _server.Requests.Single().Path);
             Assert.Equal("w-1", BaseGlobalVariables.Instance.ScheduledMeetingId);
             Assert.True(BaseGlobalVariables.Instance.SelectedMeeting.Webinar.enabled);
+        }
+
+        [Fact]
+        public async Task DecliningAMeetingTellsTheServerAndRefreshesTheList()
+        {
+            var refreshed = false;
+            Messenger.Default.Register<MeetingMessage>(this, m => refreshed = true);
+
+            Assert.Null(await _model.DeclineMeeting(DialogResult.JustThis, new MeetingDetailDto { _id = "m-1", topic = "Weekly review" }));
+
+            var request = _server.Requests.Single();
+            Assert.Equal("POST /api/meeting/m-1/decline", request.Method + " " + request.Path);
+            Assert.Equal("current", (string)JObject.Parse(request.Body)["decline"]);
+            Assert.True(refreshed);
+        }
+
+        [Fact]
+        public async Task SharedMeetingIsReadFromItsDetails()
+        {
+            _server.Reply(200, "[{\"_id\":\"m-1\",\"topic\":\"Weekly review\",\"dorrivoId\":\"123456789\",\"pin\":\"4321\",\"url\":\"https://127.0.0.1/j/123456789\"}]");
+
+            var shared = await _service.GetMeetingDetails("m-1");
+
+            Assert.Equal("/api/meeting/meetingDetails/m-1", _server.Requests.Single().Path);
+            Assert.Equal(new[] { "Weekly review", "123456789", "4321", "https://127.0.0.1/j/123456789" },
+                new[] { shared.topic, shared.dorrivoId, shared.pin, shared.url });
+        }
+
+        [Fact]
+        public async Task ScheduledWebinarIsPostedWithItsEventDetailsThenItsRegistrationFields()
+        {
+            _server.Reply(200, "{\"eventTypes\":[{\"code\":1,\"displayName\":\"Education\"}]}")
+                .Reply(200, "{\"meetingDetails\":{\"_id\":\"w-1\"}}");
+
+            var category = (await _model.GetEventCategoryTypes(string.Empty, string.Empty)).eventTypes.Single();
+            var webinar = new ScheduleWebinarModel
+            {
+                topic = "Launch",
+                webinar = new DorriVo.Entities.Webinar { enabled = true },
+                melriTo = new MelriTo { eventType = category.displayName, tags = new System.Collections.Generic.List<string> { "Science" } }
+            };
+            Assert.NotNull(await _model.CreateScheduleMeeting(webinar, DateTime.Now));
+            await _model.WebinarRegistrationFieldsmelrito(new WebinarRegistrationFieldsmelrito { fields = new System.Collections.Generic.List<Field> { new Field { key = "emailId", required = true } } },
+                "w-1", string.Empty, string.Empty);
+
+            var requests = _server.Requests.ToArray();
+            Assert.Equal(new[] { "POST /api/meeting", "POST /api/meeting/w-1/webinar/registrationFields" },
+                requests.Skip(1).Select(r => r.Method + " " + r.Path));
+            var posted = JObject.Parse(requests[1].Body);
+            Assert.True((bool)posted["webinar"]["enabled"]);
+            Assert.Equal("Education", (string)posted["melriTo"]["eventType"]);
+            Assert.Equal("emailId", (string)JObject.Parse(requests[2].Body)["fields"][0]["key"]);
+        }
+
+        [Fact]
+        public async Task WebinarReportIsAskedForAndItsFileNamed()
+        {
+            _server.Reply(200, "{\"success\":true,\"fileName\":\"attendees.csv\",\"downloadUrl\":\"https://127.0.0.1/files/attendees.csv\"}");
+
+            var report = await _service.DownloadWebinarFiles("w-1", "attendees", true);
+
+            Assert.Equal("/api/meeting/w-1/webinar/attendees/download?registered=true", _server.Requests.Single().Path);
+            Assert.False(report.HasError);
+            Assert.Equal("attendees.csv", report.Data.fileName);
         }
     }
 }
