@@ -491,7 +491,7 @@ namespace NORVITRO.ModelLayer.Meetings
             // Verification runs only when a captcha has been issued and is shown to the user.
             if (!string.IsNullOrEmpty(GlobalInstance.CaptchaText) && roomDetails.isCaptchaVisible)
             {
-                var captchaResult = await _conferenceService.CaptchaVerifyOrRefresh(GlobalInstance.CaptchaId, roomDetails.captureText);
+                var captchaResult = await _conferenceService.CaptchaVerifyOrRefresh(GlobalInstance.CaptchaId, roomDetails.captureText, true);
                 if (!captchaResult.Data.success)
                 {
                     // After a failed answer, a new captcha is fetched and stored globally, so the
