@@ -90,5 +90,25 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("key-9", _conference.callData.room);
             Assert.Equal("u-2", _conference.callData.users.Single().userId);
         }
+
+        [Fact]
+        public async Task DeclinedCallTellsTheCallerAndTheOthersInvitedThatItWasCut()
+        {
+            var call = new PostRoomDetailsModel
+            {
+                data = new CallDataModel { owner_id = "ravi", room = "key-3", room_id = "3", historyId = "h-3",
+                    users = new List<CallUser> { new CallUser { userId = "me" }, new CallUser { userId = "meera" } } }
+            };
+            new InComingCallModel(new Mock<IDialogService>().Object, new CallingService(_client), new Mock<IJoinMeetingModel>().Object).InitializeCalling(call);
+            var conferenceModel = new DorriVo.ModelLayer.Conference.ConferenceModel(new ConferenceService(_client), new CallingService(_client), null, null);
+
+            await conferenceModel.SendCallDropMessageToHost("ravi", "key-3", "3", "CallCutNotification");
+
+            var cut = _server.Requests.Single();
+            Assert.Equal("POST /api/generic", cut.Method + " " + cut.Path);
+            var data = JObject.Parse(cut.Body)["data"];
+            Assert.Equal(new[] { "CallCutNotification", "key-3", "h-3", "me" }, new[] { (string)data["eventType"], (string)data["roomKey"], (string)data["historyId"], (string)data["userId"] });
+            Assert.Equal(new[] { "ravi", "meera" }, data["userIds"].Values<string>());
+        }
     }
 }

@@ -77,5 +77,23 @@ namespace NORVITRO.Services.Tests
             Assert.Equal(HttpStatusCode.Forbidden, response.StatusCode);
             Assert.Equal(417, (int)JObject.Parse(await response.Content.ReadAsStringAsync())["customCode"]);
         }
+
+        [Fact]
+        public async Task HostAdmitsAWaitingGuestAndARefusedRemovalIsAnErrorWithTheServersMessage()
+        {
+            _server.Reply(200, "{}").Reply(400, "{\"message\":\"Not the host\"}");
+            var service = new WaitingRoomService(_client);
+
+            var admitted = await service.AcceptOrRejectRequest("1234567890", new[] { "g-1" }, true, "", "", new[] { "w-1" });
+            var removed = await service.AcceptOrRejectRequest("1234567890", new[] { "g-2" }, false, "", "", new[] { "w-2" });
+
+            Assert.True(admitted.Data && !admitted.HasError);
+            Assert.True(removed.HasError && !removed.Data);
+            Assert.Equal("Not the host", removed.Message);
+            var requests = _server.Requests.ToArray();
+            Assert.Equal(new[] { "/api/shorturl/waitingroom/accept", "/api/shorturl/waitingroom/reject" }, requests.Select(r => r.Path));
+            var admit = JObject.Parse(requests[0].Body);
+            Assert.Equal(new[] { "1234567890", "g-1", "w-1" }, new[] { (string)admit["dorrivoId"], (string)admit["memberIds"][0], (string)admit["waitingRoomIds"][0] });
+        }
     }
 }
