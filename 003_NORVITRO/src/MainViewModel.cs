@@ -1691,7 +1691,9 @@ namespace NORVITRO
                     ContentView = this.GetView<HomeViewModel>();
                     var latestView = ContentView.DataContext as HomeViewModel;
                     latestView.IsUpdateNowVisible = _isUpdateNowVisible;
-                    latestView.LoginFlow = loginFlow;
+                    // A sign-in whose home page never loaded (a meeting link opened the join screen
+                    // first) stays pending until the home page loads and runs its set-up.
+                    latestView.LoginFlow |= loginFlow;
                     latestView.UserName = GlobalInstance.UserProfile?.FullName;
                     WindowSettings(isLoginFlow: loginFlow);
                 }

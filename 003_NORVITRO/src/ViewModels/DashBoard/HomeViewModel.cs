@@ -666,6 +666,8 @@ namespace NORVITRO.ViewModels.DashBoard
                         ShowNotificationsonWhatsApp();
                         GlobalInstance.WhatupBannerShowCount++;
                         await _serviceUtility.SaveLocalFile(null);
+                        // The sign-in set-up has run; later loads of the home page skip it.
+                        LoginFlow = false;
                     }
                     // Stops here when .NET 4.6.2 is missing or the OS is rejected. The background
                     // loads and API calls below then do not start.
