@@ -22,7 +22,8 @@ namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
     /// Joining by meeting id and PIN as the join screen drives it: the room lookup, then the join of
-    /// the room it returns, against the test backend.
+    /// the room it returns (after a captcha, as a guest, or after a wait in the lobby), and a new
+    /// meeting, against the test backend.
     /// </summary>
     public class JoinMeetingModelTests : IDisposable
     {
