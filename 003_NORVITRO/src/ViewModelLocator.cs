@@ -416,8 +416,8 @@ namespace NORVITRO
         }
 
         /// <summary>
-        /// Drops the cached conference view model and view instances, then re-registers both
-        /// pairings, so the next GetView for a meeting builds fresh objects.
+        /// Drops the cached conference view model and view instances and the listener view models
+        /// built over them, then registers them again, so the next meeting builds fresh objects.
         /// </summary>
         private void ResetConference(ResetConferenceViewsModels obj)
         {
@@ -463,6 +463,12 @@ namespace NORVITRO
             Unregister<ConferenceView, ViewModels.Conference.ConferenceViewModel2>();
             Register<ConferenceView, ConferenceViewModel>();
             Register<ConferenceView, ViewModels.Conference.ConferenceViewModel2>();
+            // The listener view models were built over the ended call's view model.
+            SimpleIoc.Default.Unregister<IConnectionListenerViewModel>();
+            SimpleIoc.Default.Unregister<IMessageListenerViewModel>();
+            SimpleIoc.Default.Unregister<IParticipantListenerViewModel>();
+            SimpleIoc.Default.Unregister<IRemoteWindowShareListenerViewModel>();
+            RegisterViewModels();
         }
     }
 }

@@ -562,6 +562,8 @@ namespace NORVITRO.ViewModels
                 GlobalVariables.Instance.FeedbackCount = GlobalVariables.Instance.FeedbackCount + 1;
                 GlobalInstance.ShowFeedback = GetShowFeedbackValue();
                 CleanUp();
+                // The next call registers its own listeners over its own view model.
+                TaltalixCallWrapper.GetInstance().UnregisterListenersAsync();
                 DorriVoConstant.ParticipantCount = 0;
                 GlobalInstance.ActiveCallDetails = null;
                 SetThreadExecutionState(ExecutionStates.ES_CONTINUOUS);
