@@ -1,6 +1,5 @@
 using System;
 using DorriVo.Common.ScreenShare;
-using DorriVo.Entities.Enums;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -15,11 +14,8 @@ namespace ObreNex.Tests
             var data = JsonConvert.DeserializeObject<AgoraScreenShareData>(NextWindowMessage().JsonData);
             _receiver.StopShareTimer();
 
-            // What MainWindow.OnScreenShareStartSuccessEvent does once capture is published.
-            if (data.Type == ShareType.METRICS)
-            {
-                _receiver.ScreenShareSuccessNotification(data.IsScreenShare, data.UserId);
-            }
+            // Once capture is published, the window reports the share it was asked for.
+            _receiver.ScreenShareSuccessNotification(data.IsScreenShare, data.UserId);
 
             Assert.True(_client.Succeeded.TryTake(out var success, TimeSpan.FromSeconds(5)), "no success reached the client");
             Assert.Equal("True 9", success);

@@ -1,0 +1,99 @@
+using NORVITRO.Services.Tests;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using DorriVo.Common;
+using DorriVo.Constant;
+using DorriVo.Entities;
+using DorriVo.Entities.Enums;
+using DorriVo.Entities.ResponseModels;
+using DorriVo.ModelLayer.Conference;
+using GalaSoft.MvvmLight.Messaging;
+using Newtonsoft.Json.Linq;
+using NORVITRO.Services;
+using Xunit;
+
+namespace NORVITRO.ModelLayer.Tests
+{
+    /// <summary>
+    /// The host ending the meeting for everyone, and a whiteboard started and stopped, as the
+    /// conference drives them, against the test backend.
+    /// </summary>
+    public class ConferenceJobsTests : IDisposable
+    {
+        private readonly TestServer _server = new TestServer();
+        private readonly RestClient _client = new RestClient();
+
+        public ConferenceJobsTests()
+        {
+            Constants.BaseEndPoint = _server.Url + "api/";
+            DorriVoConstant.Accesstoken = "access-1";
+            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "me", name = "Asha" };
+            BaseGlobalVariables.Instance.HistoryId = "h-1";
+            BaseGlobalVariables.Instance.RoomDetails = new CallRoomDetailsModel { roomid = "7", roomkey = "key-7", dorrivoId = "d-1" };
+        }
+
+        public void Dispose()
+        {
+            Messenger.Reset();
+            BaseGlobalVariables.Instance.UserProfile = null;
+            BaseGlobalVariables.Instance.HistoryId = null;
+            BaseGlobalVariables.Instance.RoomDetails = null;
+            BaseGlobalVariables.Instance.CallerRoomDetails = null;
+            BaseGlobalVariables.Instance.IsHost = false;
+            BaseGlobalVariables.Instance.SharingOn = false;
+            DorriVoConstant.Accesstoken = null;
+            _client.Dispose();
+            _server.Dispose();
+        }
+
+        [Fact]
+        public async Task TheHostEndingTheMeetingForAllLeavesAsHostAndTellsTheOthers()
+        {
+            BaseGlobalVariables.Instance.IsHost = true;
+            BaseGlobalVariables.Instance.CallerRoomDetails = new PostRoomDetailsModel
+            {
+                data = new CallDataModel { users = new List<CallUser> { new CallUser { userId = "me" }, new CallUser { userId = "u-2" } } }
+            };
+            var model = new DorriVo.ModelLayer.Conference.ConferenceModel(new ConferenceService(_client), new CallingService(_client), null, null);
+
+            // An empty end type is the host's end for all (MainWindow's EndAllMeeting).
+            await model.LeaveConference(BaseGlobalVariables.Instance.RoomDetails, string.Empty);
+
+            var requests = _server.Requests.ToList();
+            Assert.Equal("/api/leaveall", requests[0].Path);
+            var leave = JObject.Parse(requests[0].Body);
+            Assert.Equal(new[] { "host", "h-1", "7" }, new[] { (string)leave["flow"], (string)leave["historyId"], (string)leave["roomID"] });
+            Assert.Equal("/api/generic", requests[1].Path);
+            var notice = JObject.Parse(requests[1].Body)["data"];
+            Assert.Equal("CallDropToastNotification", (string)notice["eventType"]);
+            Assert.Equal(new[] { "u-2" }, notice["userIds"].Select(u => (string)u));
+        }
+
+        [Fact]
+        public async Task AWhiteboardIsStartedAndStopped()
+        {
+            _server.Reply(200, "{\"whiteboardId\":\"wb-1\",\"jwt\":\"jwt-1\"}").Reply(200, "{\"success\":true}");
+            var model = new ScreenShareModel(new RoomConnectStatus(_client), new WhiteBoardService(_client)) { CurrentParticipantUri = "p-1" };
+            var states = new BlockingCollection<Tuple<ScreenShareState, object>>();
+            model.ScreenShareInfo += (state, data) => states.Add(Tuple.Create(state, data));
+
+            await model.StartWhiteBoardShare("p-1");
+            Assert.True(states.TryTake(out var started, TimeSpan.FromSeconds(5)));
+            await model.ShareScreenCheckAPI(ScreenShareCheckAction.Stop, new StopRequestModel { IsWhiteBoard = true });
+            Assert.True(states.TryTake(out var stopped, TimeSpan.FromSeconds(5)));
+
+            Assert.Equal(ScreenShareState.WBStartShareSuccess, started.Item1);
+            Assert.Equal("wb-1", ((WhiteBoardResponse)started.Item2).whiteboardId);
+            Assert.True(BaseGlobalVariables.Instance.SharingOn);
+            Assert.Equal(ScreenShareState.WBStopShareSuccess, stopped.Item1);
+            var requests = _server.Requests.ToList();
+            Assert.Equal(new[] { "/api/rooms/d-1/whiteboard/startsharing", "/api/roomconnectionstatus/sharescreen" }, requests.Select(r => r.Path));
+            Assert.Equal(new[] { "p-1", "h-1" }, new[] { (string)JObject.Parse(requests[0].Body)["participantUri"], (string)JObject.Parse(requests[0].Body)["historyId"] });
+            var stop = JObject.Parse(requests[1].Body);
+            Assert.Equal(new[] { "stop", "d-1", "p-1" }, new[] { (string)stop["action"], (string)stop["dorrivoId"], (string)stop["participantUri"] });
+        }
+    }
+}
