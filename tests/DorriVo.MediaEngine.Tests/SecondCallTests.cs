@@ -45,6 +45,8 @@ namespace DorriVo.MediaEngine.Tests
             SimpleIoc.Default.Unregister<IRemoteWindowShareListenerViewModel>();
             _wrapper.UnregisterListenersAsync();
             SetField("_connectorInitialsed", false);
+            SetField("_agoraEventHandler", null);
+            SetField("_agoraRtmEventHandler", null);
         }
 
         private void SetField(string name, object value) =>
