@@ -23,7 +23,7 @@ namespace NORVITRO.ModelLayer.Tests
     /// One-to-one calls against the test backend: accepting an incoming call as its window does,
     /// and calling a contact as the contacts screen does. Each ends in the conference it opens.
     /// </summary>
-    public class CallModelTests : IDisposable
+    public partial class CallModelTests : IDisposable
     {
         private readonly TestServer _server = new TestServer();
         private readonly RestClient _client = new RestClient();
@@ -46,6 +46,8 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.RoomDetails = null;
             BaseGlobalVariables.Instance.HistoryId = null;
             BaseGlobalVariables.Instance.InComingCall = false;
+            BaseGlobalVariables.Instance.CallerRoomDetails = null;
+            BaseGlobalVariables.Instance.IsHost = BaseGlobalVariables.Instance.SharingOn = false;
             DorriVoConstant.Accesstoken = null;
             _client.Dispose();
             _server.Dispose();

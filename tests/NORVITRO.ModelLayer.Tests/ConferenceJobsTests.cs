@@ -1,16 +1,13 @@
-using NORVITRO.Services.Tests;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DorriVo.Common;
-using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.ModelLayer.Conference;
-using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json.Linq;
 using NORVITRO.Services;
 using Xunit;
@@ -18,40 +15,21 @@ using Xunit;
 namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
-    /// The host ending the meeting for everyone, and a whiteboard started and stopped, as the
-    /// conference drives them, against the test backend.
+    /// In a call's room: the host ending the meeting for everyone, and a whiteboard started and
+    /// stopped, as the conference drives them.
     /// </summary>
-    public class ConferenceJobsTests : IDisposable
+    public partial class CallModelTests
     {
-        private readonly TestServer _server = new TestServer();
-        private readonly RestClient _client = new RestClient();
-
-        public ConferenceJobsTests()
+        private static void InRoom()
         {
-            Constants.BaseEndPoint = _server.Url + "api/";
-            DorriVoConstant.Accesstoken = "access-1";
-            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "me", name = "Asha" };
             BaseGlobalVariables.Instance.HistoryId = "h-1";
             BaseGlobalVariables.Instance.RoomDetails = new CallRoomDetailsModel { roomid = "7", roomkey = "key-7", dorrivoId = "d-1" };
-        }
-
-        public void Dispose()
-        {
-            Messenger.Reset();
-            BaseGlobalVariables.Instance.UserProfile = null;
-            BaseGlobalVariables.Instance.HistoryId = null;
-            BaseGlobalVariables.Instance.RoomDetails = null;
-            BaseGlobalVariables.Instance.CallerRoomDetails = null;
-            BaseGlobalVariables.Instance.IsHost = false;
-            BaseGlobalVariables.Instance.SharingOn = false;
-            DorriVoConstant.Accesstoken = null;
-            _client.Dispose();
-            _server.Dispose();
         }
 
         [Fact]
         public async Task TheHostEndingTheMeetingForAllLeavesAsHostAndTellsTheOthers()
         {
+            InRoom();
             BaseGlobalVariables.Instance.IsHost = true;
             BaseGlobalVariables.Instance.CallerRoomDetails = new PostRoomDetailsModel
             {
@@ -75,6 +53,7 @@ namespace NORVITRO.ModelLayer.Tests
         [Fact]
         public async Task AWhiteboardIsStartedAndStopped()
         {
+            InRoom();
             _server.Reply(200, "{\"whiteboardId\":\"wb-1\",\"jwt\":\"jwt-1\"}").Reply(200, "{\"success\":true}");
             var model = new ScreenShareModel(new RoomConnectStatus(_client), new WhiteBoardService(_client)) { CurrentParticipantUri = "p-1" };
             var states = new BlockingCollection<Tuple<ScreenShareState, object>>();
@@ -91,7 +70,8 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal(ScreenShareState.WBStopShareSuccess, stopped.Item1);
             var requests = _server.Requests.ToList();
             Assert.Equal(new[] { "/api/rooms/d-1/whiteboard/startsharing", "/api/roomconnectionstatus/sharescreen" }, requests.Select(r => r.Path));
-            Assert.Equal(new[] { "p-1", "h-1" }, new[] { (string)JObject.Parse(requests[0].Body)["participantUri"], (string)JObject.Parse(requests[0].Body)["historyId"] });
+            var start = JObject.Parse(requests[0].Body);
+            Assert.Equal(new[] { "p-1", "h-1" }, new[] { (string)start["participantUri"], (string)start["historyId"] });
             var stop = JObject.Parse(requests[1].Body);
             Assert.Equal(new[] { "stop", "d-1", "p-1" }, new[] { (string)stop["action"], (string)stop["dorrivoId"], (string)stop["participantUri"] });
         }

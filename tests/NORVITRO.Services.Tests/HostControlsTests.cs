@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using System.Threading.Tasks;
-using DorriVo.Constant;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -9,32 +7,17 @@ namespace NORVITRO.Services.Tests
 {
     /// <summary>
     /// The host's controls over a participant as the participants panel's menu makes them (mute,
-    /// remove, grant and revoke host rights), against the test backend.
+    /// remove, grant and revoke host rights).
     /// </summary>
-    public class HostControlsTests : IDisposable
+    public partial class RestServicesTests
     {
-        private readonly TestServer _server = new TestServer();
-        private readonly RestClient _client = new RestClient();
-        private readonly RoomConnectStatus _service;
-
-        public HostControlsTests()
-        {
-            Constants.BaseEndPoint = _server.Url + "api/";
-            DorriVoConstant.Accesstoken = null;
-            _service = new RoomConnectStatus(_client);
-        }
-
-        public void Dispose()
-        {
-            _client.Dispose();
-            _server.Dispose();
-        }
-
         [Fact]
         public async Task TheHostMutesAndRemovesAParticipant()
         {
-            var muted = await _service.AudioMute("d-1", "7", "p-2", true);
-            var removed = await _service.RemoveParticipant("d-1", "p-2");
+            var service = new RoomConnectStatus(_client);
+
+            var muted = await service.AudioMute("d-1", "7", "p-2", true);
+            var removed = await service.RemoveParticipant("d-1", "p-2");
 
             Assert.True(muted.Data);
             Assert.True(removed.Data);
@@ -49,9 +32,10 @@ namespace NORVITRO.Services.Tests
         public async Task HostRightsAreGrantedAndRevoked()
         {
             _server.Reply(200, "{\"success\":true}").Reply(200, "{\"success\":true}");
+            var service = new RoomConnectStatus(_client);
 
-            var granted = await _service.UpdateCoHostOrHandRaise("d-1", "7", "pin-1", new[] { "u-2" }, null, true);
-            var revoked = await _service.UpdateCoHostOrHandRaise("d-1", "7", "pin-1", new[] { "u-2" }, null, false);
+            var granted = await service.UpdateCoHostOrHandRaise("d-1", "7", "pin-1", new[] { "u-2" }, null, true);
+            var revoked = await service.UpdateCoHostOrHandRaise("d-1", "7", "pin-1", new[] { "u-2" }, null, false);
 
             Assert.True(granted.Data);
             Assert.True(revoked.Data);
@@ -67,7 +51,7 @@ namespace NORVITRO.Services.Tests
         {
             _server.Reply(200, "{\"success\":false,\"message\":\"At most five co-hosts\"}");
 
-            var granted = await _service.UpdateCoHostOrHandRaise("d-1", "7", "pin-1", new[] { "u-6" }, null, true);
+            var granted = await new RoomConnectStatus(_client).UpdateCoHostOrHandRaise("d-1", "7", "pin-1", new[] { "u-6" }, null, true);
 
             Assert.False(granted.Data);
             Assert.Equal("At most five co-hosts", granted.Message);

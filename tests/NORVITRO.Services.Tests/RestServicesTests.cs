@@ -15,7 +15,7 @@ namespace NORVITRO.Services.Tests
     /// <summary>
     /// The REST services over RestClient, against the test backend set as the API address.
     /// </summary>
-    public class RestServicesTests : IDisposable
+    public partial class RestServicesTests : IDisposable
     {
         private readonly TestServer _server = new TestServer();
         private readonly RestClient _client = new RestClient();
