@@ -2109,9 +2109,9 @@ namespace NORVITRO.ViewModels.DashBoard
             {
                 return new RelayCommand(() =>
                 {
-                    // A fresh five-character value, matching the five-character minimum enforced
-                    // on save.
-                    SelfRoomPin = CommonUtility.GenerateRandomNo(5);
+                    // A fresh five-character value of the form the save accepts: upper and lower
+                    // case letters and a digit, none of O, o, 0, l or I.
+                    SelfRoomPin = ServiceUtility.GenerateRandomNo(5);
                 });
             }
         }
@@ -2471,9 +2471,9 @@ namespace NORVITRO.ViewModels.DashBoard
 
         private string SelfRoomPinLenghtMethod()
         {
-            // SelfRoomPin must be non-null, since Trim throws otherwise. Whitespace-only input
-            // counts as empty. Length is measured on the untrimmed text, so " ab1C" has length 5.
-            if (string.IsNullOrEmpty(SelfRoomPin.Trim()))
+            // No PIN or whitespace-only input counts as empty. Length is measured on the untrimmed
+            // text, so " ab1C" has length 5.
+            if (string.IsNullOrEmpty(SelfRoomPin?.Trim()))
             {
                 return Resources.StrEnterpassword;
             }

@@ -57,6 +57,8 @@ namespace NORVITRO.ViewModels.Meeting
             set
             {
                 _selectedMeetingItem = value;
+                // Fills the meeting's participants before the views read them.
+                ScheduleModel.SelectedMeetingMethod(value);
                 RaisePropertyChanged(nameof(SelectedMeetingItem));
                 RaisePropertyChanged(nameof(ParticipantsDetails));
                 RaisePropertyChanged(nameof(DeclinedParticipantsDetails));
@@ -67,7 +69,6 @@ namespace NORVITRO.ViewModels.Meeting
                     return;
                 }
 
-                ScheduleModel.SelectedMeetingMethod(value);
                 SetInvitationUrls();
                 PopulateForWebinar(GetSelectedMeetingDetail());
                 ViewParticipantsToggleMethod(true);

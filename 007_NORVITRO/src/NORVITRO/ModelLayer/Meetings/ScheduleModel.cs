@@ -188,7 +188,7 @@ namespace NORVITRO.ModelLayer.Meetings
         {
             // Keeps participants that can be identified by email, phone or a userId. A userId
             // containing "gu" anywhere in it is excluded.
-            foreach (var participant in participants != null ? participants.Where(x => !string.IsNullOrEmpty(x.email) || !string.IsNullOrEmpty(x.phoneNo) || (!string.IsNullOrEmpty(x.userId) && !x.userId.Contains("gu"))).ToList() : null)
+            foreach (var participant in participants != null ? participants.Where(x => !string.IsNullOrEmpty(x.email) || !string.IsNullOrEmpty(x.phoneNo) || (!string.IsNullOrEmpty(x.userId) && !x.userId.Contains("gu"))).ToList() : new List<Participant>())
             {
                 participantsDetails?.Add(PrepareParticpant(participant, meetingID, hostId));
             }
@@ -709,6 +709,9 @@ namespace NORVITRO.ModelLayer.Meetings
                 GlobalInstance.SelectedMeeting = meetingDetail;
                 PrepareMeetingInfo(meetingDetail, selectedMeetingItem);
                 IsWebinarInvitation = meetingDetail?.Webinar?.enabled == true;
+                // The meetings list's participants panel shows who is invited and who declined.
+                selectedMeetingItem.ParticipantsDetails = GetParticipants(meetingDetail?.participants, false, selectedMeetingItem.Id, meetingDetail?.userId).ToList();
+                selectedMeetingItem.DeclinedParticipantsDetails = GetParticipants(meetingDetail?.participants, true, selectedMeetingItem.Id, meetingDetail?.userId).ToList();
             }
             catch (Exception ex)
             {
