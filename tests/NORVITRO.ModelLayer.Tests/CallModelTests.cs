@@ -54,7 +54,7 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
-        public async Task AcceptedCallTellsTheCallerAndOpensItsRoom()
+        public async Task CallAcceptedAudioOnlyTellsTheCallerAndOpensItsRoomWithTheCameraOff()
         {
             var call = new PostRoomDetailsModel
             {
@@ -63,7 +63,7 @@ namespace NORVITRO.ModelLayer.Tests
             var model = new InComingCallModel(new Mock<IDialogService>().Object, new CallingService(_client), new Mock<IJoinMeetingModel>().Object);
 
             Assert.Equal("key-3", model.InitializeCalling(call).roomkey);
-            await model.AcceptCall(call, call.data, false);
+            await model.AcceptCall(call, call.data, true);
 
             var requests = _server.Requests.ToArray();
             Assert.Equal("/api/callAccept", requests[0].Path);
@@ -72,7 +72,7 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("/api/calls/invitedParticipants/h-3", requests[1].Path);
             Assert.False(BaseGlobalVariables.Instance.InComingCall);
             Assert.True(_conference.IsIncomingCall);
-            Assert.Equal(new object[] { "Ravi's call", false }, new object[] { _conference.Topic, _conference.MuteCamera });
+            Assert.Equal(new object[] { "Ravi's call", true }, new object[] { _conference.Topic, _conference.MuteCamera });
         }
 
         [Fact]
