@@ -236,10 +236,10 @@ namespace NORVITRO.ModelLayer.Tests
             {
                 topic = "Launch",
                 webinar = new DorriVo.Entities.Webinar { enabled = true },
-                melriTo = new MelriTo { eventType = category.displayName, tags = new System.Collections.Generic.List<string> { "Science" } }
+                melriTo = new MelriTo { eventType = category.displayName, tags = new List<string> { "Science" } }
             };
             Assert.NotNull(await _model.CreateScheduleMeeting(webinar, DateTime.Now));
-            await _model.WebinarRegistrationFieldsmelrito(new WebinarRegistrationFieldsmelrito { fields = new System.Collections.Generic.List<Field> { new Field { key = "emailId", required = true } } },
+            await _model.WebinarRegistrationFieldsmelrito(new WebinarRegistrationFieldsmelrito { fields = new List<Field> { new Field { key = "emailId", required = true } } },
                 "w-1", string.Empty, string.Empty);
 
             var requests = _server.Requests.ToArray();
