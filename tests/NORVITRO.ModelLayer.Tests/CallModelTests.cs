@@ -47,7 +47,7 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.HistoryId = null;
             BaseGlobalVariables.Instance.InComingCall = false;
             BaseGlobalVariables.Instance.CallerRoomDetails = null;
-            BaseGlobalVariables.Instance.IsHost = BaseGlobalVariables.Instance.SharingOn = false;
+            BaseGlobalVariables.Instance.IsHost = BaseGlobalVariables.Instance.SharingOn = BaseGlobalVariables.Instance.DirectCall = false;
             DorriVoConstant.Accesstoken = null;
             _client.Dispose();
             _server.Dispose();
