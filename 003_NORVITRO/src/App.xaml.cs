@@ -73,13 +73,16 @@ namespace NORVITRO
             // A profile saved with its tokens signs the user straight in; otherwise the first screen.
             if (!string.IsNullOrEmpty(DorriVoConstant.Accesstoken))
             {
+                // A meeting link waits for the home page's sign-in set-up (profile, socket), which
+                // brings the call its lobby and requests.
+                GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<ViewModels.DashBoard.HomeViewModel>().AfterSignInSetUp = () => OpenMeetingLink(e.Args);
                 Messenger.Default.Send(new LoginDto { LoginFlow = true });
             }
             else
             {
                 Messenger.Default.Send(new PreLoginModel());
+                OpenMeetingLink(e.Args);
             }
-            OpenMeetingLink(e.Args);
         }
 
         protected override void OnExit(ExitEventArgs e)

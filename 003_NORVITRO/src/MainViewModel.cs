@@ -1691,8 +1691,8 @@ namespace NORVITRO
                     ContentView = this.GetView<HomeViewModel>();
                     var latestView = ContentView.DataContext as HomeViewModel;
                     latestView.IsUpdateNowVisible = _isUpdateNowVisible;
-                    // A sign-in whose home page never loaded (a meeting link opened the join screen
-                    // first) stays pending until the home page loads and runs its set-up.
+                    // A sign-in whose home page has not run its set-up (offline, or another screen
+                    // opened first) stays pending until the home page loads and runs it.
                     latestView.LoginFlow |= loginFlow;
                     latestView.UserName = GlobalInstance.UserProfile?.FullName;
                     WindowSettings(isLoginFlow: loginFlow);

@@ -77,6 +77,9 @@ namespace NORVITRO.ViewModels.DashBoard
 
         public bool LoginFlow { get; set; }
 
+        /// <summary>Run once, when the sign-in set-up below has run (the launch's meeting link).</summary>
+        public Action AfterSignInSetUp { get; set; }
+
         private bool _optionsPopUpOpen = false;
         public bool OptionsPopUpOpen
         {
@@ -668,6 +671,8 @@ namespace NORVITRO.ViewModels.DashBoard
                         await _serviceUtility.SaveLocalFile(null);
                         // The sign-in set-up has run; later loads of the home page skip it.
                         LoginFlow = false;
+                        AfterSignInSetUp?.Invoke();
+                        AfterSignInSetUp = null;
                     }
                     // Stops here when .NET 4.6.2 is missing or the OS is rejected. The background
                     // loads and API calls below then do not start.
