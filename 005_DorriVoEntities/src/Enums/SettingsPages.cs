@@ -1,12 +1,11 @@
 namespace DorriVo.Entities.Enums
 {
     /// <summary>
-    /// Settings tabs by position, as OpenSettingsPage.OpenedTab carries them. The settings view
-    /// model tracks 0-3 as general, audio, video and profile and loads live streams on 8; the
-    /// subscription tab is taken to follow it.
+    /// Settings tabs by position in SettingView.xaml, as OpenSettingsPage.OpenedTab carries them.
+    /// The WhatsApp subscription stands on the Notifications tab (6).
     /// </summary>
     public enum SettingsPages
     {
-        Subscription = 9
+        Subscription = 6
     }
 }

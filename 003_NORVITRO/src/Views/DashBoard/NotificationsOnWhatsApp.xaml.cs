@@ -5,7 +5,7 @@ namespace NORVITRO.Views.DashBoard
     public partial class NotificationsOnWhatsApp : NORVITRO.Core.IView
     {
         /// <summary>
-        /// No DataContext is set; the view is entirely its XAML.
+        /// No DataContext is set; it takes the home page's (HomeViewModel), which hosts it.
         /// </summary>
         public NotificationsOnWhatsApp()
         {
