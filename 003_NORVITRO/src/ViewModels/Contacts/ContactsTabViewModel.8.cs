@@ -56,7 +56,8 @@ namespace NORVITRO.ViewModels.Contacts
         }
 
         /// <summary>
-        /// Each new text runs the contact search; its results arrive in GlobalSearchNodeList.
+        /// Each new text runs the contact search, unless IsContactSearchRequired is off; its
+        /// results arrive in GlobalSearchNodeList.
         /// </summary>
         public string ContactSearchText
         {
@@ -65,7 +66,10 @@ namespace NORVITRO.ViewModels.Contacts
             {
                 _contactSearchText = value;
                 RaisePropertyChanged(nameof(ContactSearchText));
-                _ = ContactSearch();
+                if (IsContactSearchRequired)
+                {
+                    _ = ContactSearch();
+                }
             }
         }
 
