@@ -47,6 +47,7 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.NORVITROLogin = false;
             BaseGlobalVariables.Instance.GlobalSearchResponse = null;
             BaseGlobalVariables.Instance.HistoryId = null;
+            BaseGlobalVariables.Instance.AllFavouriteList = null;
             _client.Dispose();
             _server.Dispose();
         }
@@ -68,6 +69,17 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("u-2", (string)JObject.Parse(requests[0].Body)["resourceId"]);
             Assert.Equal("DELETE /api/favourites/singlecall", requests[1].Method + " " + requests[1].Path);
             Assert.Equal("fav-9", (string)JObject.Parse(requests[1].Body)["resourceId"]);
+        }
+
+        [Fact]
+        public async Task StarredListIsReadFromTheServerForTheRecentsPage()
+        {
+            _server.Reply(200, "{\"contacts\":[{\"fabId\":\"fav-2\"}],\"groups\":[],\"vcs\":[]}");
+
+            await new FavouriteModel(new FavouriteService(_client)).LoadFavouriteList();
+
+            Assert.Equal("GET /api/favourites/getallfavourites", _server.Requests.Single().Method + " " + _server.Requests.Single().Path);
+            Assert.Equal("fav-2", BaseGlobalVariables.Instance.AllFavouriteList.contacts.Single().fabId);
         }
 
         [Fact]
