@@ -902,6 +902,7 @@ namespace NORVITRO.ViewModels
             MessengerInstance.Register<VidyoMessage>(this, SendVidyoGroupChatMessage);
 
             MessengerInstance.Register<CoHostDto>(this, GrantRevokeCoHostRights);
+            MessengerInstance.Register<MuteDialogModel>(this, ShowHostRightsDialog);
             MessengerInstance.Register<LocalSharingOn>(this, SetLocalShareOn);
             MessengerInstance.Register<ShowTransferCallMessageModel>(this, ShowTransferCallMessage);
 

@@ -68,6 +68,7 @@ namespace NORVITRO.ViewModels
                 MessengerInstance.Unregister<CallDataModel>(this);
                 MessengerInstance.Unregister<VidyoMessage>(this);
                 MessengerInstance.Unregister<CoHostDto>(this);
+                MessengerInstance.Unregister<MuteDialogModel>(this);
                 MessengerInstance.Unregister<LocalSharingOn>(this);
                 MessengerInstance.Unregister<LocalAudioOnlyMessage>(this);
                 MessengerInstance.Unregister<ShowTransferCallMessageModel>(this);

@@ -287,6 +287,23 @@ namespace NORVITRO.ViewModels
             };
             this.MessengerInstance.Send(message);
         }
+
+        /// <summary>
+        /// Opens the shared confirm dialog for the co-host change. Its Yes sends the CoHostDto that
+        /// GrantRevokeCoHostRights receives, and that method closes the dialog.
+        /// </summary>
+        private void ShowHostRightsDialog(MuteDialogModel model)
+        {
+            var view = ViewModelLocator.GetView<MuteDialogViewModel>(false);
+            var dialog = (MuteDialogViewModel)view.DataContext;
+            dialog.MakeHost = model.MakeHost;
+            dialog.RevokeHost = model.RevokeHost;
+            dialog.SelectedUserId = model.SelectedUserId;
+            dialog.Header = model.MakeHost ? DorriVo.Common.Properties.Resources.StrCoHost : DorriVo.Common.Properties.Resources.RemoveCoHost;
+            dialog.Message = string.Format(model.MakeHost ? DorriVo.Common.Properties.Resources.MakeCoHostMsg : DorriVo.Common.Properties.Resources.RemoveCoHostMsg, ((ProfilePicInfo)ParticipantsVM.SelectedParticipant)?.Name);
+            dialog.UpdateDialogService(DialogService);
+            dialog.OpenOverlayViews(view, true);
+        }
         private void GrantRevokeCoHostRights(CoHostDto model)
         {
             // Runs on the UI thread because the overlay and dialogs are touched here. The async

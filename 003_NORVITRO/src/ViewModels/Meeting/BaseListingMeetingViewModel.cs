@@ -384,6 +384,8 @@ namespace NORVITRO.ViewModels.Meeting
             chooser.Header = header;
             chooser.Message = AppResources.CancelMeeting;
             chooser.IsDeleteRecur = chooser.IsJustThis = true;
+            // The in-call co-host dialog shares this view model, and its flags win in YesMethod.
+            chooser.MakeHost = chooser.RevokeHost = false;
             chooser.UserDialogResult = DialogResult.No;
             chooser.UpdateDialogService(DialogService);
             chooser.OpenOverlayViews(view, true);
