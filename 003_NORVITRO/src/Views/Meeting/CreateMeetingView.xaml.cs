@@ -163,7 +163,7 @@ namespace NORVITRO.Views.Meeting
         {
             try
             {
-                e.Handled = CommonUtility.IsOnlyNumeric(e.Text); //We stop numeric text being input
+                e.Handled = CommonUtility.IsOnlyNumeric(e.Text); //We stop non-numeric text being input
             }
             catch (Exception ex)
             {
