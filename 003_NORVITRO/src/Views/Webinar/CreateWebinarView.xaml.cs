@@ -182,8 +182,11 @@ namespace NORVITRO.Views.Webinar
         private void Cld_SelectedDateChanged(object sender, SelectedDateChangedEventArgs e)
         {
             var vm = (CreateWebinarViewModel)this.DataContext;
-            vm.MeetingFromDate = Cld.SelectedDate;
-            vm.DisplayStartDate = Cld.SelectedDate;
+            if (vm.MeetingFromDate.Date != Cld.SelectedDate.Date)
+            {
+                vm.MeetingFromDate = Cld.SelectedDate;
+                vm.DisplayStartDate = Cld.SelectedDate;
+            }
             vm.SelectedDate = CommonUtility.GetShortDate(vm.MeetingFromDate);
         }
 
@@ -200,7 +203,10 @@ namespace NORVITRO.Views.Webinar
 
                 if (isDateParsed)
                 {
-                    vm.MeetingFromDate = result;
+                    if (vm.MeetingFromDate.Date != result.Date)
+                    {
+                        vm.MeetingFromDate = result;
+                    }
                     vm.DisplayStartDate = result;
                     // Checked before reselecting so the calendar moves only when the parsed date
                     // falls in another month or year.
