@@ -20,8 +20,8 @@ using Xunit;
 namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
-    /// One-to-one calls against the test backend: accepting an incoming call as its window does,
-    /// and calling a contact as the contacts screen does. Each ends in the conference it opens.
+    /// One-to-one calls against the test backend: accepting an incoming call as its window does
+    /// (and its ring), and calling a contact as the contacts screen does. Each ends in the conference it opens.
     /// </summary>
     public partial class CallModelTests : IDisposable
     {
@@ -47,6 +47,7 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.HistoryId = null;
             BaseGlobalVariables.Instance.InComingCall = false;
             BaseGlobalVariables.Instance.CallerRoomDetails = null;
+            BaseGlobalVariables.Instance.DorriVoTune = null;
             BaseGlobalVariables.Instance.IsHost = BaseGlobalVariables.Instance.SharingOn = BaseGlobalVariables.Instance.DirectCall = false;
             DorriVoConstant.Accesstoken = null;
             _client.Dispose();
@@ -73,6 +74,18 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.False(BaseGlobalVariables.Instance.InComingCall);
             Assert.True(_conference.IsIncomingCall);
             Assert.Equal(new object[] { "Ravi's call", true }, new object[] { _conference.Topic, _conference.MuteCamera });
+        }
+
+        [Fact]
+        public void SilentTuneChosenInSettingsRingsNothingForAnIncomingCall()
+        {
+            BaseGlobalVariables.Instance.DorriVoTune = DorriVo.Common.Properties.Resources.strSilent;
+            var model = new InComingCallModel(new Mock<IDialogService>().Object, new CallingService(_client), new Mock<IJoinMeetingModel>().Object);
+
+            // As IncomingViewModel starts the ring when the call's window opens.
+            model.UpdateMyplayer();
+
+            Assert.Null(typeof(InComingCallModel).GetField("myplayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(model));
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace NORVITRO.ModelLayer.Tests
     /// The profile menu's and settings' jobs as their view models call them: profile save,
     /// presence, report a problem with its logs, the update check, feedback after a call, the
     /// profile photo, WhatsApp notifications, the voucher and the meeting preferences, against the
-    /// test backend.
+    /// test backend; and the settings kept in the local profile file.
     /// </summary>
     public class SettingsJobsTests : IDisposable
     {
@@ -48,6 +48,10 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.AppConfig = null;
             BaseGlobalVariables.Instance.MsiInstalled = false;
             BaseGlobalVariables.Instance.NORVITROLogin = false;
+            BaseGlobalVariables.Instance.IsShowConnectedTime = BaseGlobalVariables.Instance.MaximiseCallScreen = false;
+            BaseGlobalVariables.Instance.IsMuteMicrophoneEnabled = BaseGlobalVariables.Instance.IsAddAppStartUp = false;
+            BaseGlobalVariables.Instance.IsNoiseReductionChecked = true;
+            BaseGlobalVariables.Instance.DorriVoTune = null;
             DorriVoConstant.Accesstoken = null;
             _client.Dispose();
             _server.Dispose();
@@ -231,6 +235,37 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("SAVE20", (string)JObject.Parse(metric.Body)["couponCode"]);
             Assert.True((bool)JObject.Parse(metric.Body)["clickedVoucher"]);
             Assert.False((bool)JObject.Parse(metric.Body)["clickedCopyCouponCode"]);
+        }
+
+        [Fact]
+        public async Task SettingsChosenOnTheSettingsScreenAreReadBackAtTheNextLaunch()
+        {
+            SimpleIoc.Default.Register(() => Mock.Of<IGenericPubnubService>());
+            var serviceUtility = new ServiceUtility(Mock.Of<IDialogService>(), Mock.Of<IConferenceService>(), Mock.Of<IConfigService>(),
+                Mock.Of<ISocketService>(), Mock.Of<IReportProblemService>(), new StorageService(), _client);
+            var settings = BaseGlobalVariables.Instance;
+            var localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            Directory.CreateDirectory(localAppData);
+            settings.IsShowConnectedTime = settings.MaximiseCallScreen = settings.IsMuteMicrophoneEnabled = settings.IsAddAppStartUp = true;
+            settings.IsNoiseReductionChecked = false;
+            settings.DorriVoTune = DorriVo.Common.Properties.Resources.strSilent;
+            try
+            {
+                // As SettingsViewModel's close saves them and App.OnStartup reads them.
+                await serviceUtility.SaveLocalFile();
+                settings.IsShowConnectedTime = settings.MaximiseCallScreen = settings.IsMuteMicrophoneEnabled = settings.IsAddAppStartUp = false;
+                settings.IsNoiseReductionChecked = true;
+                settings.DorriVoTune = null;
+                ServiceUtility.ReadUserProfile();
+            }
+            finally
+            {
+                File.Delete(Path.Combine(localAppData, AppConfigSettings.Env + "Profile13"));
+            }
+
+            Assert.Equal(new[] { true, true, true, true, false }, new[] { settings.IsShowConnectedTime, settings.MaximiseCallScreen,
+                settings.IsMuteMicrophoneEnabled, settings.IsAddAppStartUp, settings.IsNoiseReductionChecked });
+            Assert.Equal(DorriVo.Common.Properties.Resources.strSilent, settings.DorriVoTune);
         }
 
         [Fact]
