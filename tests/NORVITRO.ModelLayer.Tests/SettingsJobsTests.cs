@@ -2,6 +2,7 @@ using NORVITRO.Services.Tests;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -246,6 +247,11 @@ namespace NORVITRO.ModelLayer.Tests
             var settings = BaseGlobalVariables.Instance;
             var localAppData = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             Directory.CreateDirectory(localAppData);
+            var profileFile = Path.Combine(localAppData, AppConfigSettings.Env + "Profile13");
+            var realProfile = File.Exists(profileFile) ? File.ReadAllBytes(profileFile) : null;
+            var cultures = new[] { CultureInfo.CurrentUICulture, CultureInfo.DefaultThreadCurrentCulture,
+                CultureInfo.DefaultThreadCurrentUICulture, DorriVo.Common.Properties.Resources.Culture };
+            var uiCulture = settings.UiCulture;
             settings.IsShowConnectedTime = settings.MaximiseCallScreen = settings.IsMuteMicrophoneEnabled = settings.IsAddAppStartUp = true;
             settings.IsNoiseReductionChecked = false;
             settings.DorriVoTune = DorriVo.Common.Properties.Resources.strSilent;
@@ -260,7 +266,14 @@ namespace NORVITRO.ModelLayer.Tests
             }
             finally
             {
-                File.Delete(Path.Combine(localAppData, AppConfigSettings.Env + "Profile13"));
+                // A profile this machine already had is put back, and the language ReadUserProfile
+                // set on the process is undone.
+                if (realProfile == null) File.Delete(profileFile); else File.WriteAllBytes(profileFile, realProfile);
+                CultureInfo.CurrentUICulture = cultures[0];
+                CultureInfo.DefaultThreadCurrentCulture = cultures[1];
+                CultureInfo.DefaultThreadCurrentUICulture = cultures[2];
+                DorriVo.Common.Properties.Resources.Culture = cultures[3];
+                settings.UiCulture = uiCulture;
             }
 
             Assert.Equal(new[] { true, true, true, true, false }, new[] { settings.IsShowConnectedTime, settings.MaximiseCallScreen,
