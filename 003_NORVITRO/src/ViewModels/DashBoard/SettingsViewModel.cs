@@ -1692,6 +1692,8 @@ namespace NORVITRO.ViewModels.DashBoard
             IsCallOnNoteVisible = GlobalInstance.CallIsOn;
             DisableOptionsWhenCallOn = !GlobalInstance.CallIsOn;
             IsAudioDumpEnabled = GetAudioDumpEnabled();
+            // A call's end clears the dump choice (StopCall), so the box is read again on each open.
+            IsAudioDumpChecked = GlobalInstance.IsAudioDumpChecked;
             IsFullScreen = GlobalInstance.MaximiseCallScreen;
             IsBadConnectionFeatureEnabled = GlobalInstance.IsBadConnectionFeatureEnabled;
             IsShowConnectedTime = GlobalInstance.IsShowConnectedTime;
