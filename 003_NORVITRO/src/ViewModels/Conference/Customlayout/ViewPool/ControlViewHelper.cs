@@ -116,6 +116,7 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
                 case LayoutElementType.SpeakingLabel:
                     var speakingLabel = (SpeakingLabelView) element;
                     speakingLabel.DataContext = _context;
+                    speakingLabel.button.Click +=_conferenceLayout.SpeakingLabelClicked;
                     break;
                 case LayoutElementType.OutCallProfile:
                     var votein = (NORVITRO.Views.Conference.CustomLayout.OutCallProfileView)element;
@@ -143,8 +144,6 @@ namespace NORVITRO.ViewModels.Conference.Customlayout.ViewPool
                     break;
                 case LayoutElementType.SpeakingLabel:
                     var speakingLabel = (SpeakingLabelView) element;
-                    // The speaking label gets no click handler in OnElementCreated, so this
-                    // removal only matters if code elsewhere added SpeakingLabelClicked.
                     speakingLabel.button.Click -=_conferenceLayout.SpeakingLabelClicked;
                     break;
                 case LayoutElementType.OutCallProfile:
