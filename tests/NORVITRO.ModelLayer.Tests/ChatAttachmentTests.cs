@@ -1,11 +1,13 @@
 using NORVITRO.Services.Tests;
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using DorriVo.Common;
 using DorriVo.Constant;
+using DorriVo.Entities.DTOs.Chat;
 using DorriVo.Entities.RequestModels;
 using DorriVo.ModelLayer.Chat;
 using Moq;
@@ -104,6 +106,19 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("/f/k-1", _server.Requests.Last().Path);
             Assert.Equal("first", File.ReadAllText(Path.Combine(_folder, "notes.txt")));
             Assert.Equal("second", File.ReadAllText(Path.Combine(_folder, "notes(1).txt")));
+        }
+
+        [Fact]
+        public void FileInfoFromTheMenuDescribesTheMessageItNames()
+        {
+            var other = new ChatMessageDto { MessageInDetailList = new ObservableCollection<ChatDetailsViewModel> { new ChatDetailsViewModel { MessageId = "m-1" } } };
+            var shared = new ChatMessageDto { MessageInDetailList = new ObservableCollection<ChatDetailsViewModel> {
+                new ChatDetailsViewModel { MessageId = "m-2", FileName = "Notes.PDF", FileSize = "9 KB", SenderName = "Ann", Date = "1 May", Time = "10:00" } } };
+
+            var info = _attachments.GetFileInfo(new ObservableCollection<ChatMessageDto> { other, shared }, "Team", "m-2");
+
+            Assert.Equal(new[] { "Notes.PDF", "9 KB", ".pdf", "AnnON1 MayAt 10:00", "Team", "ShowAttachmentFileInfoDetails" },
+                new[] { info.FileName, info.FileSize, info.FileExtension, info.FileSharedBy, info.MeetingDetails, info.PreviewType });
         }
     }
 }
