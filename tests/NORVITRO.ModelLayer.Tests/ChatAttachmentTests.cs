@@ -120,5 +120,18 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal(new[] { "Notes.PDF", "9 KB", ".pdf", "AnnON1 MayAt 10:00", "Team", "ShowAttachmentFileInfoDetails" },
                 new[] { info.FileName, info.FileSize, info.FileExtension, info.FileSharedBy, info.MeetingDetails, info.PreviewType });
         }
+
+        [Fact]
+        public async Task AVideoAttachmentPreviewsAsTheStreamTheCloudHandsBack()
+        {
+            // A clock read (not parsed), then the transcoded stream's address.
+            _server.Reply(200, "{}").Reply(200, "http://127.0.0.1/s/clip.m3u8");
+            var clip = new ChatAttachmentDto { FileName = "clip.mp4", MessageId = "m-3", ImageDownloadLink = "Video#" + _server.Url + "f/k-3", ImagePreviewLink = "Video#" + _server.Url + "t/k-3" };
+
+            var preview = await _attachments.OpenPreviewMethod(clip, _folder, "t-1", CancellationToken.None);
+
+            Assert.Equal("GET /t/k-3", _server.Requests.Last().Method + " " + _server.Requests.Last().Path);
+            Assert.Equal(new[] { "http://127.0.0.1/s/clip.m3u8", "OpenVideoPreview" }, new[] { preview.Url, preview.PreviewType });
+        }
     }
 }
