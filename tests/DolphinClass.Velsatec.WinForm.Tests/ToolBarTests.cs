@@ -1,4 +1,9 @@
 using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Drawing;
+using System.Reflection;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -74,7 +79,133 @@ namespace DolphinClass.Velsatec.WinForm.Tests
             });
         }
 
-        private static ToolBar BeginClassOnToolBar()
+        [Fact]
+        public void SubmitAnswerWhiteAddsTheAnswerToTheOpenWhiteboard()
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                // Opened as the hub's "AnswerWhite" opens it: the hub's next event waits for that
+                // handler, whose page never loads here.
+                Handle(BeginClassOnToolBar(), "OpenWhiteboard", Students(), "opt");
+                TestProgram.Until(() => Application.OpenForms["whiteBoard"] != null);
+                TestProgram.Hub.Send("SubmitAnswerWhite", "[S]".Replace("S", Student));
+
+                TestProgram.Until(() => Log((ModalForm)Application.OpenForms["whiteBoard"]).Contains("submitAnswer({\"userName\":"));
+            });
+        }
+
+        [Fact]
+        public void OpenMonitorShowsTheStudentsOnTheLatestWindow()
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                Handle(BeginClassOnToolBar(), "LuckyDraw", Students());
+                TestProgram.Until(() => Application.OpenForms["luckyDraw"] != null);
+                TestProgram.Hub.Send("OpenMonitor", "[[S]]".Replace("S", Student));
+
+                TestProgram.Until(() => Log((ModalForm)Application.OpenForms["luckyDraw"]).Contains("}],true,true)"));
+            });
+        }
+
+        [Fact]
+        public void EndChatClosesTheChatWindow()
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                Handle(BeginClassOnToolBar(), "ChatAsync", Students(), "opt");
+                Form chat = null;
+                TestProgram.Until(() => (chat = Application.OpenForms["lianmai"]) != null && chat.Visible);
+                TestProgram.Hub.Send("EndChat", "[]");
+
+                TestProgram.Until(() => chat.IsDisposed);
+            });
+        }
+
+        [Fact]
+        public void ClickShowsTheMenuAboveTheToolBar()
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                var toolBar = BeginClassOnToolBar();
+                toolBar.Invoke(new Action(() => Raise(toolBar, "OnClick")));
+
+                TestProgram.Until(() => ToolBarMain.singleton.Visible);
+                // Its bottom meets the toolbar's at the toolbar's designed height of 90.
+                Assert.Equal(new Point(toolBar.Left, toolBar.Top + 90 - ToolBarMain.singleton.Height), ToolBarMain.singleton.Location);
+                // Moving the toolbar leaves no menu behind.
+                toolBar.Invoke(new Action(() => toolBar.Left -= 10));
+                Assert.False(ToolBarMain.singleton.Visible);
+            });
+        }
+
+        [Fact]
+        public void DoubleClickBringsBackTheClassWindowWithoutTheToolBarsHandlers()
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                var toolBar = BeginClassOnToolBar();
+                toolBar.Invoke(new Action(() => Raise(toolBar, "OnDoubleClick")));
+
+                Assert.True(toolBar.IsDisposed);
+                Assert.Empty(TestProgram.Field<IDictionary>(GlobalConfig.hubConnection, typeof(HubConnection), "_handlers"));
+                var mainForm = Application.OpenForms.OfType<MainForm>().Single();
+                Assert.Equal("语文", mainForm.FormTitle);
+                Assert.True(mainForm.isFromToolBar);
+                TestProgram.Until(() => Log(mainForm).Contains(nameof(WinFormCmd)));
+            });
+        }
+
+        [Fact]
+        public void EnableBarrageStartsTheBarrageProgramAndDisableBarrageEndsIt()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "Barrage"));
+            var barrage = Path.Combine(dir, "Barrage", "Barrage.exe");
+            File.WriteAllText(barrage, "#!/bin/sh\ntouch started\n");
+            Process.Start("chmod", $"+x \"{barrage}\"").WaitForExit();
+            // Stands for the running barrage: a process under its name.
+            var running = Path.Combine(dir, "Barrage", "Barrage");
+            File.Copy("/bin/sleep", running);
+            Process.Start("chmod", $"+x \"{running}\"").WaitForExit();
+            var cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                TestProgram.WhileRunning(() =>
+                {
+                    BeginClassOnToolBar();
+                    TestProgram.Hub.Send("EnableBarrage", "[]");
+                    TestProgram.Until(() => File.Exists(Path.Combine(dir, "started")));
+
+                    using (var other = Process.Start(running, "60"))
+                    {
+                        TestProgram.Hub.Send("DisableBarrage", "[]");
+                        Assert.True(other.WaitForExit(10000));
+                    }
+                });
+            }
+            finally
+            {
+                Environment.CurrentDirectory = cwd;
+            }
+        }
+
+        private static void Handle(ToolBar toolBar, string handler, params object[] args)
+        {
+            typeof(ToolBar).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(toolBar, args);
+        }
+
+        private static System.Collections.Generic.List<StudentViewDto> Students()
+        {
+            return new System.Collections.Generic.List<StudentViewDto> { new StudentViewDto { UserName = "张三", SchoolName = "一中" } };
+        }
+
+        internal static void Raise(Control control, string method)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        internal static ToolBar BeginClassOnToolBar()
         {
             GlobalConfig.hubConnection = null;
             LoginForm.Instance.Invoke(new Action(() => new WinFormCmd(LoginForm.Instance).BeginClass(7, "c7", "语文")));
