@@ -48,6 +48,11 @@ namespace NORVITRO.Views.Chat
             // The download popup closes whenever the hooked window loses activation.
             DownloadPopup.IsOpen = false;
         }
+
+        private void OnNotifyPopupOpened(object sender, EventArgs e)
+        {
+            (DataContext as ViewModels.Chat.OutSideChatViewModel)?.ToastNotificationViewModel.RestartTimer();
+        }
     }
 
 }
