@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using DorriVo.Common;
@@ -134,7 +135,12 @@ namespace NORVITRO.Utilities
 
         public bool CreateWebinar() => UserProfile?.canCreateWebinar == true;
 
-        public bool IsMainWindowActive() => Application.Current?.MainWindow?.IsActive == true;
+        /// <summary>
+        /// The main window's own windows (the overlay that hosts settings, scheduling and other
+        /// views) count as the main window.
+        /// </summary>
+        public bool IsMainWindowActive() => Application.Current?.MainWindow is Window mainWindow
+            && (mainWindow.IsActive || mainWindow.OwnedWindows.OfType<Window>().Any(w => w.IsActive));
 
         public void OpenOverlayDialog(OpenOverlayDialog openOverlayDialog) => Messenger.Default.Send(openOverlayDialog);
     }
