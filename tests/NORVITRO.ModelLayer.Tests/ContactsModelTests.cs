@@ -22,8 +22,8 @@ namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
     /// The contacts screens' jobs against the test backend: starring a contact, creating a group,
-    /// dialling a VC room from a call and the search. "UnitTest" is the name the DTOs take without
-    /// drawing initials, whose brushes need WPF.
+    /// dialling a VC room from a call, the rooms and recent calls lists and the search. "UnitTest"
+    /// is the name the DTOs take without drawing initials, whose brushes need WPF.
     /// </summary>
     public class ContactsModelTests : IDisposable
     {
@@ -48,6 +48,7 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.GlobalSearchResponse = null;
             BaseGlobalVariables.Instance.HistoryId = null;
             BaseGlobalVariables.Instance.AllFavouriteList = null;
+            BaseGlobalVariables.Instance.AllVCsList = null;
             _client.Dispose();
             _server.Dispose();
         }
@@ -173,6 +174,34 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("10.0.0.5", found.VCS.Single().Ipaddress);
             Assert.Equal(new[] { "/api/search/v1?limit=50&offset=0&keyword=board&type=vcs", "/api/search/v1?limit=50&offset=0&keyword=asha@example.com",
                 "/api/contacts/search?keyword=asha@example.com&offset=0&limit=20" }, _server.Requests.Select(r => r.Path));
+        }
+
+        [Fact]
+        public async Task RoomsListIsReadFromTheServerAndKeptForTheContactsTab()
+        {
+            _server.Reply(200, "{\"vc\":[{\"_id\":\"vc-1\",\"name\":\"UnitTest\",\"ipaddress\":\"10.0.0.5\"}],\"totalCount\":1}");
+            var search = new GlobalSearchModel(new GlobalSearchService(_client), _dialogService.Object, new Mock<ISocketService>().Object, _serviceUtility.Object);
+            var model = new VCModel(_dialogService.Object, search, new VCService(_client), new Mock<IConfigService>().Object, new ConferenceService(_client), _serviceUtility.Object);
+
+            var rooms = await model.LoadVCRooms();
+
+            Assert.Equal("GET /api/vc?limit=100&offset=0", _server.Requests.Single().Method + " " + _server.Requests.Single().Path);
+            Assert.Equal("10.0.0.5", rooms.Single().Ipaddress);
+            // What the Contacts tab's VC rooms list is filled from.
+            Assert.Equal("vc-1", BaseGlobalVariables.Instance.AllVCsList.Single().Id);
+        }
+
+        [Fact]
+        public async Task RecentCallsAreReadAPageAtATimeWithWhatCallingBackNeeds()
+        {
+            _server.Reply(200, "{\"callHistory\":[{\"userId\":\"u-2\",\"groupId\":\"g-1\",\"members\":[{\"userId\":\"me\"},{\"userId\":\"u-3\"}]}]}");
+            var model = new ContactsModel(_dialogService.Object, new ContactService(_client), new Mock<IGlobalSearchModel>().Object, new Mock<ISocketService>().Object, _serviceUtility.Object);
+
+            // The list built from it draws pictures, which needs WPF; the call back reads these.
+            var call = (await model.GetRecentCallHistoryAsync("21", "40")).callHistory.Single();
+
+            Assert.Equal("GET /api/calls?callCategory=one_to_one_call%2Cgroup_call&offset=21&limit=40", _server.Requests.Single().Method + " " + _server.Requests.Single().Path);
+            Assert.Equal(new[] { "g-1", "u-3" }, new[] { call.groupId, call.members[1].userId });
         }
     }
 }

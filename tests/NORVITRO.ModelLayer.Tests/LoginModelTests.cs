@@ -51,6 +51,7 @@ namespace NORVITRO.ModelLayer.Tests
             SimpleIoc.Default.Reset();
             BaseGlobalVariables.Instance.ResetToken();
             BaseGlobalVariables.Instance.UserProfile = null;
+            BaseGlobalVariables.Instance.UserLogOut = false;
             BaseGlobalVariables.Instance.AppConfig = null;
             _client.Dispose();
             _server.Dispose();
