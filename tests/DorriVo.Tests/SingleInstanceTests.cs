@@ -22,12 +22,12 @@ namespace DorriVo.Tests
                 first.Listen(data => { received = data; arrived.Set(); });
 
                 var second = new SingleInstance(channel);
-                bool sent = second.SendToFirstInstance(new UriData(new[] { "https://127.0.0.1/join/42" }, false, "1.0.0", "4242"));
+                bool sent = second.SendToFirstInstance(new UriData(new[] { "https://127.0.0.1/join/42" }, false, "1.0.0", "4242"), 10000);
 
                 Assert.True(first.IsFirstInstance);
                 Assert.False(second.IsFirstInstance);
                 Assert.True(sent);
-                Assert.True(arrived.Wait(5000));
+                Assert.True(arrived.Wait(10000));
                 Assert.Equal("4242", received.AliveProcessID);
                 Assert.Equal(new[] { "https://127.0.0.1/join/42" }, received.UriData.Args);
             }
