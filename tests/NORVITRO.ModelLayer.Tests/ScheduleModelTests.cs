@@ -252,6 +252,20 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task StartingAWebinarAsksTheServerWhetherItOpensInTheBrowser()
+        {
+            _server.Reply(200, "{\"isWebinar\":true,\"redirectUrl\":\"https://127.0.0.1/e/w-1\"}");
+
+            var links = await _model.GetIsWebinarDetails(new IsWebinarDataModel { dorrivoId = "123456789", pin = "4321" });
+
+            var request = _server.Requests.Single();
+            Assert.Equal("POST /api/meeting/isWebinar", request.Method + " " + request.Path);
+            Assert.Equal("123456789", (string)JObject.Parse(request.Body)["dorrivoId"]);
+            Assert.True(links.isWebinar);
+            Assert.Equal("https://127.0.0.1/e/w-1", links.redirectUrl);
+        }
+
+        [Fact]
         public async Task WebinarReportIsAskedForAndItsFileNamed()
         {
             _server.Reply(200, "{\"success\":true,\"fileName\":\"attendees.csv\",\"downloadUrl\":\"https://127.0.0.1/files/attendees.csv\"}");
