@@ -7,7 +7,7 @@ namespace NORVITRO.Services.Tests
 {
     /// <summary>
     /// The host's controls over a participant as the participants panel's menu makes them (mute,
-    /// remove, grant and revoke host rights).
+    /// remove, grant and revoke host rights), and the host controls panel's mute all, lock and record.
     /// </summary>
     public partial class RestServicesTests
     {
@@ -26,6 +26,48 @@ namespace NORVITRO.Services.Tests
             var mute = JObject.Parse(requests[0].Body);
             Assert.Equal(new object[] { "p-2", "7", true }, new object[] { (string)mute["participantId"], (string)mute["roomID"], (bool)mute["audio"] });
             Assert.Equal("p-2", (string)JObject.Parse(requests[1].Body)["participantID"]);
+        }
+
+        [Fact]
+        public async Task TheHostMutesEveryone()
+        {
+            var muted = await new RoomConnectStatus(_client).AudioAll("d-1", "7", false, false);
+
+            Assert.True(muted.Data);
+            var request = _server.Requests.Single();
+            Assert.Equal("/api/roomConnectionStatus/control/audioAll", request.Path);
+            var body = JObject.Parse(request.Body);
+            Assert.Equal(new object[] { "d-1", "7", false, false }, new object[] { (string)body["dorrivoId"], (string)body["roomID"], (bool)body["audio"], (bool)body["hard"] });
+        }
+
+        [Fact]
+        public async Task TheHostLocksTheRoomAndARefusedUnlockCarriesItsReason()
+        {
+            _server.Reply(200, "{}").Reply(400, "{\"message\":\"Not the host\"}");
+            var service = new ConferenceService(_client);
+
+            var locked = await service.LockUnlockRoom("{\"roomID\":\"7\",\"historyId\":\"h-1\"}", "lock-room");
+            var unlocked = await service.LockUnlockRoom("{\"roomID\":\"7\",\"historyId\":\"h-1\"}", "unlock-room");
+
+            Assert.False(locked.HasError);
+            Assert.True(unlocked.HasError);
+            Assert.Equal("Not the host", unlocked.Message);
+            Assert.Equal(new[] { "/api/lock-room", "/api/unlock-room" }, _server.Requests.Select(r => r.Path));
+            Assert.Equal("7", (string)JObject.Parse(_server.Requests.First().Body)["roomID"]);
+        }
+
+        [Fact]
+        public async Task RecordingIsStartedAndStopped()
+        {
+            var service = new ConferenceService(_client);
+
+            var started = await service.Recording("h-1", true, null, null);
+            var stopped = await service.Recording("h-1", false, null, null);
+
+            Assert.True(started.Data);
+            Assert.True(stopped.Data);
+            Assert.Equal(new[] { "/api/recording/start", "/api/recording/stop" }, _server.Requests.Select(r => r.Path));
+            Assert.All(_server.Requests, r => Assert.Equal("h-1", (string)JObject.Parse(r.Body)["historyId"]));
         }
 
         [Fact]
