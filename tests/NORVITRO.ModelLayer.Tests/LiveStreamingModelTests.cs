@@ -62,5 +62,23 @@ namespace NORVITRO.ModelLayer.Tests
             var stream = streams.Single();
             Assert.Equal(new[] { "ls-1", "Town hall", "yt", "key-1" }, new[] { stream._id, stream.streamName, stream.streamPlatform, stream.streamKey });
         }
+
+        [Fact]
+        public async Task StreamAddedInSettingsPostsTheFormAndIsDeletedById()
+        {
+            _model.SelectedLiveStreamingOption = new DorriVo.Entities.Ui.Webinar.LiveStreamingOptions { Description = "YouTube", LiveStreamOption = DorriVo.Entities.Enums.LiveStreamOption.Youtube };
+            _model.ChannelName = "Town hall";
+            _model.StreamingUrl = "rtmp://a.rtmp.youtube.com/live2";
+            _model.StreamingKey = "key-1";
+            _server.Reply(200, "{\"_id\":\"ls-2\"}");
+
+            Assert.True(_model.IsDirty && _model.ValidateLiveStreamInput());
+            var added = await _model.CreateUpdateLiveStream("yt");
+            var deleted = await _model.DeleteLiveStream(added.Data._id);
+
+            Assert.Equal(new[] { "POST /api/livestream", "DELETE /api/livestream/ls-2" }, _server.Requests.Select(r => r.Method + " " + r.Path));
+            Assert.Equal("Town hall", (string)JObject.Parse(_server.Requests.First().Body)["streamName"]);
+            Assert.True(deleted.IsSuccessStatusCode);
+        }
     }
 }
