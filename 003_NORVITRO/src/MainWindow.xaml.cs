@@ -144,7 +144,7 @@ namespace NORVITRO
         }
 
         /// <summary>Each toast shown closes itself after the view model's toast interval.</summary>
-        private void OnToastOpened(object sender, EventArgs e) => _viewModel.RestartTimer();
+        private void OnNotifyPopupOpened(object sender, EventArgs e) => _viewModel.RestartTimer();
 
         /// <summary>A notification was added for the user: one more on the badge.</summary>
         private void CountNotification()

@@ -187,6 +187,7 @@ namespace DolphinClass.Velsatec.WinForm.Tests
             finally
             {
                 Environment.CurrentDirectory = cwd;
+                Directory.Delete(dir, true);
             }
         }
 

@@ -300,7 +300,7 @@ namespace NORVITRO.ViewModels
             dialog.RevokeHost = model.RevokeHost;
             dialog.SelectedUserId = model.SelectedUserId;
             dialog.Header = model.MakeHost ? DorriVo.Common.Properties.Resources.StrCoHost : DorriVo.Common.Properties.Resources.RemoveCoHost;
-            dialog.Message = string.Format(model.MakeHost ? DorriVo.Common.Properties.Resources.MakeCoHostMsg : DorriVo.Common.Properties.Resources.RemoveCoHostMsg, ((ProfilePicInfo)ParticipantsVM.SelectedParticipant)?.Name);
+            dialog.Message = string.Format(model.MakeHost ? DorriVo.Common.Properties.Resources.MakeCoHostMsg : DorriVo.Common.Properties.Resources.RemoveCoHostMsg, ParticipantsVM.SelectedParticipant?.Name);
             dialog.UpdateDialogService(DialogService);
             dialog.OpenOverlayViews(view, true);
         }
