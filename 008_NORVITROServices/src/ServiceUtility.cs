@@ -1641,6 +1641,7 @@ namespace NORVITRO.Services
             {
                 Logger.Instance.Info(_entityIdentification, MethodBase.GetCurrentMethod().Name + " before call SocketServiceInstance", isLogInRelease: false, methodName: nameof(ResetAllValues));
                 BaseGlobalVariables.Instance.ResetToken();
+                BaseGlobalVariables.Instance.UserProfile = null;
 
                 // With isSignOut set, the token and identity fields are not copied, so the saved
                 // file keeps only the device and UI preferences.

@@ -180,6 +180,20 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task SignOutForgetsTheUsersProfile()
+        {
+            SimpleIoc.Default.Register(() => Mock.Of<IGenericPubnubService>());
+            var serviceUtility = new ServiceUtility(_dialogService.Object, Mock.Of<IConferenceService>(), Mock.Of<IConfigService>(), Mock.Of<ISocketService>(),
+                Mock.Of<IReportProblemService>(), Mock.Of<IStorageService>(), _client);
+            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "me" };
+
+            // As LoginModel.LogOutAsync and the other sign-outs run it.
+            await serviceUtility.ResetValues();
+
+            Assert.Null(BaseGlobalVariables.Instance.UserProfile);
+        }
+
+        [Fact]
         public async Task ExpiredTokenIsRefreshedOnceAndTheCallSentWithTheNewToken()
         {
             SimpleIoc.Default.Register(() => Mock.Of<IGenericPubnubService>());
