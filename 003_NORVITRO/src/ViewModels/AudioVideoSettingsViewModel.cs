@@ -47,6 +47,9 @@ namespace NORVITRO.ViewModels
 
         public bool IgnoreCameraChange { get; set; }
 
+        /// <summary>Set on the instance Settings holds, whose camera pick re-points its preview.</summary>
+        public bool IsSettingsInstance { get; set; }
+
         /// <summary>
         /// True means the mic test is not running; TestMicMethod flips it after starting or
         /// stopping the test, so it reads inverted from its name.
@@ -758,7 +761,7 @@ namespace NORVITRO.ViewModels
         }
 
         /// <summary>
-        /// For the SettingsViewModel subclass, a camera change is sent as a SelectCamera message
+        /// For the instance Settings holds, a camera change is sent as a SelectCamera message
         /// instead of being written to DeviceManager directly.
         /// </summary>
         private void CameraSelectionChangedMethod()
@@ -766,7 +769,7 @@ namespace NORVITRO.ViewModels
             if (_localCameraModel != null)
                 if (_localCameraModel.Id != _deviceManager.SelectedCamera?.Id)
                 {
-                    if (GetType() == typeof(SettingsViewModel)) // needed for Dashboard..
+                    if (IsSettingsInstance) // needed for Dashboard..
                         Messenger.Default.Send(new SelectCamera());
                     else
                         _deviceManager.SelectedCamera = _localCameraModel;

@@ -1119,8 +1119,8 @@ namespace NORVITRO.ViewModels.DashBoard
                 // today's date is used.
                 var date = string.IsNullOrEmpty(GlobalInstance.DashboardDate) ? DateTime.Now.ToString("yyyy-MM-dd") : GlobalInstance.DashboardDate;
                 ViewTodayPastMeetings = string.Equals(date, DateTime.Now.ToString("yyyy-MM-dd"));
-                // The server is queried only when there is no cached dashboard data or on a timed
-                // refresh. Otherwise the cached list is rebound.
+                // The server is queried only when there is no cached dashboard data or on a refresh
+                // (timed, or a day picked on the calendar). Otherwise the cached list is rebound.
                 if ((GlobalInstance.DashBoardMeetingDetails == null || !GlobalInstance.DashBoardMeetingDetails.Any()) || isRefresh)
                 {
                     await _scheduleModel.GetDashboardMeetingsAsync(date);

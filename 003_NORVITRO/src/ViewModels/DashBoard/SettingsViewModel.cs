@@ -1349,7 +1349,7 @@ namespace NORVITRO.ViewModels.DashBoard
             _notificationsModel = notificationsModel;
             _conferenceViewModel = conferenceViewModel;
             VirtualBackgroundVM = new VirtualBackgroundViewModel(dialogService, serviceUtility);
-            AudioVideoSettingsVM = new AudioVideoSettingsViewModel(dialogService, serviceUtility);
+            AudioVideoSettingsVM = new AudioVideoSettingsViewModel(dialogService, serviceUtility) { IsSettingsInstance = true };
             ListLiveStreamingVM = new ListLiveStreamingViewModel(dialogService, liveStreamingModel);
             // These two registrations live for the whole life of the view model. The per-open
             // registrations are made in SettingsLoadedMethod and removed in CloseSettingsMethod.

@@ -395,7 +395,7 @@ namespace NORVITRO.Views.DashBoard
             if (vm.HomePageLoaded)
             {
                 // The meeting list reloads only after the home page has finished loading.
-                await vm.ListLoadedMethod(true);
+                await vm.ListLoadedMethod(true, true);
             }
         }
 
