@@ -111,6 +111,18 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task ScrollingUpAsksForTheThreadsNextPage()
+        {
+            // As the chat view models' scroll to the top sends it once pages 0 and 1 are shown.
+            _server.Reply(200, "{\"totalCount\":0,\"messages\":[]}");
+
+            await _model.ScrollMessageCommandMethod(null, new ScrollMessageCommand
+                { currThreadId = "t-1", chatList = new ObservableCollection<ChatMessageDto> { new ChatMessageDto() }, historyCurrentPage = 2, isScrolledToTop = true });
+
+            Assert.Equal("GET /api/chat/thread/t-1/messages?limit=10&offset=20", _server.Requests.Single().Method + " " + _server.Requests.Single().Path);
+        }
+
+        [Fact]
         public async Task InCallChatThreadIsTheMeetingsThread()
         {
             BaseGlobalVariables.Instance.RoomDetails = new CallRoomDetailsModel { dorrivoId = "dv-1" };

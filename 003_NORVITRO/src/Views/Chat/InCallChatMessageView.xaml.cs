@@ -40,6 +40,18 @@ namespace NORVITRO.Views.Chat
         }
 
         /// <summary>
+        /// The ListBox's own scroll viewer raises ScrollChanged too, so only this viewer's changes
+        /// go to the view model, which pages older history and keeps this viewer for new messages.
+        /// </summary>
+        private void OnMessageScrollChanged(object sender, ScrollChangedEventArgs e)
+        {
+            if (e.OriginalSource == sender)
+            {
+                (DataContext as InCallChatViewModel)?.MessageScrollCommand.Execute(e);
+            }
+        }
+
+        /// <summary>
         /// Picking a participant closes the dropdown popup.
         /// </summary>
         private void OnToPanelSelectionChanged(object sender, SelectionChangedEventArgs e)
