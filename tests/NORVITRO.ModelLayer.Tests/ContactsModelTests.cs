@@ -192,6 +192,26 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task ScrollingToTheEndAsksForTheNextHundredPeopleAndRooms()
+        {
+            // Page 0 comes with the Contacts tab; its first scroll to the end asks for page 1.
+            _server.Reply(200, "{\"contacts\":[],\"moreAvailable\":false}")
+                .Reply(200, "{\"vc\":[{\"_id\":\"vc-101\",\"name\":\"UnitTest\"}],\"moreAvailable\":false}");
+            var search = new GlobalSearchModel(new GlobalSearchService(_client), _dialogService.Object, new Mock<ISocketService>().Object, _serviceUtility.Object);
+            var people = new ContactsModel(_dialogService.Object, new ContactService(_client), search, new Mock<ISocketService>().Object, _serviceUtility.Object);
+            var rooms = new VCModel(_dialogService.Object, search, new VCService(_client), new Mock<IConfigService>().Object, new ConferenceService(_client), _serviceUtility.Object);
+
+            await people.GetMorePeopleFromNodeAPI(1);
+            var nextRooms = await rooms.GetMoreVcRoomFromNodeAPI(1);
+
+            Assert.Equal(new[] { "GET /api/contacts?limit=100&offset=100", "GET /api/vc?limit=100&offset=100" }, _server.Requests.Select(r => r.Method + " " + r.Path));
+            // What the tab appends to its rooms list; the flags stop further loads.
+            Assert.Equal("vc-101", nextRooms.Single().Id);
+            Assert.False(people.IsMorePeopleAvailable);
+            Assert.False(rooms.IsMoreVcRoomAvailable);
+        }
+
+        [Fact]
         public async Task RecentCallsAreReadAPageAtATimeWithWhatCallingBackNeeds()
         {
             _server.Reply(200, "{\"callHistory\":[{\"userId\":\"u-2\",\"groupId\":\"g-1\",\"members\":[{\"userId\":\"me\"},{\"userId\":\"u-3\"}]}]}");
