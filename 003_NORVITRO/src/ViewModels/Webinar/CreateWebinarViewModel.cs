@@ -1192,6 +1192,7 @@ namespace NORVITRO.ViewModels.Webinar
         {
           SelectedTags.Add(new Searchtags { Name = tag });
         }
+        UpdateTagStatus();
       }
 
       if (meetingDetail.melriTo.publishType == Constants.Private)
