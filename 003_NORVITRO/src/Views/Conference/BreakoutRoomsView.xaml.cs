@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using NORVITRO.ViewModels;
@@ -27,6 +28,17 @@ namespace NORVITRO.Views.Conference
                 scv.ScrollToVerticalOffset(scv.VerticalOffset - e.Delta);
                 e.Handled = true;
             }
+        }
+
+        /// <summary>
+        /// Selects the row of the room that holds the mate, which the button's own handling of the
+        /// mouse keeps from happening. Click is raised before the button's command runs, so
+        /// OpenMoveParticipantsPopup finds the mate in SelectedBreakoutRoom and the move leaves
+        /// from that room.
+        /// </summary>
+        private void OnMoveClick(object sender, RoutedEventArgs e)
+        {
+            ((ListBoxItem)ItemsControl.ContainerFromElement(lstBreakoutRooms, (DependencyObject)sender)).IsSelected = true;
         }
     }
 }
