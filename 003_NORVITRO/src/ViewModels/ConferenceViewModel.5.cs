@@ -195,7 +195,7 @@ namespace NORVITRO.ViewModels
                 // "Admit all" is offered only when more than one guest is waiting. One guest gets
                 // the single accept action instead.
                 IsAdmitAllbtnVisible = ParticipantsVM.TotalNumberOfWaitingList > 1;
-                ParticipantsVM.IsWaitingRoomGridVisible = ParticipantsVM.WaitingParticipants.Any();
+                ParticipantsVM.ShowWaitingRoomList();
             }
         }
 
@@ -223,7 +223,7 @@ namespace NORVITRO.ViewModels
                     // collection's Count used after an admit or reject.
                     ParticipantsVM.TotalNumberOfWaitingList = ParticipantsVM.WaitingRoomParticipantCount();
                     IsAdmitAllbtnVisible = ParticipantsVM.TotalNumberOfWaitingList > 1;
-                    ParticipantsVM.IsWaitingRoomGridVisible = ParticipantsVM.WaitingParticipants?.Any() == true;
+                    ParticipantsVM.ShowWaitingRoomList();
                     ShowWaitingPopUp();
                 }
                 catch (Exception ex)

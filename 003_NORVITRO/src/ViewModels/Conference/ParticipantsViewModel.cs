@@ -1254,8 +1254,8 @@ namespace NORVITRO.ViewModels.Conference
             {
                 TotalNumberOfWaitingList = WaitingParticipants != null ? WaitingParticipants.Count : 0;
                 // The grid is visible exactly when someone is waiting; a null collection counts as
-                // none.
-                IsWaitingRoomGridVisible = WaitingParticipants != null ? WaitingParticipants.Any() : WaitingParticipants != null;
+                // none. Its header count is renewed with it.
+                ShowWaitingRoomList();
             }
         }
 
