@@ -588,6 +588,13 @@ namespace NORVITRO.ViewModels
                 SendVidyoGroupChatMessage("KJHEGUYGTUYGJHGBMABJIHJKJANMB@OVERRIDE", DisplayName, ShareParticipantId);
             }
 
+            // A monitor picked in the list carries the picker's audio choice, applied before the
+            // share check reads it; the direct start keeps the current setting.
+            if (monitorScreenShare != null)
+            {
+                MoreOptionsVM.IsComputerAudioShared = monitorScreenShare.IsComputerAudioShared;
+            }
+
             await HandleUIForScreenShare(Resources.PreparingYourScreenShare);
             await _screenShareModel.StartMonitorShare(monitorToShare, monitorScreenShare?.IsReshareItem ?? false);
             // Most recently selected (shared or re-shared) item will be stored as currently shared item.
