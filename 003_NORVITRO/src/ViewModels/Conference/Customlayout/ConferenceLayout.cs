@@ -1446,6 +1446,12 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
             }
 
             GetCurrentLayout().SetMaxTilesPerPage(maxTiles);
+            // The panel's tile count follows the layout; an unchanged count raises nothing, so
+            // the timer's re-apply of the same value ends there.
+            if (GetCurrentLayout().MaxTilesPerPage() != maxTilesOld)
+            {
+                MaxTilesChanged?.Invoke(this, EventArgs.Empty);
+            }
             UpdateView("", CustomLayoutUpdateType.MaxTilePerPageChanged);
         }
 
