@@ -266,6 +266,17 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task RecordedMeetingsRecordingsAreAskedForByItsPastCalls()
+        {
+            _server.Reply(200, "{\"recordings\":[{\"customName\":\"Weekly review\",\"url\":\"https://host/r1.mp4\",\"streamingURL\":\"https://host/play/r1\"}]}");
+
+            var result = await _model.GetRecordingMeetings("123456789", "sm-1", new List<string> { "chis-a", "chis-b" });
+
+            Assert.Equal("/api/recording/bymeeting/123456789?historyId[0]=chis-a&historyId[1]=chis-b", _server.Requests.Single().Path);
+            Assert.Equal("https://host/play/r1", result.recordings.Single().streamingURL);
+        }
+
+        [Fact]
         public async Task WebinarReportIsAskedForAndItsFileNamed()
         {
             _server.Reply(200, "{\"success\":true,\"fileName\":\"attendees.csv\",\"downloadUrl\":\"https://127.0.0.1/files/attendees.csv\"}");

@@ -183,6 +183,20 @@ namespace NORVITRO.ViewModels.Meeting
             }
         }
 
+        private List<Recording> _recordings;
+        /// <summary>
+        /// The selected meeting's recordings, asked for when its recordings panel opens.
+        /// </summary>
+        public List<Recording> Recordings
+        {
+            get => _recordings;
+            set
+            {
+                _recordings = value;
+                RaisePropertyChanged(nameof(Recordings));
+            }
+        }
+
         private bool _isNormalMeetingVisible;
         public bool IsNormalMeetingVisible
         {

@@ -252,7 +252,7 @@ namespace NORVITRO.ViewModels.Meeting
         public ICommand RecordingCopyUrlCommand => new RelayCommand(() => RecordingCopyUrlMethod(RecoderSelectedItem));
         public ICommand RecordingdownlodCommand => new RelayCommand(async () => await RecordingdownlodMethod(RecoderSelectedItem));
         public ICommand RecordingCustomNameUriCommand => new RelayCommand(() => RecordingCustomNameUriCommandMethod(RecoderSelectedItem));
-        public ICommand ViewRecordMeetingsToggleCommand => new RelayCommand(ViewRecordMeetingsToggleMethod);
+        public ICommand ViewRecordMeetingsToggleCommand => new RelayCommand(async () => await ViewRecordMeetingsToggleMethod());
         public ICommand ViewParticipantsToggleCommand => new RelayCommand(() => ViewParticipantsToggleMethod());
 
         private void InviteContactsMethod() => MessengerInstance.Send(new MeetingInvite() { InviteFromMeetings = true, DialogService = DialogService });
@@ -942,12 +942,19 @@ namespace NORVITRO.ViewModels.Meeting
                 await _favouriteModel.LoadFavouriteList();
             }
         }
-        private void ViewRecordMeetingsToggleMethod()
+        private async Task ViewRecordMeetingsToggleMethod()
         {
             IsRecordingToggleClicked = !IsRecordingToggleClicked;
             // The expanded panel uses "*" star sizing. The collapsed panel uses a fixed height of
             // 100.
             RecordMeetingHeight = IsRecordingToggleClicked ? "*" : "100";
+            // Opening the panel asks for the selected meeting's recordings by its meeting id, its
+            // own id and the ids of its past calls.
+            if (IsRecordingToggleClicked)
+            {
+                var meeting = GlobalInstance.CalendarDashBoardMeetingDetails?.FirstOrDefault(x => x._id == SelectedMeetingItem?.Id);
+                Recordings = (await _scheduleModel.GetRecordingMeetings(meeting?.dorrivoId, meeting?._id, meeting?.historyIds))?.recordings;
+            }
         }
 
         public override void ViewParticipantsToggleMethod(bool selectedMeetingChange = false)
@@ -955,6 +962,8 @@ namespace NORVITRO.ViewModels.Meeting
             // A selected-meeting change always collapses the participants panel. Otherwise the
             // panel state is flipped.
             IsParticipantToggleClicked = !selectedMeetingChange && !IsParticipantToggleClicked;
+            // The recordings of the meeting selected before are closed with it.
+            IsRecordingToggleClicked = IsRecordingToggleClicked && !selectedMeetingChange;
             // "*" lets the row take the remaining space in a star-sized grid. "110" is the
             // collapsed fixed height.
             ParticipantMeetingHeight = IsParticipantToggleClicked ? "*" : "110";
