@@ -109,6 +109,19 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task MeetingClosedToOutsidersIsReportedToTheJoinScreen()
+        {
+            var told = false;
+            Messenger.Default.Register<DorriVo.Entities.Messages.UnSignedInRestrictedMeetingMessage>(this, m => told = true);
+            _server.Reply(400, "{\"customCode\":469,\"message\":\"Restricted\"}");
+
+            var result = await _model.GetRoomDetails(new RequestRoomDetails { link = "1234567890", pin = "Ab1cd", displayName = "Asha" });
+
+            Assert.True(result.HasError);
+            Assert.True(told && _model.IsBlockedToRestrictedMeeting);
+        }
+
+        [Fact]
         public async Task CheckedCaptchaAnswerLetsTheJoinFindTheRoom()
         {
             BaseGlobalVariables.Instance.CaptchaId = "c-1";

@@ -1502,6 +1502,11 @@ namespace NORVITRO.ViewModels
             }
             this.IsBlockedToRestrictedMeeting = isBlockedToRestrictedMeeting;
             this.RaisePropertyChanged("IsBlockedToRestrictedMeeting");
+            // A guest is offered to sign in instead.
+            if (!isBlockedToRestrictedMeeting)
+            {
+                OpenOverlayViews(GetView<NORVITRO.ViewModels.JoinMeeting.UnSignedInRestrictedMeetingViewModel>());
+            }
         }
 
         private async Task InitializeCameraInternal()
