@@ -54,8 +54,8 @@ namespace NORVITRO.ViewModels.Webinar
     private bool _isLimited;
 
     /// <summary>
-    /// New webinars default to private. Only the Is* flag matching the server publishType is set
-    /// when editing, and others are never cleared.
+    /// New webinars default to private. When editing, only the Is* flag matching the server
+    /// publishType is set; the others are cleared.
     /// </summary>
     private bool _IsPrivate = true;
 
@@ -780,6 +780,7 @@ namespace NORVITRO.ViewModels.Webinar
       if (meetingDetail.Webinar.options == null) return;
 
       _qAndAOption = meetingDetail.Webinar.options.quesAns;
+      IsAuthenticationAttendees = !meetingDetail.Webinar.options.allowGuests;
       _isComments = meetingDetail.Webinar.options.comments;
       if (meetingDetail.Webinar.options.ticker != null)
       {
@@ -1195,6 +1196,7 @@ namespace NORVITRO.ViewModels.Webinar
         UpdateTagStatus();
       }
 
+      IsPrivate = IsLimited = IsPublic = false;
       if (meetingDetail.melriTo.publishType == Constants.Private)
       {
         IsPrivate = true;

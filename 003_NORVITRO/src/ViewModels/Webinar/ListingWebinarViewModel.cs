@@ -771,7 +771,7 @@ namespace NORVITRO.ViewModels.Webinar
             {
                 LoaderVisibility = true;
                 // Spaces are removed from the meeting id before the recordings lookup.
-                var response = await _scheduleService.GetMeetingRecordings(SelectedMeetingItem?.MeetingId?.Replace(" ", string.Empty));
+                var response = await _scheduleService.GetMeetingRecordings(GlobalInstance.CalendarEventDetails?.FirstOrDefault(x => x._id == SelectedMeetingItem?.Id)?.dorrivoId?.Replace(" ", string.Empty));
                 List<DisplayRecodingItem> displayRecodingItems = new();
                 if (response != null && response.recordings?.Any() == true)
                 {
