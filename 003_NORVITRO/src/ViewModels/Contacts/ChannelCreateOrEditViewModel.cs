@@ -145,10 +145,6 @@ namespace NORVITRO.ViewModels.Contacts
             SelectedUsers = new ObservableCollection<SelectedParticipantDto>();
             GlobalInstance.UserNodeListSelected = null;
             IsAutoFillStayOpen = false;
-            // The Chats tab's new-chat and invite modes end here too, so a later create or edit
-            // from the Contacts tab, which never sets them, is not sent down their branches.
-            IsNewChat = false;
-            IsChatInviteOthers = false;
             GlobalInstance.ChannelCreationOn = false;
             CloseOverlayViews(false);
         }

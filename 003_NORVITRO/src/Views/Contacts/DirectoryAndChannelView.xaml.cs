@@ -58,6 +58,10 @@ namespace NORVITRO.Views.Contacts
                 var viewModel = view.DataContext as ChannelCreateOrEditViewModel;
                 view = new ChannelCreateOrEditView();
                 viewModel.IsChannelCreate = model.IsChannelCreate;
+                // The shared view model may still be in the Chats tab's new-chat or invite mode;
+                // without clearing it the save below would start a chat instead of saving the group.
+                viewModel.IsChatInviteOthers = model.IsChatInviteOthers;
+                viewModel.IsNewChat = false;
                 // The invite header shows only in the add-members case, when the dialog is neither
                 // creating nor editing.
                 viewModel.IsInviteHeaderVisible = !model.IsChannelCreate && !model.IsChannelEdit;
