@@ -110,11 +110,6 @@ namespace NORVITRO.Views.Contacts
             {
                 e.Handled = true;
             }
-
-            // The context menu is re-anchored to the search box and reopened on every character
-            // typed.
-            txtPeopleSearch.ContextMenu.PlacementTarget = txtPeopleSearch;
-            txtPeopleSearch.ContextMenu.IsOpen = true;
         }
 
         private void OnPreviewMouseDown(object sender, MouseButtonEventArgs e)
