@@ -28,8 +28,8 @@ namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
     /// Chat as the chat views use it against the test backend: the recent chats' pages, a thread's
-    /// history and marking it read, the in-call chat's thread, a chat with several people, and the
-    /// data-protection rule on attachments.
+    /// history and marking it read, the in-call chat's thread, a chat with several people, inviting
+    /// others into a group's chat, and the data-protection rule on attachments.
     /// </summary>
     public class ChatModelTests : IDisposable
     {
@@ -154,6 +154,27 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal(new[] { "me", "u-2", "u-3" }, body["members"].ToObject<string[]>());
             Assert.Equal(new[] { "me" }, body["admins"].ToObject<string[]>());
             Assert.Equal("t-5", created.SearchedchatThread._id);
+        }
+
+        [Fact]
+        public async Task InvitingOthersIntoAGroupsChatSavesTheGroupWithThemAndRefreshesTheThread()
+        {
+            var chat = new ChatModel(new ChatService(_client), new Mock<IDialogService>().Object, new Mock<ITaltalixCloudService>().Object,
+                new Mock<ITaltalixCloudLoginModel>().Object, _serviceUtility.Object, new Mock<IAttachmentModel>().Object,
+                new GroupsService(_client));
+            // The group's chat the owner has open, and the person picked in its Invite others form.
+            var thread = new ChatThreadDto { Id = "t-1", Context = "g-1", Name = "UnitTest", CreatedBy = "me", Members = new ObservableCollection<CallUserDto>
+                { new CallUserDto { Id = "me" }, new CallUserDto { Id = "u-2" }, new CallUserDto { Id = "u-3" } } };
+            var invited = new SelectedParticipantDto { Members = new List<CallUserDto> { new CallUserDto { UserId = "u-4" } } };
+
+            await chat.InstantGroupChat(null, new InstantGroupChat { selectedParticipants = invited, currentThreadId = "t-1", currentChatName = "UnitTest",
+                chatThreadCollection = new ObservableCollection<ChatThreadDto> { thread }, selectedChatThread = thread });
+
+            var requests = _server.Requests.ToArray();
+            Assert.Equal(new[] { "PUT /api/groups/", "GET /api/chat/thread/t-1" }, requests.Select(r => r.Method + " " + r.Path));
+            var group = JObject.Parse(requests[0].Body);
+            Assert.Equal("g-1", (string)group["group_id"]);
+            Assert.Equal(new[] { "u-2", "u-3", "u-4" }, group["members"].ToObject<string[]>());
         }
 
         [Fact]
