@@ -135,6 +135,23 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task PastedAddressesAreResolvedIntoInviteesAndInvalidOnes()
+        {
+            _server.Reply(400, "{\"customCode\":400,\"errors\":\"Invalid participants\",\"invalid\":[\"asha@\"],\"unregisteredUsers\":[\"ravi@example.com\"]}");
+
+            // The schedule form's paste handler joins the pasted addresses with commas.
+            var resolved = await _model.GetParticipantList(new CopyParticipants { participants = "asha@,ravi@example.com" });
+
+            var request = _server.Requests.Single();
+            Assert.Equal("POST /api/meeting/resolveParticipantList", request.Method + " " + request.Path);
+            Assert.Equal("asha@,ravi@example.com", (string)JObject.Parse(request.Body)["participants"]);
+            // The form adds the unregistered address by name and marks the invalid one, which blocks saving.
+            Assert.Equal("ravi@example.com", resolved.unregisteredUsers.Single());
+            Assert.Equal(400, resolved.customCode);
+            Assert.Equal("asha@", resolved.invalid.Single());
+        }
+
+        [Fact]
         public async Task EditedMeetingIsPutUnderItsIdAndTheReplyReturned()
         {
             _server.Reply(200, "{\"_id\":\"m-1\",\"topic\":\"Renamed\"}");
