@@ -48,7 +48,7 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.InComingCall = false;
             BaseGlobalVariables.Instance.CallerRoomDetails = null;
             BaseGlobalVariables.Instance.DorriVoTune = null;
-            BaseGlobalVariables.Instance.IsHost = BaseGlobalVariables.Instance.SharingOn = BaseGlobalVariables.Instance.DirectCall = false;
+            BaseGlobalVariables.Instance.IsHost = BaseGlobalVariables.Instance.SharingOn = BaseGlobalVariables.Instance.DirectCall = BaseGlobalVariables.Instance.IsMuteMicrophoneEnabled = false;
             DorriVoConstant.Accesstoken = null;
             _client.Dispose();
             _server.Dispose();
@@ -74,6 +74,21 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.False(BaseGlobalVariables.Instance.InComingCall);
             Assert.True(_conference.IsIncomingCall);
             Assert.Equal(new object[] { "Ravi's call", true }, new object[] { _conference.Topic, _conference.MuteCamera });
+        }
+
+        [Fact]
+        public async Task CallAcceptedIntoAMeetingOfMoreThanFiveSpeakersJoinsMutedWhenMuteOnJoiningIsOn()
+        {
+            BaseGlobalVariables.Instance.IsMuteMicrophoneEnabled = true;
+            var call = new PostRoomDetailsModel
+            {
+                data = new CallDataModel { owner = "Ravi", title = "Team call", room = "key-4", roomPIN = "Ab1cd", speakerCount = 6, users = new List<CallUser> { new CallUser { userId = "me" } } }
+            };
+
+            await new InComingCallModel(new Mock<IDialogService>().Object, new CallingService(_client), new Mock<IJoinMeetingModel>().Object).AcceptCall(call, call.data, false);
+
+            // The conference takes this as its MuteMicrophone and starts with the mic off.
+            Assert.True(_conference.MuteMicrophone);
         }
 
         [Fact]

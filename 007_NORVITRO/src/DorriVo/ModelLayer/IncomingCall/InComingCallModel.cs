@@ -167,7 +167,7 @@ namespace DorriVo.ModelLayer.IncomingCall
 
         /// <summary>
         /// Hard mute wins. Otherwise the mic is muted on soft mute, or when more than 5 speakers
-        /// are present and the auto-mute setting is off.
+        /// are present and "Mute my microphone when joining" is on.
         /// </summary>
         private bool? GetMicStatus(PostRoomDetailsModel callDetails)
         {
@@ -179,7 +179,7 @@ namespace DorriVo.ModelLayer.IncomingCall
             {
                 return callDetails.data.isHardMute;
             }
-            return callDetails.data.isSoftMute || (callDetails.data.speakerCount > 5 && GlobalInstance?.IsMuteMicrophoneEnabled == false);
+            return callDetails.data.isSoftMute || (callDetails.data.speakerCount > 5 && GlobalInstance?.IsMuteMicrophoneEnabled == true);
         }
 
         public async Task SendCallAcceptMessage(string eventCategory, string eventAction)
