@@ -561,8 +561,8 @@ namespace NORVITRO.ViewModels
                 RtcStats rtc = callStats.GetRtcStats();
                 NetworkInfo = new NetworkStatusModel
                 {
-                    ReceiveLossRate = string.Format(DorriVo.Common.Properties.Resources.ReceiveLossText, rtc.txPacketLossRate),
-                    SendLossRate = string.Format(DorriVo.Common.Properties.Resources.SendLossText, rtc.rxPacketLossRate),
+                    ReceiveLossRate = string.Format(DorriVo.Common.Properties.Resources.ReceiveLossText, rtc.rxPacketLossRate),
+                    SendLossRate = string.Format(DorriVo.Common.Properties.Resources.SendLossText, rtc.txPacketLossRate),
                     Latency = string.Format(DorriVo.Common.Properties.Resources.LatencyText, rtc.lastmileDelay)
                 };
                 UpdateNetworkStatusLabel();
