@@ -26,7 +26,12 @@ namespace NORVITRO.Views.Conference
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            _viewModel.WebCamPreviewLoaded(WebCamPreview);
+            // In the picture-in-picture background window the preview panel is the one the view
+            // model shows while in that mode.
+            if (Window.GetWindow(this) is InCallVirtualBackground)
+                _viewModel.WebCamPreviewInVBWindow(WebCamPreview);
+            else
+                _viewModel.WebCamPreviewLoaded(WebCamPreview);
         }
 
         /// <summary>
