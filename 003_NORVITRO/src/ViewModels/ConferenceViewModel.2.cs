@@ -417,7 +417,7 @@ namespace NORVITRO.ViewModels
                         Logger.Instance.Info(_entityIdentification, roomDetail.@event + "event received", true, "RoomDetailRefreshMethod");
                         if(!GlobalInstance.IsHost)
                         {
-                             await ParticipantBreakoutRoomActions(roomDetail);
+                             await HandleBreakoutRoomEvent(roomDetail);
                         }
                         else
                         {
