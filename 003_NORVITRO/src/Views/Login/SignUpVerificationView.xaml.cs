@@ -13,6 +13,8 @@ namespace NORVITRO.Views.Login
         public SignUpVerificationView()
         {
             InitializeComponent();
+            _timer.Interval = 5000;
+            _timer.Tick += Timer_Tick;
         }
 
         #region EVENT
@@ -59,6 +61,12 @@ namespace NORVITRO.Views.Login
         {
             _timer.Stop();
             _timer.Start();
+        }
+
+        private void Timer_Tick(object sender, EventArgs e)
+        {
+            ((SignUpVerificationViewModel)DataContext).IsOTPPopupOpened = false;
+            _timer.Stop();
         }
         #endregion 
 
