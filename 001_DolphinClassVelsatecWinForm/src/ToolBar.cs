@@ -109,6 +109,8 @@ public class ToolBar : SkinMain
         GlobalConfig.hubConnection.On<List<StudentViewDto>, string>("AnswerWhite", OpenWhiteboard);
         GlobalConfig.hubConnection.On<StudentViewDto>("SubmitAnswerWhite", SubmitAnswerWhite);
         GlobalConfig.hubConnection.On<TimingDto>("Timing", Timing);
+        //打铃: the bell's window is made and shown on the toolbar's thread.
+        GlobalConfig.hubConnection.On("Ting", () => Invoke(new Func<Task>(Ting)));
         //抽奖
         GlobalConfig.hubConnection.On<List<StudentViewDto>>("LuckyDraw", LuckyDraw);
         //弹幕
@@ -135,6 +137,7 @@ public class ToolBar : SkinMain
         if (Application.OpenForms["ting"] == null)
         {
             ModalForm modalForm = new ModalForm { Name = "ting", webview = { Source = new Uri($"{GlobalConfig.HostUrlPrefix}ting") } };
+            modalForm.Show();
             await modalForm.ExecuteJSAsync($"init({courseId})");
         }
     }

@@ -61,6 +61,21 @@ namespace DolphinClass.Velsatec.WinForm.Tests
         }
 
         [Fact]
+        public void TingShowsTheBellForTheCourse()
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                BeginClassOnToolBar();
+                TestProgram.Hub.Send("Ting", "[]");
+
+                ModalForm form = null;
+                TestProgram.Until(() => (form = Application.OpenForms["ting"] as ModalForm) != null && form.Visible);
+                Assert.Equal(TestProgram.Hub.Url + "ting", form.webview.Source.ToString());
+                TestProgram.Until(() => Log(form).Contains("init(c7)"));
+            });
+        }
+
+        [Fact]
         public void RepeatLoginStopsTheHubAndBringsBackTheLoginWindow()
         {
             TestProgram.WhileRunning(() =>
