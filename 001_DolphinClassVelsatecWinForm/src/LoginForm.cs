@@ -10,7 +10,7 @@ namespace DolphinClass.Velsatec.WinForm;
 /// <summary>
 /// The first window and the program's main form (closing it ends the program): the login page,
 /// {HostUrlPrefix}login. It hides while a class runs (WinFormCmd.BeginClass) and comes back when
-/// the account signs in elsewhere.
+/// the account signs in elsewhere or the class window is closed.
 /// </summary>
 public class LoginForm : Form
 {

@@ -1,7 +1,9 @@
 using DolphinClass.Velsatec.WinForm.Common;
 using DolphinClass.Velsatec.WinForm.Entity;
 using Microsoft.AspNetCore.SignalR.Client;
+using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 
 namespace DolphinClass.Velsatec.WinForm;
 
@@ -18,6 +20,15 @@ public class MainForm : WebForm
 
     public MainForm() : base("海豚课堂", "index")
     {
+        // Closed by its close button or its page, not for the toolbar: the login window, hidden
+        // since the class began, comes back so the program can be left or another class begun.
+        FormClosed += (a, b) =>
+        {
+            if (!Application.OpenForms.OfType<ToolBar>().Any())
+            {
+                LoginForm.Instance.Show();
+            }
+        };
     }
 
     /// <summary>

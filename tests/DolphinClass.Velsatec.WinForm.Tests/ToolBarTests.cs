@@ -171,6 +171,24 @@ namespace DolphinClass.Velsatec.WinForm.Tests
         }
 
         [Fact]
+        public void ClosingTheClassWindowBringsBackTheLoginWindow()
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                GlobalConfig.hubConnection = null;
+                LoginForm.Instance.Invoke(new Action(() => new WinFormCmd(LoginForm.Instance).BeginClass(7, "c7", "语文")));
+                TestProgram.Until(() => GlobalConfig.hubConnection?.State == HubConnectionState.Connected);
+                var mainForm = Application.OpenForms.OfType<MainForm>().Single();
+                Assert.False(LoginForm.Instance.Visible);
+
+                mainForm.Invoke(new Action(() => TestProgram.Field<CCWin.SkinControl.SkinButton>(mainForm, typeof(ModalForm), "btnClose").PerformClick()));
+
+                Assert.True(mainForm.IsDisposed);
+                Assert.True(LoginForm.Instance.Visible);
+            });
+        }
+
+        [Fact]
         public void EnableBarrageStartsTheBarrageProgramAndDisableBarrageEndsIt()
         {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
@@ -230,6 +248,8 @@ namespace DolphinClass.Velsatec.WinForm.Tests
 
             var mainForm = Application.OpenForms.OfType<MainForm>().Single();
             mainForm.Invoke(new Action(() => new WinFormCmd(mainForm).OpenToolBar()));
+            // The toolbar takes the class window's place; the login window stays hidden.
+            Assert.False(LoginForm.Instance.Visible);
             return Application.OpenForms.OfType<ToolBar>().Single();
         }
 

@@ -44,7 +44,7 @@ public class WinFormCmd
     /// </summary>
     public void OpenToolBar()
     {
-        form.Close();
         new ToolBar().Show();
+        form.Close();
     }
 }
