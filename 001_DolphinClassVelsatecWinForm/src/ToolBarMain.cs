@@ -1,3 +1,4 @@
+using DolphinClass.Velsatec.WinForm.Entity;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -17,6 +18,8 @@ public class ToolBarMain : WebForm
         ShowInTaskbar = false;
         StartPosition = FormStartPosition.Manual;
         ClientSize = new Size(300, 400);
+        // As every other page, the menu page gets the host object (its close hides it, below).
+        Load += async (a, b) => await AddHostObjectAsync("winform", new WinFormCmd(this));
         FormClosing += (a, b) =>
         {
             if (b.CloseReason == CloseReason.UserClosing)

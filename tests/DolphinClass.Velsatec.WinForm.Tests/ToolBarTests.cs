@@ -145,6 +145,7 @@ namespace DolphinClass.Velsatec.WinForm.Tests
                 toolBar.Invoke(new Action(() => Raise(toolBar, "OnClick")));
 
                 TestProgram.Until(() => ToolBarMain.singleton.Visible);
+                TestProgram.Until(() => Log(ToolBarMain.singleton).Contains(nameof(WinFormCmd)));
                 // Its bottom meets the toolbar's at the toolbar's designed height of 90.
                 Assert.Equal(new Point(toolBar.Left, toolBar.Top + 90 - ToolBarMain.singleton.Height), ToolBarMain.singleton.Location);
                 // Moving the toolbar leaves no menu behind.
