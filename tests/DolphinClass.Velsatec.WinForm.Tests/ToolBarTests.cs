@@ -61,6 +61,21 @@ namespace DolphinClass.Velsatec.WinForm.Tests
         }
 
         [Fact]
+        public void TingShowsTheBellForTheCourse()
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                BeginClassOnToolBar();
+                TestProgram.Hub.Send("Ting", "[]");
+
+                ModalForm form = null;
+                TestProgram.Until(() => (form = Application.OpenForms["ting"] as ModalForm) != null && form.Visible);
+                Assert.Equal(TestProgram.Hub.Url + "ting", form.webview.Source.ToString());
+                TestProgram.Until(() => Log(form).Contains("init(c7)"));
+            });
+        }
+
+        [Fact]
         public void RepeatLoginStopsTheHubAndBringsBackTheLoginWindow()
         {
             TestProgram.WhileRunning(() =>
@@ -130,6 +145,7 @@ namespace DolphinClass.Velsatec.WinForm.Tests
                 toolBar.Invoke(new Action(() => Raise(toolBar, "OnClick")));
 
                 TestProgram.Until(() => ToolBarMain.singleton.Visible);
+                TestProgram.Until(() => Log(ToolBarMain.singleton).Contains(nameof(WinFormCmd)));
                 // Its bottom meets the toolbar's at the toolbar's designed height of 90.
                 Assert.Equal(new Point(toolBar.Left, toolBar.Top + 90 - ToolBarMain.singleton.Height), ToolBarMain.singleton.Location);
                 // Moving the toolbar leaves no menu behind.
@@ -152,6 +168,24 @@ namespace DolphinClass.Velsatec.WinForm.Tests
                 Assert.Equal("语文", mainForm.FormTitle);
                 Assert.True(mainForm.isFromToolBar);
                 TestProgram.Until(() => Log(mainForm).Contains(nameof(WinFormCmd)));
+            });
+        }
+
+        [Fact]
+        public void ClosingTheClassWindowBringsBackTheLoginWindow()
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                GlobalConfig.hubConnection = null;
+                LoginForm.Instance.Invoke(new Action(() => new WinFormCmd(LoginForm.Instance).BeginClass(7, "c7", "语文")));
+                TestProgram.Until(() => GlobalConfig.hubConnection?.State == HubConnectionState.Connected);
+                var mainForm = Application.OpenForms.OfType<MainForm>().Single();
+                Assert.False(LoginForm.Instance.Visible);
+
+                mainForm.Invoke(new Action(() => TestProgram.Field<CCWin.SkinControl.SkinButton>(mainForm, typeof(ModalForm), "btnClose").PerformClick()));
+
+                Assert.True(mainForm.IsDisposed);
+                Assert.True(LoginForm.Instance.Visible);
             });
         }
 
@@ -215,6 +249,8 @@ namespace DolphinClass.Velsatec.WinForm.Tests
 
             var mainForm = Application.OpenForms.OfType<MainForm>().Single();
             mainForm.Invoke(new Action(() => new WinFormCmd(mainForm).OpenToolBar()));
+            // The toolbar takes the class window's place; the login window stays hidden.
+            Assert.False(LoginForm.Instance.Visible);
             return Application.OpenForms.OfType<ToolBar>().Single();
         }
 
