@@ -363,11 +363,12 @@ namespace NORVITRO.ViewModels.Contacts
             set
             {
                 _selectedUserNodeModel = value;
-                // Selecting a directory user clears the VC room and phone contact selections by
-                // field, not by property, so only one kind of selection is active and no change
-                // notification goes out for the cleared ones.
+                // Selecting a directory user clears the VC room, phone and external contact
+                // selections by field, not by property, so only one kind of selection is active and
+                // no change notification goes out for the cleared ones.
                 _selectedVCRoomNode = null;
                 _selectedPhoneContact = null;
+                _selectedExternalContact = null;
                 if (_selectedUserNodeModel is not null)
                 {
                     // Under OTT login the lookup key is UserId; otherwise it is Id. The OTT
@@ -409,11 +410,12 @@ namespace NORVITRO.ViewModels.Contacts
 
             set
             {
-                // Same exclusivity rule as SelectedUserNodeModel: the other two selections are
+                // Same exclusivity rule as SelectedUserNodeModel: the other selections are
                 // cleared through their backing fields without notification.
                 _selectedPhoneContact = value;
                 _selectedVCRoomNode = null;
                 _selectedUserNodeModel = null;
+                _selectedExternalContact = null;
                 ResetVisibiltyFlags();
                 IsPhoneContactTabVisible = SelectedPhoneContact is not null;
                 if (SelectedPhoneContact is not null && GlobalInstance.AllFavouriteList is not null && GlobalInstance.AllFavouriteList.contacts is not null)
@@ -434,6 +436,11 @@ namespace NORVITRO.ViewModels.Contacts
             set
             {
                 _selectedExternalContact = value;
+                // Same exclusivity rule as SelectedUserNodeModel, so chat, star and unstar act on
+                // this contact and not on one picked before it.
+                _selectedUserNodeModel = null;
+                _selectedPhoneContact = null;
+                _selectedVCRoomNode = null;
                 if (_selectedExternalContact is not null)
                 {
                     // The row is marked selected, but a previously selected external contact is

@@ -644,9 +644,11 @@ namespace NORVITRO.ViewModels.Contacts
             set
             {
                 _selectedVCRoomNode = value;
-                // Choosing a room clears the selected user, because only one of the two can be
-                // selected at a time. Setting null hides the room tab.
+                // Choosing a room clears the selected user, phone and external contact, because
+                // only one of them can be selected at a time. Setting null hides the room tab.
                 _selectedUserNodeModel = null;
+                _selectedPhoneContact = null;
+                _selectedExternalContact = null;
                 ResetVisibiltyFlags();
                 IsVCRoomTabVisible = _selectedVCRoomNode != null;
                 // The favourite flag is recomputed from the global favourites on every selection,
