@@ -99,12 +99,10 @@ namespace NORVITRO.ViewModels.Contacts
         /// </summary>
         protected async Task SearchUserNodeMethod(bool searchAll = false, bool isLoaderRequired = true)
         {
-            LoaderVisibility = isLoaderRequired;
-            // ConfigureAwait(true) resumes on the captured context, so the bound list and loader
-            // flag are set back on the UI thread.
-            UserNodeList = new ObservableCollection<UserNodeDto>((await _globalSearchModel.GlobalSearch(UserSearchText, GetSearchType()).ConfigureAwait(true))?.Contacts ?? new List<UserNodeDto>());
-            PostUserSearchAction();
-            LoaderVisibility = false;
+            // The people search proper: with no search text the People list is filled from the
+            // loaded directory, otherwise from the global search. The global search alone
+            // returns nothing for an empty text, which left the People list empty.
+            await SearchUserNodeMethod(isLoaderRequired);
         }
 
         public void SelectConatctSearchItem(UserNodeDto userNodeViewModel)
