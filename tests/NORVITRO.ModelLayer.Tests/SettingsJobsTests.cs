@@ -220,6 +220,19 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task EmailNotificationsTurnedOnAreReadBackFromTheProfile()
+        {
+            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel { _id = "me" };
+            var model = new DorriVo.ModelLayer.Login.NotificationsModel(Mock.Of<IDialogService>(), new DorriVo.Services.Login.NotificationsService(_client));
+
+            // As the settings' Email box sends the choice; the next open ticks it from the profile.
+            Assert.True((await model.EnableNotifications("email", true)).Data);
+
+            Assert.Equal("email", (string)JObject.Parse(_server.Requests.Single().Body)["notificationType"]);
+            Assert.True(BaseGlobalVariables.Instance.UserProfile.notifications?.enabledOnEmail);
+        }
+
+        [Fact]
         public async Task VoucherIsFetchedForTheBannerAndItsOpeningCounted()
         {
             _server.Reply(200, "{\"couponCode\":\"SAVE20\",\"description\":\"20% off\",\"expiryDate\":\"2030-01-31\"}");

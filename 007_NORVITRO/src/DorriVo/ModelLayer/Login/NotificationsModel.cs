@@ -102,6 +102,16 @@ namespace DorriVo.ModelLayer.Login
             try
             {
                 result = await _notificationsService.EnableNotifications(type, enable);
+
+                // As for WhatsApp, the profile the settings read their boxes from keeps the choice
+                // once the server has taken it.
+                var profile = BaseGlobalVariables.Instance.UserProfile;
+                if (result?.Data == true && profile != null)
+                {
+                    profile.notifications = profile.notifications ?? new Notifications();
+                    if (type == "sms") profile.notifications.enabledOnSMS = enable;
+                    else profile.notifications.enabledOnEmail = enable;
+                }
             }
             catch (Exception ex)
             {
