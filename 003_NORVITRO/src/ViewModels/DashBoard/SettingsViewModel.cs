@@ -1870,7 +1870,12 @@ namespace NORVITRO.ViewModels.DashBoard
                 return;
 
             var profile = new UpdateProfileModel() { microphoneOff = IsMuteMicrophoneEnabled, videoOff = IsTurnOffVideoEnabled };
-            await _profileService.UpdateProfile(profile);
+            // The next open reads these defaults from the profile, so it keeps what was saved.
+            if ((await _profileService.UpdateProfile(profile))?.Data == true)
+            {
+                GlobalInstance.UserProfile.microphoneOff = IsMuteMicrophoneEnabled;
+                GlobalInstance.UserProfile.videoOff = IsTurnOffVideoEnabled;
+            }
         }
 
         private bool IsInValidStateToUpdate()

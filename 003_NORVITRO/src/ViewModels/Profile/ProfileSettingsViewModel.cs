@@ -147,7 +147,8 @@ namespace NORVITRO.ViewModels.Profile
                 {
                     await this.DialogService.ShowOkDialog(Resources.StrFirstnameAlphaNumaric, Resources.SettingsLabel);
                 }
-                else if (this.LastName.Length < 2 && GlobalInstance.OTTLogin)
+                // A profile without a last name leaves LastName null; it counts as empty.
+                else if ((this.LastName?.Length ?? 0) < 2 && GlobalInstance.OTTLogin)
                 {
                     await this.DialogService.ShowOkDialog(Resources.StrLastnameMinimucharacter, Resources.SettingsLabel);
                 }

@@ -148,6 +148,15 @@ namespace NORVITRO.Views.Settings
             this.OnClick(this.EditProfilePicOpts, e);
         }
 
+        /// <summary>The user's picture on the profile tab, redrawn as an upload or removal replaces ProfilePicData.</summary>
+        private void OnProfilePicDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (sender is CustomControls.CachedProfilePic picControl && picControl.DataContext is ProfilePicInfo profilePicInfo)
+            {
+                picControl.ValidateUrl(profilePicInfo);
+            }
+        }
+
         private void OnScrollMouseWheel(object sender, MouseWheelEventArgs e)
         {
             var scrollsViewer = (ScrollViewer)sender;
