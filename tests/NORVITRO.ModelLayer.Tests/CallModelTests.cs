@@ -1,6 +1,8 @@
 using NORVITRO.Services.Tests;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using DorriVo.Common;
@@ -89,6 +91,27 @@ namespace NORVITRO.ModelLayer.Tests
 
             // The conference takes this as its MuteMicrophone and starts with the mic off.
             Assert.True(_conference.MuteMicrophone);
+        }
+
+        [Fact]
+        public async Task WebinarCallAcceptedWithTheCameraOffOpensItsPrepPageWithTheCameraOff()
+        {
+            // The prep page the app config names, here a stand-in that records the address it was opened as.
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            BaseGlobalVariables.Instance.AppConfig.EventsUrlInfo.PreppageUrl = dir + "/prep-{0}-{1}";
+            foreach (var page in new[] { "prep-d-1-Ab1cd", "prep-d-1-Ab1cd" + Constants.CameraPrivacy })
+            {
+                File.WriteAllText(Path.Combine(dir, page), "#!/bin/sh\necho \"$0\" > \"$(dirname \"$0\")/opened\"\n");
+                Process.Start("chmod", "+x \"" + Path.Combine(dir, page) + "\"").WaitForExit();
+            }
+            var call = new PostRoomDetailsModel { data = new CallDataModel { isWebinar = true, dorrivoId = "d-1", roomPIN = "Ab1cd" } };
+            var opened = Path.Combine(dir, "opened");
+
+            await new InComingCallModel(new Mock<IDialogService>().Object, new CallingService(_client), new Mock<IJoinMeetingModel>().Object).AcceptCall(call, call.data, true);
+
+            for (var i = 0; i < 100 && !File.Exists(opened); i++) await Task.Delay(100);
+            Assert.EndsWith("prep-d-1-Ab1cd" + Constants.CameraPrivacy, File.ReadAllText(opened).Trim());
+            Directory.Delete(dir, true);
         }
 
         [Fact]

@@ -217,6 +217,25 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task ParticipantRemovedFromAScheduledMeetingKeepsItsMuteOnEntry()
+        {
+            var start = DateTime.Today.AddDays(1).AddHours(10);
+            BaseGlobalVariables.Instance.UpcomingMeetingDetails = new List<MeetingDetailDto>
+            {
+                new MeetingDetailDto { _id = "mt-1", topic = "Weekly review", startTime = start, endTime = start.AddHours(1),
+                    participants = new List<Participant> { new Participant { userId = "u-1" }, new Participant { userId = "u-2" }, new Participant { userId = "u-3" } },
+                    advancedOptions = new DorriVo.Entities.AdvancedOptions { participantAudio = false } }
+            };
+
+            // As the meetings list's participants popup removes one (ListingMeetingsViewModel).
+            await _model.RemoveParticipantMethod("u-3", "mt-1");
+
+            var body = JObject.Parse(_server.Requests.Single().Body);
+            Assert.Equal(new[] { "u-1", "u-2" }, body["participants"].ToObject<string[]>());
+            Assert.False((bool)body["advancedOptions"]["participantAudio"]);
+        }
+
+        [Fact]
         public async Task DecliningAMeetingTellsTheServerAndRefreshesTheList()
         {
             var refreshed = false;

@@ -108,9 +108,9 @@ namespace DorriVo.ModelLayer.IncomingCall
             }
             else if (callDetails.data.isWebinar == true)
             {
-                // Without camera privacy the plain prep-page URL is used; otherwise the privacy
-                // suffix is added. The format fills in the id and PIN.
-                Process.Start(string.Format(isMuteCamera ? GlobalInstance.AppConfig.EventsUrlInfo.PreppageUrl :
+                // Accepting with the camera off adds the camera privacy suffix; otherwise the plain
+                // prep-page URL is used. The format fills in the id and PIN.
+                Process.Start(string.Format(!isMuteCamera ? GlobalInstance.AppConfig.EventsUrlInfo.PreppageUrl :
                         GlobalInstance.AppConfig.EventsUrlInfo.PreppageUrl + Constants.CameraPrivacy,
                     callDetails.data.dorrivoId,
                     callDetails.data.roomPIN));

@@ -896,7 +896,7 @@ namespace NORVITRO.ModelLayer.Meetings
                     advancedOptions = new DorriVo.Entities.AdvancedOptions
                     {
                         hostVideo = meetings.advancedOptions.hostVideo,
-                        participantAudio = !meetings.advancedOptions.participantHardAudioMute,
+                        participantAudio = meetings.advancedOptions.participantAudio,
                         participantHardAudioMute = meetings.advancedOptions.participantHardAudioMute,
                         participantVideo = meetings.advancedOptions.participantVideo,
                         waitingRoom = meetings.advancedOptions.waitingRoom,
