@@ -1,6 +1,7 @@
 using NORVITRO.Services.Tests;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -10,6 +11,7 @@ using DorriVo.Constant;
 using DorriVo.Entities;
 using DorriVo.Entities.DTOs;
 using DorriVo.Entities.RequestModels;
+using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using Moq;
 using Newtonsoft.Json.Linq;
@@ -49,6 +51,10 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.HistoryId = null;
             BaseGlobalVariables.Instance.AllFavouriteList = null;
             BaseGlobalVariables.Instance.AllVCsList = null;
+            BaseGlobalVariables.Instance.AllUsersGroupModelList = null;
+            BaseGlobalVariables.Instance.AllUserNodeList = BaseGlobalVariables.Instance.AllPhoneContactList = null;
+            BaseGlobalVariables.Instance.AppConfig = null;
+            SimpleIoc.Default.Reset();
             _client.Dispose();
             _server.Dispose();
         }
@@ -189,6 +195,31 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("10.0.0.5", rooms.Single().Ipaddress);
             // What the Contacts tab's VC rooms list is filled from.
             Assert.Equal("vc-1", BaseGlobalVariables.Instance.AllVCsList.Single().Id);
+        }
+
+        [Fact]
+        public async Task SignOutForgetsTheUsersContactsGroupsAndRoomsSoTheNextUserLoadsTheirOwn()
+        {
+            SimpleIoc.Default.Register(() => Mock.Of<IGenericPubnubService>());
+            var serviceUtility = new ServiceUtility(_dialogService.Object, Mock.Of<IConferenceService>(), Mock.Of<IConfigService>(), Mock.Of<ISocketService>(),
+                Mock.Of<IReportProblemService>(), Mock.Of<IStorageService>(), _client);
+            var search = Mock.Of<IGlobalSearchModel>();
+            new ContactsModel(_dialogService.Object, new ContactService(_client), search, Mock.Of<ISocketService>(), serviceUtility);
+            new GroupsModel(_dialogService.Object, new GroupsService(_client), search, serviceUtility);
+            new VCModel(_dialogService.Object, search, new VCService(_client), Mock.Of<IConfigService>(), new ConferenceService(_client), serviceUtility);
+            // What the contacts tab's loads keep for the signed-in user, and serve from while these hold anything.
+            BaseGlobalVariables.Instance.AllUserNodeList = new ObservableCollection<UserNodeDto> { new UserNodeDto { Id = "u-1" } };
+            BaseGlobalVariables.Instance.AllPhoneContactList = new ObservableCollection<UserNodeDto> { new UserNodeDto { Id = "u-1" } };
+            BaseGlobalVariables.Instance.AllUsersGroupModelList = new List<UserGroupDto> { new UserGroupDto { Id = "g-1" } };
+            BaseGlobalVariables.Instance.AllVCsList = new List<VcRoomNodesDto> { new VcRoomNodesDto { Id = "vc-1" } };
+
+            // As LoginModel.LogOutAsync signs out.
+            await serviceUtility.ResetValues();
+
+            Assert.Empty(BaseGlobalVariables.Instance.AllUserNodeList);
+            Assert.Empty(BaseGlobalVariables.Instance.AllPhoneContactList);
+            Assert.Null(BaseGlobalVariables.Instance.AllUsersGroupModelList);
+            Assert.Empty(BaseGlobalVariables.Instance.AllVCsList);
         }
 
         [Fact]

@@ -356,10 +356,12 @@ namespace NORVITRO.ModelLayer
             {
                 _moreDirectoryLoader.CancelAsync();
             }
-            // Only the private lists are cleared; the global caches keep their contents, so the
-            // next first load can come straight from them.
+            // The global caches are emptied with the private lists, so the next user to sign in
+            // loads their own contacts instead of the signed-out user's.
             _userNodeList = null;
             _phoneContactsNodeList = null;
+            _globalInstance.AllUserNodeList = new ObservableCollection<UserNodeDto>();
+            _globalInstance.AllPhoneContactList = new ObservableCollection<UserNodeDto>();
         }
 
         private void ResetSocketConnection(ResetSocketConnectionModel socketConnectionModel)

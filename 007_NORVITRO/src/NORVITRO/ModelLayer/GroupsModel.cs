@@ -295,6 +295,7 @@ namespace NORVITRO.ModelLayer
             }
             _groupList = null;
             _groupsCurrentPage = -1;
+            _globalInstance.AllUsersGroupModelList = null;
         }
 
         #region BackGroud Groups

@@ -180,6 +180,7 @@ namespace NORVITRO.ModelLayer
                 _moreVcLoader.CancelAsync();
             }
             _vcList = null;
+            _globalInstance.AllVCsList = new List<VcRoomNodesDto>();
         }
 
         #region BackGroud VCS
