@@ -109,9 +109,10 @@ namespace NORVITRO.ModelLayer.Tests
 
             await new InComingCallModel(new Mock<IDialogService>().Object, new CallingService(_client), new Mock<IJoinMeetingModel>().Object).AcceptCall(call, call.data, true);
 
-            for (var i = 0; i < 100 && !File.Exists(opened); i++) await Task.Delay(100);
-            Assert.EndsWith("prep-d-1-Ab1cd" + Constants.CameraPrivacy, File.ReadAllText(opened).Trim());
+            for (var i = 0; i < 100 && !(File.Exists(opened) && new FileInfo(opened).Length > 0); i++) await Task.Delay(100);
+            var openedAs = File.Exists(opened) ? File.ReadAllText(opened).Trim() : null;
             Directory.Delete(dir, true);
+            Assert.EndsWith("prep-d-1-Ab1cd" + Constants.CameraPrivacy, openedAs);
         }
 
         [Fact]
