@@ -188,7 +188,7 @@ namespace NORVITRO.Services.Socket_Layer
                     {
                         if (userStatus.data.Any(x => x.status != Constants.Offline))
                         {
-                            Messenger.Default.Send(userStatus.data.Where(x => x.status != Constants.Offline).ToList());
+                            BroadcastPresenceStatus(userStatus.data.Where(x => x.status != Constants.Offline).ToList());
                         }
                     }
                 }
