@@ -113,6 +113,9 @@ namespace NORVITRO.Utilities
             instance.SelectedParticipants = null;
             instance.ScheduledSelectedParticipants = null;
             instance.CalendarDashBoardMeetingDetails = null;
+            instance.DashBoardMeetingDetails = null;
+            instance.UpcomingMeetingDetails = null;
+            instance.AllFavouriteList = null;
             instance.CalendarEventDetails = null;
             instance.MeetingDetails = null;
             instance.ChatThreadCollection = null;
