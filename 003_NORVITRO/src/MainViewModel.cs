@@ -797,6 +797,7 @@ namespace NORVITRO
             MessengerInstance.Register<AddToDorriVoModel>(this, async (o) => await AddToDorriVo(o));
             MessengerInstance.Register<FirstChangePasswordModel>(this, ShowChangePasswordPage);
             MessengerInstance.Register<CallNotification>(this, MessageReceived);
+            MessengerInstance.Register<OpenOverlayDialog>(this, o => Application.Current?.Dispatcher?.Invoke(() => DialogService.ShowOkDialog(o.Message, o.Header, o.AutoClose)));
             MessengerInstance.Register<ContactListModel>(this, ShowNewContactsViewMethod);
             MessengerInstance.Register<RecentProfileModel>(this, OpenRecentsProfile);
             MessengerInstance.Register<NotificationMessageForChat>(this, ChatNotification);

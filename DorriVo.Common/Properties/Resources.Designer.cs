@@ -254,6 +254,7 @@ namespace DorriVo.Common.Properties
         public static string NotPartOfGroup => Get(nameof(NotPartOfGroup));
         public static string OTPError => Get(nameof(OTPError));
         public static string OTTProfileNotFound => Get(nameof(OTTProfileNotFound));
+        public static string OrganizationOnlyMeetingMsg => Get(nameof(OrganizationOnlyMeetingMsg));
         public static string OtherLayoutMessage => Get(nameof(OtherLayoutMessage));
         public static string PMISettings => Get(nameof(PMISettings));
         public static string ParticipantAlreadyinvited => Get(nameof(ParticipantAlreadyinvited));
@@ -342,6 +343,7 @@ namespace DorriVo.Common.Properties
         public static string ShareWindow => Get(nameof(ShareWindow));
         public static string ShareWindowMaximizedMsg => Get(nameof(ShareWindowMaximizedMsg));
         public static string ShortenText => Get(nameof(ShortenText));
+        public static string SignInToJoinMeetingMsg => Get(nameof(SignInToJoinMeetingMsg));
         public static string SignValidinvitecode => Get(nameof(SignValidinvitecode));
         public static string SignupInvitationnotvalid => Get(nameof(SignupInvitationnotvalid));
         public static string SpcChrCheckMsg => Get(nameof(SpcChrCheckMsg));

@@ -928,6 +928,7 @@ namespace NORVITRO.ViewModels
             // messages are registered separately in RegisterNotifications.
             MessengerInstance.Register<StartMeeting>(this, StartJoinMeeting);
             MessengerInstance.Register<UnSignedInRestrictedMeetingMessage>(this, OnUnSignedInRestrictedMeetingMessage);
+            MessengerInstance.Register<CustomDialogBoxModel>(this, OpenCustomDialogBox);
             MessengerInstance.Register<AddOrTransferCallToDeviceModel>(this, OpenAddTransferCallToDeviceViewMethod);
             MessengerInstance.Register<PreLoginModel>(this, ResetToGuestLogin);
             RegisterNotifications();
@@ -1507,6 +1508,22 @@ namespace NORVITRO.ViewModels
             {
                 OpenOverlayViews(GetView<NORVITRO.ViewModels.JoinMeeting.UnSignedInRestrictedMeetingViewModel>());
             }
+        }
+
+        /// <summary>
+        /// A meeting kept to its organisation (466) only tells so and closes; one that needs
+        /// sign-in (465, sent after the pre-login screen is shown, so the dialog opens over it)
+        /// offers the sign-in button, and its title bar's X dismisses it.
+        /// </summary>
+        private void OpenCustomDialogBox(CustomDialogBoxModel customDialogBoxModel)
+        {
+            var view = GetView<NORVITRO.ViewModels.JoinMeeting.CustomDialogViewModel>();
+            var dialog = (NORVITRO.ViewModels.JoinMeeting.CustomDialogViewModel)view.DataContext;
+            dialog.DialogMessage1 = DorriVo.Common.Properties.Resources.RestrictedMeeting;
+            dialog.DialogMessage2 = customDialogBoxModel.OrganizationOnly ? DorriVo.Common.Properties.Resources.OrganizationOnlyMeetingMsg : DorriVo.Common.Properties.Resources.SignInToJoinMeetingMsg;
+            dialog.ButtonContent = customDialogBoxModel.OrganizationOnly ? DorriVo.Common.Properties.Resources.strClose : DorriVo.Common.Properties.Resources.strSignIn;
+            dialog.IsTitleBarVisible = !customDialogBoxModel.OrganizationOnly;
+            OpenOverlayViews(view);
         }
 
         private async Task InitializeCameraInternal()
