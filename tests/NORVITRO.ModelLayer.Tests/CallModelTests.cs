@@ -116,7 +116,7 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
-        public void SilentTuneChosenInSettingsRingsNothingForAnIncomingCall()
+        public void SilentTuneChosenInSettingsRingsNothingButTheUnansweredCallStillTimesOut()
         {
             BaseGlobalVariables.Instance.DorriVoTune = DorriVo.Common.Properties.Resources.strSilent;
             var model = new InComingCallModel(new Mock<IDialogService>().Object, new CallingService(_client), new Mock<IJoinMeetingModel>().Object);
@@ -124,7 +124,12 @@ namespace NORVITRO.ModelLayer.Tests
             // As IncomingViewModel starts the ring when the call's window opens.
             model.UpdateMyplayer();
 
-            Assert.Null(typeof(InComingCallModel).GetField("myplayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(model));
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var timeout = (System.Threading.Timer)typeof(InComingCallModel).GetField("_stateTimer", flags).GetValue(model);
+            timeout?.Dispose();
+            Assert.Null(typeof(InComingCallModel).GetField("myplayer", flags).GetValue(model));
+            // The 42-second timeout that closes the window as a missed call.
+            Assert.NotNull(timeout);
         }
 
         [Fact]

@@ -56,8 +56,12 @@ namespace DorriVo.ModelLayer.IncomingCall
         /// </summary>
         public void UpdateMyplayer()
         {
-            // The silent setting skips both the ringtone and the timeout timer, so no automatic
-            // missed-call handling happens.
+            // The timeout is 42000 ms, 42 seconds, and it passes a non-null state so StopShowing
+            // reports a missed call. It runs for a silent tune too, and replaces the timeout of a
+            // call whose window this one took over.
+            StopTimer();
+            _stateTimer = new Timer(StopShowing, true, 42000, 42000);
+            // The silent setting skips only the ringtone.
             if (GlobalInstance.DorriVoTune == Resources.strSilent)
             {
                 return;
@@ -65,12 +69,10 @@ namespace DorriVo.ModelLayer.IncomingCall
 
             myplayer = new WindowsMediaPlayer();
             myplayer.URL = GlobalInstance.AssemblyDirectoryPath + @"\call_receive.mp3";
-            // Plays the tune five times. The one-shot timeout is 42000 ms, 42 seconds, and it
-            // passes a non-null state so StopShowing reports a missed call.
+            // Plays the tune five times.
             myplayer.settings.playCount = 5;
             myplayer.settings.volume = GlobalInstance.Volume;
             myplayer.controls.play();
-            _stateTimer = new Timer(StopShowing, true, 42000, 42000);
         }
         /// <summary>
         /// Step 1 Accept call,Steps for Accepting Call
