@@ -234,7 +234,7 @@ namespace NORVITRO.Services.Socket_Layer
                     Logger.Instance.LogInfoMessage(_entityIdentification, $"event : {EventKey} event type :{eventType} sharing status {GlobalVariables.Instance.SharingOn} call status {GlobalVariables.Instance.CallIsOn}");
                     return;
                 }
-                var room = GetRoomKey(json, "room");
+                var room = GetRoomKey(json, "roomKey");
                 var roomID = GetRoomKey(json, "roomID");
                 // The steps must stay in this order. The room check comes first, then the
                 // already-accepted and is_disconnect handling, and only then the cut, busy and
@@ -681,7 +681,11 @@ namespace NORVITRO.Services.Socket_Layer
                         Messenger.Default.Send(call);
                     }
                     else
+                    {
+                        // Nothing rings for it, so this device is not left counted as ringing.
+                        GlobalVariables.Instance.InComingCall = false;
                         Logger.Instance.LogWarningMessage(_entityIdentification, $"SocketService: Received After {GlobalVariables.Instance.AppConfig.IncomingCallSocketTime} Sec");
+                    }
 
                 }
                 catch (Exception ex)
