@@ -496,16 +496,13 @@ namespace NORVITRO.ModelLayer
         private async Task<CallDataModel> PrepareCallData(IDialogService dialogService, string sourcePage, string groupName, MeetingDetails meetingDetails, CallDataModel callData)
         {
             // Room details are fetched only for a new call; inside a call the current room is
-            // reused.
+            // reused, and so is the caller's participant URI from the meeting details.
             if (!GlobalInstance.CallIsOn)
             {
                 var roomResponse = await this._conferenceService.GetCallRoomDetails();
                 var model = await this._serviceUtility.ParseResult(roomResponse, dialogService);
+                _currentParticipantURI = GlobalInstance.RoomDetails?.agoraUid.ToString();
             }
-            // The participant URI from the meeting details is replaced here by the room's
-            // participant id, so the value set earlier in StartConferenceMethod does not reach the
-            // calling list.
-            _currentParticipantURI = GlobalInstance.RoomDetails?.agoraUid.ToString();
             if (GlobalInstance.UserNodeListSelected?.Any() == true || GlobalInstance.VCListSelected?.Any() == true)
             {
                 callData = this.PrepareSocketMessage(null, false, sourcePage, groupName);
