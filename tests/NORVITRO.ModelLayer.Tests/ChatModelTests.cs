@@ -178,6 +178,21 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task PrivateChatPickerWhoseParticipantsAreRefusedLeavesTheCallsListAlone()
+        {
+            // The in-call chat's To button: a refused member list gives no result, which the view
+            // model skips, instead of one whose empty participant list it would take in.
+            BaseGlobalVariables.Instance.AppConfig = new AppConfig { isPrivateChatEnabled = true };
+            _server.Reply(400, "{\"message\":\"UnitTest\"}");
+            var list = new ObservableCollection<MemberInfo> { new MemberInfo { _id = "t-1", name = "All", participantName = "All" } };
+
+            var picker = await _model.GetParticipantForPvtChat("t-1", list, false);
+
+            Assert.Equal("GET /api/chat/thread/t-1/getsortedmembers?dorrivoId=", _server.Requests.Single().Method + " " + _server.Requests.Single().Path);
+            Assert.Null(picker);
+        }
+
+        [Fact]
         public void AttachmentFromAProtectedTenantElsewhereIsWithheld()
         {
             BaseGlobalVariables.Instance.AppConfig = new AppConfig { isFileDataProtectionEnabled = true };

@@ -855,7 +855,7 @@ namespace DorriVo.ModelLayer.Chat
 
             try
             {
-                DialogResult ishow = await dialogService.ShowDialogYesNo(Resources.FileDeleteConfirmation, Resources.DorriVoTitle, Resources.strCancelLabel, Resources.strDelete, false, false, string.Empty).ConfigureAwait(false);
+                DialogResult ishow = await dialogService.ShowDialogYesNo(Resources.FileDeleteConfirmation, Resources.DorriVoTitle, Resources.strCancelLabel, Resources.strDelete, false, false, string.Empty).ConfigureAwait(true);
 
                 if (ishow != DialogResult.Yes)
                 {
@@ -863,9 +863,10 @@ namespace DorriVo.ModelLayer.Chat
                 }
 
                 // The message delete and the cloud attachment delete are separate calls. The local
-                // lists are updated only when the message delete returns true. The attachment
-                // delete below is still requested whatever that call returned.
-                ServiceResult<bool> markAsRead = await _chatService.DeleteMessage([deleteChat.selectedMessageId], deleteChat.currentThreadId, GAConstants.GA_Chat, GAConstants.GA_MarkAsMessage).ConfigureAwait(false);
+                // lists are updated only when the message delete returns true, back on the caller's
+                // (UI) thread that the bound lists belong to. The attachment delete below is still
+                // requested whatever that call returned.
+                ServiceResult<bool> markAsRead = await _chatService.DeleteMessage([deleteChat.selectedMessageId], deleteChat.currentThreadId, GAConstants.GA_Chat, GAConstants.GA_MarkAsMessage).ConfigureAwait(true);
 
                 if (markAsRead.Data)
                 {
@@ -2233,7 +2234,9 @@ namespace DorriVo.ModelLayer.Chat
             {
                 multipleParticipantDetails = await GetParticipantForPrivateChat(groupThreadId).ConfigureAwait(true);
 
-                if (multipleParticipantDetails == null) { return null; }
+                // No participant threads (private chat off or the request refused) gives no result,
+                // so the caller keeps its participant list.
+                if (multipleParticipantDetails?.ParticipantsChatThreads == null) { return null; }
 
                 // A missing local list is built from the server's participant threads.
                 chatParticipantList ??= GetChatParticipantList(multipleParticipantDetails);
