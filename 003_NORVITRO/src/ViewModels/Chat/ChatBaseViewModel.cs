@@ -2708,6 +2708,8 @@ namespace NORVITRO.ViewModels.Chat
                 }
 
                 SelectedMessageId = commandParam;
+                // The cloud file to delete is the message's attachment.
+                SelectedObjectKey = AttachmentList?.FirstOrDefault(x => x.MessageId == commandParam)?.ObjectKey;
                 string currentThreadId = GetType() == typeof(InCallChatViewModel) ? _currentChatThread?.Id : SelectedChatThread?.Id;
 
                 DeleteChat deleteObj = new DeleteChat

@@ -408,9 +408,7 @@ namespace NORVITRO.ViewModels.Chat
                         AttachmentList = chatsHistoryModel.AttachmentList;
                         IsMoreChatAvailable = chatsHistoryModel.IsMoreChatAvailable;
                         TotalFileAttachmentCount = chatsHistoryModel.AttachmentList?.Count ?? 0;
-                        // True when attachments exist, despite the name. ViewOpenChatFilesPage
-                        // sets the opposite sense for the same property.
-                        IsThereNoFileAttachments = chatsHistoryModel.AttachmentList?.Count > 0;
+                        IsThereNoFileAttachments = !(chatsHistoryModel.AttachmentList?.Count > 0);
                     }
 
                     // A null ChatList counts as "history found", because the null-conditional
