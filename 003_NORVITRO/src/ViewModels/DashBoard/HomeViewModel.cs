@@ -1189,10 +1189,10 @@ namespace NORVITRO.ViewModels.DashBoard
                 ObservableCollection<BindableMeetingDto> todaysMeetings = _joinMeetingModel.PrepareMeetingList(GlobalInstance.DashBoardMeetingDetails?.Where(x => (x?.endTime >= DateTime.UtcNow) || (x?.type == "call" && x.startTime.ToLongTimeString() == x.endTime.ToLongTimeString())).ToList(), true, false);
                 upcomingMeetings.AddRange(todaysMeetings);
                 ManipulateMeetingsBindingList(MeetingsBindingList, new List<BindableMeetingDto>(upcomingMeetings));
-                // Today never shows the "no scheduled meetings" state. Other days never show "no
-                // upcoming". The final value of NoUpcomingMeetings follows whether the bound list
-                // is empty.
+                // An empty list shows one text: "no upcoming" for today, "no scheduled" for another
+                // day.
                 NoScheduledMeetings = !(MeetingsBindingList?.Any() ?? false);
+                NoUpcomingMeetings = !(MeetingsBindingList?.Any() ?? false);
 
                 if (string.Equals(date, DateTime.Now.ToString("yyyy-MM-dd")))
                 {
@@ -1202,7 +1202,6 @@ namespace NORVITRO.ViewModels.DashBoard
                 {
                     NoUpcomingMeetings = false;
                 }
-                NoUpcomingMeetings = !(MeetingsBindingList?.Any() ?? false);
             }
             catch (Exception ex)
             {

@@ -455,7 +455,8 @@ namespace NORVITRO.ViewModels.Meeting
 
         protected virtual void OpenMeetingsNotification(MeetingDetailDto model)
         {
-            MessengerInstance.Send(new MeetingsModel(false, false, model, false, false));
+            // A webinar (the home list holds both) opens in the webinar form.
+            MessengerInstance.Send(new MeetingsModel(false, false, model, false, model.Webinar?.enabled == true));
         }
 
         /// <summary>
