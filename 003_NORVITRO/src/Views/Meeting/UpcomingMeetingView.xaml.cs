@@ -59,6 +59,13 @@ namespace NORVITRO.Views.Meeting
             Background = Brushes.Transparent;
         }
 
+        private void OnJoinPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            // Join (JoinMeetingCommand) acts on the selected meeting, so its row's meeting is selected
+            // first, as the row's menu button does.
+            _viewModel.SelectedMeetingItem = (sender as FrameworkElement)?.DataContext as BindableMeetingDto;
+        }
+
         public override void OnContextMenuClick(object sender, MouseButtonEventArgs e)
         {
             Background = Brushes.DarkBlue;
