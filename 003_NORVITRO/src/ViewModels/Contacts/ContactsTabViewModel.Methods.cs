@@ -100,8 +100,7 @@ namespace NORVITRO.ViewModels.Contacts
         protected async Task SearchUserNodeMethod(bool searchAll = false, bool isLoaderRequired = true)
         {
             // The people search proper: with no search text the People list is filled from the
-            // loaded directory, otherwise from the global search. The global search alone
-            // returns nothing for an empty text, which left the People list empty.
+            // loaded directory, otherwise from the global search.
             await SearchUserNodeMethod(isLoaderRequired);
         }
 
