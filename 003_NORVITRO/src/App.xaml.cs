@@ -23,7 +23,8 @@ namespace NORVITRO
     /// Starts the client: splash screen, one instance per session (a later launch hands its
     /// arguments to this one), settings and saved profile, the server's app config, the
     /// dependency container, analytics and crash reporting, then the main window on the sign-in
-    /// or home screen. A meeting link among the arguments opens the join screen for it.
+    /// or home screen. A meeting link among the arguments opens the join screen for it; an "Add to
+    /// DorriVo" link adds its meeting to the user's meetings.
     /// </summary>
     public partial class App : Application
     {
@@ -103,12 +104,26 @@ namespace NORVITRO
             });
         }
 
-        /// <summary>The first absolute address among the arguments is joined as a meeting link.</summary>
+        /// <summary>
+        /// The first absolute address among the arguments is joined as a meeting link. An "Add to
+        /// DorriVo" link is kept for the home page's load to add; a client signed in with its home
+        /// page loaded adds it now.
+        /// </summary>
         private static void OpenMeetingLink(string[] args)
         {
             string link = args?.FirstOrDefault(arg => Uri.IsWellFormedUriString(arg, UriKind.Absolute));
             if (link == null)
             {
+                return;
+            }
+            if (link.ToLower().Contains(Constants.Addtodorrivo))
+            {
+                DorriVoConstant.AddToDorrivoLink = link;
+                if (BaseGlobalVariables.Instance.UserProfile != null
+                    && GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<ViewModels.DashBoard.HomeViewModel>().HomePageLoaded)
+                {
+                    Messenger.Default.Send(new DorriVo.Entities.Ui.Meetings.AddToDorriVoModel(true));
+                }
                 return;
             }
             bool isGuest = BaseGlobalVariables.Instance.UserProfile == null;
