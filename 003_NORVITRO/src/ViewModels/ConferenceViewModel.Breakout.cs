@@ -510,9 +510,8 @@ namespace NORVITRO.ViewModels
         #endregion UnassignCommand Command
 
         /// <summary>
-        /// The breakout dialogs' and the hang-up's requests, Settings' video tab opening and
-        /// closing during the call, and a whiteboard's stop, reach the method that does each.
-        /// Other types are for other receivers.
+        /// The breakout dialogs' and the hang-up's requests, and a whiteboard's stop, reach the
+        /// method that does each. Other types are for other receivers.
         /// </summary>
         private async Task BreakoutOrWhiteBoardRequestReceived(NotificationMessageForConference notification)
         {
@@ -539,15 +538,6 @@ namespace NORVITRO.ViewModels
                 case "GetBreakoutRooms":
                     CloseOverlayViews();
                     await GetBreakoutRooms(isBreakRoomRefresh: true);
-                    break;
-                case "VideoSettingsOpened":
-                    await VideoSettingsOpenedMethod();
-                    break;
-                case "VideoSettingsClosed":
-                    await VideoSettingsClosedMethod();
-                    break;
-                case "BackFromSettings":
-                    await BackFromSettingsPage();
                     break;
                 case "StopWhiteBoard":
                     // The whiteboard's page hides and the tiles return to the layout they had before
