@@ -6,8 +6,10 @@ using System.Threading.Tasks;
 using DorriVo.Common;
 using DorriVo.Entities;
 using DorriVo.Entities.Enums;
+using DorriVo.Entities.Messages;
 using DorriVo.Entities.ResponseModels;
 using DorriVo.ModelLayer.Conference;
+using DorriVo.Services;
 using Newtonsoft.Json.Linq;
 using NORVITRO.Services;
 using Xunit;
@@ -15,8 +17,8 @@ using Xunit;
 namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
-    /// In a call's room: the host ending the meeting for everyone, and a whiteboard started and
-    /// stopped, as the conference drives them.
+    /// In a call's room: the host ending the meeting for everyone, a whiteboard started and
+    /// stopped, as the conference drives them, and a share's capture error reported by ObreNex.
     /// </summary>
     public partial class CallModelTests
     {
@@ -74,6 +76,21 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal(new[] { "p-1", "h-1" }, new[] { (string)start["participantUri"], (string)start["historyId"] });
             var stop = JObject.Parse(requests[1].Body);
             Assert.Equal(new[] { "stop", "d-1", "p-1" }, new[] { (string)stop["action"], (string)stop["dorrivoId"], (string)stop["participantUri"] });
+        }
+
+        [Fact]
+        public void AShareCaptureErrorFromTheHelperReachesTheConferenceAsAShareVideoError()
+        {
+            var model = new ScreenShareModel(new RoomConnectStatus(_client), new WhiteBoardService(_client));
+            var states = new BlockingCollection<Tuple<ScreenShareState, object>>();
+            model.ScreenShareInfo += (state, data) => states.Add(Tuple.Create(state, data));
+
+            // ObreNex reports the shared window closed (its capture's error code 12) over the wire.
+            new DorriVoClientMessaging(new RoomConnectStatus(_client)).ScreenShareStateChangedNotification(12);
+
+            Assert.True(states.TryTake(out var reported, TimeSpan.FromSeconds(5)));
+            Assert.Equal(ScreenShareState.ShareVideoError, reported.Item1);
+            Assert.Equal(12, ((ShareFailed)reported.Item2).ErrorType);
         }
     }
 }

@@ -15,7 +15,6 @@ namespace DorriVo.Entities.Enums
         WBStopShareSuccess,
         WBStartShareFailed,
         WBStopShareFailed,
-        ScreenShareStopForFailure,
         START,
         WHITEBOARD_STOP
     }

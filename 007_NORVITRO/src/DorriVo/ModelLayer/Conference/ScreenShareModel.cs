@@ -255,11 +255,11 @@ namespace DorriVo.ModelLayer.Conference
                 Logger.Instance.Error(_entityIdentification, "ScreenShareInfo is null");
             }
 
-            // Any error type other than -1 is reported as a failure that stopped the share, and no
-            // local stop happens here. Only -1 triggers a full stop.
+            // Any error type other than -1 is the capture's video error code, reported as a share
+            // video error, and no local stop happens here. Only -1 triggers a full stop.
             if (shareFailed.ErrorType != -1)
             {
-                ScreenShareInfo?.BeginInvoke(ScreenShareState.ScreenShareStopForFailure, shareFailed, null, null);
+                ScreenShareInfo?.BeginInvoke(ScreenShareState.ShareVideoError, shareFailed, null, null);
                 return;
             }
 
