@@ -107,7 +107,7 @@ namespace NORVITRO
         /// <summary>
         /// The first absolute address among the arguments is joined as a meeting link. An "Add to
         /// DorriVo" link is kept for the home page's load to add; a client signed in with its home
-        /// page loaded adds it now.
+        /// page loaded adds it now, when the app config enables the feature.
         /// </summary>
         private static void OpenMeetingLink(string[] args)
         {
@@ -119,7 +119,7 @@ namespace NORVITRO
             if (link.ToLower().Contains(Constants.Addtodorrivo))
             {
                 DorriVoConstant.AddToDorrivoLink = link;
-                if (BaseGlobalVariables.Instance.UserProfile != null
+                if (BaseGlobalVariables.Instance.UserProfile != null && BaseGlobalVariables.Instance.AppConfig?.AddToDorriVoEnabled == true
                     && GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<ViewModels.DashBoard.HomeViewModel>().HomePageLoaded)
                 {
                     Messenger.Default.Send(new DorriVo.Entities.Ui.Meetings.AddToDorriVoModel(true));
