@@ -622,9 +622,8 @@ namespace NORVITRO.ViewModels
             {
                 return new RelayCommand(async () =>
                 {
-                    // Can-execute is evaluated when the command is created, and a new command is
-                    // returned on every get. The binding sees audience mode changes only after the
-                    // property is read again.
+                    // A new command is returned on every get; IsAudienceMode raises this
+                    // property, so the bound button re-reads its can-execute.
                     await MicMethod();
                 }, () => { return IsAudienceMode == false; });
             }

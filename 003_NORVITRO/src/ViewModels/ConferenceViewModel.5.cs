@@ -471,6 +471,10 @@ namespace NORVITRO.ViewModels
             {
                 _isAudienceMode = value;
                 RaisePropertyChanged(nameof(IsAudienceMode));
+                // The mic and video buttons re-read their commands, so they are disabled in the
+                // audience and enabled again after a move to speaker.
+                RaisePropertyChanged(nameof(MicClickCommand));
+                RaisePropertyChanged(nameof(VideoClickCommand));
                 if (_isAudienceMode)
                 {
                     // Mic alert toasts are closed on entering audience mode, because an audience
