@@ -18,7 +18,8 @@ namespace NORVITRO.ModelLayer.Tests
 {
     /// <summary>
     /// In a call's room: the host ending the meeting for everyone, a whiteboard started and
-    /// stopped, as the conference drives them, and a share's capture error reported by ObreNex.
+    /// stopped, another's whiteboard fetched to be shown, as the conference drives them, and a
+    /// share's capture error reported by ObreNex.
     /// </summary>
     public partial class CallModelTests
     {
@@ -76,6 +77,25 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal(new[] { "p-1", "h-1" }, new[] { (string)start["participantUri"], (string)start["historyId"] });
             var stop = JObject.Parse(requests[1].Body);
             Assert.Equal(new[] { "stop", "d-1", "p-1" }, new[] { (string)stop["action"], (string)stop["dorrivoId"], (string)stop["participantUri"] });
+        }
+
+        [Fact]
+        public async Task AnotherParticipantsWhiteboardIsFetchedToBeShownHere()
+        {
+            InRoom();
+            _server.Reply(200, "{\"whiteboardId\":\"wb-2\",\"jwt\":\"jwt-2\",\"hostInfo\":{\"_id\":\"u-2\",\"name\":\"Ravi\"}}");
+            var model = new ScreenShareModel(new RoomConnectStatus(_client), new WhiteBoardService(_client));
+            var states = new BlockingCollection<Tuple<ScreenShareState, object>>();
+            model.ScreenShareInfo += (state, data) => states.Add(Tuple.Create(state, data));
+
+            // As the START_WHITEBOARD chat message has the conference ask (StartRemoteWhiteBoardShare).
+            await model.StartRemoteWhiteBoardShare(new ParticipantInfo { ParticipantName = "Ravi" });
+
+            Assert.True(states.TryTake(out var started, TimeSpan.FromSeconds(5)));
+            Assert.Equal(ScreenShareState.WBStartShareSuccess, started.Item1);
+            var shown = ((ParticipantInfo)started.Item2).Response;
+            Assert.Equal(new[] { "wb-2", "jwt-2", "u-2" }, new[] { shown.whiteboardId, shown.jwt, shown.hostInfo._id });
+            Assert.Equal("GET /api/rooms/d-1/whiteboard", _server.Requests.Single().Method + " " + _server.Requests.Single().Path);
         }
 
         [Fact]

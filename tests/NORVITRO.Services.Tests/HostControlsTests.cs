@@ -1,5 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using DorriVo.Constant;
+using DorriVo.Entities.Ui;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -7,7 +10,8 @@ namespace NORVITRO.Services.Tests
 {
     /// <summary>
     /// The host's controls over a participant as the participants panel's menu makes them (mute,
-    /// remove, grant and revoke host rights), and the host controls panel's mute all, lock and record.
+    /// remove, grant and revoke host rights, move to the audience and back), and the host controls
+    /// panel's mute all, lock and record.
     /// </summary>
     public partial class RestServicesTests
     {
@@ -86,6 +90,23 @@ namespace NORVITRO.Services.Tests
             Assert.Equal("u-2", (string)bodies[0]["coHostsAdded"].Single());
             Assert.Equal("u-2", (string)bodies[1]["coHostsRemoved"].Single());
             Assert.Null(bodies[1]["coHostsAdded"]);
+        }
+
+        [Fact]
+        public async Task TheHostMovesASpeakerToTheAudienceAndMakesThemASpeakerAgain()
+        {
+            _server.Reply(200, "{\"success\":true}").Reply(200, "{\"success\":true}");
+            var service = new RoomConnectStatus(_client);
+
+            // As the panel's Move to audience and Make speaker post it (UpdatePartcipantType).
+            var moved = await service.UpdateParticipantType(new ParticipantType { dorrivoId = "d-1", roomID = "7", roomPin = "pin-1", participantType = Constants.Audience, participantIds = new List<string> { "p-2" } });
+            var made = await service.UpdateParticipantType(new ParticipantType { dorrivoId = "d-1", roomID = "7", roomPin = "pin-1", participantType = Constants.Speaker, participantIds = new List<string> { "p-2" } });
+
+            Assert.True(moved.Data && made.Data);
+            Assert.All(_server.Requests, r => Assert.Equal("/api/roomconnectionstatus/control/participantType", r.Path));
+            var bodies = _server.Requests.Select(r => JObject.Parse(r.Body)).ToList();
+            Assert.Equal(new[] { "audience", "speaker" }, bodies.Select(b => (string)b["participantType"]));
+            Assert.Equal(new[] { "d-1", "7", "p-2" }, new[] { (string)bodies[0]["dorrivoId"], (string)bodies[0]["roomID"], (string)bodies[0]["participantIds"].Single() });
         }
 
         [Fact]
