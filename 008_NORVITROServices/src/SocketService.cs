@@ -130,6 +130,7 @@ namespace NORVITRO.Services
             LogToWindow("Closed!\r\n");
             SystemEvents.SessionSwitch -= SystemEvents_SessionSwitch;
             NetworkEventsObserver.NetworkAvailabilityChanged -= NetworkEventsObserver_NetworkAvailabilityChanged;
+            _eventsSubscribed = false;
 
             Logger.Instance.Info(entityIdentification, $"{nameof(SocketService)}.Close() <<");
         }

@@ -94,6 +94,35 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task SocketReconnectedAtSignInStillFollowsTheNetwork()
+        {
+            SimpleIoc.Default.Register(() => new Mock<IJournalService>().Object);
+            SimpleIoc.Default.Register(() => new Mock<IMessageProcesser>().Object);
+            SimpleIoc.Default.Register(() => Mock.Of<IGenericPubnubService>());
+            var wsEndPoint = Constants.WSEndPoint;
+            Constants.WSEndPoint = "ws://127.0.0.1:" + TestServer.FreePort() + "/socket";
+            var socket = new SocketService(_client);
+            new ServiceUtility(Mock.Of<IDialogService>(), Mock.Of<IConferenceService>(), Mock.Of<IConfigService>(), socket,
+                Mock.Of<IReportProblemService>(), Mock.Of<IStorageService>(), _client);
+            try
+            {
+                // A sign-in fetches the profile twice (the sign-in, then the home page's set-up),
+                // and each fetch reconnects the socket.
+                await ServiceUtility.ConnectWebSocket();
+                await ServiceUtility.ConnectWebSocket();
+
+                var listeners = ((Delegate)typeof(NetworkEventsObserver).GetField(nameof(NetworkEventsObserver.NetworkAvailabilityChanged),
+                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).GetInvocationList();
+                Assert.Contains(listeners, listener => listener.Target == socket);
+            }
+            finally
+            {
+                socket.Close();
+                Constants.WSEndPoint = wsEndPoint;
+            }
+        }
+
+        [Fact]
         public async Task ReportWithLogsUploadsTheArchiveToTheHostThenSendsTheReportWithItsFileId()
         {
             DorriVoConstant.Accesstoken = null;
