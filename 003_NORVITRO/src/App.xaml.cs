@@ -126,6 +126,11 @@ namespace NORVITRO
                 }
                 return;
             }
+            // During a call or its waiting room the link only brings that notice, as Home's Join does.
+            if (GalaSoft.MvvmLight.Ioc.SimpleIoc.Default.GetInstance<MainViewModel>().IsMeetingInProgress())
+            {
+                return;
+            }
             bool isGuest = BaseGlobalVariables.Instance.UserProfile == null;
             Messenger.Default.Send(new PreparationRoomModel(false, isGuest));
             Messenger.Default.Send(new StartMeeting { isJoinMeeting = true, isDeepLinking = true, MeetingUrl = link, isGuestUser = isGuest });
