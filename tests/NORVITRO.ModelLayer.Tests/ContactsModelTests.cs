@@ -44,7 +44,7 @@ namespace NORVITRO.ModelLayer.Tests
         public void Dispose()
         {
             Messenger.Reset();
-            DorriVoConstant.Accesstoken = null;
+            BaseGlobalVariables.Instance.ResetToken();
             DorriVoConstant.Uid = null;
             BaseGlobalVariables.Instance.NORVITROLogin = false;
             BaseGlobalVariables.Instance.GlobalSearchResponse = null;

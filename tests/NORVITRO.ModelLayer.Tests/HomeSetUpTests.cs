@@ -37,7 +37,7 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.UserProfile = null;
             BaseGlobalVariables.Instance.AppConfig = null;
             BaseGlobalVariables.Instance.DashBoardMeetingDetails = null;
-            DorriVoConstant.Accesstoken = null;
+            BaseGlobalVariables.Instance.ResetToken();
             _client.Dispose();
             _server.Dispose();
         }

@@ -63,7 +63,8 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.AppConfig = null;
             BaseGlobalVariables.Instance.CaptchaId = BaseGlobalVariables.Instance.CaptchaText = BaseGlobalVariables.Instance.HistoryId = null;
             BaseGlobalVariables.Instance.RoomDetails = null;
-            DorriVoConstant.Accesstoken = DorriVoConstant.GuestUserId = null;
+            BaseGlobalVariables.Instance.ResetToken();
+            DorriVoConstant.GuestUserId = null;
             _client.Dispose();
             _server.Dispose();
         }

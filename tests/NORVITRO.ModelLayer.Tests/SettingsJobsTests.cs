@@ -53,7 +53,7 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.IsMuteMicrophoneEnabled = BaseGlobalVariables.Instance.IsAddAppStartUp = false;
             BaseGlobalVariables.Instance.IsNoiseReductionChecked = true;
             BaseGlobalVariables.Instance.DorriVoTune = null;
-            DorriVoConstant.Accesstoken = null;
+            BaseGlobalVariables.Instance.ResetToken();
             _client.Dispose();
             _server.Dispose();
         }
