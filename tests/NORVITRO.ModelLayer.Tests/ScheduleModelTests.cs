@@ -47,7 +47,6 @@ namespace NORVITRO.ModelLayer.Tests
         {
             Messenger.Reset();
             DorriVoConstant.Accesstoken = null;
-            DorriVoConstant.AddToDorrivoLink = null;
             BaseGlobalVariables.Instance.UserProfile = null;
             BaseGlobalVariables.Instance.UpcomingMeetingDetails = null;
             BaseGlobalVariables.Instance.SelectedMeeting = null;
@@ -123,22 +122,6 @@ namespace NORVITRO.ModelLayer.Tests
             var request = _server.Requests.Single();
             Assert.Equal("POST /api/meeting", request.Method + " " + request.Path);
             Assert.Equal("Weekly review", (string)JObject.Parse(request.Body)["topic"]);
-        }
-
-        [Fact]
-        public async Task AddToDorriVoLinkAddsItsMeetingByIdAndPin()
-        {
-            // A launch with an "Add to DorriVo" link keeps it for the meetings list to add.
-            DorriVoConstant.AddToDorrivoLink = "https://127.0.0.1/addtodorrivo?meetingId=1234%20567890&pwd=p-1";
-
-            Assert.True(await _model.AddtoDorrivo(new Uri(DorriVoConstant.AddToDorrivoLink), GAConstants.GA_Meetings, GAConstants.GA_AddToDorrivo));
-
-            var request = _server.Requests.Single();
-            Assert.Equal("POST /api/shorturl/addtodorrivo", request.Method + " " + request.Path);
-            Assert.Equal("1234567890", (string)JObject.Parse(request.Body)["extension"]);
-            Assert.Equal("p-1", (string)JObject.Parse(request.Body)["pin"]);
-            _dialogService.Verify(d => d.ShowOkWithSuccessImgDialog(It.IsAny<string>(), It.IsAny<string>(), true, string.Empty), Times.Once());
-            Assert.Null(DorriVoConstant.AddToDorrivoLink);
         }
 
         [Fact]

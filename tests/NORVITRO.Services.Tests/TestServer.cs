@@ -24,11 +24,6 @@ namespace NORVITRO.Services.Tests
         public readonly ConcurrentQueue<Request> Requests = new ConcurrentQueue<Request>();
         public string Url { get; }
 
-        // Mono reads app.config on first use and is not safe when two threads do it at once (a
-        // test's background work racing the test left appSettings empty for the whole run), so it
-        // is read here, before any test's code runs.
-        static TestServer() => _ = System.Configuration.ConfigurationManager.AppSettings.Count;
-
         public TestServer()
         {
             Url = $"http://127.0.0.1:{FreePort()}/";
