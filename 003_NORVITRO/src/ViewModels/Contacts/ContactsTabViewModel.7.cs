@@ -54,10 +54,10 @@ namespace NORVITRO.ViewModels.Contacts
                 // groupData may be null when the id is not in AllUsersGroupModelList, and it is
                 // passed on as is.
                 var groupData = GlobalInstance.AllUsersGroupModelList?.FirstOrDefault(x => x.Id == SelectedRecentCallHistory.GroupID);
-                await _directCallingModel.InitiateGroupCallAsync(DialogService, groupData, !isVideo, "RecentHistory");
+                await _directCallingModel.InitiateGroupCallAsync(DialogService, groupData, !isVideo, "Recents");
                 return;
             }
-            await _directCallingModel.StartConferenceMethod(DialogService, !isVideo, "RecentHistory", ((ProfilePicInfo)SelectedRecentCallHistory).Name);
+            await _directCallingModel.StartConferenceMethod(DialogService, !isVideo, "Recents", ((ProfilePicInfo)SelectedRecentCallHistory).Name);
         }
     }
 }
