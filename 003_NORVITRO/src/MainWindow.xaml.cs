@@ -146,6 +146,9 @@ namespace NORVITRO
         /// <summary>Each toast shown closes itself after the view model's toast interval.</summary>
         private void OnNotifyPopupOpened(object sender, EventArgs e) => _viewModel.RestartTimer();
 
+        /// <summary>Hovering the search box opens the results, or the search history while nothing is typed.</summary>
+        private void OnSearchMouseEnter(object sender, System.Windows.Input.MouseEventArgs e) => _viewModel.OpenGSPanelOnMouseEnter();
+
         /// <summary>A notification was added for the user: one more on the badge.</summary>
         private void CountNotification()
         {
