@@ -1506,7 +1506,7 @@ namespace NORVITRO.ViewModels
             // A guest is offered to sign in instead.
             if (!isBlockedToRestrictedMeeting)
             {
-                OpenOverlayViews(GetView<NORVITRO.ViewModels.JoinMeeting.UnSignedInRestrictedMeetingViewModel>());
+                OpenOverlayViews(GetView<JoinMeeting.UnSignedInRestrictedMeetingViewModel>());
             }
         }
 
@@ -1517,8 +1517,8 @@ namespace NORVITRO.ViewModels
         /// </summary>
         private void OpenCustomDialogBox(CustomDialogBoxModel customDialogBoxModel)
         {
-            var view = GetView<NORVITRO.ViewModels.JoinMeeting.CustomDialogViewModel>();
-            var dialog = (NORVITRO.ViewModels.JoinMeeting.CustomDialogViewModel)view.DataContext;
+            var view = GetView<JoinMeeting.CustomDialogViewModel>();
+            var dialog = (JoinMeeting.CustomDialogViewModel)view.DataContext;
             dialog.DialogMessage1 = DorriVo.Common.Properties.Resources.RestrictedMeeting;
             dialog.DialogMessage2 = customDialogBoxModel.OrganizationOnly ? DorriVo.Common.Properties.Resources.OrganizationOnlyMeetingMsg : DorriVo.Common.Properties.Resources.SignInToJoinMeetingMsg;
             dialog.ButtonContent = customDialogBoxModel.OrganizationOnly ? DorriVo.Common.Properties.Resources.strClose : DorriVo.Common.Properties.Resources.strSignIn;

@@ -109,8 +109,14 @@ namespace DorriVo.ModelLayer.Login
                 if (result?.Data == true && profile != null)
                 {
                     profile.notifications = profile.notifications ?? new Notifications();
-                    if (type == "sms") profile.notifications.enabledOnSMS = enable;
-                    else profile.notifications.enabledOnEmail = enable;
+                    if (type == "sms")
+                    {
+                        profile.notifications.enabledOnSMS = enable;
+                    }
+                    else
+                    {
+                        profile.notifications.enabledOnEmail = enable;
+                    }
                 }
             }
             catch (Exception ex)
