@@ -57,10 +57,13 @@ internal static class Program
             //注册全局异常捕获UI模式异常及非UI模式进程异常
             Application.ThreadException += Application_ThreadException;
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
-            // Any power mode change, such as sleep or resume, ends the process at once.
+            // A sleep or resume ends the process at once.
             SystemEvents.PowerModeChanged += (a, b) =>
             {
-                Environment.Exit(0);
+                if (b.Mode == PowerModes.Suspend || b.Mode == PowerModes.Resume)
+                {
+                    Environment.Exit(0);
+                }
             };
             Application.Run(LoginForm.Instance);
             
