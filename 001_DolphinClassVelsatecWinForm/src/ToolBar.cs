@@ -175,6 +175,11 @@ public class ToolBar : SkinMain
 
     public async Task PulishQuestionAsync(long pushId, int count, bool isQuestion)
     {
+        if (InvokeRequired)
+        {
+            await (Task)Invoke(new Func<Task>(() => PulishQuestionAsync(pushId, count, isQuestion)));
+            return;
+        }
         // Only one window per name is kept: any previous one is closed before the new one opens.
         // The name is also how later events find the window.
         Form form = Application.OpenForms["answer"];
@@ -192,6 +197,11 @@ public class ToolBar : SkinMain
 
     public async Task PulishRushQuestionAsync(long pushId)
     {
+        if (InvokeRequired)
+        {
+            await (Task)Invoke(new Func<Task>(() => PulishRushQuestionAsync(pushId)));
+            return;
+        }
         Form form = Application.OpenForms["rushAnswer"];
         if (form != null)
         {
@@ -207,6 +217,11 @@ public class ToolBar : SkinMain
 
     private async Task OpenWhiteboard(List<StudentViewDto> list, string optId)
     {
+        if (InvokeRequired)
+        {
+            await (Task)Invoke(new Func<Task>(() => OpenWhiteboard(list, optId)));
+            return;
+        }
         Form form = Application.OpenForms["whiteBoard"];
         if (form != null)
         {
@@ -232,6 +247,11 @@ public class ToolBar : SkinMain
 
     private async Task Timing(TimingDto dto)
     {
+        if (InvokeRequired)
+        {
+            await (Task)Invoke(new Func<Task>(() => Timing(dto)));
+            return;
+        }
         //正计时
         if (dto.Type == 1)
         {
@@ -274,6 +294,11 @@ public class ToolBar : SkinMain
     /// <returns></returns>
     private async Task LuckyDraw(List<StudentViewDto> list)
     {
+        if (InvokeRequired)
+        {
+            await (Task)Invoke(new Func<Task>(() => LuckyDraw(list)));
+            return;
+        }
         Form form = Application.OpenForms["luckyDraw"];
         if (form != null)
         {
