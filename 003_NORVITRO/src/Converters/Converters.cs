@@ -217,7 +217,7 @@ namespace NORVITRO.Converters
         {
             // Non-string values come back as null.
             string presenceStr = value as string;
-            if (presenceStr != null)
+            if (!string.IsNullOrEmpty(presenceStr))
             {
                 switch (presenceStr)
                 {
