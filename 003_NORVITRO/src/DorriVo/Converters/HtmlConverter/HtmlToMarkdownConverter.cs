@@ -44,6 +44,8 @@ namespace DorriVo.Converters.HtmlConverter
                     ProcessSiblings(document, ref result);
                 }
 
+                result = result.Replace("symblt", "<");
+
             }
             catch (Exception ex)
             {
@@ -91,6 +93,10 @@ namespace DorriVo.Converters.HtmlConverter
                 {
                     html = CommonUtility.UnescapeXMLValue(html);
                 }
+
+                // Every entity is decoded by now, so each ampersand left is text; it is escaped again
+                // so LoadXml accepts it.
+                html = html.Replace("&", "&amp;");
 
                 // Create virtual html document to find nodes
                 XmlDocument doc = new XmlDocument();
@@ -160,7 +166,8 @@ namespace DorriVo.Converters.HtmlConverter
             // wrote it as its next sibling.
             if (previousSibling != null &&
                previousSibling.Name.Equals("ul", StringComparison.InvariantCultureIgnoreCase) &&
-               !imProcessed)
+               (!imProcessed || previousSibling.PreviousSibling == null ||
+                !previousSibling.PreviousSibling.Name.Equals("p", StringComparison.InvariantCultureIgnoreCase)))
             {
                 sbresult = GetProcessSibling(xmlNode, sbresult);
                 AppendNextLine(sbresult);
@@ -172,8 +179,8 @@ namespace DorriVo.Converters.HtmlConverter
                 XmlNodeList spans = xmlNode.SelectNodes("span");
 
                 sbresult = new StringBuilder(ProcessSpans(spans, sbresult));
-                // Restores the less-than signs hidden in GetXmlDocument; in this file only
-                // paragraph output does this.
+                // Restores the less-than signs hidden in GetXmlDocument; Convert restores any
+                // left in list output.
                 sbresult = sbresult.Replace("symblt", "<");
 
                 var nextSibling = xmlNode.NextSibling;
@@ -293,10 +300,13 @@ namespace DorriVo.Converters.HtmlConverter
                     continue;
                 }
 
-                // remove all additional whitespaces at end when additional whitespaces available
+                // avoid doubled whitespace at end when whitespace is already available
                 if (isList)
                 {
-                    result = new StringBuilder(result.ToString().TrimEnd().TrimEnd('-'));
+                    if (result.Length > 0 && !char.IsWhiteSpace(result[result.Length - 1]))
+                    {
+                        result.Append(" ");
+                    }
                 }
                 else
                 {
@@ -321,7 +331,7 @@ namespace DorriVo.Converters.HtmlConverter
                 string spanInnerText = span.InnerText.Trim();
 
                 // Get last whitespace count 
-                int whietSpace = CommonUtility.WhiteSpaceAtEnd(spanInnerText);
+                int whietSpace = CommonUtility.WhiteSpaceAtEnd(span.InnerText);
 
                 formattedText = FormatStyleText(style, spanInnerText);
 
