@@ -79,6 +79,7 @@ namespace NORVITRO
         private bool _networkState = true;
         private bool _versionCheckStarted = false;
         private bool _isUpdateNowVisible = false;
+        private int _searchRequestId;
         private readonly List<GlobalSearchDisplayDto> _selectedNodes;
         private string _titleForeGround = "#000000";
 
@@ -2014,6 +2015,7 @@ namespace NORVITRO
             try
             {
                 DoScrollMove();
+                var requestId = ++_searchRequestId;
                 ObservableCollection<GlobalSearchDisplayDto> globalSearchResponse;
                 if (isForHistory)
                 {
@@ -2022,6 +2024,11 @@ namespace NORVITRO
                 else
                 {
                     globalSearchResponse = await _globalSearchModel.SearchUserNodeMethod(GlobalSearchText, string.Empty);
+                    // A newer search started while this one was running, so its results are dropped.
+                    if (requestId != _searchRequestId)
+                    {
+                        return;
+                    }
                 }
 
                 // BeginInvoke queues the UI updates on the dispatcher. This lets the search
