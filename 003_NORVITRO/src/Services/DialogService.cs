@@ -28,6 +28,7 @@ namespace NORVITRO.Services
         private DispatcherTimer _dispatcherTimer ;
         private bool _isClosed;
         private bool _waitingForConfirmation;
+        private int _openDialogCount;
 
         public DorriVoResourceLoader Resources
         {
@@ -213,7 +214,8 @@ namespace NORVITRO.Services
         public void CloseOverlayViews(bool isClearAll = false)
         {
             _isClosed = true;
-            _waitingForConfirmation = false;
+            _openDialogCount = isClearAll ? 0 : Math.Max(0, _openDialogCount - 1);
+            _waitingForConfirmation = _openDialogCount > 0;
             // The exact type check means only MeetingDialogService itself takes the in-meeting
             // path; a further subclass of it would close the general overlay instead.
             if (this.GetType() == typeof(MeetingDialogService))
@@ -369,6 +371,7 @@ namespace NORVITRO.Services
                 // Must be set before the view opens; CloseOverlayViews is the only place that
                 // clears it, so a dialog that is never closed keeps this task waiting forever.
                 _waitingForConfirmation = true;
+                var dialogLevel = ++_openDialogCount;
 
                 var view = new MessagePopUpView();
                 var messagePopUpViewModel = new MessagePopUpViewModel(this);
@@ -404,10 +407,9 @@ namespace NORVITRO.Services
                 messagePopUpViewModel.OpenOverlayViews(view, true);
 
 
-                // Polls every 50 ms until CloseOverlayViews clears _waitingForConfirmation; the
-                // flag is shared by the instance, so a second ShowDialog started before this one
-                // closes sets it true again and both calls wait for the same close.
-                while (_waitingForConfirmation)
+                // Polls every 50 ms until CloseOverlayViews has closed this dialog; each close
+                // releases only the most recently opened dialog that is still waiting.
+                while (_waitingForConfirmation && _openDialogCount >= dialogLevel)
                 {
                     await Task.Delay(50);
                 }
