@@ -2119,6 +2119,8 @@ namespace NORVITRO.ViewModels.Chat
             {
                 if (!IsConnectedToInternet())
                 {
+                    IsFileUploading = false;
+                    IsUploading = false;
                     return;
                 }
 
@@ -2144,6 +2146,10 @@ namespace NORVITRO.ViewModels.Chat
             catch (Exception ex)
             {
                 _serviceUtility.TrackGAEvent(GAConstants.GA_OutsideCallChatAttachment, GAConstants.GA_UploadFileFailed);
+                IsFileUploading = false;
+                IsUploading = false;
+                IsDocumentDownloaded = true;
+                DocumentSavedMessage = DorriVo.Common.Properties.Resources.UploadFailed;
                 Logger.Instance.Error(_entityIdentification, ex, nameof(Upload_DoWork));
             }
         }
@@ -2337,7 +2343,7 @@ namespace NORVITRO.ViewModels.Chat
             try
             {
                 // InProgress blocks a second preview until the preview panel sends
-                // ClosePreviewPanel. Early returns after this point leave it set.
+                // ClosePreviewPanel. Early returns after this point clear it.
                 if (!CanExecuteCommand())
                 {
                     return;
@@ -2350,6 +2356,7 @@ namespace NORVITRO.ViewModels.Chat
 
                 if (GuestFilePermission() || ShowTaltalixCloudLogInFailureMessage())
                 {
+                    InProgress = false;
                     return;
                 }
 
@@ -2357,6 +2364,7 @@ namespace NORVITRO.ViewModels.Chat
 
                 if (!IsFilePreviewAllowed(messageId))
                 {
+                    InProgress = false;
                     return;
                 }
 
@@ -2396,11 +2404,14 @@ namespace NORVITRO.ViewModels.Chat
                 SelectedChatAttachment = new ChatAttachmentDto();
 
                 // This loop visits every child. A TextBlock whose name is not "MessageId" returns
-                // an empty string, so the value that survives comes from the last child, not from
-                // the id child.
+                // an empty string, which does not replace the id already read from the id child.
                 foreach (var element in allElements.Select(t => t as TextBlock))
                 {
-                    messageId = GetSelectedAttachmentInfo(element);
+                    var elementMessageId = GetSelectedAttachmentInfo(element);
+                    if (!string.IsNullOrEmpty(elementMessageId))
+                    {
+                        messageId = elementMessageId;
+                    }
                 }
             }
             else if (SelectedChatAttachment != null)
