@@ -661,7 +661,7 @@ namespace NORVITRO.ViewModels.Chat
             {
                 ShowRedDotForPrivateChat(chatMsgComponent);
                 ShowRedDotForGroupChat(chatMsgComponent);
-                var result = ChatParticipantList.FirstOrDefault(x => x._id == chatMsgComponent.createdBy);
+                var result = ChatParticipantList?.FirstOrDefault(x => x._id == chatMsgComponent.createdBy);
                 if (result != null)
                 {
                     ChatParticipantList.Remove(result);
@@ -669,7 +669,7 @@ namespace NORVITRO.ViewModels.Chat
                     // that GetChatParticipantsListAll inserts. The most recent sender then sits
                     // first among real people. For example, with [All, A, B, C] a message from C
                     // gives [All, C, A, B].
-                    ChatParticipantList.Insert(1, result);
+                    ChatParticipantList.Insert(Math.Min(1, ChatParticipantList.Count), result);
                 }
 
                 _isPopupStaysOpen = IsParticipantDropDownOpen;
