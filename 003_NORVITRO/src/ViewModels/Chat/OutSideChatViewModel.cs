@@ -267,8 +267,8 @@ namespace NORVITRO.ViewModels.Chat
             // is skipped on the first selection, when there is no previous thread.
             if (PreviousSelectedChatThread != null && _messageIds?.Any() == true)
             {
-                await _chatModel.MarkAsRead(DialogService, chatThreadDto.Id, _messageIds,
-                    _chatModel.HistoryCurrentPage, chatThreadDto);
+                await _chatModel.MarkAsRead(DialogService, PreviousSelectedChatThread.Id, _messageIds,
+                    _chatModel.HistoryCurrentPage, PreviousSelectedChatThread);
             }
 
             // PreviousSelectedChatThread is updated only while this flag is false.
@@ -522,8 +522,8 @@ namespace NORVITRO.ViewModels.Chat
                 return false;
             }
             else if (GlobalInstance.UserNodeListSelected is
-                     { Count: 1 } &&
-                     GlobalInstance.UserNodeListSelected.First().Id.Contains("gu-"))
+                     { Count: 0 } &&
+                     SelectedChatThread.Members.Any(x => x.Id != GlobalInstance.UserProfile?._id && x.Id.Contains("gu-")))
             {
                 DialogService.ShowOkDialog(DorriVo.Common.Properties.Resources.GuestCalling, DorriVo.Common.Properties.Resources.GroupCall);
                 return false;
