@@ -1379,12 +1379,11 @@ namespace NORVITRO.ViewModels.Chat
         {
             if (index >= 0)
             {
-                // For a known thread, the existing instance is moved to the front and the freshly
-                // mapped model is not stored, so its messages and selection state survive the
-                // refresh.
+                // For a known thread, the existing instance is replaced at the front by the freshly
+                // mapped model, which already carries over its messages and selection state.
                 var item = GlobalInstance.ChatThreadCollection.FirstOrDefault(x => x.Id == chatThreadData._id);
                 GlobalInstance.AllChatMessagesModelList.Remove(item);
-                GlobalInstance.AllChatMessagesModelList.Insert(0, item);
+                GlobalInstance.AllChatMessagesModelList.Insert(0, model);
             }
             else
             {
@@ -1425,10 +1424,10 @@ namespace NORVITRO.ViewModels.Chat
             {
                 GlobalInstance.AllChatMessagesModelList.RemoveAll(x => x.Id == Id);
                 ChatThreadCollection = new ObservableCollection<ChatThreadDto>(GlobalInstance.AllChatMessagesModelList.OrderByDescending(x => x.MOn).ToList());
-                // RemoveChatThread then selects index 0 of the rebuilt collection, so it needs at
-                // least one thread left; if the list becomes empty, the indexer throws and the
-                // call aborts.
-                SelectedChatThread = ChatThreadCollection[0];
+                // When the removed thread was selected, the first remaining thread is selected,
+                // or none when the list becomes empty.
+                if (SelectedChatThread?.Id == Id)
+                    SelectedChatThread = ChatThreadCollection.FirstOrDefault();
             }
         }
 
@@ -1559,6 +1558,7 @@ namespace NORVITRO.ViewModels.Chat
             {
                 // The favourite is found by resource id. Setting SelectedFavouriteModel clears the
                 // recent selection and starts a chat as a side effect.
+                var chatThread = SelectedChatThread;
                 SelectedFavouriteModel = StarredRecentList.FirstOrDefault(x => x._Id == GetResourceId());
                 if (SelectedFavouriteModel == null)
                     return;
@@ -1571,13 +1571,12 @@ namespace NORVITRO.ViewModels.Chat
                     GlobalInstance.AllFavouriteList = null;
                     await BindFavouriteDataToLists();
                     BindRecentStarredGrid();
-                    // SelectedChatThread is used here without a null check, although the next
-                    // lines do check it.
-                    UpdateFavouriteFlag(SelectedChatThread.Id, false);
+                    // The thread captured before the favourite selection is used here.
+                    UpdateFavouriteFlag(chatThread?.Id, false);
                     MessengerInstance.Send(new ContactRefresh("fabs", false, false));
-                    if (SelectedChatThread != null)
+                    if (chatThread != null)
                     {
-                        SelectedChatThread.IsFavourite = false;
+                        chatThread.IsFavourite = false;
                         SelectedChatThread = null;
                     }
                     MessengerInstance.Send(new UpdateChatViewModelMessage() { PrpertyName = nameof(SelectedChatThread) });
