@@ -1523,6 +1523,7 @@ namespace NORVITRO.ViewModels.Conference
             {
                 return;
             }
+            id = id ?? CurrentParticipantURI;
             if (IsInPIPMode)
             {
                 // In PIP mode reactions are not shown, and any visible one is cleared.
