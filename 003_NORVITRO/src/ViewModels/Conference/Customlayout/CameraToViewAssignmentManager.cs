@@ -233,14 +233,17 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
             //if the video is not yet render the map to a new view
             if (oldCameraView == null)
             {
+                if (cameraToViewParam.NewCameraView == null)
+                {
+                    return;
+                }
                 // The map entry is added before the native assign so later calls see the camera as
                 // placed.
                 Add(cameraToViewParam.Camera, cameraToViewParam.NewCameraView, cameraToViewParam.Width,
                     cameraToViewParam.Height, _displayCropped);
                 AddCamera(cameraToViewParam.PreviouslyAllocatedViews, cameraToViewParam.NewCameraView);
                 Logger.Instance.Info(_entityIdentification, $"configureView 1 HWND Handle: {cameraToViewParam.NewCameraView?._panel.Handle}");
-                // A null target panel still gets mapped and passed to AddCamera, which
-                // dereferences it; only the configure call is guarded.
+                // A null target panel is never mapped or passed to AddCamera; it returns above.
                 if(cameraToViewParam.NewCameraView!=null)
                     configureView(cameraToViewParam.NewCameraView._panel.Handle, cameraToViewParam.Width, cameraToViewParam.Height);
             }
