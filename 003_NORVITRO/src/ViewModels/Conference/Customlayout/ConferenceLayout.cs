@@ -198,9 +198,8 @@ namespace NORVITRO.ViewModels.Conference.Customlayout
             {
                 _context.TrackGAForFullScreen(_isBigTileMode);
             }
-            // This flips independently of _isBigTileMode. The two stay in step only if every
-            // toggle goes through this method.
-            IsScreenShareInFullScreen = !IsScreenShareInFullScreen;
+            // This follows _isBigTileMode.
+            IsScreenShareInFullScreen = _isBigTileMode;
         }
         public void OnParticipantPinClicked(object sender, RoutedEventArgs e)
         {
