@@ -286,11 +286,13 @@ namespace NORVITRO.ViewModels.Conference
 
         private async Task SubmitFeedback()
         {
+            bool isValid = false;
             try
             {
-                // When validation fails, the finally block still closes the overlay after the
-                // message dialog is shown.
-                if (FormValidation())
+                // When validation fails, the overlay stays open after the message dialog is
+                // shown.
+                isValid = FormValidation();
+                if (isValid)
                 {
                     LoaderVisibility = true;
                     // Cleared before posting, so a failed post still does not show the feedback
@@ -326,7 +328,10 @@ namespace NORVITRO.ViewModels.Conference
             finally
             {
                 LoaderVisibility = false;
-                CloseOverlayViews(false); 
+                if (isValid)
+                {
+                    CloseOverlayViews(false);
+                }
             }
         }
 
