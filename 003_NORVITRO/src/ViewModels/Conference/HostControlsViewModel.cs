@@ -396,7 +396,11 @@ namespace NORVITRO.ViewModels.Conference
 
             if (IsRoomLocked)
             {
-                await LockUnlockRoom(Constants.UnlockRoomNodeEndPoint, Convert.ToString(Context.RoomDetails.roomid), GAConstants.GA_UnLockMeeting);
+                if (!await LockUnlockRoom(Constants.UnlockRoomNodeEndPoint, Convert.ToString(Context.RoomDetails.roomid), GAConstants.GA_UnLockMeeting))
+                {
+                    return;
+                }
+
                 Context.SendGroupChatMessage("POIYGNSGJLEGTBSKDBPEBHFTEKSSALND@UNLOCK", reaction: Reactions.ConferenceStatus);
                 // This call already sets IsRoomLocked and Context.AddMore and shows the toast. The
                 // explicit assignment below sets the same value again and raises RoomLockedChange
@@ -407,7 +411,11 @@ namespace NORVITRO.ViewModels.Conference
             }
             else
             {
-                await LockUnlockRoom(Constants.LockRoomNodeEndPoint, Convert.ToString(Context.RoomDetails.roomid), GAConstants.GA_LockMeeting);
+                if (!await LockUnlockRoom(Constants.LockRoomNodeEndPoint, Convert.ToString(Context.RoomDetails.roomid), GAConstants.GA_LockMeeting))
+                {
+                    return;
+                }
+
                 Context.SendGroupChatMessage("ASFSDFASIJOIIKIJINBNMBLESIFJDBHHJRBMBNXXZC@LOCK", reaction: Reactions.ConferenceStatus);
                 ParticipantServerRoomStatusReceived(Constants.LockMeeting, true, Resources.strYouHave);
                 IsRoomLocked = true;
@@ -491,20 +499,19 @@ namespace NORVITRO.ViewModels.Conference
         {
             try
             {
-                // When no toast is required, the method returns before any state is touched.
-                // IsRoomLocked and AddMore are then left unchanged as well.
-                if (!toastRequired)
-                {
-                    return;
-                }
-
-                hostName = string.IsNullOrEmpty(hostName) ? Constants.StringHost : hostName;
                 // Adding participants is re-enabled only on unlock, and only if
                 // RoleBasedCallValidation passes.
                 Context.AddMore = message != Constants.LockMeeting && RoleBasedCallValidation();
                 // Must be set before GetEndCallMessage, because the host and co-host text reads
                 // IsRoomLocked.
                 IsRoomLocked = message == Constants.LockMeeting;
+                // When no toast is required, the method returns after the state is updated.
+                if (!toastRequired)
+                {
+                    return;
+                }
+
+                hostName = string.IsNullOrEmpty(hostName) ? Constants.StringHost : hostName;
                 string endCallMessage = GetEndCallMessage(message, hostName);
                 Context.DisplayToastMessage(Resources.RoomLockToolTip, endCallMessage);
             }
