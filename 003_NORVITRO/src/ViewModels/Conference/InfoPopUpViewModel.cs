@@ -581,7 +581,15 @@ namespace NORVITRO.ViewModels.Conference
             }
             // If the cached path does not set _mailContent, the text from the previous copy is
             // reused; a null value here makes Clipboard.SetText throw.
-            Clipboard.SetText(_mailContent);
+            try
+            {
+                Clipboard.SetText(_mailContent);
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.Error(_entityIdentification, ex, nameof(CopyInvitationToClipboard));
+                return;
+            }
             IsCopiedUrlPopupOpenForInvitation = true;
             CopiedMessage = Resources.strCopied;
         }
