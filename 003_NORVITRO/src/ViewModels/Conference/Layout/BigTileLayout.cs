@@ -150,7 +150,8 @@ namespace NORVITRO.ViewModels.Conference.Layout
             else if (ids.Count != 0)
             {
                 var remoteFactory = context.CreateRemoteCameraProvider();
-                assignments.Add(new RemoteCameraAssignment(ParticipantId, remoteFactory.GetRemoteCamera(ParticipantId), false, false));
+                var remoteId = string.IsNullOrEmpty(ParticipantId) ? ids[0] : ParticipantId;
+                assignments.Add(new RemoteCameraAssignment(remoteId, remoteFactory.GetRemoteCamera(remoteId), false, false));
             }
 
             return assignments;
