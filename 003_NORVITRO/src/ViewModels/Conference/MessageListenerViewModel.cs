@@ -532,22 +532,48 @@ namespace NORVITRO.ViewModels.Conference
         {
             System.Windows.Application.Current?.Dispatcher.Invoke(new Action(async () =>
             {
-                await ViewModel.ParticipantsVM._participantFetchLock.WaitAsync();
-                ValidateVidyoMessage(vidyoMessage, participant: participant);
-                await ViewModel.SelfDowngradeToAudience(true, "Host");
-                ViewModel.ParticipantsVM.ResetParticipantFetchLock();
-                await ViewModel.ParticipantsVM.ParticipantsReFetchMethod(true);
+                try
+                {
+                    await ViewModel.ParticipantsVM._participantFetchLock.WaitAsync();
+                    try
+                    {
+                        ValidateVidyoMessage(vidyoMessage, participant: participant);
+                        await ViewModel.SelfDowngradeToAudience(true, "Host");
+                    }
+                    finally
+                    {
+                        ViewModel.ParticipantsVM.ResetParticipantFetchLock();
+                    }
+                    await ViewModel.ParticipantsVM.ParticipantsReFetchMethod(true);
+                }
+                catch (Exception exception)
+                {
+                    Logger.Instance.Error(_entityIdentification, exception, nameof(DowngradeParticipant));
+                }
             }));
         }
         private void UpgradeAudience(VidyoMessage vidyoMessage, IDorriVoParticipant participant)
         {
             System.Windows.Application.Current?.Dispatcher.Invoke(new Action(async () =>
             {
-                await ViewModel.ParticipantsVM._participantFetchLock.WaitAsync();
-                ValidateVidyoMessage(participant: participant);
-                await ViewModel.SelfUpgradeToParticipant(true, vidyoMessage.sender?.participantId, "Host");
-                ViewModel.ParticipantsVM.ResetParticipantFetchLock();
-                await ViewModel.ParticipantsVM.ParticipantsReFetchMethod(true);
+                try
+                {
+                    await ViewModel.ParticipantsVM._participantFetchLock.WaitAsync();
+                    try
+                    {
+                        ValidateVidyoMessage(participant: participant);
+                        await ViewModel.SelfUpgradeToParticipant(true, vidyoMessage.sender?.participantId, "Host");
+                    }
+                    finally
+                    {
+                        ViewModel.ParticipantsVM.ResetParticipantFetchLock();
+                    }
+                    await ViewModel.ParticipantsVM.ParticipantsReFetchMethod(true);
+                }
+                catch (Exception exception)
+                {
+                    Logger.Instance.Error(_entityIdentification, exception, nameof(UpgradeAudience));
+                }
             }));
         }
         private void HostCohostStopShare(VidyoMessage vidyoMessage, IDorriVoParticipant participant)
