@@ -235,8 +235,6 @@ namespace NORVITRO.ViewModels.Conference
         private void ToggleAllowParticipants()
         {
             AllowParticipants = !AllowParticipants;
-            CloseOverlayViews(false);
-            WaitingForConfirmation = false;
         }
 
         private void YesMethod()
