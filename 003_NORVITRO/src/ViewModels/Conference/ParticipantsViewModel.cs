@@ -2109,14 +2109,14 @@ namespace NORVITRO.ViewModels.Conference
 
         private void UpdateParticpantlist(bool isSpeaker, ObservableCollection<ParticipantsModel> userList, ParticipantsModel particpantTobeUpdated)
         {
-            // While a search is active, a new participant is appended only if an existing row's
-            // name contains theirs; with no search, the participant is always appended.
-            if (isSpeaker && (string.IsNullOrEmpty(ParticipantSearch) || userList.Any(i => i.Name.Contains(particpantTobeUpdated?.Name))))
+            // While a search is active, a new participant is appended only if their name contains
+            // the search text; with no search, the participant is always appended.
+            if (isSpeaker && (string.IsNullOrEmpty(ParticipantSearch) || (particpantTobeUpdated?.Name != null && ExtensionHelper.CaseInsensitiveContains(particpantTobeUpdated.Name, ParticipantSearch, StringComparison.CurrentCultureIgnoreCase))))
             {
                 UpdateParticipantUserList(userList, particpantTobeUpdated);
                 return;
             }
-            if (!isSpeaker && (string.IsNullOrEmpty(NonSpeakerSearch) || userList.Any(i => i.Name.Contains(particpantTobeUpdated?.Name))))
+            if (!isSpeaker && (string.IsNullOrEmpty(NonSpeakerSearch) || (particpantTobeUpdated?.Name != null && ExtensionHelper.CaseInsensitiveContains(particpantTobeUpdated.Name, NonSpeakerSearch, StringComparison.CurrentCultureIgnoreCase))))
             {
                 UpdateParticipantUserList(userList, particpantTobeUpdated);
             }
