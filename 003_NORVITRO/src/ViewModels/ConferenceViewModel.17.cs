@@ -120,7 +120,7 @@ namespace NORVITRO.ViewModels {
         private async System.Threading.Tasks.Task CurrentParticpantStateSyncInternal(NORVITRO.Services.Models.ServiceResult<DorriVo.Entities.Ui.DorriVoParticipants> serviceResult, bool isReconnect) {
             SetCurrentParticipantsHash(serviceResult);
             // A missing breakout-room block counts as inactive.
-            await RefreshBreakoutRooms(serviceResult.Data.brRoom?.isCurrentlyActive ?? false);
+            await RefreshBreakoutRooms(serviceResult?.Data?.brRoom?.isCurrentlyActive ?? false);
             await UpdateShareScreenLabel(serviceResult, isReconnect);
             await CheckForWhiteBoardSharing(serviceResult?.Data?.whiteboardshared == true);
             await DoSelfUpgradeOrDegradeChecks(serviceResult?.Data?.participants);
