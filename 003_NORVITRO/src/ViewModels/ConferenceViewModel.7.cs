@@ -597,7 +597,7 @@ namespace NORVITRO.ViewModels
             {
                 return true;
             }
-            return true;
+            return false;
         }
 
         private async Task CloseConferenceWindow(TaltalixConnectorDisconnectReason reason)
