@@ -589,7 +589,7 @@ namespace NORVITRO.ViewModels
         public void SetCurrentParticipantsHash(ServiceResult<DorriVoParticipants> serviceResult)
         {
             // The local participant's source is cleared after the hash is taken.
-            CurrentParticipantsHash = serviceResult?.Data.participantsHash;
+            CurrentParticipantsHash = serviceResult?.Data?.participantsHash;
             CurrentParticipant.source = string.Empty;
 
             // Recording and whiteboard state are taken from the server only for incoming calls.
