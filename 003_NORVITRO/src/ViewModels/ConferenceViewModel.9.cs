@@ -268,9 +268,9 @@ namespace NORVITRO.ViewModels
         public Boolean IsNetworkDisplayEnabled { get { return BaseGlobalVariables.Instance.AppConfig.isNetworkQualityNetworkSignalBarEnabled && IsClientProfileSupported; } }
 
         /// <summary>
-        /// Subscribers always receive true, whatever value was assigned.
+        /// Subscribers receive the value that was assigned.
         /// </summary>
-        public Boolean IsSelfVideoMuteButtonEnabled { get => _isSelfVideoMuteButtonEnabled; set { _isSelfVideoMuteButtonEnabled = value; RaisePropertyChanged("IsSelfVideoMuteButtonEnabled"); IsSelfVideoMuteChange?.Invoke(true); } }
+        public Boolean IsSelfVideoMuteButtonEnabled { get => _isSelfVideoMuteButtonEnabled; set { _isSelfVideoMuteButtonEnabled = value; RaisePropertyChanged("IsSelfVideoMuteButtonEnabled"); IsSelfVideoMuteChange?.Invoke(value); } }
 
         /// <summary>
         /// AudioVideoSettingsVM
