@@ -381,7 +381,7 @@ namespace NORVITRO.ViewModels
                 // even when nobody is selected.
                 if (ParticipantsVM.SelectedNonSpeaker == null) return;
 
-                SendPrivateChatMessage("HOSTSTASDDAHJDKDMNASBMADASHWE@UPGRADE_AUDIENCE", ParticipantsVM.SelectedNonSpeaker.Uri, ParticipantsVM.SelectedNonSpeaker.Id);
+                SendPrivateChatMessage("HOSTSTASDDAHJDKDMNASBMADASHWE@UPGRADE_AUDIENCE", ParticipantsVM.SelectedNonSpeaker.UserId, ParticipantsVM.SelectedNonSpeaker.Uri, participantId: ParticipantsVM.SelectedNonSpeaker.Id);
 
                 UpdatePartcipantType(DorriVo.Constant.Constants.Speaker, ParticipantsVM.SelectedNonSpeaker.Uri);
 
