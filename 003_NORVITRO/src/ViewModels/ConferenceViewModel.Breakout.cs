@@ -423,8 +423,8 @@ namespace NORVITRO.ViewModels
                 if (isBreakRoomRefresh)
                 {
                     // The selection is saved before the list is replaced and restored afterwards,
-                    // so a popup can reopen on the same room. It points at the old instance, not
-                    // at a rebuilt one.
+                    // so a popup can reopen on the same room. It is matched by id to the rebuilt
+                    // instance.
                     BreakoutRoomViewModel breakoutRoomVM = this.SelectedBreakoutRoom;
 
                     BreakoutRoomsList = new ObservableCollection<BreakoutRoomViewModel>();
@@ -435,7 +435,7 @@ namespace NORVITRO.ViewModels
                     }
 
                     // Assign the Reference BreakoutRoom Inorder to open popup for same room
-                    this.SelectedBreakoutRoom = breakoutRoomVM;
+                    this.SelectedBreakoutRoom = (breakoutRoomVM == null ? null : this._breakoutRoomsList.FirstOrDefault(x => x._ID == breakoutRoomVM._ID)) ?? breakoutRoomVM;
                 }
                 UpdateMainRoomParticipants(serviceResult: serviceResult);
                 RejoingBreakoutRoom(serviceResult, reJoin: reJoin);
