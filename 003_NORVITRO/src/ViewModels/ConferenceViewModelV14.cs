@@ -111,7 +111,7 @@ namespace NORVITRO.ViewModels
             }
 
             // Here IsClassroomMode is always true, because of the early return above.
-            MessengerInstance.Send(new WhiteboardRefreshModel() { IsCaller = IsClassroomMode });
+            MessengerInstance.Send(new WhiteboardRefreshModel() { IsCaller = this.IsCaller });
             // IsCaller was cleared above, so chat stays enabled only while the user is in a
             // breakout.
             bool isEnabled = (this.IsUserInBreakout || (this.IsClassroomMode && this.IsCaller));
@@ -392,7 +392,7 @@ namespace NORVITRO.ViewModels
                     Message = message,
                     ToastAction1 = toastAction1,
                     ToastAction2 = toastAction2,
-                    IsHeaderVisible = string.IsNullOrEmpty(title),
+                    IsHeaderVisible = !string.IsNullOrEmpty(title),
                     RowHeight = (string.IsNullOrEmpty(title))
                         ? "0"
                         : "Auto",
