@@ -144,8 +144,8 @@ namespace NORVITRO.ViewModels.Contacts
                 // null counts as success.
                 if (result == null || (result.Data != null && result.Data.StatusCode != HttpStatusCode.OK))
                 {
-                    var responseString = await result?.Data?.Content.ReadAsStringAsync();
-                    var errorMsg = CommonUtility.GetErrorMessage(responseString);
+                    var responseString = result == null ? null : await result.Data.Content.ReadAsStringAsync();
+                    var errorMsg = responseString == null ? null : CommonUtility.GetErrorMessage(responseString);
                     // Uses the server's error text when it can be parsed, and the generic message
                     // otherwise.
                     InteroperabilityMsgText = errorMsg ?? Resources.GeneralErrorMsg;
