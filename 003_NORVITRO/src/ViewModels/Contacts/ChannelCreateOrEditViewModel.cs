@@ -228,7 +228,7 @@ namespace NORVITRO.ViewModels.Contacts
             // The edit path works on the same SelectedGroupModel instance, so members added below
             // also change that object's Members list in place.
             UserGroupViewModel = SelectedGroupModel;
-            var selMember = SelectedGroupModel.Members ?? new List<CallUserDto>();
+            var selMember = SelectedGroupModel.Members ??= new List<CallUserDto>();
             foreach (var selectedUser in SelectedUsers)
             {
                 // Only users who are not already members are added. For example, with members A
