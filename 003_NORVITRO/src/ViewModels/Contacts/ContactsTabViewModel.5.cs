@@ -201,7 +201,16 @@ namespace NORVITRO.ViewModels.Contacts
                 // The page counter goes up before the call, so the first scroll load asks for page
                 // 1. RetainVCSelected resets it to 0 whenever the list is rebuilt.
                 _vcPageCount++;
-                List<VcRoomNodesDto> vcRoomNodeList = await _vCModel.GetMoreVcRoomFromNodeAPI(_vcPageCount);
+                List<VcRoomNodesDto> vcRoomNodeList;
+                try
+                {
+                    vcRoomNodeList = await _vCModel.GetMoreVcRoomFromNodeAPI(_vcPageCount);
+                }
+                catch
+                {
+                    LoaderVisibility = false;
+                    throw;
+                }
                 // The collection is bound to the UI, so it is changed on the dispatcher. The
                 // finally block clears the loader even if adding fails, or later scrolls could
                 // never load again.
@@ -299,21 +308,29 @@ namespace NORVITRO.ViewModels.Contacts
             if (percent <= 10 && _contactsModel.IsMorePeopleAvailable && !LoaderVisibility)
             {
                 LoaderVisibility = true;
-                _peoplePageCount++;
-                var userNodeListResult = await _contactsModel.GetMorePeopleFromNodeAPI(_peoplePageCount);
-                App.Current?.Dispatcher.BeginInvoke(new Action(() =>
+                try
                 {
-                    try
+                    _peoplePageCount++;
+                    var userNodeListResult = await _contactsModel.GetMorePeopleFromNodeAPI(_peoplePageCount);
+                    App.Current?.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        // If UserNodeList is null the fetched page is discarded, but the page
-                        // counter has still moved forward.
-                        UserNodeList?.AddRange(userNodeListResult);
-                    }
-                    finally
-                    {
-                        LoaderVisibility = false;
-                    }
-                }));
+                        try
+                        {
+                            // If UserNodeList is null the fetched page is discarded, but the page
+                            // counter has still moved forward.
+                            UserNodeList?.AddRange(userNodeListResult);
+                        }
+                        finally
+                        {
+                            LoaderVisibility = false;
+                        }
+                    }));
+                }
+                catch
+                {
+                    LoaderVisibility = false;
+                    throw;
+                }
             }
         }
         #region Binding UI Start
