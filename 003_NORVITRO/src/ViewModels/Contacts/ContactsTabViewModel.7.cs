@@ -36,9 +36,9 @@ namespace NORVITRO.ViewModels.Contacts
             }
 
             // The selection is rebuilt on every call. The current user and ids containing "gu-"
-            // are left out. If CallMembers is null, the foreach throws.
+            // are left out. If CallMembers is null, nobody is added.
             GlobalInstance.UserNodeListSelected = new List<UserNodeDto>();
-            foreach (var item in SelectedRecentCallHistory.CallMembers?.Where(x => x.userId != GlobalInstance.UserProfile?._id && !x.userId.Contains("gu-")).ToList())
+            foreach (var item in SelectedRecentCallHistory.CallMembers?.Where(x => x.userId != GlobalInstance.UserProfile?._id && !x.userId.Contains("gu-")).ToList() ?? new List<CallMembers>())
             {
                 GlobalInstance.UserNodeListSelected.Add(new UserNodeDto
                 {
