@@ -118,8 +118,8 @@ namespace NORVITRO.ViewModels.Contacts
                 inviteDtl.roomID = System.Convert.ToString(GlobalInstance.RoomDetails.roomid);
                 inviteDtl.vcIds = new System.Collections.Generic.List<string>();
                 inviteDtl.manualIps = new System.Collections.Generic.List<ManualIps>();
-                // The untrimmed address is sent even though the trimmed one was validated.
-                inviteDtl.manualIps.Add(new ManualIps { type = SelectedIpType, ipaddress = ManulIpAddress });
+                // The trimmed address that was validated is the one sent.
+                inviteDtl.manualIps.Add(new ManualIps { type = SelectedIpType, ipaddress = ManulIpAddress.Trim() });
 
                 var isInvited = await _vCModel.InviteVC(inviteDtl, _dialogService);
                 if (isInvited)
