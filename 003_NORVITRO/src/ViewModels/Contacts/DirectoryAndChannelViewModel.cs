@@ -568,6 +568,11 @@ namespace NORVITRO.ViewModels.Contacts
                 // and picture.
                 AddNewChatThread(chatUser);
 
+                if (DisplayGroupModel is not null && DisplayGroupModel.SelectedMember is null && chatUser.Members.Count < 2)
+                {
+                    return;
+                }
+
                 if (SelectedExternalContact is not null)
                 {
                     chatUser.UserId = chatUser.Id = SelectedExternalContact.UserId;
