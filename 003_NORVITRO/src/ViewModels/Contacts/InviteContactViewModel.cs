@@ -241,14 +241,12 @@ namespace NORVITRO.ViewModels.Contacts
                     // full list rather than only the new selections.
                     participants = PrepareMeetingInviteList(meetingToupdate, participants);
 
-                    var isParticipantAlreadyInMeetingInvite = false;
-                    // The flag is reset on every pass, so after the loop it only reflects the last
-                    // selected id. The "already invited" dialog appears only when that last id was
-                    // already on the list. Earlier new ids are still added to the list, but the
-                    // update is skipped when the dialog returns.
+                    var isParticipantAlreadyInMeetingInvite = GlobalInstance.UserNodeListSelected.Any();
+                    // The flag stays true only when every selected id was already on the list.
+                    // The "already invited" dialog appears only in that case, and the update is
+                    // skipped when the dialog returns.
                     foreach (var id in GlobalInstance.UserNodeListSelected.Select(x => x.Id).ToList())
                     {
-                        isParticipantAlreadyInMeetingInvite = true;
                         if (!participants.Any(x => x == id))
                         {
                             participants.Add(id);
@@ -332,10 +330,10 @@ namespace NORVITRO.ViewModels.Contacts
                     url = GetMeetingInfo();
                 }
 
-                // A non-empty ShareLink wins, so the composed text from GetMeetingInfo is only
-                // used when no share link is cached. For a scheduled meeting that text begins with
-                // "Url : ".
-                Clipboard.SetText(!string.IsNullOrEmpty(DorriVoConstant.ShareLink) ? DorriVoConstant.ShareLink : url);
+                // Outside a scheduled meeting a non-empty ShareLink wins, so the composed text
+                // from GetMeetingInfo is only used when no share link is cached. For a scheduled
+                // meeting the composed text, which begins with "Url : ", is always used.
+                Clipboard.SetText(!InviteFromMeeting && !string.IsNullOrEmpty(DorriVoConstant.ShareLink) ? DorriVoConstant.ShareLink : url);
                 IsCopiedUrlPopupOpen = true;
                 // The copied popup's arrow points up from the anchor.
                 PlacementOfArrowEnum = ArrowPlacement.Up.ToString();
