@@ -213,9 +213,8 @@ namespace NORVITRO.ViewModels.DashBoard
 
                 /* Update Service */
                 UpdateStarted = false;
-                // Throws if the list is null or empty. The exception is caught below, so the
-                // update never starts in that case.
-                SelectedWhatsNew = WhatsNewModelList[0];
+                // A null or empty list leaves the selection null and the update still starts.
+                SelectedWhatsNew = WhatsNewModelList?.FirstOrDefault();
                 GetUpdateVisibility = false;
                 // UpdateStarted becomes true once BeginUpdate returns, which only means the call
                 // did not throw.
@@ -225,6 +224,7 @@ namespace NORVITRO.ViewModels.DashBoard
             catch (Exception e)
             {
                 Logger.Instance.Error(_cfuvmEntityIdentification, GAConstants.GA_Updates, GAConstants.GA_TakeVersionUpdate, e, null, nameof(UpdateNowMethod));
+                GetUpdateVisibility = true;
             }
         }
         #endregion UpdateCommand
