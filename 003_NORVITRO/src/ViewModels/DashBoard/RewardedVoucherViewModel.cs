@@ -359,10 +359,10 @@ namespace NORVITRO.ViewModels.DashBoard
                 JpUIURL = BaseGlobalVariables.Instance.VoucherDetails.jpUIURL;
                 SpUIURL = BaseGlobalVariables.Instance.VoucherDetails.spUIURL;
                 TermsAndCondition = BaseGlobalVariables.Instance.VoucherDetails.tnc;
-                // Description must be set non-null before this line, or the Length call throws.
+                // A null Description counts as short, so the brand name stays on the same line.
                 // Descriptions over 16 characters push the brand name onto its own line in the
                 // popup, e.g. "on Brand" becomes a newline followed by "on Brand".
-                BrandDetailPopup = Description.Length > 16 ? Environment.NewLine + BrandName : BrandName;
+                BrandDetailPopup = Description?.Length > 16 ? Environment.NewLine + BrandName : BrandName;
             }
         }
         /// <summary>
