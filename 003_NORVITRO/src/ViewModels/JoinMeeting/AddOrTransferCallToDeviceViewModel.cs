@@ -280,7 +280,8 @@ namespace NORVITRO.ViewModels.JoinMeeting
                 // the link, and kept for later messages.
                 if (String.IsNullOrEmpty(MeetingID) && !String.IsNullOrEmpty(Link))
                 {
-                    MeetingID = HttpUtility.ParseQueryString(Link).Get(Constants.MeetingId);
+                    Uri linkUri;
+                    MeetingID = HttpUtility.ParseQueryString(Uri.TryCreate(Link, UriKind.Absolute, out linkUri) ? linkUri.Query.TrimStart('?') : Link).Get(Constants.MeetingId);
                 }
                 if (MeetingID == model?.data.meetingId || SelectedMeetingItem?.MeetingId == model?.data.meetingId)
                 {
