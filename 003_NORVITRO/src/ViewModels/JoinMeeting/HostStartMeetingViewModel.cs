@@ -746,6 +746,7 @@ namespace NORVITRO.ViewModels.JoinMeeting
                     // twice.
                     if (isClosed && _waitingRoomWindow != null)
                     {
+                        _waitingRoomWindow.Closing -= OnwaitingRoomWindowClosing;
                         _waitingRoomWindow.Close();
                         _waitingRoomWindow = null;
                     }
