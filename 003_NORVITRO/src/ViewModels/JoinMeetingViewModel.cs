@@ -1246,6 +1246,7 @@ namespace NORVITRO.ViewModels
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_JoinAMeeting, GAConstants.GA_JoinClicked, ex, uri: null);
                 _serviceUtility.TrackGAEvent(GAConstants.GA_JoinAMeeting, GAConstants.GA_JoinLabel, GAConstants.GA_Failure);
                 CommonUtility.TrackError(ex);
+                InProgress = false;
                 IsShowPopUp = true;
                 MessageText = DorriVo.Common.Properties.Resources.GeneralErrorMsg;
             }
@@ -1347,23 +1348,31 @@ namespace NORVITRO.ViewModels
                 await App.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background,
                 (Action)(async () =>
                 {
-                    var data = new ScheduledMeetingParams
+                    try
                     {
-                        Response = _joinMeetingModel.RoomDetailsResponse?.Data,
-                        DisplayName = DorriVoConstant.DisplayName,
-                        Pin = _joinMeetingModel.RoomDetailsResponse?.Data?.roomDetails.roomPin ?? this.Pin,
-                        RoomKey = roomKey,
-                        Video = !this.IsVideoOn,
-                        Audio = !this.IsTurnOffMicroPhone,
-                        DorrivoId = isUrl && string.IsNullOrEmpty(_tempExtension) ? _tempExtension : _joinMeetingModel.RoomDetailsResponse?.Data?.roomDetails.dorrivoId,
-                        SourcePage = "Home",
-                    };
+                        var data = new ScheduledMeetingParams
+                        {
+                            Response = _joinMeetingModel.RoomDetailsResponse?.Data,
+                            DisplayName = DorriVoConstant.DisplayName,
+                            Pin = _joinMeetingModel.RoomDetailsResponse?.Data?.roomDetails.roomPin ?? this.Pin,
+                            RoomKey = roomKey,
+                            Video = !this.IsVideoOn,
+                            Audio = !this.IsTurnOffMicroPhone,
+                            DorrivoId = isUrl && string.IsNullOrEmpty(_tempExtension) ? _tempExtension : _joinMeetingModel.RoomDetailsResponse?.Data?.roomDetails.dorrivoId,
+                            SourcePage = "Home",
+                        };
 
-                    var joinMeetingTask = _joinMeetingModel.JoinScheduledMeeting(data);
-                    await joinMeetingTask;
-                    // The task has already completed at this point, so awaiting it again just
-                    // reads the bool result without re-running the join.
-                    OnJoinRequestCompleted?.Invoke(await joinMeetingTask, roomKey, isUrl, _tempExtension, hitTime);
+                        var joinMeetingTask = _joinMeetingModel.JoinScheduledMeeting(data);
+                        await joinMeetingTask;
+                        // The task has already completed at this point, so awaiting it again just
+                        // reads the bool result without re-running the join.
+                        OnJoinRequestCompleted?.Invoke(await joinMeetingTask, roomKey, isUrl, _tempExtension, hitTime);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Instance.Error(_entityIdentification, ex, "JoinCall");
+                        OnJoinRequestCompleted?.Invoke(false, roomKey, isUrl, _tempExtension, hitTime);
+                    }
                 }));
             }
             catch (Exception ex)
@@ -2102,9 +2111,9 @@ namespace NORVITRO.ViewModels
                 var code = (agora.rtc.LOCAL_VIDEO_STREAM_ERROR)errorType;
                 if (code == agora.rtc.LOCAL_VIDEO_STREAM_ERROR.LOCAL_VIDEO_STREAM_ERROR_OK)
                 {
-                    // An OK code shows the error state only if the user had turned video on. This
-                    // keeps the flag consistent with a camera that just recovered.
-                    IsVideoDeviceError = _isVideoToggledOn;
+                    // An OK code clears the error state. This keeps the flag consistent with a
+                    // camera that just recovered.
+                    IsVideoDeviceError = false;
                 }
                 else
                 {
@@ -2149,6 +2158,8 @@ namespace NORVITRO.ViewModels
         {
             if (responseDTO == null)
             {
+                InProgress = false;
+                LoaderVisibility = false;
                 return false;
             }
 
