@@ -160,7 +160,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
                     // shown. The message is used as a format string with typeText as its argument.
                     CloseOverlayViews();
                     await DialogService.ShowOkDialog(
-                        string.Format(result?.Message, typeText),
+                        FormatServerMessage(result?.Message, typeText),
                         Properties.Resources.strLiveStream);
                 }
                 InProgress = false;
@@ -171,6 +171,17 @@ namespace NORVITRO.ViewModels.LiveStreaming
                 Logger.Instance.Error(_entityIdentification, e, nameof(SaveStreamSettingsCommandMethod));
             }
 
+        }
+        private static string FormatServerMessage(string message, string typeText)
+        {
+            try
+            {
+                return string.Format(message ?? Properties.Resources.GeneralErrorMsg, typeText);
+            }
+            catch (FormatException)
+            {
+                return message;
+            }
         }
         public void CleanView()
         {
