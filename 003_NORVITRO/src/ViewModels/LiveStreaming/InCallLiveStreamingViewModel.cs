@@ -606,9 +606,9 @@ namespace NORVITRO.ViewModels.LiveStreaming
                     LiveStreamingModel.GetStreamType(StreamingOption, ref streamingType);
                     var updateStreamResponse = await PreStreamingUpdates(model, streamingType);
 
-                    // PreStreamingUpdates returns null when the update call throws. Reading
-                    // StatusCode on null then throws, and the outer catch only logs it.
-                    if (updateStreamResponse.StatusCode == HttpStatusCode.OK)
+                    // PreStreamingUpdates returns null when the update call throws. A null
+                    // response is then handled as a failure.
+                    if (updateStreamResponse?.StatusCode == HttpStatusCode.OK)
                     {
                         // isFailure is passed in as false and comes back true only when the start
                         // signal does not return OK.
@@ -637,11 +637,11 @@ namespace NORVITRO.ViewModels.LiveStreaming
         private async Task<bool> StartLiveStreaming(bool isFailure, LiveStreamingModel model, string type, HttpResponseMessage updateStreamResponse)
         {
             // SignalLiveStream returns null when its call throws, and the StatusCode check below
-            // would then throw into GoLiveCommandMethod's catch.
+            // then treats it as a failure.
             GlobalInstance.CloseMeetingOverlayView(false);
 
             var signalStreamResponse = await SignalLiveStream(GlobalInstance.DorrivoId, type, model);
-            if (signalStreamResponse.StatusCode == HttpStatusCode.OK)
+            if (signalStreamResponse?.StatusCode == HttpStatusCode.OK)
             {
                 await UpdateLiveStreamResponse(updateStreamResponse, type);
             }
