@@ -68,9 +68,10 @@ namespace NORVITRO.ViewModels.LiveStreaming
                 }
                 // The setter on line 50 already raised this for the empty list, so this second
                 // raise is what makes bindings re-read the collection once it is filled.
-                // NoLiveStreams is never raised separately.
+                // NoLiveStreams is raised once the list is final.
                 RaisePropertyChanged("LiveStreams");
             }
+            RaisePropertyChanged("NoLiveStreams");
         }
     }
 }
