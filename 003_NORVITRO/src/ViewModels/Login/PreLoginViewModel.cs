@@ -148,7 +148,9 @@ namespace NORVITRO.ViewModels.Login
                     MessengerInstance.Send(new DownloadFrameworkModel());
                     return;
                 }
-                else if (Environment.OSVersion.Version < new Version(6, 1, 0) || Environment.OSVersion.Version == new Version(6, 1, 0) || Environment.OSVersion.Version == new Version(6, 2, 0) || Environment.OSVersion.Version == new Version(6, 3, 0))
+                // Unmanifested, Windows 8, 8.1, 10 and 11 all report 6.2, so only Windows 7 and
+                // older (6.1.x and below) can be told apart.
+                else if (Environment.OSVersion.Version < new Version(6, 2))
                 {
                     await DialogService.ShowOkDialog(DorriVo.Common.Properties.Resources.strUpgradeToWindows, DorriVo.Common.Properties.Resources.DorriVoTitle, true);
                     return;
