@@ -373,12 +373,21 @@ namespace NORVITRO.ViewModels.Login
 
         private async Task RessendMailMethod()
         {
-            var result = await _signUpService.ReSendEmail(UserName, GAConstants.GA_SignUp, GAConstants.GA_ResendEmail);
-            // Reads result.Data directly, so a null result throws inside the async command.
-            if (result.Data)
+            try
             {
-                EmailSentMessage = Resources.ResendEmail;
-                IsEmailSent = true;
+                var result = await _signUpService.ReSendEmail(UserName, GAConstants.GA_SignUp, GAConstants.GA_ResendEmail);
+                // A null result is treated as not sent; a failed call shows the general error text.
+                if (result?.Data == true)
+                {
+                    EmailSentMessage = Resources.ResendEmail;
+                    IsEmailSent = true;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.Error(_entityIdentification, ex, nameof(RessendMailMethod));
+                ValidationMessage = Resources.GeneralErrorMessage;
+                IsValidationPopup = true;
             }
         }
         #endregion
