@@ -914,9 +914,9 @@ namespace NORVITRO.ViewModels.Meeting
         {
             try
             {
-                // Favourites are matched on _id here but on userId when viewing a profile. If
+                // Favourites are matched on userId, as when viewing a profile. If
                 // nothing matches, the request is built with null fields.
-                var user = GlobalInstance.AllFavouriteList.contacts?.FirstOrDefault(x => x._id == SelectedParticipant);
+                var user = GlobalInstance.AllFavouriteList.contacts?.FirstOrDefault(x => x.userId == SelectedParticipant);
                 var favoriteDto = new FavouriteDto
                     {_Id = user?._id, SingleCall = true, FabId = user?.fabId, Name = user?.FullName};
                 var chatProfile = await _favouriteModel.RemoveFavourite(favoriteDto, GAConstants.GA_ContactProfile,
