@@ -56,8 +56,8 @@ namespace NORVITRO.ViewModels.Profile
                 this.InProgress = true;
                 this.LoaderVisibility = true;
                 string fileLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProfilePic.png");
-                // Cropping errors are swallowed inside GetCroppedImage, so an earlier
-                // ProfilePic.png, if any, may still be uploaded.
+                // Cropping errors propagate from GetCroppedImage; a null or zero-sized crop writes
+                // no file, so an earlier ProfilePic.png, if any, may still be uploaded.
                 this.GetCroppedImage();
                 // Set before the upload and reset to false if the upload does not return true.
                 GlobalInstance.IsProfilePicSet = true;
@@ -80,6 +80,8 @@ namespace NORVITRO.ViewModels.Profile
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, ex, "SaveProfileSettingsMethod");
+                GlobalInstance.IsProfilePicSet = false;
+                await this.DialogService.ShowOkDialog(Resources.GeneralErrorMsg, Resources.SettingsLabel);
             }
             finally
             {
@@ -101,17 +103,20 @@ namespace NORVITRO.ViewModels.Profile
                 // A zero-sized crop writes no file.
                 if (destRect.Width == 0 || destRect.Height == 0)
                     return;
-                Bitmap bitmap = new Bitmap(destRect.Width, destRect.Height);
-                Image fromFile = Image.FromFile(this.FilePath);
-                Bitmap resizedImage = this.GetResizedImage(fromFile);
-                using (Graphics graphics = Graphics.FromImage((Image)bitmap))
-                    graphics.DrawImage((Image)resizedImage, new Rectangle(0, 0, bitmap.Width, bitmap.Height), destRect, GraphicsUnit.Pixel);
-                string filename = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProfilePic.png");
-                bitmap.Save(filename);
+                using (Bitmap bitmap = new Bitmap(destRect.Width, destRect.Height))
+                using (Image fromFile = Image.FromFile(this.FilePath))
+                using (Bitmap resizedImage = this.GetResizedImage(fromFile))
+                {
+                    using (Graphics graphics = Graphics.FromImage((Image)bitmap))
+                        graphics.DrawImage((Image)resizedImage, new Rectangle(0, 0, bitmap.Width, bitmap.Height), destRect, GraphicsUnit.Pixel);
+                    string filename = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProfilePic.png");
+                    bitmap.Save(filename);
+                }
             }
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, ex, "GetCroppedImage");
+                throw;
             }
         }
 
