@@ -132,7 +132,7 @@ namespace NORVITRO.ViewModels
                 if (e?.Source is TextBox textBox)
                 {
                     // Fires when the text is already at MaxLength before this input is added.
-                    if (textBox?.Text?.Length == textBox?.MaxLength)
+                    if (textBox.MaxLength > 0 && textBox.Text?.Length == textBox.MaxLength)
                     {
                         rootViewModel.DialogService.ShowOkDialog(string.Format(DorriVo.Common.Properties.Resources.msgMaxLengthLimit, textBox.MaxLength), DorriVo.Common.Properties.Resources.GeneralErrorMessage, true, "");
                     }
