@@ -796,13 +796,15 @@ namespace NORVITRO.ViewModels.Webinar
                 {
                     await DialogService.ShowOkDialog(Properties.Resources.NoRecodingList, Properties.Resources.RecodingListHeader);
                 }
-                // The loader is hidden only on the normal path. If an exception is thrown, it
-                // stays visible.
-                LoaderVisibility = false;
             }
             catch (Exception e)
             {
                 Logger.Instance.Error(_entityIdentification, e, nameof(DownloadMeetingRecordingsMethod));
+            }
+            finally
+            {
+                // The loader is hidden on every path, including when an exception is thrown.
+                LoaderVisibility = false;
             }
         }
 
