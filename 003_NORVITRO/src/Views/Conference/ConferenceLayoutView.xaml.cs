@@ -109,7 +109,7 @@ namespace NORVITRO.Views.Conference {
 
             // Sits right of the controls canvas and OVERLEY_HEIGHT above the placeholder. With
             // rect.X = 100 and a 400-unit canvas at 1.5, x = 700 and y = rect.Y - 25.
-            WindowsPreviewHelper.SetWindowPosWrapper(_selfViewOverlay.Handle, _controlsOverlay.Handle, rect.X + (int)(_overlayPlaceHolder.ActualWidth * dpiCorrection), rect.Y - OVERLEY_HEIGHT, 0, 0, 0);
+            WindowsPreviewHelper.SetWindowPosWrapper(_selfViewOverlay.Handle, _controlsOverlay.Handle, rect.X + (int)(_overlayPlaceHolder.ActualWidth * dpiCorrection), rect.Y - OVERLEY_HEIGHT, 0, 0, (uint)(0x0001 | (_selfViewVisible ? 0x0040 : 0x0080)));
 
             Services.ServiceUtility.SetWindowFocus(GlobalVariables.Instance.ConferenceWindow, false);
         }
@@ -307,7 +307,6 @@ namespace NORVITRO.Views.Conference {
                 }
                 if (_windowHwndSource != null) {
                     _windowHwndSource.RemoveHook(WndProcHandler);
-                    _windowHwndSource.Dispose();
                     _windowHwndSource = null;
                 }
 
