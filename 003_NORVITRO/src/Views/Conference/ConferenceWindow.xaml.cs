@@ -286,11 +286,9 @@ namespace NORVITRO.Views.Conference
 
                     if (_overlayWindow.grdOverlay.Children.Count == 0)
                     {
-                        // Close raises OnOverlayWindowClosing while the field is still set, so the
-                        // exclusion ID is removed before the field is nulled.
+                        // Close raises OnOverlayWindowClosing, which removes the exclusion ID,
+                        // nulls the field and runs the view-model close hook.
                         _overlayWindow.Close();
-                        _overlayWindow = null;
-                        _viewModel.CloseOverlayViewMethod();
                     }
                 }
                 catch (Exception ex)
@@ -302,11 +300,13 @@ namespace NORVITRO.Views.Conference
 
         private void OnOverlayWindowClosing(object sender, CancelEventArgs e)
         {
-            // Null when the overlay closes after the reference has already been dropped. In that
-            // case the ID is not removed.
-            if (_overlayWindow != null)
+            // Null or a different window when the overlay closes after the reference has already
+            // been dropped. In that case the ID is not removed.
+            if (_overlayWindow != null && ReferenceEquals(sender, _overlayWindow))
             {
                 _viewModel.GlobalInstance.UpdateExcludeWindowID(null, _overlayWindow.WindowID);
+                _overlayWindow = null;
+                _viewModel.CloseOverlayViewMethod();
             }
         }
 
