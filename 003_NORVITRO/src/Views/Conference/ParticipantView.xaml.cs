@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using DorriVo.Common;
@@ -42,7 +43,7 @@ namespace NORVITRO.Views.Conference
             _panel = participantVideoView.panel;
             _panelHost = participantVideoView.panelHost;
             InitializeComponent();
-            participantVideoView.DataContext = DataContext;
+            participantVideoView.SetBinding(DataContextProperty, new Binding(nameof(DataContext)) { Source = this });
             _uiPlaceHolder.Children.Add(participantVideoView);
             _uiPlaceHolder.IsVisibleChanged += PlaceHolderIsVisibleChanged;
         }
@@ -55,7 +56,7 @@ namespace NORVITRO.Views.Conference
         {
             _panel = null;
             InitializeComponent();
-            participantOverlay.DataContext = DataContext;
+            participantOverlay.SetBinding(DataContextProperty, new Binding(nameof(DataContext)) { Source = this });
             _uiPlaceHolder.Children.Add(participantOverlay);
         }
 
