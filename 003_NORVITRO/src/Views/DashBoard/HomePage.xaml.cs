@@ -243,7 +243,7 @@ namespace NORVITRO.Views.DashBoard
             {
                 // This moves today back to the culture's first day of the week. With Monday (1) as
                 // the first day and a Thursday (4) today, it gives today minus 3 days.
-                Cld.CurrentWeek = DateTime.Today.AddDays((int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek - (int)DateTime.Today.DayOfWeek);
+                Cld.CurrentWeek = DateTime.Today.AddDays(-((7 + (int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek) % 7));
                 Cld.SelectedDate = DateTime.Now;
                 switch (Cld.DisplayMode)
                 {
