@@ -59,7 +59,7 @@ namespace NORVITRO.Views
                 {
                     //User is Pasting Invalid Input. So Clear the Clipboard
                     Clipboard.Clear();
-                    e.Handled = true; //Cancles the Event
+                    e.CancelCommand(); //Cancles the Event
                 }
             }
             catch (Exception ex)
