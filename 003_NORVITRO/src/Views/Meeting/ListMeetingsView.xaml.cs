@@ -241,9 +241,9 @@ namespace NORVITRO.Views.Meeting
             }
             else
             {
-                // Sunday counts as 7 so it ends the week. With Monday first, a Sunday gives 1 - 7
-                // = -6, back to the previous Monday.
-                return (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek - ((int)calendarMeetingDate.Date.DayOfWeek == 0 ? 7 : (int)calendarMeetingDate.Date.DayOfWeek);
+                // Days since the first day of the week, wrapped into 0..6. With Monday first, a Sunday gives
+                // -6, back to the previous Monday.
+                return -(((int)calendarMeetingDate.Date.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7);
             }
         }
     }
