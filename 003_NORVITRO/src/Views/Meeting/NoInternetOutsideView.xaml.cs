@@ -1,6 +1,7 @@
 namespace NORVITRO.Views.Meeting
 {
     using System;
+    using System.Globalization;
     using System.Windows;
     using System.Windows.Controls;
 
@@ -37,8 +38,8 @@ namespace NORVITRO.Views.Meeting
         /// </summary>
         public string ControlHeight
         {
-            get => (string)this.GetValue(ControlHeightProperty);
-            set => this.SetValue(ControlHeightProperty, value);
+            get => Convert.ToString(this.GetValue(ControlHeightProperty), CultureInfo.InvariantCulture);
+            set => this.SetValue(ControlHeightProperty, Convert.ToDouble(value, CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -46,8 +47,8 @@ namespace NORVITRO.Views.Meeting
         /// </summary>
         public string ControlWidth
         {
-            get => (string)this.GetValue(ControlWidthProperty);
-            set => this.SetValue(ControlWidthProperty, value);
+            get => Convert.ToString(this.GetValue(ControlWidthProperty), CultureInfo.InvariantCulture);
+            set => this.SetValue(ControlWidthProperty, Convert.ToDouble(value, CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -55,8 +56,8 @@ namespace NORVITRO.Views.Meeting
         /// </summary>
         public string ControlFontSize
         {
-            get => (string)this.GetValue(ControlFontSizeProperty);
-            set => this.SetValue(ControlFontSizeProperty, value);
+            get => Convert.ToString(this.GetValue(ControlFontSizeProperty), CultureInfo.InvariantCulture);
+            set => this.SetValue(ControlFontSizeProperty, Convert.ToInt32(value, CultureInfo.InvariantCulture));
         }
 
         private static void ControlWidthPropertyChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs eventArgs)
