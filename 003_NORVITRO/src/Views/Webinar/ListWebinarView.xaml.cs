@@ -167,7 +167,7 @@ namespace NORVITRO.Views.Webinar
                 Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     var startDate = Convert.ToDateTime(GlobalVariables.Instance.CalendarMeetingDate);
-                    CldEvent.CurrentWeek = startDate.Date.AddDays((int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek - (int)DateTime.Today.DayOfWeek);
+                    CldEvent.CurrentWeek = startDate.Date.AddDays(-(((int)startDate.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
                     CldEvent.SelectedDate = startDate.Date;
                     CldEvent.CurrentWeeksDates.Clear();
                     CldEvent.SetWeekMode();
