@@ -61,18 +61,21 @@ namespace NORVITRO.Views.Webinar
 
         private void StopMediaPlayer()
         {
-            try
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                // Stop, close, then clear the playlist; errors are logged rather than thrown, and
-                // this runs on the calling thread.
-                this.mediaPlayer?.Ctlcontrols?.stop();
-                this.mediaPlayer?.close();
-                this.mediaPlayer?.currentPlaylist?.clear();
-            }
-            catch (Exception e)
-            {
-                Logger.Instance.LogException(_entityIdentification, e, nameof(StopMediaPlayer));
-            }
+                try
+                {
+                    // Stop, close, then clear the playlist; errors are logged rather than thrown, and
+                    // this runs on the UI dispatcher after any queued start.
+                    this.mediaPlayer?.Ctlcontrols?.stop();
+                    this.mediaPlayer?.close();
+                    this.mediaPlayer?.currentPlaylist?.clear();
+                }
+                catch (Exception e)
+                {
+                    Logger.Instance.LogException(_entityIdentification, e, nameof(StopMediaPlayer));
+                }
+            }));
         }
     }
 
