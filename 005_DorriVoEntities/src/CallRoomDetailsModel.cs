@@ -57,6 +57,7 @@ namespace DorriVo.Entities
     /// Token and uid for a second media-engine identity used for screen sharing, separate from the
     /// main call's agoraToken and agoraUid.
     /// </summary>
+    [Serializable]
     public class AgoraScreenShareDetails
     {
         public string agoraToken { get; set; }
