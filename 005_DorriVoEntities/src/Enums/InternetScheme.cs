@@ -5,9 +5,9 @@ namespace DorriVo.Entities.Enums
     /// </summary>
     public enum InternetScheme
     {
-        INTERNET_SCHEME_HTTP = 1,
-        INTERNET_SCHEME_HTTPS = 2,
-        INTERNET_SCHEME_FTP = 3,
-        INTERNET_SCHEME_SOCKS = 4
+        INTERNET_SCHEME_HTTP = 3,
+        INTERNET_SCHEME_HTTPS = 4,
+        INTERNET_SCHEME_FTP = 1,
+        INTERNET_SCHEME_SOCKS = 8
     }
 }
