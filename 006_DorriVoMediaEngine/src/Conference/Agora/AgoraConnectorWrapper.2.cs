@@ -3421,12 +3421,12 @@ namespace DorriVo.MediaEngine.Conference.Agora
         {
             try
             {
+                LockAgoraAccess();
+
                 if (IsDisposedOrDisposing() || _dorriVoLocalWindowShareListener == null)
                 {
                     return;
                 }
-
-                LockAgoraAccess();
 
                 _dorriVoLocalWindowShareListener.OnLocalWindowsClearAll();
 
@@ -3899,12 +3899,12 @@ namespace DorriVo.MediaEngine.Conference.Agora
             }
             try
             {
+                LockAgoraAccess();
+
                 if (IsDisposedOrDisposing() || !CaptureParametersUpdateRequired())
                 {
                     return;
                 }
-
-                LockAgoraAccess();
 
                 _currentScreenShareData.SkipProcessId = Process.GetCurrentProcess().Id;
                 _currentScreenShareData.ExcludeWindowIDs = BaseGlobalVariables.Instance.ExcludeWindowIDs?.ToArray();
@@ -4477,6 +4477,8 @@ namespace DorriVo.MediaEngine.Conference.Agora
             {
                 DeviceManager.GetAgoraInstance(this).SelectedMicroPhone = new LocalMicrophoneModel(new AgoraLocalMicrophone(
                                 device.deviceId, device.deviceName));
+                _deviceTimer?.Stop();
+                _deviceTimer?.Dispose();
                 _deviceTimer = new System.Windows.Forms.Timer() { Interval = 3000 };
                 _deviceTimer.Tick += OnDeviceTimerTick;
                 _deviceTimer.Start();
