@@ -35,10 +35,10 @@ namespace DorriVo.ModelLayer.Conference
             // UpdateParticipant is the method that replaces an entry.
             if (string.IsNullOrEmpty(participant?.participantUri))
                 return;
-            if (_participantsMap.ContainsKey(participant.participantUri))
-                return;
             lock (_lock)
             {
+                if (_participantsMap.ContainsKey(participant.participantUri))
+                    return;
                 _participantsMap.Add(participant.participantUri, participant);
             }
         }
@@ -62,10 +62,10 @@ namespace DorriVo.ModelLayer.Conference
 
         public void Remove(string participantURI)
         {
-            if (!_participantsMap.ContainsKey(participantURI))
-                return;
             lock (_lock)
             {
+                if (!_participantsMap.ContainsKey(participantURI))
+                    return;
                 _participantsMap.Remove(participantURI);
             }
         }
@@ -125,8 +125,6 @@ namespace DorriVo.ModelLayer.Conference
 
         public void Insert(string participantURI)
         {
-            if (!_participantsMap.ContainsKey(participantURI))
-                return;
             lock (_lock)
             {
                 // Only a host is moved. Co-hosts and other participants keep their position.
@@ -170,10 +168,10 @@ namespace DorriVo.ModelLayer.Conference
 
         public void UpdateStatus(string action, string participantURI, bool status)
         {
-            if (!_participantsMap.ContainsKey(participantURI))
-                return;
             lock (_lock)
             {
+                if (!_participantsMap.ContainsKey(participantURI))
+                    return;
                 switch (action)
                 {
                     case "camera":
@@ -223,20 +221,20 @@ namespace DorriVo.ModelLayer.Conference
 
         public DorriVoGetParticipant Get(string participantURI)
         {
-            if (!_participantsMap.ContainsKey(participantURI))
-                return null;
             lock (_lock)
             {
+                if (!_participantsMap.ContainsKey(participantURI))
+                    return null;
                 return _participantsMap[participantURI];
             }
         }
 
         public bool IsHost(string participantURI)
         {
-            if (!_participantsMap.ContainsKey(participantURI))
-                return false;
             lock (_lock)
             {
+                if (!_participantsMap.ContainsKey(participantURI))
+                    return false;
                 return _participantsMap != null && _participantsMap[participantURI].isHost;
             }
         }
@@ -247,8 +245,8 @@ namespace DorriVo.ModelLayer.Conference
                 // Profile-capable clients identify legacy devices by deviceType. Other clients use
                 // the isLegacy flag.
                 if (isClientProfileSupported)
-                    return _participantsMap.Where(x => x.Value.deviceType == "Legacy");
-                return _participantsMap.Where(x => x.Value.isLegacy);
+                    return _participantsMap.Where(x => x.Value.deviceType == "Legacy").ToList();
+                return _participantsMap.Where(x => x.Value.isLegacy).ToList();
             }
         }
 
@@ -299,10 +297,10 @@ namespace DorriVo.ModelLayer.Conference
 
         public void UpdateParticipant(DorriVoGetParticipant participant)
         {
-            if (!_participantsMap.ContainsKey(participant.participantUri))
-                return;
             lock (_lock)
             {
+                if (!_participantsMap.ContainsKey(participant.participantUri))
+                    return;
                 // Replaces the whole object, so flags set earlier through UpdateStatus or the
                 // reaction setters are lost unless the new object carries them.
                 _participantsMap[participant.participantUri] = participant;
@@ -365,10 +363,10 @@ namespace DorriVo.ModelLayer.Conference
 
         public bool IsCoHost(string participantURI)
         {
-            if (!_participantsMap.ContainsKey(participantURI))
-                return false;
             lock (_lock)
             {
+                if (!_participantsMap.ContainsKey(participantURI))
+                    return false;
                 return _participantsMap != null && _participantsMap[participantURI]?.isCoHost == true;
             }
         }
