@@ -71,7 +71,7 @@ namespace DorriVo.ModelLayer.Shared
             }
             // A new pipeline is built for every message. The one built in the static constructor
             // is discarded.
-            var pipeline = new MarkdownPipelineBuilder().UseAdvancedExtensions().Build();
+            var pipeline = new MarkdownPipelineBuilder().UseAdvancedExtensions().DisableHtml().Build();
             chat.ChatMessage = Markdown.ToHtml(content, pipeline);
             if (isKidsMessage)
             {
@@ -133,9 +133,9 @@ namespace DorriVo.ModelLayer.Shared
 
                 if (download != null)
                 {
-                    // OpenOrCreate plus seek to end appends, so saving twice to the same path
-                    // doubles the content. A null array only writes the log lines.
-                    using (FileStream SourceStream = File.Open(filePath, FileMode.OpenOrCreate))
+                    // Create truncates an existing file, so saving twice to the same path
+                    // replaces the content. A null array only writes the log lines.
+                    using (FileStream SourceStream = File.Open(filePath, FileMode.Create))
                     {
                         SourceStream.Seek(0, SeekOrigin.End);
                         await SourceStream.WriteAsync(download, 0, download.Length);
