@@ -146,11 +146,12 @@ namespace DorriVo.ModelLayer.Sutra
         {
             try
             {
-                // Matching is by case-insensitive topic, so with duplicate topics the first
-                // dashboard entry wins. The null-conditional covers meetingDetail but not
-                // MeetingTitle, so a null title throws and only the catch logs it, with no reply
-                // sent.
-                var selectedMeeting = BaseGlobalVariables.Instance.DashBoardMeetingDetails.FirstOrDefault(x => x.topic?.ToLower() == meetingDetail?.MeetingTitle.ToLower());
+                // Matching is by meeting ID when one matches, otherwise by case-insensitive
+                // topic, where with duplicate topics the first dashboard entry wins. The
+                // null-conditional covers meetingDetail but not MeetingTitle, so a null title
+                // throws and only the catch logs it, with no reply sent.
+                var selectedMeeting = BaseGlobalVariables.Instance.DashBoardMeetingDetails.FirstOrDefault(x => meetingDetail?.MeetingID != null && x._id == meetingDetail.MeetingID)
+                    ?? BaseGlobalVariables.Instance.DashBoardMeetingDetails.FirstOrDefault(x => x.topic?.ToLower() == meetingDetail?.MeetingTitle.ToLower());
                 var meetingCollection = _joinMeetingModel.PrepareMeetingList(BaseGlobalVariables.Instance.DashBoardMeetingDetails, true);
                 // A null selectedMeeting gives a null _id, so this only passes if some prepared
                 // item also has a null Id.
@@ -359,8 +360,8 @@ namespace DorriVo.ModelLayer.Sutra
         }
 
         /// <summary>
-        /// Sends success right after queueing the start on the UI thread. The reply does not wait
-        /// for the conference to start, and its failures are not caught here.
+        /// Starts the conference on the UI thread and replies once the start has finished, with
+        /// success or, if it fails or no application is running, an error.
         /// </summary>
         private void InitiatedOneToOneCall(ObservableCollection<SearchResult> responce)
         {
@@ -380,13 +381,34 @@ namespace DorriVo.ModelLayer.Sutra
                     });
                 }
 
-                // Dispatcher.Invoke takes the lambda as async void, so it returns at the first
-                // await inside StartConferenceMethod. Without a current Application, nothing is
-                // started but success is still sent.
-                System.Windows.Application.Current?.Dispatcher.Invoke(async () => 
-                    await _directCallingModel.StartConferenceMethod(_dialogService, true, "Contacts")
-                );
-                UpdateSuccessResponse();
+                // Dispatcher.Invoke returns at the first await inside StartConferenceMethod, so
+                // the reply is sent from within the lambda once the start completes. Without a
+                // current Application, nothing is started and an error is sent.
+                var application = System.Windows.Application.Current;
+                if (application == null)
+                {
+                    UpdateGenralError();
+                    return;
+                }
+                application.Dispatcher.Invoke(async () =>
+                {
+                    try
+                    {
+                        if (await _directCallingModel.StartConferenceMethod(_dialogService, true, "Contacts"))
+                        {
+                            UpdateSuccessResponse();
+                        }
+                        else
+                        {
+                            UpdateGenralError();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        UpdateGenralError();
+                        Logger.Instance.Error( _entityIdentification,ex, "InitiatedOneToOneCall");
+                    }
+                });
             }
             catch (Exception e)
             {
@@ -470,8 +492,9 @@ namespace DorriVo.ModelLayer.Sutra
             try
             {
                 MeetingLoaded();
-                // Each GetMeetings command adds another handler. After n requests, every schedule
-                // load sends n replies.
+                // The handler is removed before it is added, so it is attached only once however
+                // many GetMeetings commands arrive.
+                _scheduleModel.OnMeetingLoaded -= MeetingLoaded;
                 _scheduleModel.OnMeetingLoaded += MeetingLoaded;
             }
             catch (Exception e)
