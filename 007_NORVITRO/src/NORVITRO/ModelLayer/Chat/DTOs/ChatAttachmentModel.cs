@@ -296,8 +296,8 @@ namespace NORVITRO.ModelLayer.Chat.DTOs
                     RaisePropertyChanged("IsAudio");
                     RaisePropertyChanged("IsDocument");
                     RaisePropertyChanged("IsExcel");
-                    // IsZip is not raised here, so a binding on it updates only when it is read
-                    // again for another reason.
+                    // IsZip is raised here as well, so a binding on it updates with the name.
+                    RaisePropertyChanged("IsZip");
                     RaisePropertyChanged("IsPDF");
                     RaisePropertyChanged("IsAnyOtherDocument");
                 }
