@@ -50,10 +50,9 @@ namespace NORVITRO.ModelLayer
         /// </summary>
         public async Task<ServiceResult<bool>> InviteViaEmailContact(string email)
         {
-            // Data starts as true, so a blank address, a badly formatted one, no connection or a
-            // caught exception all return true without an invite being sent. Only ValidateEmail
-            // sets it to false.
-            var result = new ServiceResult<bool> { Data = true };
+            // Data starts as false, so a blank address, a badly formatted one, no connection or a
+            // caught exception all return false without an invite being sent.
+            var result = new ServiceResult<bool> { Data = false };
             try
             {
                 if (CustomValidation.IsEmpty(email))
@@ -76,7 +75,7 @@ namespace NORVITRO.ModelLayer
                 //Check Internet
                 bool KeepGoing = CheckingInternet.IsConnectedToInternet();
                 // With no connection, KeepGoing stays false and both the search and the invite are
-                // skipped. The caller still gets the default true result.
+                // skipped. The caller gets the default false result.
                 if (KeepGoing)
                 {
 
