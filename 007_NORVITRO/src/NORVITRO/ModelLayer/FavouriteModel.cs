@@ -129,6 +129,8 @@ namespace NORVITRO.ModelLayer
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, eventCategory, eventAction, ex);
+                clientResult.HasError = true;
+                clientResult.Message = Resources.GeneralErrorMsg;
             }
             return clientResult;
         }
@@ -141,7 +143,7 @@ namespace NORVITRO.ModelLayer
         {
 
             ServiceResult<bool> result = new ServiceResult<bool>();
-            result.Data = true;
+            result.Data = false;
             Logger.Instance.Info(_entityIdentification, "FavouriteService DeletingFavouriteContact Start");
             try
             {          
@@ -151,6 +153,8 @@ namespace NORVITRO.ModelLayer
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, eventCategory, eventAction, ex);
+                result.HasError = true;
+                result.Message = Resources.GeneralErrorMsg;
             }
             return result;
         }
