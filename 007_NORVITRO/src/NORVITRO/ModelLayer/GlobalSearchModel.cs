@@ -267,11 +267,11 @@ namespace NORVITRO.ModelLayer
 
         private void ProcessSearchResults(GlobalSearchResponseModel searchResult, GlobalSearchDto result)
         {
-            // Order matters. The two "DI" calls replace Contacts, so a non-empty e-mail batch
-            // overwrites the phone batch. The "PH" and "EX" lists are then appended to whatever is
+            // Order matters. The first "DI" call replaces Contacts with phone-only users, and the
+            // e-mail batch is appended to it. The "PH" and "EX" lists are then appended to whatever is
             // there. Each call clears and refills _userNodeList, and ToList snapshots it.
-            PrepareContactList(searchResult.users?.Where(x => !string.IsNullOrEmpty(x.phoneNo)).ToList(), result, contactType: "DI", isAddRange: false);
-            PrepareContactList(searchResult.users?.Where(x => !string.IsNullOrEmpty(x.email)).ToList(), result, contactType: "DI", isAddRange: false);
+            PrepareContactList(searchResult.users?.Where(x => !string.IsNullOrEmpty(x.phoneNo) && string.IsNullOrEmpty(x.email)).ToList(), result, contactType: "DI", isAddRange: false);
+            PrepareContactList(searchResult.users?.Where(x => !string.IsNullOrEmpty(x.email)).ToList(), result, contactType: "DI", isAddRange: true);
             PrepareContactList(searchResult.contacts, result, contactType: "PH",isAddRange: true);
             PrepareContactList(searchResult.contacts_ex, result, contactType: "EX", isAddRange: true);
             // users_un is converted with no contact type, so those entries rely on their own
@@ -341,7 +341,7 @@ namespace NORVITRO.ModelLayer
                 // serialised by the static lock in ContactsOnline_DoWork.
                 BackgroundWorker contactsOnline = new BackgroundWorker();
                 contactsOnline.DoWork += ContactsOnline_DoWork;
-                contactsOnline.RunWorkerAsync();
+                contactsOnline.RunWorkerAsync(_userNodeList.ToList());
             }
         }
 
@@ -395,7 +395,8 @@ namespace NORVITRO.ModelLayer
             {
                 // Nothing is requested without a live socket or with no users, and the lock is not
                 // taken in that case.
-                if (!_socketService.Connected || _userNodeList == null || _userNodeList.Count == 0)
+                List<UserNodeDto> batch = e.Argument as List<UserNodeDto> ?? _userNodeList?.ToList();
+                if (!_socketService.Connected || batch == null || batch.Count == 0)
                 {
                     return;
                 }
@@ -403,9 +404,9 @@ namespace NORVITRO.ModelLayer
                 // time.
                 await _globalSearchLock.WaitAsync();
                 globalSearchInProgress = true;
-                // The list is copied before awaiting, because a later search clears and refills
-                // _userNodeList while this request is in flight.
-                List<UserNodeDto> userNodeDtos = _userNodeList.ToList().Clone();
+                // The batch is a copy taken when the worker was started, because a later search
+                // clears and refills _userNodeList while this request is in flight.
+                List<UserNodeDto> userNodeDtos = batch.Clone();
 
                 if (userNodeDtos.Any())
                 {
