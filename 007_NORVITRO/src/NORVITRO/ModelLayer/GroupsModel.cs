@@ -202,7 +202,9 @@ namespace NORVITRO.ModelLayer
             catch (Exception ex)
             {
                 Logger.Instance.Error(_entityIdentification, GAConstants.GA_CreateGroup, GAConstants.GA_CreateGroup, ex, methodName: nameof(CreateOrEditGroupDetails));
-                await _dialogService.ShowOkDialog(Resources.GeneralErrorMsg, Resources.GeneralErrorMessage);
+                // The caller shows the message for a failed result, so no dialog is shown here.
+                returnResult.HasError = true;
+                returnResult.Message = Resources.GeneralErrorMsg;
             }
             return returnResult;
         }
