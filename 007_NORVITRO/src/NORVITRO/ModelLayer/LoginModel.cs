@@ -181,9 +181,8 @@ namespace NORVITRO.ModelLayer
 
         private async Task<string> ValidateUserEmail(string userName)
         {
-            // The '@' index is found on the untrimmed name but applied to the trimmed one, so
-            // leading spaces shift where the domain is cut.
-            var domainName = userName.Trim().ToLower().Substring(userName.IndexOf("@", StringComparison.Ordinal) + 1);
+            // The '@' index is found on the trimmed name, the same one the domain is cut from.
+            var domainName = userName.Trim().ToLower().Substring(userName.Trim().IndexOf("@", StringComparison.Ordinal) + 1);
             var samlEnabled = ServiceUtility.ValidateUserEmail(userName);
             var endPoint = samlEnabled ? Constants.SolleraSaml : string.Format(Constants.OtherSaml, domainName);
             // If the SAML request fails, login falls back to an account check by e-mail and
