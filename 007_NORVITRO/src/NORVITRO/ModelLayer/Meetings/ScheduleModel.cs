@@ -148,8 +148,12 @@ namespace NORVITRO.ModelLayer.Meetings
             }
             else
             {
-                // A null response makes the await of a null task throw, so this branch assumes a
-                // response came back.
+                // A null response is reported with the general error before any content is read.
+                if (response == null)
+                {
+                    await ShowErrorDialog(response);
+                    return false;
+                }
                 RoomDetailErrorResponseModel errorResponseModel = JsonConvert.DeserializeObject<RoomDetailErrorResponseModel>(await response?.Content.ReadAsStringAsync());
                 // Prefers the first entry of the errors array over the single errors field.
                 string str = errorResponseModel.errorsArray != null ? errorResponseModel?.errorsArray?.FirstOrDefault().message : errorResponseModel?.errors;
@@ -1167,9 +1171,9 @@ namespace NORVITRO.ModelLayer.Meetings
         private async Task<bool> UpdateParticipantsAndCoHostsDetails(string removedParticipantId, string meetingId, List<string> participants, MeetingDetailDto meetingToupdate)
         {
 
-            // Passing string.Empty (as the co-host methods do) is not null, so RemovedParticipants
-            // still runs and drops any participant whose userId, email or phoneNo equals the empty
-            // string; only a null id keeps the full list.
+            // Passing string.Empty is not null, so RemovedParticipants still runs and drops any
+            // participant whose userId, email or phoneNo equals the empty string; only a null id
+            // (as the co-host methods pass) keeps the full list.
             IEnumerable<Participant> participantsToUpdate = removedParticipantId == null ? meetingToupdate.participants : RemovedParticipants(meetingToupdate, removedParticipantId);
 
             // Each participant is sent by one identifier in order of preference: userId, else
@@ -1203,7 +1207,7 @@ namespace NORVITRO.ModelLayer.Meetings
                 return false;
             }
             AddCoHosts(meetingToupdate, coHostId);
-            return await UpdateParticipantsAndCoHostsDetails(string.Empty, meetingId, new List<string>(), meetingToupdate);
+            return await UpdateParticipantsAndCoHostsDetails(null, meetingId, new List<string>(), meetingToupdate);
         }
 
         private void AddCoHosts(MeetingDetailDto meetingToupdate, string addCoHostsId)
@@ -1222,7 +1226,7 @@ namespace NORVITRO.ModelLayer.Meetings
                 return false;
             }
             RemoveCoHosts(meetingToupdate, coHostId);
-            return await UpdateParticipantsAndCoHostsDetails(string.Empty, meetingId, new List<string>(), meetingToupdate);
+            return await UpdateParticipantsAndCoHostsDetails(null, meetingId, new List<string>(), meetingToupdate);
         }
 
         private void RemoveCoHosts(MeetingDetailDto meetingToupdate, string addCoHostsId)
