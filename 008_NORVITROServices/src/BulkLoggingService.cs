@@ -49,6 +49,8 @@ namespace NORVITRO.Services
                 // batch's own date pattern.
                 var fileLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), BaseGlobalVariables.Instance.AppConfig.DorriVoLogFolderName, logCollection.LogFolder, $"{logCollection.LogFileName}_{DateTime.Today.ToString(logCollection.DatePattern)}.log");
 
+                Directory.CreateDirectory(Path.GetDirectoryName(fileLocation));
+
                 // True means the current contents were copied out, so the file is then overwritten
                 // instead of appended.
                 bool isFileCreated = RotateLogFileIfRequired(fileLocation);
