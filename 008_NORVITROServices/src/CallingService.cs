@@ -50,9 +50,9 @@ namespace NORVITRO.Services
                 // same for both.
                 uri = Constants.BaseEndPoint + (isCallOn ? Constants.Call : Constants.Callv1);
 
-                // The value is milliseconds since 1970-01-01 on the local clock, not seconds. For
+                // The value is milliseconds since 1970-01-01 UTC, not seconds. For
                 // example, 1.5 days after the epoch gives 129600000.
-                TimeSpan t = DateTime.Now - new DateTime(1970, 1, 1);
+                TimeSpan t = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                 long secs = (long)t.TotalMilliseconds;
                 // A clock set before 1970 would give a negative count, so the time is clamped to
                 // 0.
