@@ -517,10 +517,10 @@ namespace NORVITRO.Services
             // treated as meaning no group.
             if (BaseGlobalVariables.Instance?.DirectCall ?? false)
             {
-                // If CallerRoomDetails or its data is null, the comparison is null != "0", which
-                // is true. The next line then dereferences without null checks and throws, and the
-                // caller reports a general error.
-                if (BaseGlobalVariables.Instance?.CallerRoomDetails?.data?.group_id != "0")
+                // If CallerRoomDetails or its data is null, no caller group is known, so groupId
+                // is left out.
+                if (BaseGlobalVariables.Instance?.CallerRoomDetails?.data != null
+                    && BaseGlobalVariables.Instance.CallerRoomDetails.data.group_id != "0")
                 {
                     jsonObject.Add("groupId", BaseGlobalVariables.Instance.CallerRoomDetails.data.group_id);
                 }
