@@ -137,10 +137,6 @@ namespace NORVITRO.Services
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
                     callRoomDetails = JsonConvert.DeserializeObject<CallRoomDetailsModel>(await response.Content.ReadAsStringAsync());
-                    // A missing gateway address is replaced with a fixed fallback before the
-                    // details are stored, so the share request later always finds a non-empty
-                    // gateway_ip and adds it to its payload.
-                    callRoomDetails.gatewayip = callRoomDetails.gatewayip ?? "203.0.113.10";
                     // The room details are stored globally only on success; GetShareRoomDetailsAPI
                     // reads them from there, so sharing sends the room that was fetched last.
                     BaseGlobalVariables.Instance.RoomDetails = callRoomDetails;
