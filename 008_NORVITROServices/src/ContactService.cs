@@ -51,10 +51,10 @@ namespace NORVITRO.Services
                 path = $"{path}?limit={100}&offset={100 * page}";
 
                 // The placeholder text "Search ..." counts as no search. The keyword is appended
-                // trimmed but not URL-encoded.
+                // trimmed and escaped as a query value.
                 if (!string.IsNullOrWhiteSpace(searchText) && searchText != "Search ...")
                 {
-                    path = path + "&keyword=" + searchText.Trim();
+                    path = path + "&keyword=" + CommonUtility.EscapeQueryValue(searchText.Trim());
                 }
 
                 HttpResponseMessage response = await client.GetAsync(path, nameof(GetContactsFromNodeAPI), nameof(GetContactsFromNodeAPI));
