@@ -186,9 +186,8 @@ namespace NORVITRO.Services
                 // a keyword.
                 if (!string.IsNullOrWhiteSpace(searchText) && searchText != "Search ...")
                 {
-                    // The trimmed keyword is appended without URL encoding, so characters such as
-                    // & or # in the search text change the query.
-                    uri = uri + "&keyword=" + searchText.Trim();
+                    // The trimmed keyword is escaped as a query value before it is appended.
+                    uri = uri + "&keyword=" + CommonUtility.EscapeQueryValue(searchText.Trim());
                 }
                 var response = await _client.GetAsync(uri: uri, eventCategory: eventCategory, eventAction: eventAction);
                 if (response != null && (response?.IsSuccessStatusCode ?? false) && response?.StatusCode == HttpStatusCode.OK)
