@@ -55,9 +55,9 @@ namespace NORVITRO.Services
                 string uri = Constants.BaseEndPoint + Constants.GlobalSearchEndPoint + "?limit=50&offset=0";
                 if (!string.IsNullOrWhiteSpace(searchText))
                 {
-                    // The keyword and type are appended without URL encoding, so reserved
-                    // characters change the query.
-                    uri = uri + "&keyword=" + searchText.Trim();
+                    // The keyword is escaped as a query value; the type is appended as it is, so
+                    // reserved characters in it change the query.
+                    uri = uri + "&keyword=" + CommonUtility.EscapeQueryValue(searchText.Trim());
                 }
 
                 if (!string.IsNullOrWhiteSpace(type))
@@ -94,7 +94,7 @@ namespace NORVITRO.Services
                 string uri = Constants.BaseEndPoint + Constants.GlobalSearchNonSOLLERAEndPoint;
                 if (!string.IsNullOrWhiteSpace(searchText))
                 {
-                    uri = uri + "?keyword=" + searchText.Trim();
+                    uri = uri + "?keyword=" + CommonUtility.EscapeQueryValue(searchText.Trim());
                 }
                 // The query separator depends on whether a keyword was added. With one, the URL
                 // ends "?keyword=x&offset=0&limit=20"; without one, it ends "?offset=0&limit=20".
