@@ -51,7 +51,7 @@ namespace NORVITRO.Services
                     return;
                 }
 
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(url);
 
                 // Default body is empty. A hit type that is not event, screenview or timing still
