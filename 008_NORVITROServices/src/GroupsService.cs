@@ -182,7 +182,7 @@ namespace NORVITRO.Services
                 // The search box's "Search ..." placeholder counts as no search. A real keyword is
                 // trimmed before it is appended.
                 if (!string.IsNullOrWhiteSpace(searchText) && searchText != "Search ...")
-                    uri += "&keyword=" + searchText.Trim();
+                    uri += "&keyword=" + CommonUtility.EscapeQueryValue(searchText.Trim());
 
                 var response = await _client.GetAsync(uri, nameof(GetGroupsDetailsFromNodeAPI), nameof(GetGroupsDetailsFromNodeAPI));
 
