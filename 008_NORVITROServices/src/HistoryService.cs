@@ -54,7 +54,7 @@ namespace NORVITRO.Services
                 uri = BaseGlobalVariables.Instance?.OTTLogin ?? false ? uri + $"&resolveottname=true" : uri;
                 // The placeholder text "Search ..." is treated as no keyword.
                 if (!string.IsNullOrWhiteSpace(searchText) && searchText != "Search ...")
-                    uri += "&keyword=" + searchText.Trim();
+                    uri += "&keyword=" + CommonUtility.EscapeQueryValue(searchText.Trim());
 
                 var postResponse = await client.GetAsync(uri, eventCategory: nameof(GetCallHistoryDetails), eventAction: nameof(GetCallHistoryDetails));
 
