@@ -361,12 +361,10 @@ namespace NORVITRO.Services
                 // logger.
                 using (FileStream stream = new FileStream(sourceFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
-                    using (StreamReader streamReader = new StreamReader(stream))
+                    using (FileStream destinationStream = new FileStream(destinationFilePath, FileMode.Create, FileAccess.Write))
                     {
-                        // Reads as text and rewrites, so files are copied as decoded text rather
-                        // than byte for byte.
-                        string allText = streamReader.ReadToEnd();
-                        File.WriteAllText(destinationFilePath, allText);
+                        // Copies the raw bytes so binary files are kept intact.
+                        stream.CopyTo(destinationStream);
                     }
                 }
             }
