@@ -201,7 +201,7 @@ namespace NORVITRO.Services
                             ManageRetryException(exception, timeSpan, retryCount, context);
                         });
 
-                AsyncTimeoutPolicy timeoutPolicy = Policy.TimeoutAsync(TimeSpan.FromSeconds(45));
+                AsyncTimeoutPolicy timeoutPolicy = Policy.TimeoutAsync(TimeSpan.FromSeconds(45), TimeoutStrategy.Pessimistic);
                 // The retry policy wraps the timeout policy, so each attempt gets its own 45
                 // second limit and a timed-out attempt is retried like any other exception.
                 AsyncPolicyWrap wrap = Policy.WrapAsync(retryPolicy, timeoutPolicy);
