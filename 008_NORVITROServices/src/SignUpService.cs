@@ -213,9 +213,8 @@ namespace NORVITRO.Services
             Logger.Instance.Info(entityIdentification, "Started", false, "IsValidInviteCode");
             try
             {
-                string endPoint = Constants.BaseEndPoint + Constants.IsValidInviteCode;
-                // inviteCode is not appended to the endpoint or sent anywhere; the request uses
-                // only the fixed IsValidInviteCode endpoint.
+                string endPoint = Constants.BaseEndPoint + Constants.IsValidInviteCode + Constants.Slash + Uri.EscapeDataString(inviteCode);
+                // inviteCode is escaped and appended to the IsValidInviteCode endpoint as its last path segment.
                 var response = await client.GetAsync(endPoint, GAConstants.GA_SignUp, GAConstants.GA_CodeEntered, false);
                 if(response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
