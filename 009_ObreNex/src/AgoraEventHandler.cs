@@ -69,13 +69,12 @@ namespace ObreNex
             try
             {
                 //Propagate capture state changes to DorriVo Process 
-                var localScreenCaptureSource = afterUpdate;
                 // Read before the browser check, but the final decision below recomputes from
                 // hasAudio and hasVideo directly.
                 var isVideoCaptured = afterUpdate.hasVideo;
 
                 //Check if a capture type is BROWSER
-                if (localScreenCaptureSource.type == ScreenCaptureSourceType.ScreenCaptureSourceType_Browser)
+                if (beforeUpdate.type == ScreenCaptureSourceType.ScreenCaptureSourceType_Browser)
                 {
                     //If BROWSER tab is sharing, Agora updates the tab capture type to COMPUTER
                     //after some time, which results in black screen. 
