@@ -172,6 +172,7 @@ namespace ObreNex
             // Cleared first so that capture errors raised while stopping go through
             // NotifyShareScreen as failures.
             _isScreenShareGoing = false;
+            StopConnectorTimer();
             _agoraConnector.StopScreenShare(_agoraScreenShareData);
             if (!_agoraConnector.LeaveChannel())
             {
@@ -212,8 +213,13 @@ namespace ObreNex
             try
             {
                 _connectCount = 0;
-                // Polls every 100 ms. A new timer is made on each call and the old one is not
+                // Polls every 100 ms. A new timer is made on each call and the old one is
                 // disposed.
+                if (_connectTimer != null)
+                {
+                    _connectTimer.Elapsed -= OnConnectTimerTick;
+                    _connectTimer.Dispose();
+                }
                 _connectTimer = new System.Timers.Timer();
                 _connectTimer.Interval = Convert.ToInt32(100);
                 _connectTimer.Elapsed += OnConnectTimerTick;                
@@ -259,7 +265,15 @@ namespace ObreNex
                     else
                     {
                         _screenShareLog.MediaInfo(entityIdentification, $"Attempt Number {_connectCount} of AgoraConnectorJoinChannel failed.");
-                        _connectTimer.Start();
+                        if (_connectCount > connectorTimeOut)
+                        {
+                            StopConnectorTimer();
+                            OnJoinChannelFailureEvent();
+                        }
+                        else
+                        {
+                            _connectTimer.Start();
+                        }
                     }
                 }
                 else if (_connectCount > connectorTimeOut)
@@ -406,6 +420,12 @@ namespace ObreNex
         {
             _screenShareLog.MediaInfo(entityIdentification, "Destroying connector");
             _screenShareController.MessageReceived -= OnScreenShareMessageReceived;
+
+            if (_connectTimer != null)
+            {
+                _connectTimer.Stop();
+                _connectTimer.Dispose();
+            }
 
             if (_screenShareHostWire != null)
             {
