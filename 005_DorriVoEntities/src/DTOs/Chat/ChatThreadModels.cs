@@ -335,8 +335,7 @@ namespace DorriVo.Entities.DTOs.Chat
                 fileName = value;
                 RaisePropertyChanged(nameof(FileName));
                 // Computed kind flags are refreshed only for a non-empty name; clearing FileName
-                // leaves bindings showing the previous flags. IsZip is never re-raised here, so a
-                // bound zip indicator does not update on rename.
+                // leaves bindings showing the previous flags.
                 if (!string.IsNullOrEmpty(FileName))
                 {
                     RaisePropertyChanged(nameof(IsImage));
@@ -344,6 +343,7 @@ namespace DorriVo.Entities.DTOs.Chat
                     RaisePropertyChanged(nameof(IsAudio));
                     RaisePropertyChanged(nameof(IsDocument));
                     RaisePropertyChanged(nameof(IsExcel));
+                    RaisePropertyChanged(nameof(IsZip));
                     RaisePropertyChanged(nameof(IsPDF));
                     RaisePropertyChanged(nameof(IsAnyOtherDocument));
                 }
