@@ -97,6 +97,24 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task RoomWithoutOwnerOrOptionsIsJoinedAsWell()
+        {
+            ConferenceModel conference = null;
+            Messenger.Default.Register<ConferenceModel>(this, c => conference = c);
+            _server.Reply(200, "{\"roomDetails\":{\"roomID\":7,\"room_key\":\"key-7\",\"dorrivoId\":\"1234567890\",\"roomPin\":\"Ab1cd\",\"topic\":\"Standup\"}}")
+                   .Reply(200, "{\"historyId\":\"h-1\"}");
+
+            await _model.GetRoomDetails(new RequestRoomDetails { link = "1234567890", pin = "Ab1cd", displayName = "Asha" });
+            Assert.True(await _model.JoinScheduledMeeting(new ScheduledMeetingParams
+            {
+                Response = _model.RoomDetailsResponse.Data, DisplayName = "Asha", Pin = "Ab1cd", SourcePage = "Home"
+            }));
+
+            Assert.Equal("Standup", conference.Topic);
+            Assert.False(conference.IsCoHost || conference.IsRestrictedMeeting);
+        }
+
+        [Fact]
         public async Task RefusedPinShowsTheServersMessageKeepsItsCaptchaAndJoinsNothing()
         {
             _server.Reply(400, "{\"customCode\":401,\"message\":\"Wrong PIN\",\"captchaId\":\"c-1\",\"captcha\":\"data:image/png;base64,AA==\"}");
