@@ -236,6 +236,24 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task NewCoHostIsSavedWithEveryParticipantOfTheMeeting()
+        {
+            var start = DateTime.Today.AddDays(1).AddHours(10);
+            BaseGlobalVariables.Instance.UpcomingMeetingDetails = new List<MeetingDetailDto>
+            {
+                new MeetingDetailDto { _id = "mt-1", topic = "Weekly review", startTime = start, endTime = start.AddHours(1),
+                    participants = new List<Participant> { new Participant { userId = "u-1", phoneNo = "" }, new Participant { userId = "u-2", email = "" } },
+                    cohosts = new List<Participant>(), advancedOptions = new DorriVo.Entities.AdvancedOptions() }
+            };
+
+            Assert.True(await _model.AddCoHostMethod("u-2", "mt-1"));
+
+            var body = JObject.Parse(_server.Requests.Single().Body);
+            Assert.Equal(new[] { "u-1", "u-2" }, body["participants"].ToObject<string[]>());
+            Assert.Equal(new[] { "u-2" }, body["cohosts"].ToObject<string[]>());
+        }
+
+        [Fact]
         public async Task DecliningAMeetingTellsTheServerAndRefreshesTheList()
         {
             var refreshed = false;
