@@ -129,6 +129,16 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task EmailTypedAfterSpacesAsksForItsOwnDomainsSignOn()
+        {
+            _server.Reply(404, "{}").Reply(404, "{}");
+
+            await _model.Login("  ann@corp.test");
+
+            Assert.Equal("/api/authorize/corp.test", Paths[0]);
+        }
+
+        [Fact]
         public async Task CompanyEmailOnTheSamlListOpensTheSamlPageTheBackendNames()
         {
             SamlViewDto samlPage = null;
