@@ -10,6 +10,7 @@ using DorriVo.Constant;
 using DorriVo.Entities.DTOs.Chat;
 using DorriVo.Entities.RequestModels;
 using DorriVo.ModelLayer.Chat;
+using DorriVo.ModelLayer.Shared;
 using Moq;
 using Newtonsoft.Json.Linq;
 using NORVITRO.ModelLayer.Interfaces;
@@ -106,6 +107,17 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.Equal("/f/k-1", _server.Requests.Last().Path);
             Assert.Equal("first", File.ReadAllText(Path.Combine(_folder, "notes.txt")));
             Assert.Equal("second", File.ReadAllText(Path.Combine(_folder, "notes(1).txt")));
+        }
+
+        [Fact]
+        public async Task FileSavedAgainToTheSamePathHoldsOnlyTheNewBytes()
+        {
+            var file = Path.Combine(_folder, "thumb.png");
+
+            await ModelUtility.SaveToLocalPath(new byte[] { 1, 2, 3 }, file);
+            await ModelUtility.SaveToLocalPath(new byte[] { 4 }, file);
+
+            Assert.Equal(new byte[] { 4 }, File.ReadAllBytes(file));
         }
 
         [Fact]
