@@ -237,9 +237,9 @@ namespace NORVITRO
                 }
                 if (children.Count == 0)
                 {
+                    // Close raises OnOverlayWindowClosing, which nulls the field and runs the
+                    // view-model close hook.
                     _overlayWindow.Close();
-                    _overlayWindow = null;
-                    _viewModel.CloseOverlayViewMethod();
                 }
                 if (closeOverlayView.IsBringAppToForeGround)
                 {
@@ -251,6 +251,13 @@ namespace NORVITRO
         private void OnOverlayWindowClosing(object sender, CancelEventArgs e)
         {
             BaseGlobalVariables.Instance.UpdateExcludeWindowID(null, ((OverlayWindow)sender).WindowID);
+            // Also reached when the overlay is closed directly (Alt+F4), so the next open makes a
+            // new overlay.
+            if (ReferenceEquals(sender, _overlayWindow))
+            {
+                _overlayWindow = null;
+                _viewModel.CloseOverlayViewMethod();
+            }
         }
     }
 }
