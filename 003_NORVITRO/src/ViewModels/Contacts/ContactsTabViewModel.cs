@@ -534,7 +534,7 @@ namespace NORVITRO.ViewModels.Contacts
                 GlobalInstance.VCListSelected = new List<VcRoomNodesDto>();
                 // A dial-out target is a room node built only from the typed IP address. It
                 // replaces any rooms chosen earlier.
-                GlobalInstance.VCListSelected.Add(new VcRoomNodesDto() { Ipaddress = ManulIpAddress });
+                GlobalInstance.VCListSelected.Add(new VcRoomNodesDto() { Ipaddress = ManulIpAddress.Trim() });
                 // Dial-out always starts with the audio flag set to true.
                 await _directCallingModel.StartConferenceMethod(DialogService, true, "Contacts", null);
             }
