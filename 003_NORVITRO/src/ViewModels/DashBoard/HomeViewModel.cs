@@ -804,10 +804,9 @@ namespace NORVITRO.ViewModels.DashBoard
 
         private bool CheckEnvironmentVersion()
         {
-            return Environment.OSVersion.Version < new Version(6, 1, 0)
-                            || Environment.OSVersion.Version == new Version(6, 1, 0)
-                            || Environment.OSVersion.Version == new Version(6, 2, 0)
-                            || Environment.OSVersion.Version == new Version(6, 3, 0);
+            // Unmanifested, Windows 8 and later all report 6.2, so only Windows 7 and older
+            // can be told apart.
+            return Environment.OSVersion.Version < new Version(6, 2);
         }
 
         private void ApiCalls()
