@@ -1384,10 +1384,9 @@ namespace NORVITRO.Services
                 return true;
             }
 
-            if (Environment.OSVersion.Version < new Version(6, 1, 0) ||
-                            Environment.OSVersion.Version == new Version(6, 1, 0) ||
-                            Environment.OSVersion.Version == new Version(6, 2, 0) ||
-                            Environment.OSVersion.Version == new Version(6, 3, 0))
+            // Unmanifested, Windows 8 and later all report 6.2, so only Windows 7 and older
+            // can be told apart.
+            if (Environment.OSVersion.Version < new Version(6, 2))
             {
                 return true;
             }
