@@ -108,6 +108,7 @@ namespace DorriVo.Entities.Ui.Meetings
         public System.DateTime dateCreated { get; set; }
         public System.DateTime endTime { get; set; }
     }
+    [Serializable]
     public partial class LegacyConnect
     {
         public H323 H323 { get; set; }
@@ -117,6 +118,7 @@ namespace DorriVo.Entities.Ui.Meetings
         public Pstn PSTN { get; set; }
     }
 
+    [Serializable]
     public partial class H323
     {
         /// <summary>
@@ -134,12 +136,14 @@ namespace DorriVo.Entities.Ui.Meetings
         public string pin { get; set; }
     }
 
+    [Serializable]
     public partial class Sip
     {
         public string url { get; set; }
         public string pin { get; set; }
     }
 
+    [Serializable]
     public partial class Pstn
     {
         public string number { get; set; }
