@@ -46,6 +46,20 @@ namespace DolphinClass.Velsatec.WinForm.Tests
             });
         }
 
+        [Fact]
+        public void EventReplacesTheWindowOpenForTheSameName()
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                var toolBar = BeginClassOnToolBar();
+                toolBar.Invoke(new Action(() => toolBar.PulishQuestionAsync(4, 3, true)));
+                var first = Application.OpenForms["answer"];
+                TestProgram.Hub.Send("PulishQuestion", "[5,3,true]");
+
+                TestProgram.Until(() => first.IsDisposed && Application.OpenForms["answer"]?.Visible == true);
+            });
+        }
+
         [Theory]
         [InlineData("RaiseHand", "[S]", "raiseHand()")]
         [InlineData("AskQuestion", "[]", "askQuestion()")]
