@@ -45,7 +45,7 @@ namespace NORVITRO.Services
                 uri = uri + "?limit=" + 100 + "&offset=" + 100 * page;
                 // The literal text "Search ..." counts as no keyword.
                 if (!string.IsNullOrWhiteSpace(searchText) && searchText != "Search ...")
-                    uri += "&keyword=" + searchText.Trim();
+                    uri += "&keyword=" + CommonUtility.EscapeQueryValue(searchText.Trim());
                 HttpResponseMessage response = await _client.GetAsync(uri, "GetVCRoomsFromNodeAPI", "GetVCRoomsFromNodeAPI");
                 // Only status 200 counts as success; any other 2xx code takes the error branch.
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
