@@ -44,6 +44,17 @@ namespace ObreNex.Tests
         }
 
         [Fact]
+        public void BrowserTabTurnedComputerByTheEngineIsNoFailure()
+        {
+            var tab = new ScreenCaptureSourceInfo { type = ScreenCaptureSourceType.ScreenCaptureSourceType_Browser, state = ScreenCaptureSourceState.ScreenCaptureSourceState_Blur, hasVideo = true };
+            var computer = new ScreenCaptureSourceInfo { type = ScreenCaptureSourceType.ScreenCaptureSourceType_Computer, state = ScreenCaptureSourceState.ScreenCaptureSourceState_Valid, hasAudio = true, hasVideo = true, errorCode = 2 };
+
+            _handler.OnScreenCaptureInfoUpdated(_connection, tab, computer);
+
+            Assert.Empty(_receiver.Calls);
+        }
+
+        [Fact]
         public void CaptureErrorIsReportedOnceAndWindowErrorsAreNoFailure()
         {
             _handler.OnLocalVideoStateChanged(LOCAL_VIDEO_STREAM_STATE.LOCAL_VIDEO_STREAM_STATE_STOPPED, LOCAL_VIDEO_STREAM_ERROR.LOCAL_VIDEO_STREAM_ERROR_WINDOW_MINIMIZED);
