@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using agora.rtc;
 using Connector.Model;
 using DorriVo.Entities;
@@ -67,6 +69,19 @@ namespace DorriVo.MediaEngine.Tests
 
             Assert.Equal("microphone DorriVoDevicestatePaused 22", second.Next());
             Assert.Equal(0, first.Count);
+        }
+
+        [Fact]
+        public void ARefreshOfTheShareListWaitsForTheEngineInUse()
+        {
+            var engine = (SemaphoreSlim)typeof(AgoraConnectorWrapper).GetField("_singleThreadAccess", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_wrapper);
+            engine.Wait();
+            var refresh = Task.Run(() => _wrapper.RefreshScreenShareItems());
+
+            Assert.False(refresh.Wait(500));
+            Assert.Equal(0, engine.CurrentCount);
+            engine.Release();
+            Assert.True(refresh.Wait(5000));
         }
 
         /// <summary>A connected conference screen that writes each remote microphone change.</summary>
