@@ -59,6 +59,25 @@ namespace NORVITRO.Services.Tests
         }
 
         [Fact]
+        public async Task SearchTextIsSentWholeAsTheKeyword()
+        {
+            await new GlobalSearchService(_client).GetGlobalSearchDataFromNodeAPI("R&D team");
+
+            Assert.Equal("/api/search/v1?limit=50&offset=0&keyword=R%26D%20team", _server.Requests.Single().Path);
+        }
+
+        [Fact]
+        public async Task InviteCodeIsSentToBeChecked()
+        {
+            _server.Reply(200, "{\"success\":false}");
+
+            var result = await new SignUpService(_client, null).IsValidInviteCode("AB12");
+
+            Assert.False(result.Data);
+            Assert.Equal("/api/external/isvalid/AB12", _server.Requests.Single().Path);
+        }
+
+        [Fact]
         public async Task ServerErrorIsRetriedAndTheNextReplyReturned()
         {
             _server.Reply(503, "{}").Reply(200, "{\"ok\":true}");
