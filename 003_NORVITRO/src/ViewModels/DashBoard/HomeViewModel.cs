@@ -495,7 +495,15 @@ namespace NORVITRO.ViewModels.DashBoard
         private async Task CopySelectedMeetingInvitationMethod(string item)
         {
             // The invitation style depends on whether the attendee or the speaker item was chosen.
-            ScheduleModel.CopyInvitationMethod(item, SelectedMeetingItem, item?.ToString() == Constants.CopyAttendeeInvite);
+            try
+            {
+                ScheduleModel.CopyInvitationMethod(item, SelectedMeetingItem, item?.ToString() == Constants.CopyAttendeeInvite);
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.Error(_entityIdentification, ex, nameof(CopySelectedMeetingInvitationMethod));
+                return;
+            }
             IsSelectedMeetingInvitationCopied = true;
             OptionsPopUpOpen = true;
             // Keeps the "copied" popup visible for 3 seconds.

@@ -692,7 +692,14 @@ namespace NORVITRO.ViewModels.Webinar
         {
             // true copies the panelist invite; false copies the attendee invite. The last argument
             // is the reverse of the flag.
-            ScheduleModel.CopyInvitationMethod(type ? "invitePanelistButton" : Constants.CopyAttendeeInvite, SelectedMeetingItem, !type);
+            try
+            {
+                ScheduleModel.CopyInvitationMethod(type ? "invitePanelistButton" : Constants.CopyAttendeeInvite, SelectedMeetingItem, !type);
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.Error(_entityIdentification, ex, nameof(CopyInvitationURLMethod));
+            }
         }
 
         protected override void SetSelectedMeeting(string id)
