@@ -591,7 +591,7 @@ namespace NORVITRO.ViewModels
             }
             else
             {
-                var result = await DialogService.ShowConfirmDialog(DorriVo.Common.Properties.Resources.StopRecording, DorriVo.Common.Properties.Resources.strStopRecording, DorriVo.Common.Properties.Resources.StrYes, DorriVo.Common.Properties.Resources.strNo);
+                var result = await DialogService.ShowConfirmDialog(DorriVo.Common.Properties.Resources.StopRecording, DorriVo.Common.Properties.Resources.strStopRecording, DorriVo.Common.Properties.Resources.StrYes, DorriVo.Common.Properties.Resources.strNo, optionsReverseRequired: true);
                 if (result == DialogResult.Yes)
                 {
                     await StopRecording();

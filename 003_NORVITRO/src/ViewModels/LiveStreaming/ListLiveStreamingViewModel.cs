@@ -176,7 +176,7 @@ namespace NORVITRO.ViewModels.LiveStreaming
                     string.Format(Properties.Resources.Strlivestreamingdelete, selectedLiveStreaming.StreamName),
                     Properties.Resources.strDelete + " " + selectedLiveStreaming.StreamName,
                     Properties.Resources.strDelete,
-                    Properties.Resources.strCancelLabel);
+                    Properties.Resources.strCancelLabel, optionsReverseRequired: true);
 
                     // Only an explicit Ok deletes the channel; cancelling or closing the dialog
                     // leaves the list unchanged.

@@ -375,7 +375,7 @@ namespace NORVITRO.ViewModels.Meeting
             // A recurring meeting asks whether this occurrence or the whole series is cancelled.
             var answer = SelectedMeetingItem?.IsRepeatMeeting == true
                 ? await AskRecurringCancel(header)
-                : await DialogService.ShowConfirmDialog(AppResources.CancelMeeting, header) == DialogResult.Yes ? DialogResult.JustThis : DialogResult.No;
+                : await DialogService.ShowConfirmDialog(AppResources.CancelMeeting, header, optionsReverseRequired: true) == DialogResult.Yes ? DialogResult.JustThis : DialogResult.No;
             if (answer != DialogResult.JustThis && answer != DialogResult.EntireSeries)
             {
                 return;
@@ -420,7 +420,7 @@ namespace NORVITRO.ViewModels.Meeting
                 return;
             }
 
-            var answer = await DialogService.ShowConfirmDialog(AppResources.DeclineMeeting, AppResources.DeclineMeeting);
+            var answer = await DialogService.ShowConfirmDialog(AppResources.DeclineMeeting, AppResources.DeclineMeeting, optionsReverseRequired: true);
             if (answer != DialogResult.Yes)
             {
                 return;

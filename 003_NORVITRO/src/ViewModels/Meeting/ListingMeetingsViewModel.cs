@@ -705,7 +705,7 @@ namespace NORVITRO.ViewModels.Meeting
         }
         protected async Task RemoveParticipantMethod()
         {
-            var dialog = await DialogService.ShowConfirmDialog(Resources.strRemoveParticipantConfirmation, Resources.strRemoveParticipant, Resources.strRemove, Resources.strCancelLabel);
+            var dialog = await DialogService.ShowConfirmDialog(Resources.strRemoveParticipantConfirmation, Resources.strRemoveParticipant, Resources.strRemove, Resources.strCancelLabel, optionsReverseRequired: true);
             if (dialog == DialogResult.Yes)
             {
                 if (PastMeetingCheck())
@@ -1058,7 +1058,7 @@ namespace NORVITRO.ViewModels.Meeting
         }
         protected async Task MakeCoHostMethod()
         {
-            var dialog = await DialogService.ShowConfirmDialog(string.Format(Resources.MakeCoHostMsg, SelectedParticipantName()), Resources.StrCoHost, Resources.strPopUpOkLabel, Resources.strCancelLabel);
+            var dialog = await DialogService.ShowConfirmDialog(string.Format(Resources.MakeCoHostMsg, SelectedParticipantName()), Resources.StrCoHost, Resources.strPopUpOkLabel, Resources.strCancelLabel, optionsReverseRequired: true);
             if (dialog == DialogResult.Yes)
             {
                 // The past-meeting check runs only after the user confirms, so the toast appears
@@ -1087,7 +1087,7 @@ namespace NORVITRO.ViewModels.Meeting
         }
         protected async Task RemoveCoHostMethod()
         {
-            var dialog = await DialogService.ShowConfirmDialog(string.Format(Resources.RemoveCoHostMsg, SelectedParticipantName()), Resources.RemoveCoHost, Resources.strPopUpOkLabel, Resources.strCancelLabel);
+            var dialog = await DialogService.ShowConfirmDialog(string.Format(Resources.RemoveCoHostMsg, SelectedParticipantName()), Resources.RemoveCoHost, Resources.strPopUpOkLabel, Resources.strCancelLabel, optionsReverseRequired: true);
             if (dialog == DialogResult.Yes)
             {
                 if (PastMeetingCheck())
