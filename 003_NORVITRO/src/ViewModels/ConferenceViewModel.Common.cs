@@ -156,9 +156,9 @@ namespace NORVITRO.ViewModels
             VideoColumns = "2";
             _isScheduledMeeting = ConfModel.IsScheduledMeeting;
             ResetAudioVideoProperties(isUseCustomLayout);
-            ResetMeetingProperties1();
-            ResetMeetingProperties2();
-            ResetMeetingProperties3();
+            ResetMeetingOptions();
+            ResetPanelsAndRoles();
+            ResetRoomOrigin();
             ResetVCDialOption();
             ResetLock();
         }
@@ -215,7 +215,7 @@ namespace NORVITRO.ViewModels
             IsForcedMuteEnabled = GetIsForcedMuteValue;
         }
 
-        private void ResetMeetingProperties1()
+        private void ResetMeetingOptions()
         {
             MainRoomMeetingID = GetMeetingID();
             // The configured main-room legacy flag wins; the room details value is used only when
@@ -230,7 +230,7 @@ namespace NORVITRO.ViewModels
             EndType = ConfModel.EndType;
         }
 
-        private void ResetMeetingProperties2()
+        private void ResetPanelsAndRoles()
         {
             IsParticipantsVisible = false;
             IsChatsVisible = false;
@@ -246,7 +246,7 @@ namespace NORVITRO.ViewModels
         {
             IsVCDialPadVisibilityEnabled = GlobalInstance.AppConfig.IsDialPadEnabled && IsClientProfileSupported;
         }
-        private void ResetMeetingProperties3()
+        private void ResetRoomOrigin()
         {
             SourcePage = ConfModel.SourcePage;
             IsUserInBreakout = ConfModel.IsUserInBreakout;
