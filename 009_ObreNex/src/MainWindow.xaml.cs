@@ -134,12 +134,12 @@ namespace ObreNex
                     }
                     break;
                 default:
-                    OnScreenShareMessageReceived2(agoraScreenShareMessage);
+                    OnOtherScreenShareMessageReceived(agoraScreenShareMessage);
                     break;
             }
         }
 
-        private void OnScreenShareMessageReceived2(AgoraScreenShareMessage agoraScreenShareMessage)
+        private void OnOtherScreenShareMessageReceived(AgoraScreenShareMessage agoraScreenShareMessage)
         {
             switch (agoraScreenShareMessage.Message)
             { 

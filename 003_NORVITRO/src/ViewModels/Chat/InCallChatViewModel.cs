@@ -702,9 +702,9 @@ namespace NORVITRO.ViewModels.Chat
                     case "ChatBreakoutRoom":
                         IsThreadForChatCalled = false;
                         break;
-                    // Codes not handled here are passed to InCallNotifications2. Codes unknown to
+                    // Codes not handled here are passed to OtherInCallNotifications. Codes unknown to
                     // both are ignored.
-                    default: InCallNotifications2(msg); break;
+                    default: OtherInCallNotifications(msg); break;
                 }
             }
             catch (Exception ex)
@@ -713,7 +713,7 @@ namespace NORVITRO.ViewModels.Chat
             }
         }
 
-        private void InCallNotifications2(ChatNotificationMessage msg)
+        private void OtherInCallNotifications(ChatNotificationMessage msg)
         {
             switch (msg.FunctionName)
             {

@@ -1486,7 +1486,7 @@ namespace NORVITRO.ViewModels.DashBoard
 #pragma warning restore VSTHRD101 // Avoid unsupported async delegates
 #pragma warning restore VSTHRD100 // Avoid async void methods
         /// <summary>
-        /// Handles share, edit and details. Every other name goes to ContextMenuMethod2, and
+        /// Handles share, edit and details. Every other name goes to OtherContextMenuMethod, and
         /// unknown names do nothing.
         /// </summary>
         public override async Task ContextMenuMethod(string name)
@@ -1502,11 +1502,11 @@ namespace NORVITRO.ViewModels.DashBoard
                 case "ViewMeetingDetails":
                     GotoMeeting(SelectedMeetingItem?.Id); break;
                 default:
-                    await ContextMenuMethod2(name);
+                    await OtherContextMenuMethod(name);
                     break;
             }
         }
-        private async Task ContextMenuMethod2(string name)
+        private async Task OtherContextMenuMethod(string name)
         {
             switch (name)
             {

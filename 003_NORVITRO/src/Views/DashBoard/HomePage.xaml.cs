@@ -200,7 +200,7 @@ namespace NORVITRO.Views.DashBoard
                         default:
                             // Types not handled here go to the second switch, and types unknown to
                             // both are ignored.
-                            NotificationMessageReceived2(msg);
+                            OtherNotificationMessageReceived(msg);
                             break;
                     }
                 }));
@@ -214,7 +214,7 @@ namespace NORVITRO.Views.DashBoard
             return Task.CompletedTask;
         }
 
-        private void NotificationMessageReceived2(NotificationMessageForHome msg)
+        private void OtherNotificationMessageReceived(NotificationMessageForHome msg)
         {
             switch (msg.Type)
             {
