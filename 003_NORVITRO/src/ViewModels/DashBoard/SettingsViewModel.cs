@@ -58,12 +58,12 @@ namespace NORVITRO.ViewModels.DashBoard
         private bool _deviceNotificationsEnabled;
 
         /// <summary>
-        /// _result1 and _result2 record whether SaveRoomPreferences and SaveAdvancedMeetingOptions
-        /// each completed without an error response. Both are reset before a save, and the success
-        /// dialog appears only when both are true.
+        /// _roomPreferencesSaved and _advancedOptionsSaved record whether SaveRoomPreferences and
+        /// SaveAdvancedMeetingOptions each completed without an error response. Both are reset
+        /// before a save, and the success dialog appears only when both are true.
         /// </summary>
-        private bool _result1 = false;
-        private bool _result2 = false;
+        private bool _roomPreferencesSaved = false;
+        private bool _advancedOptionsSaved = false;
 
         private bool _isBackgroundSelectionEnabled;
         private bool _isCameraInUse;
@@ -2415,15 +2415,15 @@ namespace NORVITRO.ViewModels.DashBoard
 
             try
             {
-                _result1 = false;
-                _result2 = false;
+                _roomPreferencesSaved = false;
+                _advancedOptionsSaved = false;
                 PmiLoaderVisibility = true;
                 await SaveRoomPreferences();
                 await SaveAdvancedMeetingOptions();
 
                 // Success is reported only when both requests succeeded. Each failure shows its
                 // own dialog inside the save method.
-                if (_result1 == true && _result2 == true)
+                if (_roomPreferencesSaved == true && _advancedOptionsSaved == true)
                 {
                     await DialogService.ShowOkWithSuccessImgDialog(Resources.strRoomPreferencesUpdateMsg, Resources.PMISettings);
                 }
@@ -2530,7 +2530,7 @@ namespace NORVITRO.ViewModels.DashBoard
                     await DialogService.ShowOkDialog(response.Message, Resources.GeneralErrorMessage);
                     return;
                 }
-                _result2 = true;
+                _advancedOptionsSaved = true;
                 CommonUtility.TrackEvent("Advanced Meeting Options");
             }
             catch (Exception e)
@@ -2623,7 +2623,7 @@ namespace NORVITRO.ViewModels.DashBoard
                     await DialogService.ShowOkDialog(response.Message, Resources.GeneralErrorMessage);
                     return;
                 }
-                _result1 = true;
+                _roomPreferencesSaved = true;
                 // The cached profile PIN is updated so the offline load in PreferencesLoadedMethod
                 // shows the saved value.
                 GlobalInstance.UserProfile.roomPIN = SelfRoomPin;
