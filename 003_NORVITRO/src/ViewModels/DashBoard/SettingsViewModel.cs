@@ -2405,12 +2405,12 @@ namespace NORVITRO.ViewModels.DashBoard
             if (!ShowSelfRoomPinDialog(returnMessage))
                 return;
 
-            string returnMessage1 = CheckSelfRoomPinLetterOrDigitValidation();
-            if (!ShowSelfRoomPinDialog(returnMessage1))
+            string letterOrDigitMessage = CheckSelfRoomPinLetterOrDigitValidation();
+            if (!ShowSelfRoomPinDialog(letterOrDigitMessage))
                 return;
 
-            string returnMessage2 = CheckSelfRoomPinContainsValidation();
-            if (!ShowSelfRoomPinDialog(returnMessage2))
+            string containsMessage = CheckSelfRoomPinContainsValidation();
+            if (!ShowSelfRoomPinDialog(containsMessage))
                 return;
 
             try
