@@ -396,27 +396,27 @@ namespace NORVITRO.ViewModels
 
         private BitmapImage ConvertToBitmapImage(Bitmap bitmap)
         {
-            var bi3 = new BitmapImage();
+            var bitmapImage = new BitmapImage();
             var ms = new MemoryStream();
             try
             {
                 bitmap.Save(ms, ImageFormat.Png);
                 ms.Position = 0;
-                bi3.BeginInit();
-                bi3.StreamSource = ms;
+                bitmapImage.BeginInit();
+                bitmapImage.StreamSource = ms;
                 // OnLoad decodes the whole image during EndInit, so the stream can be closed once
                 // EndInit returns.
-                bi3.CacheOption = BitmapCacheOption.OnLoad;
-                bi3.EndInit();
+                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                bitmapImage.EndInit();
                 // Freezing makes the image usable from threads other than the one that created it.
-                bi3.Freeze();
+                bitmapImage.Freeze();
             }
             finally
             {
                 ms.Close();
                 ms.Dispose();
             }
-            return bi3;
+            return bitmapImage;
         }
         /// <summary>
         /// isClose=false is used when switching between shares; the share flag stays set, and the
