@@ -168,7 +168,7 @@ namespace NORVITRO.ViewModels.Conference
         
         private async Task UpdateParticipantList(IDorriVoParticipant participant, bool movedToAudience)
         {
-            DorriVoGetParticipant participant2 = null;
+            DorriVoGetParticipant mappedParticipant = null;
 
             if(!ViewModel.IsRoomSwitch)
             {
@@ -183,14 +183,14 @@ namespace NORVITRO.ViewModels.Conference
             // The entry is read before removal, so a participant moved to the audience can be
             // re-added with its type changed to Audience.
             if (ViewModel.ParticipantMap.ContainsKey(participant.GetId()))
-                participant2 = ViewModel.ParticipantMap.Get(participant.GetId());
+                mappedParticipant = ViewModel.ParticipantMap.Get(participant.GetId());
 
             ViewModel.ParticipantMap.Remove(participant.GetId());
 
-            if (movedToAudience && participant2 != null)
+            if (movedToAudience && mappedParticipant != null)
             {
-                participant2.participantType = Constants.Audience;
-                ViewModel.ParticipantMap.Add(participant2);
+                mappedParticipant.participantType = Constants.Audience;
+                ViewModel.ParticipantMap.Add(mappedParticipant);
             }
 
             // Make sure local participant count gets updated
