@@ -906,12 +906,12 @@ namespace DorriVo.ModelLayer.Chat
             }
             // A null or error response becomes a failed status. Otherwise the response URLs are
             // mapped into an Attachments object for sharing.
-            return ValidateUploadResponse(fileUploadResult, out AttachmentUploadStatusModel attachmentUploadStatusModel1) ? attachmentUploadStatusModel1 : ShareFile(fileUploadResult, fileLength);
+            return ValidateUploadResponse(fileUploadResult, out AttachmentUploadStatusModel uploadStatus) ? uploadStatus : ShareFile(fileUploadResult, fileLength);
         }
 
-        private static bool ValidateUploadResponse(FileUploadResponseModel fileUploadResult, out AttachmentUploadStatusModel attachmentUploadStatusModel1)
+        private static bool ValidateUploadResponse(FileUploadResponseModel fileUploadResult, out AttachmentUploadStatusModel uploadStatus)
         {
-            attachmentUploadStatusModel1 = null;
+            uploadStatus = null;
             AttachmentUploadStatusModel attachmentUploadStatusModel = new AttachmentUploadStatusModel();
 
             if (fileUploadResult != null && !fileUploadResult.HasError) return false;
@@ -923,7 +923,7 @@ namespace DorriVo.ModelLayer.Chat
                 attachmentUploadStatusModel.ErrorCode = fileUploadResult.ErrorCode;
             }
 
-            attachmentUploadStatusModel1 = attachmentUploadStatusModel;
+            uploadStatus = attachmentUploadStatusModel;
             return true;
         }
 
