@@ -52,8 +52,8 @@ namespace NORVITRO.Services
 
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
-                    string result1 = await response.Content.ReadAsStringAsync();
-                    result.Data = JsonConvert.DeserializeObject<AppConfig>(result1);
+                    string json = await response.Content.ReadAsStringAsync();
+                    result.Data = JsonConvert.DeserializeObject<AppConfig>(json);
 
                     // Default backgrounds are cached even when the config call fails, using the
                     // built-in defaults, so the picker always has local images to show.
@@ -126,9 +126,9 @@ namespace NORVITRO.Services
                 // falling back to the default background images.
                 if (response?.Content != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
-                    string result1 = await response.Content?.ReadAsStringAsync();
+                    string json = await response.Content?.ReadAsStringAsync();
 
-                    result.Data = JsonConvert.DeserializeObject<AppConfig>(result1);
+                    result.Data = JsonConvert.DeserializeObject<AppConfig>(json);
 
                     DownloadWhatNewGifImages(result.Data);
 
@@ -170,8 +170,8 @@ namespace NORVITRO.Services
 
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
-                    string result1 = await response.Content.ReadAsStringAsync();
-                    result.Data = JsonConvert.DeserializeObject<TenantConfig>(result1);
+                    string json = await response.Content.ReadAsStringAsync();
+                    result.Data = JsonConvert.DeserializeObject<TenantConfig>(json);
                 }
                 else
                 {
@@ -216,8 +216,8 @@ namespace NORVITRO.Services
 
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
-                    string result1 = await response.Content.ReadAsStringAsync();
-                    JObject jResult = JObject.Parse(result1);
+                    string json = await response.Content.ReadAsStringAsync();
+                    JObject jResult = JObject.Parse(json);
                     if (jResult["backend"] != null)
                         result.Data = jResult["backend"].ToString();
                 }
@@ -255,8 +255,8 @@ namespace NORVITRO.Services
 
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
-                    string result1 = await response.Content.ReadAsStringAsync();
-                    result.Data = JsonConvert.DeserializeObject<StaticApiConfig>(result1);
+                    string json = await response.Content.ReadAsStringAsync();
+                    result.Data = JsonConvert.DeserializeObject<StaticApiConfig>(json);
                 }
                 else
                 {
