@@ -198,11 +198,11 @@ namespace NORVITRO.Services
 
                 Logger.Instance.Info(entityIdentification, $"Started API:{URL}", true, "GetChatMessagesByThreadId");
 
-                HttpResponseMessage response1 = await client.GetAsync(URL, "GetChatMessagesByThreadId", "GetChatMessagesByThreadId");
+                HttpResponseMessage response = await client.GetAsync(URL, "GetChatMessagesByThreadId", "GetChatMessagesByThreadId");
 
                 // The helper returns the same instance it was given, so assigning it back changes
                 // nothing. It also means result is already the right object for the catch block.
-                result = await ParseChatMessageByThreadIdResponseAsync(response1, result);
+                result = await ParseChatMessageByThreadIdResponseAsync(response, result);
             }
             catch (Exception ex)
             {
