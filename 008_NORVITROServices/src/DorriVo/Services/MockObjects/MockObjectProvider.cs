@@ -76,20 +76,20 @@ namespace DorriVo.Services.MockObjects
             {
                 // Changing the status of the random participant
                 int number = random.Next(0, _participants.Count - 1);
-                int number2 = 0;
+                int index = 0;
                 for (int counter = 0; counter < number; counter++)
                 {
-                    number2 = random.Next(counter, _participants.Count -1);
-                    _participants[number2].cameraStatus = !_participants[number2].cameraStatus;
-                    _participants[number2].micStatus = !_participants[number2].micStatus;
+                    index = random.Next(counter, _participants.Count -1);
+                    _participants[index].cameraStatus = !_participants[index].cameraStatus;
+                    _participants[index].micStatus = !_participants[index].micStatus;
                 }
 
                 // Remove participants and add participants
                 number = random.Next(0, 10);
                 for (int counter = 0; counter < number; counter++)
                 {
-                    number2 = random.Next(0, _participants.Count - 1);
-                    _participants.RemoveAt(number2);
+                    index = random.Next(0, _participants.Count - 1);
+                    _participants.RemoveAt(index);
                 }
 
                 number = random.Next(0, 10);
