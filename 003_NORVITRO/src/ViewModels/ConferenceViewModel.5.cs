@@ -62,7 +62,7 @@ namespace NORVITRO.ViewModels
             {
                 if (!string.IsNullOrEmpty(message))
                 {
-                    var message1 = new VidyoMessage
+                    var vidyoMessage = new VidyoMessage
                     {
                         type = "PublicChat",
                         message = message,
@@ -71,7 +71,7 @@ namespace NORVITRO.ViewModels
                         agoraShareUid = _screenShareModel.GetScreenShareDTO()?.agoraUid.ToString(),
                         shareParticipantId = shareParticipantId,
                     };
-                    SendMessageToConnectedClient(message1);
+                    SendMessageToConnectedClient(vidyoMessage);
                 }
             }
             catch (Exception ex)
