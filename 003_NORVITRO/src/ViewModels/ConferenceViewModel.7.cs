@@ -502,16 +502,16 @@ namespace NORVITRO.ViewModels
                 {
                     // With AutoDisconnect, CallJoined(true) is skipped and a completed true task
                     // stands in its place so WhenAll still has four tasks.
-                    var t1 = AutoDisconnect ? Task.FromResult<bool>(true) : _conferenceModel.CallJoined(true);
-                    var t2 = _conferenceModel.LeaveConference(RoomDetails, EndType, AutoDisconnect, IsCoHost, IsBreakoutSessionProgress);
-                    var t3 = UpdateCurrentParticipant(CurrentParticipant, true, true);
+                    var disconnectTask = AutoDisconnect ? Task.FromResult<bool>(true) : _conferenceModel.CallJoined(true);
+                    var leaveTask = _conferenceModel.LeaveConference(RoomDetails, EndType, AutoDisconnect, IsCoHost, IsBreakoutSessionProgress);
+                    var participantUpdateTask = UpdateCurrentParticipant(CurrentParticipant, true, true);
                     // Live streams are stopped only when no other co-host remains and the current
                     // participant is host or co-host. CurrentParticipant must be non-null when
                     // IsLiveStreaming is true.
-                    var t4 = !IsAnyCoHost && HostControlsVM.IsLiveStreaming && (CurrentParticipant.isCoHost || CurrentParticipant.isHost) ? HostControlsVM.EndCallStoppedLivesStreams() : Task.FromResult<bool>(true);
+                    var stopStreamsTask = !IsAnyCoHost && HostControlsVM.IsLiveStreaming && (CurrentParticipant.isCoHost || CurrentParticipant.isHost) ? HostControlsVM.EndCallStoppedLivesStreams() : Task.FromResult<bool>(true);
                     // The four calls run concurrently. WhenAll waits for all of them and then
                     // rethrows one failure, which the catch below only logs.
-                    await Task.WhenAll(t1, t2, t3, t4);
+                    await Task.WhenAll(disconnectTask, leaveTask, participantUpdateTask, stopStreamsTask);
                 }
             }
             catch (Exception ex)
