@@ -377,7 +377,7 @@ namespace NORVITRO.ViewModels.Contacts
                 ResetVisibiltyFlags();
                 IsGroupsTabVisible = _displayGroupModel != null;
                 IsGroupsEmptyVisible = !IsGroupsTabVisible;
-                IsOngoingCall();
+                UpdateDisplayGroupFlags();
                 UpdateDisplayMembers();
                 UpdateGroupsMoreOptions(DisplayGroupModel);
                 RaisePropertyChanged("DisplayGroupModel");
@@ -540,7 +540,7 @@ namespace NORVITRO.ViewModels.Contacts
         /// Runs from the DisplayGroupModel setter, so it reads the backing field directly to avoid
         /// re-entering the setter.
         /// </summary>
-        private void IsOngoingCall()
+        private void UpdateDisplayGroupFlags()
         {
             if (_displayGroupModel == null)
             {
