@@ -318,7 +318,7 @@ namespace NORVITRO.ViewModels.DashBoard
 
         public ICommand ListingScheduleMeetingComamnd => new RelayCommand(() => { OpenScheduleMeetingMethod(true); });
 
-        public ICommand IsVideoComamnd => new RelayCommand(IsVideoSelected);
+        public ICommand IsVideoComamnd => new RelayCommand(ToggleVideo);
         public ICommand ShowUpdateCommand => new RelayCommand(ShowUpdateMethod);
 
         public ICommand ProfilePicPopUpComamnd { get; set; }
@@ -633,7 +633,7 @@ namespace NORVITRO.ViewModels.DashBoard
             }
         }
 
-        private void IsVideoSelected()
+        private void ToggleVideo()
         {
             IsVideo = !IsVideo;
         }
