@@ -261,7 +261,7 @@ namespace NORVITRO.ViewModels
             {
                 link = value;
                 // SetPin writes the backing field directly, so the Pin setter's IsChanged
-                // calculation and change notification do not run here. IsValidUrl below
+                // calculation and change notification do not run here. ValidateLink below
                 // recalculates IsChanged instead.
                 if (!string.IsNullOrEmpty(value) && Link.Contains(Constants.PinQueryName))
                 {
@@ -270,7 +270,7 @@ namespace NORVITRO.ViewModels
 
                 RaisePropertyChanged("Link");
 
-                IsValidUrl();
+                ValidateLink();
 
                 // Recent-meeting search runs only for a signed-in, non-guest user with a non-blank
                 // link.
@@ -1126,7 +1126,7 @@ namespace NORVITRO.ViewModels
             }
         }
 
-        private void IsValidUrl()
+        private void ValidateLink()
         {
             // Clearing the link also clears Pin through its setter, which recomputes IsChanged and
             // notifies the view.
