@@ -194,7 +194,7 @@ namespace NORVITRO.ViewModels
                     // These steps run in this order after the local participant exists. A refetch
                     // may be queued while a room switch is flagged, and the switch flag is cleared
                     // right afterwards.
-                    IsParticipantsReFetchRequired();
+                    RefetchParticipantsIfRequired();
                     IsRoomSwitchCompleted();
                     ResetDirectCallFlag();
                 }
@@ -422,7 +422,7 @@ namespace NORVITRO.ViewModels
             await BreakoutRoomCallback(isCurrentlyActive);
         }
 
-        private void IsParticipantsReFetchRequired()
+        private void RefetchParticipantsIfRequired()
         {
             if (IsRoomSwitch || ConfModel.IsIncomingCall)
             {
