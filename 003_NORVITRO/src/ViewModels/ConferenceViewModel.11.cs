@@ -195,7 +195,7 @@ namespace NORVITRO.ViewModels
                     // may be queued while a room switch is flagged, and the switch flag is cleared
                     // right afterwards.
                     RefetchParticipantsIfRequired();
-                    IsRoomSwitchCompleted();
+                    CompleteRoomSwitch();
                     ResetDirectCallFlag();
                 }
             }
@@ -437,7 +437,7 @@ namespace NORVITRO.ViewModels
             }
         }
 
-        private void IsRoomSwitchCompleted()
+        private void CompleteRoomSwitch()
         {
             // Runs only once per switch, because the flag is reset below.
             if (IsRoomSwitch == false)
