@@ -191,28 +191,28 @@ namespace NORVITRO.Utilities
                 using (RegistryKey ndpKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default)
                            .OpenSubKey(@"Software\Taltalix Platforms Limited\DorriVo"))
                 {
-                    IsMsiInstalled(ndpKey , RegistryHive.LocalMachine , RegistryView.Default);
+                    CheckMsiInstallKey(ndpKey , RegistryHive.LocalMachine , RegistryView.Default);
                 }
 
                 // And here is what you'll get in 64 bit code (64 bit hive).
                 using (RegistryKey ndpKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64)
                            .OpenSubKey(@"Software\Taltalix Platforms Limited\DorriVo"))
                 {
-                    IsMsiInstalled(ndpKey , RegistryHive.LocalMachine , RegistryView.Registry64);
+                    CheckMsiInstallKey(ndpKey , RegistryHive.LocalMachine , RegistryView.Registry64);
                 }
 
                 // So in 32 bit code this is what you'll get (32 bit hive):
                 using (RegistryKey ndpKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default)
                            .OpenSubKey(@"Software\Taltalix Platforms Limited\DorriVo"))
                 {
-                    IsMsiInstalled(ndpKey , RegistryHive.CurrentUser , RegistryView.Registry64);
+                    CheckMsiInstallKey(ndpKey , RegistryHive.CurrentUser , RegistryView.Registry64);
                 }
 
                 // And here is what you'll get in 64 bit code (64 bit hive).
                 using (RegistryKey ndpKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64)
                            .OpenSubKey(@"Software\Taltalix Platforms Limited\DorriVo"))
                 {
-                    IsMsiInstalled(ndpKey , RegistryHive.CurrentUser , RegistryView.Registry64);
+                    CheckMsiInstallKey(ndpKey , RegistryHive.CurrentUser , RegistryView.Registry64);
                 }
             }
             catch (Exception ex)
@@ -222,7 +222,7 @@ namespace NORVITRO.Utilities
             }
         }
 
-        private static void IsMsiInstalled(RegistryKey ndpKey, RegistryHive registryHive, RegistryView registryView)
+        private static void CheckMsiInstallKey(RegistryKey ndpKey, RegistryHive registryHive, RegistryView registryView)
         {
             // Once a match is recorded, later keys are ignored, so the call order in MsiInstalled
             // decides which key wins.
@@ -236,8 +236,8 @@ namespace NORVITRO.Utilities
             if (Directory.Exists(registryValue))
             {
                 var currentProcessPath = GlobalVariables.Instance.AssemblyDirectoryPath.Trim();
-                Logger.Instance.Info(_entityIdentification, $"Registry Key Path : {registryValue} ", true, nameof(IsMsiInstalled));
-                Logger.Instance.Info(_entityIdentification, $"Current Process  Path : {currentProcessPath} ", true, nameof(IsMsiInstalled));
+                Logger.Instance.Info(_entityIdentification, $"Registry Key Path : {registryValue} ", true, nameof(CheckMsiInstallKey));
+                Logger.Instance.Info(_entityIdentification, $"Current Process  Path : {currentProcessPath} ", true, nameof(CheckMsiInstallKey));
 
                 // Case-sensitive substring test: the registered path must contain this process's
                 // directory.
@@ -245,7 +245,7 @@ namespace NORVITRO.Utilities
                 // InstallType is recorded whenever the directory exists, even if the path test
                 // fails, so a later key can replace it.
                 GlobalVariables.Instance.InstallType = installTypeValue;
-                Logger.Instance.Info(_entityIdentification, $"Current Process  Path : {currentProcessPath} InstallType {installTypeValue} registryHive {registryHive} registryView {registryView}", true, nameof(IsMsiInstalled));
+                Logger.Instance.Info(_entityIdentification, $"Current Process  Path : {currentProcessPath} InstallType {installTypeValue} registryHive {registryHive} registryView {registryView}", true, nameof(CheckMsiInstallKey));
             }
         }
 
