@@ -1183,7 +1183,7 @@ namespace NORVITRO.ViewModels.Conference
         /// server only after more than 7 consecutive mismatches, so brief disagreements are
         /// ignored.
         /// </summary>
-        public void IsLiveStreamingCheck(DorriVoParticipants data)
+        public void SyncLiveStreamingStatus(DorriVoParticipants data)
         {
             if (!GetLiveStreamingFallbackValue())
             {

@@ -1453,7 +1453,7 @@ namespace NORVITRO.ViewModels.Conference
                 // These two calls run after every fetch that reaches the server, whether or not
                 // the list changed.
                 Context.UpdatePipActiveSpeaker();
-                Context.HostControlsVM.IsLiveStreamingCheck(serviceResult?.Data);
+                Context.HostControlsVM.SyncLiveStreamingStatus(serviceResult?.Data);
                 serviceResult = null;
             }
             catch (Exception ex)
