@@ -469,9 +469,9 @@ namespace NORVITRO.ViewModels
         public int GetParticipantCount()
         {
             // The fixed DorriVoConstant.ParticipantCount is returned whenever the participant map
-            // is not null or client profiles are unsupported. The speakers count is used only when
-            // the map reports null and profiles are supported.
-            return !ParticipantMap.IsParticipantsMapNull() || !IsClientProfileSupported ? DorriVoConstant.ParticipantCount : ParticipantMap.SpeakersCount();
+            // has not been created yet or client profiles are unsupported. The speakers count is
+            // used only when the map exists and profiles are supported.
+            return !ParticipantMap.HasParticipantsMap() || !IsClientProfileSupported ? DorriVoConstant.ParticipantCount : ParticipantMap.SpeakersCount();
         }
 
         #endregion

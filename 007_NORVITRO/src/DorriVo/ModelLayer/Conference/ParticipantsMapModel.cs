@@ -316,11 +316,10 @@ namespace DorriVo.ModelLayer.Conference
             }
         }
 
-        public bool IsParticipantsMapNull()
+        public bool HasParticipantsMap()
         {
             lock (_lock)
             {
-                // Returns true when the map exists.
                 return _participantsMap != null;
             }
         }

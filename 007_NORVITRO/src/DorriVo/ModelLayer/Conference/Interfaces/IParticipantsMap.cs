@@ -83,14 +83,14 @@ namespace DorriVo.ModelLayer.Conference.Interfaces
         KeyValuePair<string, DorriVoGetParticipant> FetchParticipant(string userId);
         void UpdateParticipant(DorriVoGetParticipant participant);
         /// <summary>
-        /// Creates the map; IsParticipantsMapNull reports whether that has happened yet.
+        /// Creates the map; HasParticipantsMap reports whether that has happened yet.
         /// </summary>
         void InitializeMap();
         /// <summary>
         /// Counts entries for userId, which can be more than one.
         /// </summary>
         int FetchParticipantCount(string userId);
-        bool IsParticipantsMapNull();
+        bool HasParticipantsMap();
         int ParticipantsCount();
         /// <summary>
         /// Picks, among entries for userId, one chosen by join time.
