@@ -463,8 +463,9 @@ namespace NORVITRO.ViewModels
                     DorriVo.Common.Properties.Resources.strNetworkError, DorriVo.Common.Properties.Resources.strRetry,
                     DorriVo.Common.Properties.Resources.strMeetingLeaveLabel);
 
-                // Yes is the Retry button as passed to the dialog, yet it ends the call as a lost
-                // connection with no second dialog; any other answer leaves the timer running.
+                // Yes is the Leave button (the second one): it ends the call as a lost connection
+                // with no second dialog. Retry (the first button) answers No; it and any other
+                // answer leave the timer running.
                 if (dialogResult == DorriVo.Entities.Enums.DialogResult.Yes)
                 {
                     ViewModel.CleanupAgoraReconnectTimer();
