@@ -195,9 +195,9 @@ namespace NORVITRO.Converters
 
             if (presenceModelDetails == null)
 
-                return (Brush)(new SolidColorBrush(Colors.White));
+                return new SolidColorBrush(Colors.White);
             else
-                return (Brush)colorIndicator;
+                return colorIndicator;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

@@ -297,7 +297,7 @@ namespace NORVITRO.ViewModels
                 UserProfileModel userProfile = new UserProfileModel(updatedUserData.FullName,
                     updatedUserData.email, updatedUserData.phoneNo, updatedUserData.avatar,
                     false, EntityUtility.GetInitialsFromName(updatedUserData.FullName, false),
-                    (Brush)EntityUtility.GetRandomColourForEllipse(updatedUserData.FullName));
+                    EntityUtility.GetRandomColourForEllipse(updatedUserData.FullName));
                 MessengerInstance.Send(userProfile);
             }
         }

@@ -504,7 +504,7 @@ namespace NORVITRO.ViewModels.Contacts
             foreach (var members in DisplayGroupModel.Members)
             {
                 members.Initials = EntityUtility.GetInitialsFromName(members?.Name);
-                members.FillBrush = (Brush)EntityUtility.GetRandomColourForEllipse(members?.Name);
+                members.FillBrush = EntityUtility.GetRandomColourForEllipse(members?.Name);
                 // UserId must be non-null for every member, or Equals throws and the whole loop
                 // stops; GroupsSelectedMethod catches and logs the exception.
                 members.IsLoginUser = members.UserId.Equals(GlobalInstance.UserProfile?._id);
