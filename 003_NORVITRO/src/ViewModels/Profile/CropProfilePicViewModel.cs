@@ -107,8 +107,8 @@ namespace NORVITRO.ViewModels.Profile
                 using (Image fromFile = Image.FromFile(this.FilePath))
                 using (Bitmap resizedImage = this.GetResizedImage(fromFile))
                 {
-                    using (Graphics graphics = Graphics.FromImage((Image)bitmap))
-                        graphics.DrawImage((Image)resizedImage, new Rectangle(0, 0, bitmap.Width, bitmap.Height), destRect, GraphicsUnit.Pixel);
+                    using (Graphics graphics = Graphics.FromImage(bitmap))
+                        graphics.DrawImage(resizedImage, new Rectangle(0, 0, bitmap.Width, bitmap.Height), destRect, GraphicsUnit.Pixel);
                     string filename = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ProfilePic.png");
                     bitmap.Save(filename);
                 }
