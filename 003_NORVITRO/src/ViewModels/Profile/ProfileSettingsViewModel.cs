@@ -143,7 +143,7 @@ namespace NORVITRO.ViewModels.Profile
                 {
                     await this.DialogService.ShowOkDialog(Resources.StrFirstnameMinimucharacter, Resources.SettingsLabel);
                 }
-                else if (!((IEnumerable<char>)this.FirstName).All<char>(new Func<char, bool>(char.IsLetterOrDigit)))
+                else if (!this.FirstName.All<char>(new Func<char, bool>(char.IsLetterOrDigit)))
                 {
                     await this.DialogService.ShowOkDialog(Resources.StrFirstnameAlphaNumaric, Resources.SettingsLabel);
                 }
@@ -152,7 +152,7 @@ namespace NORVITRO.ViewModels.Profile
                 {
                     await this.DialogService.ShowOkDialog(Resources.StrLastnameMinimucharacter, Resources.SettingsLabel);
                 }
-                else if (!string.IsNullOrEmpty(this.LastName) && !((IEnumerable<char>)this.LastName).All<char>(new Func<char, bool>(char.IsLetterOrDigit)))
+                else if (!string.IsNullOrEmpty(this.LastName) && !this.LastName.All<char>(new Func<char, bool>(char.IsLetterOrDigit)))
                 {
                     await this.DialogService.ShowOkDialog(Resources.strLastNameShouldBeAlphaNumeric, Resources.SettingsLabel);
                 }
