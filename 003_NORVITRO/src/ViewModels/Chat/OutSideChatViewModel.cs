@@ -961,7 +961,7 @@ namespace NORVITRO.ViewModels.Chat
 
         public ICommand OpenPreviewCommand => new RelayCommand<object>(s =>
         {
-            OpenPreviewMethod((object)s, SelectedChatThread?.Id);
+            OpenPreviewMethod(s, SelectedChatThread?.Id);
         });
 
         public ICommand CloseUploadingCommand => new RelayCommand(CloseUploadingMethod);
