@@ -233,7 +233,7 @@ namespace NORVITRO.ViewModels
             // The server call runs when the target is currently unmuted (so it gets muted), when
             // the target is this user, or when force mute is on; otherwise only the private
             // message asks the participant to unmute themselves.
-            if (selectedParticipant.IsAudioStatus || (((ProfilePicInfo)selectedParticipant).UserId == GlobalInstance.UserProfile?._id || this.HostControlsVM.IsForceMuted))
+            if (selectedParticipant.IsAudioStatus || (selectedParticipant.UserId == GlobalInstance.UserProfile?._id || this.HostControlsVM.IsForceMuted))
             {
                 // The last argument is the new mute state, the inverse of the current audio flag,
                 // so an unmuted participant is sent true.

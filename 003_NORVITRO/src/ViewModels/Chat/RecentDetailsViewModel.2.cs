@@ -43,7 +43,7 @@ namespace NORVITRO.ViewModels.Chat
 
             string text = JumpToSearchText.Trim();
             var found = GlobalInstance.AllChatMessagesModelList?
-                .Where(x => ((ProfilePicInfo)x).Name?.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+                .Where(x => x.Name?.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
                 .ToList() ?? new List<ChatThreadDto>();
             SearchThreadCollection = new ObservableCollection<ChatThreadDto>(found);
             NoSearchResults = found.Count == 0;
@@ -90,7 +90,7 @@ namespace NORVITRO.ViewModels.Chat
             return new UserNodeModel
             {
                 _id = member.Id,
-                name = ((ProfilePicInfo)member).Name,
+                name = member.Name,
                 status = member.Status,
                 email = member.Email,
                 phoneNo = UiUtility.GetConvertMobileNo(member.PhoneNo),

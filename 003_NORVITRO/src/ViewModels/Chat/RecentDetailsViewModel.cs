@@ -110,10 +110,10 @@ namespace NORVITRO.ViewModels.Chat
                 _selectedChatThread = value;
                 if (value != null)
                 {
-                    Logger.Instance.Info(_entityIdentification, $"Selected chat thread, id:{value.Id}, name:{((ProfilePicInfo)value).Name},{GAConstants.GA_Email}:{value.Email}", isLogInRelease: true, methodName: nameof(SelectedChatThread));
+                    Logger.Instance.Info(_entityIdentification, $"Selected chat thread, id:{value.Id}, name:{value.Name},{GAConstants.GA_Email}:{value.Email}", isLogInRelease: true, methodName: nameof(SelectedChatThread));
                     SelectedChatItemMethod();
                     var user = value.Members.FirstOrDefault(x => x.Id != GlobalInstance.UserProfile._id);
-                    Logger.Instance.Info(_entityIdentification, $"Selected chat thread, id:{value.Id}, user id:{user?.Id}, name:{((ProfilePicInfo)value).Name},{GAConstants.GA_Email}:{value.Email}", isLogInRelease: true, methodName: nameof(SelectedChatThread));
+                    Logger.Instance.Info(_entityIdentification, $"Selected chat thread, id:{value.Id}, user id:{user?.Id}, name:{value.Name},{GAConstants.GA_Email}:{value.Email}", isLogInRelease: true, methodName: nameof(SelectedChatThread));
                     if (GlobalInstance.AppConfig != null && GlobalInstance.AppConfig.multiDeviceCallSupport)
                     {
                         // A meeting for this group counts as ongoing when its start and end times

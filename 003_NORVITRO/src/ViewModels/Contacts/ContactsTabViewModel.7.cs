@@ -57,7 +57,7 @@ namespace NORVITRO.ViewModels.Contacts
                 await _directCallingModel.InitiateGroupCallAsync(DialogService, groupData, !isVideo, "Recents");
                 return;
             }
-            await _directCallingModel.StartConferenceMethod(DialogService, !isVideo, "Recents", ((ProfilePicInfo)SelectedRecentCallHistory).Name);
+            await _directCallingModel.StartConferenceMethod(DialogService, !isVideo, "Recents", SelectedRecentCallHistory.Name);
         }
     }
 }
