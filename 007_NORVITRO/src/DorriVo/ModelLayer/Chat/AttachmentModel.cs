@@ -284,7 +284,7 @@ namespace DorriVo.ModelLayer.Chat
 
                             GetFileLinks(attachments, model);
                             model.CanDelete = messageDetail.createdBy == GlobalInstance.UserProfile?._id;
-                            ((ProfilePicInfo)model).ContextMenuCollection = GetAttachmentContextMenuCollection(messageDetail.createdBy == GlobalInstance.UserProfile?._id, messageDetail._id);
+                            model.ContextMenuCollection = GetAttachmentContextMenuCollection(messageDetail.createdBy == GlobalInstance.UserProfile?._id, messageDetail._id);
                         }
                         catch (Exception ex)
                         {
