@@ -112,7 +112,7 @@ namespace NORVITRO.ViewModels {
             if (result != null && result.Data) {
                 if (ParticipantMap.ContainsKey(selectedParticipant?.Uri)) {
                     DorriVo.Entities.Ui.DorriVoGetParticipant participant = ParticipantMap.Get(selectedParticipant.Uri);
-                    ((DorriVo.Entities.Ui.DorriVoParticipant)participant).cameraStatus = !selectedParticipant.IsVideoStatus;
+                    participant.cameraStatus = !selectedParticipant.IsVideoStatus;
                 }
             }
         }
