@@ -214,14 +214,14 @@ namespace NORVITRO.Views.Conference
                     // recent popup draws on top.
                     if (_overlayWindow != null)
                     {
-                        _overlayWindow.grdOverlay.Children.Add(uControl as UserControl);
+                        _overlayWindow.grdOverlay.Children.Add(uControl);
                     }
                     else
                     {
                         _viewModel.OpenOverlayViewMethod();
                         _overlayWindow = new OverlayWindow();
                         _overlayWindow.DataContext = _viewModel;
-                        _overlayWindow.grdOverlay.Children.Add(uControl as UserControl);
+                        _overlayWindow.grdOverlay.Children.Add(uControl);
                         _overlayWindow.Height = _viewModel.ConfWindow.ActualHeight;
                         _overlayWindow.Width = _viewModel.ConfWindow.ActualWidth;
                         // A maximized WPF window reports its restore position in Left and Top, so
