@@ -56,7 +56,7 @@ namespace NORVITRO.ViewModels.Webinar
         {
             // Posted through the dispatcher so the stop message arrives on the UI thread; if no
             // Application exists the call is skipped.
-            App.Current?.Dispatcher.BeginInvoke((Delegate)(Action)(() => Messenger.Default.Send(new PlayMedia()
+            App.Current?.Dispatcher.BeginInvoke((Action)(() => Messenger.Default.Send(new PlayMedia()
             {
                 Start = false
             })));
