@@ -144,7 +144,7 @@ namespace NORVITRO.Services
                     request = AddParametersToUploadZipFileRequest(request);
 
                     logClient.UserAgent = "DorriVoWindows";
-                    var restResponse = await logClient.ExecutePostTaskAsync(request) as IRestResponse;
+                    var restResponse = await logClient.ExecutePostTaskAsync(request);
                     response = ParseUploadZipFileResponse(restResponse, response);
                     // The zip is removed after any completed request, successful or not, so a
                     // failed upload is not retried with the same file.
