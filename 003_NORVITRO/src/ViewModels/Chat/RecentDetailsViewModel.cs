@@ -661,10 +661,7 @@ namespace NORVITRO.ViewModels.Chat
             {
                 
                 // The nullable comparison is true only when contacts is non-null and non-empty.
-                bool? response1 = globalSearchResponse.contacts?.Any();
-                bool response2 = true;
-                var res = response1 == response2;
-                if (res)
+                if (globalSearchResponse.contacts?.Any() == true)
                 {
                     foreach (var items in globalSearchResponse.contacts)
                     {
