@@ -25,8 +25,7 @@ namespace NORVITRO.Views.Settings
             ReportProblemViewModel dataContext = (ReportProblemViewModel)this.DataContext;
             dataContext.ProblemOccurredOn = this.Cld.SelectedDate;
             dataContext.CurrentDate = this.Cld.SelectedDate;
-            string text = String.Format("{0:dd/MM/yyyy}", dataContext.ProblemOccurredOn);
-            this.txtSelectedDate.Text = text;
+            this.txtSelectedDate.Text = String.Format("{0:dd/MM/yyyy}", dataContext.ProblemOccurredOn);
             // Resets the toggle so the calendar closes after a date is picked.
             dataContext.IsCalendarToggleClicked = false;
         }
