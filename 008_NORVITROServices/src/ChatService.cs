@@ -141,7 +141,7 @@ namespace NORVITRO.Services
                 // Threads are fetched in fixed pages of 100. The offset is 100 times the
                 // zero-based page, so page 2 asks for limit=100&offset=200. A negative page gives
                 // a negative offset.
-                uri = $"{uri}?limit={100}&offset={100 * page}";
+                uri = $"{uri}?limit={Constants.ChatsSize}&offset={Constants.ChatsSize * page}";
                 HttpResponseMessage response = await client.GetAsync(uri, "GetChatThreads", "GetChatThreads");
 
                 if (response != null && response.IsSuccessStatusCode)

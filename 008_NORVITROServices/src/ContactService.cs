@@ -48,7 +48,7 @@ namespace NORVITRO.Services
                 {
                     path = Constants.BaseEndPoint + Constants.PhoneContactsEndPoint;
                 }
-                path = $"{path}?limit={100}&offset={100 * page}";
+                path = $"{path}?limit={Constants.ContactsSize}&offset={Constants.ContactsSize * page}";
 
                 // The placeholder text "Search ..." counts as no search. The keyword is appended
                 // trimmed and escaped as a query value.

@@ -177,7 +177,7 @@ namespace NORVITRO.Services
                     return result;
 
                 uri = Constants.BaseEndPoint + Constants.GetGroupsDetailsEndPoint + "?limit="
-                    + 100 + "&offset=" + (100 * page);
+                    + Constants.GroupsSize + "&offset=" + (Constants.GroupsSize * page);
 
                 // The search box's "Search ..." placeholder counts as no search. A real keyword is
                 // trimmed before it is appended.

@@ -42,7 +42,7 @@ namespace NORVITRO.Services
                 if (string.IsNullOrEmpty(DorriVoConstant.Accesstoken))
                     return result;
                 uri = Constants.BaseEndPoint + Constants.ActiveVCRoomsEndPoint;
-                uri = uri + "?limit=" + 100 + "&offset=" + 100 * page;
+                uri = uri + "?limit=" + Constants.VcsSize + "&offset=" + Constants.VcsSize * page;
                 // The literal text "Search ..." counts as no keyword.
                 if (!string.IsNullOrWhiteSpace(searchText) && searchText != "Search ...")
                     uri += "&keyword=" + CommonUtility.EscapeQueryValue(searchText.Trim());
