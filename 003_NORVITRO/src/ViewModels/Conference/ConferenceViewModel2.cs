@@ -48,7 +48,7 @@ namespace NORVITRO.ViewModels.Conference
         private IDorriVoParticipant _localParticipant = null;
         private CameraToViewAssignmentManager _cameraToViewAssignmentManager;
         private IConferenceLayout _layout;
-        private const int MAX_REMOTE_USERS = 2147483647;
+        private const int MAX_REMOTE_USERS = int.MaxValue;
         private DeviceManager _currentInstance;
         private Dictionary<string, Timer> _reactionTimerMap;
         private bool _disableLayoutUpdate;
