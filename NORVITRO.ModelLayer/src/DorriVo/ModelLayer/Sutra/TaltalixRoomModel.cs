@@ -317,8 +317,14 @@ namespace DorriVo.ModelLayer.Sutra
                 // The selection is replaced, not appended, so only this room system is dialled.
                 BaseGlobalVariables.Instance.VCListSelected = new List<VcRoomNodesDto>();
                 BaseGlobalVariables.Instance.VCListSelected.Add(selectedVcs);
-                await _directCallingModel.StartConferenceMethod(_dialogService, true, "Contacts");
-                UpdateSuccessResponse();
+                if (await _directCallingModel.StartConferenceMethod(_dialogService, true, "Contacts"))
+                {
+                    UpdateSuccessResponse();
+                }
+                else
+                {
+                    UpdateGenralError();
+                }
             }
             catch (Exception e)
             {
