@@ -566,9 +566,7 @@ namespace NORVITRO.ViewModels.Contacts
                 // This runs after the directory and phone selections are copied but before the
                 // external and group-member ones. The blocks below can still overwrite Id, Name
                 // and picture.
-                AddNewChatThread(chatUser);
-
-                if (DisplayGroupModel is not null && DisplayGroupModel.SelectedMember is null && chatUser.Members.Count < 2)
+                if (!AddNewChatThread(chatUser))
                 {
                     return;
                 }
@@ -602,7 +600,7 @@ namespace NORVITRO.ViewModels.Contacts
             }
         }
 
-        private void AddNewChatThread(ChatThreadDto model)
+        private bool AddNewChatThread(ChatThreadDto model)
         {
             // This applies only when a whole group is on display with no single member picked. It
             // turns the thread into a group chat keyed by the group Id.
@@ -620,14 +618,15 @@ namespace NORVITRO.ViewModels.Contacts
 
                 model.ProfilePicture = DisplayGroupModel.ProfilePicture;
                 // A group chat needs at least two members besides the owner. With fewer, the
-                // dialog is shown and the method stops.
+                // dialog is shown and no chat is started.
                 if (model.Members.Count < 2)
                 {
                     _ = DialogService.ShowOkDialog(Resources.MinMembersForChat, Resources.MembersForChat);
-                    return;
+                    return false;
                 }
                 model.ProfilePicture = DisplayGroupModel.ProfilePicture;
             }
+            return true;
         }
 
         private void LogGoogleAnalytics(bool isGroupChat)
