@@ -302,7 +302,7 @@ namespace NORVITRO.Views.Conference
         {
             // Null or a different window when the overlay closes after the reference has already
             // been dropped. In that case the ID is not removed.
-            if (_overlayWindow != null && ReferenceEquals(sender, _overlayWindow))
+            if (ReferenceEquals(sender, _overlayWindow))
             {
                 _viewModel.GlobalInstance.UpdateExcludeWindowID(null, _overlayWindow.WindowID);
                 _overlayWindow = null;
