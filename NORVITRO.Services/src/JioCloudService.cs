@@ -540,14 +540,16 @@ namespace NORVITRO.Services
                             _serviceUtility.TrackGAEvent(eventCategory, eventAction);
                             return await ParseChunkedUploadSuccessResponseAsync(response, chunkedFileShare, eventCategory, eventAction, token);
 
-                        // On 401 the session is refreshed and the same chunk is sent again with
-                        // the same request model. There is no limit on retries, so a server that
+                        // On 401 the session is refreshed and the same chunk is sent again, its
+                        // request hash keyed again with the refreshed session token over the same
+                        // initiate timestamp. There is no limit on retries, so a server that
                         // keeps answering 401 keeps this loop going.
                         case HttpStatusCode.Unauthorized:
                             // Clearing this flag marks the cloud token as stale before the refresh
                             // runs.
                             DorriVoConstant.JiocloudTokenRefreshed = false;
                             await TaltalixCloudRefreshToken();
+                            chunkedFileShare.requestHash = ServiceUtility.GetStringSha256Hash(BaseGlobalVariables.Instance.JcId + "#" + chunkedFileShare.ChatThreadId + "#" + chunkedFileShare.fileCreatedDate, BaseGlobalVariables.Instance.SessoinToken);
                             _serviceUtility.TrackGAEvent(eventCategory, eventAction);
                             return await ChunkedUpload(chunkedFileShare, eventCategory, eventAction, token);
 
@@ -795,8 +797,8 @@ namespace NORVITRO.Services
 
         /// <summary>
         /// Each chunk repeats the hash and timestamp from initiate through requestHash and
-        /// fileCreatedDate. X-Offset, X-Chunk-Size and Content-MD5 must all describe the same slice
-        /// that is sent.
+        /// fileCreatedDate; after a 401 the hash is keyed again with the refreshed session.
+        /// X-Offset, X-Chunk-Size and Content-MD5 must all describe the same slice that is sent.
         /// </summary>
         private RestRequest AddHeadersToChunkedUploadRequest(string clientType, ChunkedFileRequestModel chunkedFileShare, RestRequest request)
         {

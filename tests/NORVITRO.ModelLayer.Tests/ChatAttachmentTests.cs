@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using DorriVo.Common;
 using DorriVo.Constant;
+using DorriVo.Entities;
 using DorriVo.Entities.DTOs.Chat;
 using DorriVo.Entities.RequestModels;
 using DorriVo.ModelLayer.Chat;
@@ -52,6 +53,8 @@ namespace NORVITRO.ModelLayer.Tests
             BaseGlobalVariables.Instance.JcId = null;
             BaseGlobalVariables.Instance.SessoinToken = null;
             BaseGlobalVariables.Instance.AuthorizationToken = null;
+            BaseGlobalVariables.Instance.UserProfile = null;
+            BaseGlobalVariables.Instance.DeviceUUid = null;
             Directory.Delete(_folder, true);
             _client.Dispose();
             _server.Dispose();
@@ -94,6 +97,29 @@ namespace NORVITRO.ModelLayer.Tests
             Assert.True(result.IsFileUploadSucceed);
             Assert.Equal(new[] { "k-1", "notes.txt", "http://127.0.0.1/f/k-1", "9" },
                 new[] { result.Attachments.fileID, result.Attachments.fileName, result.Attachments.downloadURL, result.Attachments.fileSize });
+        }
+
+        [Fact]
+        public async Task ChunkRefusedForAnExpiredSessionIsSentAgainWithItsHashKeyedByTheNewSession()
+        {
+            var file = Path.Combine(_folder, "big.bin");
+            File.WriteAllText(file, "chunk body");
+            Constants.TaltalixCloudBaseEndPoint = _server.Url;
+            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel();
+            BaseGlobalVariables.Instance.DeviceUUid = "device-1";
+            // 401 for the chunk; the refresh's clock read, encryption, login and session
+            // decryption; then 200 for the chunk sent again.
+            _server.Reply(401, "{}").Reply(200, "{}").Reply(200, "{\"result\":\"enc-1\"}")
+                .Reply(200, "{\"authToken\":{\"accessToken\":\"a-2\",\"refreshToken\":\"r-2\",\"encSessionToken\":\"es-2\"}}")
+                .Reply(200, "{\"result\":\"jc-1#session-2\"}").Reply(200, "{}");
+            var chunk = new ChunkedFileRequestModel { filePath = file, ChatThreadId = "t-1", chunkSize = 10, transactionId = "tx-1", fileCreatedDate = 1700000000000,
+                requestHash = ServiceUtility.GetStringSha256Hash("jc-1#t-1#1700000000000", "session-1") };
+
+            await new TaltalixCloudService(_client, new Mock<IServiceUtility>().Object).ChunkedUpload(chunk, "c", "a", CancellationToken.None);
+
+            var resent = _server.Requests.Last();
+            Assert.Equal("PUT", resent.Method);
+            Assert.Equal(ServiceUtility.GetStringSha256Hash("jc-1#t-1#1700000000000", "session-2"), resent.Headers["X-Request-Hash"]);
         }
 
         [Fact]

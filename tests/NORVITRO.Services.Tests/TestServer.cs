@@ -17,6 +17,7 @@ namespace NORVITRO.Services.Tests
         public class Request
         {
             public string Method, Path, Body, Authorization;
+            public System.Collections.Specialized.NameValueCollection Headers;
         }
 
         private readonly HttpListener _listener = new HttpListener();
@@ -61,7 +62,8 @@ namespace NORVITRO.Services.Tests
                         Method = context.Request.HttpMethod,
                         Path = context.Request.Url.PathAndQuery,
                         Body = reader.ReadToEnd(),
-                        Authorization = context.Request.Headers["Authorization"]
+                        Authorization = context.Request.Headers["Authorization"],
+                        Headers = new System.Collections.Specialized.NameValueCollection(context.Request.Headers)
                     });
                 }
                 var reply = _replies.TryDequeue(out var next) ? next : Tuple.Create(200, "{}");
