@@ -903,11 +903,14 @@ namespace NORVITRO.Services
                 case HttpStatusCode.Unauthorized:
                     DorriVoConstant.JiocloudTokenRefreshed = false;
                     await TaltalixCloudRefreshToken();
-                    // After a refresh the share is sent again with the caller's original hash and
-                    // timestamp. The hash was keyed with the session token that was in use before
-                    // the refresh.
-                    return await shareUploadedFile(fileSharingParametersModel.ObjectKey, fileSharingParametersModel.RequestHash, fileSharingParametersModel.DorrivoId,
-                        fileSharingParametersModel.TimeStamp, fileSharingParametersModel.EventCategory, fileSharingParametersModel.EventAction);
+                    // After a refresh the hash is computed again from a fresh server timestamp and
+                    // the new session token before the share is sent again, as in the download
+                    // retry. The caller's hash was keyed with the stale session.
+                    TimeSpan timeSpan = (await GetUtcDateTime()) - new DateTime(1970, 1, 1);
+                    var currentEpochMilliseconds = Convert.ToInt64(timeSpan.TotalMilliseconds).ToString();
+                    var requestHash = ServiceUtility.GetStringSha256Hash(BaseGlobalVariables.Instance.JcId + "#" + fileSharingParametersModel.DorrivoId + "#" + currentEpochMilliseconds, BaseGlobalVariables.Instance.SessoinToken);
+                    return await shareUploadedFile(fileSharingParametersModel.ObjectKey, requestHash, fileSharingParametersModel.DorrivoId,
+                        currentEpochMilliseconds, fileSharingParametersModel.EventCategory, fileSharingParametersModel.EventAction);
 
                 default:
                     result.HasError = true;

@@ -123,6 +123,24 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task ShareRefusedForAnExpiredSessionIsSentAgainWithAHashKeyedByTheNewSession()
+        {
+            Constants.TaltalixCloudBaseEndPoint = _server.Url;
+            BaseGlobalVariables.Instance.UserProfile = new UserProfileResponseNodeModel();
+            BaseGlobalVariables.Instance.DeviceUUid = "device-1";
+            // 401 for the share; the refresh's replies as above; a clock read; then 201.
+            _server.Reply(401, "{}").Reply(200, "{}").Reply(200, "{\"result\":\"enc-1\"}")
+                .Reply(200, "{\"authToken\":{\"accessToken\":\"a-2\",\"refreshToken\":\"r-2\",\"encSessionToken\":\"es-2\"}}")
+                .Reply(200, "{\"result\":\"jc-1#session-2\"}").Reply(200, "{}").Reply(201, "{}");
+
+            await new TaltalixCloudService(_client, new Mock<IServiceUtility>().Object).shareUploadedFile("k-1",
+                ServiceUtility.GetStringSha256Hash("jc-1#dv-1#1700000000000", "session-1"), "dv-1", "1700000000000", "c", "a");
+
+            var resent = _server.Requests.Last();
+            Assert.Equal(ServiceUtility.GetStringSha256Hash("jc-1#dv-1#" + resent.Headers["X-Current-Timestamp"], "session-2"), resent.Headers["X-Request-Hash"]);
+        }
+
+        [Fact]
         public async Task DownloadSavesTheFileAndANameTakenAlreadyGetsANumberedCopy()
         {
             _server.Reply(200, "{}").Reply(200, "first").Reply(200, "{}").Reply(200, "second");
