@@ -280,7 +280,9 @@ namespace ObreNex
                 {
                     StopConnectorTimer();
                     _screenShareLog.MediaInfo(entityIdentification, $"Attempt Number {_connectCount} of AgoraConnectorJoinChannel failed because of timeout.");
-                    OnJoinChannelFailureEvent();
+                    // Reported directly: OnJoinChannelFailureEvent acts only while Idle, which
+                    // this branch never is.
+                    NotifyScreenShareError();
                 }
                 else
                 {
