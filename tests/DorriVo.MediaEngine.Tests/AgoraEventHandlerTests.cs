@@ -1,4 +1,6 @@
 using agora.rtc;
+using DorriVo.Entities.Enums;
+using DorriVo.MediaEngine.Conference;
 using DorriVo.MediaEngine.Conference.Agora;
 using Xunit;
 
@@ -64,6 +66,15 @@ namespace DorriVo.MediaEngine.Tests
 
             remote.LeaveChannel();
             Assert.Equal("left 22 audience:False quit:True", listeners.Next());
+        }
+
+        [Theory]
+        [InlineData(REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_MUTED, DorriVoDeviceState.DorriVoDevicestatePaused)]
+        [InlineData(REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_UNMUTED, DorriVoDeviceState.DorriVoDevicestateResumed)]
+        public void AMuteReasonMapsToTheStateTheHandlerReportsForIt(REMOTE_AUDIO_STATE_REASON reason, DorriVoDeviceState state)
+        {
+            // Paused is muted and Resumed unmuted, as OnRemoteAudioStateChanged reports them above.
+            Assert.Equal(state, TaltalixEnumTypesMapper.GetMappedDorriVoDeviceState(reason));
         }
 
         [Theory]

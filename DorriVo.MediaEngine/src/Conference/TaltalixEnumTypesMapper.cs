@@ -24,10 +24,10 @@ namespace DorriVo.MediaEngine.Conference
             switch (remoteAudioSateReason)
             {
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_MUTED:
-                    deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_UNMUTED:
-                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_MUTED:
                     deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
