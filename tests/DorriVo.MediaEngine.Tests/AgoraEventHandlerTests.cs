@@ -71,6 +71,8 @@ namespace DorriVo.MediaEngine.Tests
         [Theory]
         [InlineData(REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_MUTED, DorriVoDeviceState.DorriVoDevicestatePaused)]
         [InlineData(REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_UNMUTED, DorriVoDeviceState.DorriVoDevicestateResumed)]
+        [InlineData(REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_MUTED, DorriVoDeviceState.DorriVoDevicestatePaused)]
+        [InlineData(REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_UNMUTED, DorriVoDeviceState.DorriVoDevicestateResumed)]
         public void AMuteReasonMapsToTheStateTheHandlerReportsForIt(REMOTE_AUDIO_STATE_REASON reason, DorriVoDeviceState state)
         {
             // Paused is muted and Resumed unmuted, as OnRemoteAudioStateChanged reports them above.

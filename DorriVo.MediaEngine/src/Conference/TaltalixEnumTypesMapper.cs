@@ -30,10 +30,10 @@ namespace DorriVo.MediaEngine.Conference
                     deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_MUTED:
-                    deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_UNMUTED:
-                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
                     break;
                 // An internal reason maps to MUTED_BY_REMOTE, not to plain MUTED.
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_INTERNAL:
