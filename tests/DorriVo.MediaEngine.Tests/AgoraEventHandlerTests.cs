@@ -73,7 +73,8 @@ namespace DorriVo.MediaEngine.Tests
         [InlineData(REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_UNMUTED, DorriVoDeviceState.DorriVoDevicestateResumed)]
         [InlineData(REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_MUTED, DorriVoDeviceState.DorriVoDevicestatePaused)]
         [InlineData(REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_UNMUTED, DorriVoDeviceState.DorriVoDevicestateResumed)]
-        public void AMuteReasonMapsToTheStateTheHandlerReportsForIt(REMOTE_AUDIO_STATE_REASON reason, DorriVoDeviceState state)
+        [InlineData(REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_NETWORK_RECOVERY, DorriVoDeviceState.DorriVoDevicestateResumed)]
+        public void ARemoteAudioReasonMapsToTheMuteStateItMeans(REMOTE_AUDIO_STATE_REASON reason, DorriVoDeviceState state)
         {
             // Paused is muted and Resumed unmuted, as OnRemoteAudioStateChanged reports them above.
             Assert.Equal(state, TaltalixEnumTypesMapper.GetMappedDorriVoDeviceState(reason));

@@ -42,7 +42,7 @@ namespace DorriVo.MediaEngine.Conference
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_NETWORK_CONGESTION:
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_NETWORK_RECOVERY:
-                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_OFFLINE:
                     break;
