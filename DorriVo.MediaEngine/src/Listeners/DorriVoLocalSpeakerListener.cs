@@ -83,9 +83,9 @@ namespace DorriVo.MediaEngine.Listeners
         {
             Application.Current?.Dispatcher.BeginInvoke(new Action(() =>
             {
-                // localSpeaker is dereferenced without a null check, unlike the microphone
-                // version.
-                Logger.Instance.Info(localSpeakerListenerIdentification, $"Local speaker state changed: name={localSpeaker.GetName()} id={localSpeaker.GetId()} state={state.ToString()}", isLogInRelease: true, methodName: nameof(OnLocalSpeakerStateUpdated));
+                // The null-conditional calls keep this log line working when the engine
+                // reports a state without a device, as in the microphone version.
+                Logger.Instance.Info(localSpeakerListenerIdentification, $"Local speaker state changed: name={localSpeaker?.GetName()} id={localSpeaker?.GetId()} state={state.ToString()}", isLogInRelease: true, methodName: nameof(OnLocalSpeakerStateUpdated));
             }));
         }
     }
