@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using DorriVo.Entities.DTOs.Chat;
+using DorriVo.Entities.ResponseModels;
 
 namespace DorriVo.Entities.RequestModels
 {
@@ -36,5 +37,9 @@ namespace DorriVo.Entities.RequestModels
         /// Gets or sets designed for isScrolledToTop.
         /// </summary>
         public bool isScrolledToTop { get; set; }
+        /// <summary>
+        /// Gets or sets the members whose data protection decides each older message's file permission.
+        /// </summary>
+        public ObservableCollection<MemberInfo> memberInfo { get; set; }
     }
 }

@@ -1736,9 +1736,10 @@ namespace NORVITRO.ViewModels.Chat
             {
                 return memberInfos;
             }
-            // Before any message is shown, permission is checked against the thread's own members.
-            // After that it is checked against the participant list of the To panel.
-            if (chatThread.Members != null && !ChatList.Any())
+            // Before any message is shown, and in a chat with no To panel (outside a call), permission
+            // is checked against the thread's own members. Otherwise it is checked against the
+            // participant list of the To panel.
+            if (chatThread.Members != null && (!ChatList.Any() || ChatParticipantList == null))
             {
                 memberInfos = new ObservableCollection<MemberInfo>(chatThread.Members.Select(memberResult => Mapper.Map<MemberInfo>(memberResult)).ToList());
             }
@@ -1871,7 +1872,8 @@ namespace NORVITRO.ViewModels.Chat
                 previewAndDownloadAccess = PreviewAndDownloadAccess,
                 localFolder = _localFolder,
                 historyCurrentPage = _historyCurrentPage,
-                isScrolledToTop = true
+                isScrolledToTop = true,
+                memberInfo = GetMemberInfo(chatThread)
             };
         }
 

@@ -1017,7 +1017,7 @@ namespace DorriVo.ModelLayer.Chat
                 PreviewAndDownloadAccess = scroll.previewAndDownloadAccess,
                 LocalFolder = scroll.localFolder
             };
-            return await GetChatHistoryByThreadId(dialogService, chatRelatedDetails, scroll.historyCurrentPage, true);
+            return await GetChatHistoryByThreadId(dialogService, chatRelatedDetails, scroll.historyCurrentPage, true, scroll.memberInfo);
         }
 
         public async Task<ChatHistoryModel> GetChatHistoryByThreadId(IDialogService dialogService, ChatRelatedDetails chatRelatedDetails,
