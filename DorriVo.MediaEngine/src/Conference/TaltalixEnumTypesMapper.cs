@@ -24,16 +24,16 @@ namespace DorriVo.MediaEngine.Conference
             switch (remoteAudioSateReason)
             {
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_MUTED:
-                    deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_UNMUTED:
-                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
-                    break;
-                case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_MUTED:
                     deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
                     break;
-                case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_UNMUTED:
+                case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_MUTED:
                     deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
+                    break;
+                case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_LOCAL_UNMUTED:
+                    deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
                     break;
                 // An internal reason maps to MUTED_BY_REMOTE, not to plain MUTED.
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_INTERNAL:
@@ -42,7 +42,7 @@ namespace DorriVo.MediaEngine.Conference
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_NETWORK_CONGESTION:
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_NETWORK_RECOVERY:
-                    deviceState = DorriVoDeviceState.DorriVoDevicestatePaused;
+                    deviceState = DorriVoDeviceState.DorriVoDevicestateResumed;
                     break;
                 case REMOTE_AUDIO_STATE_REASON.REMOTE_AUDIO_REASON_REMOTE_OFFLINE:
                     break;
