@@ -690,6 +690,8 @@ namespace NORVITRO.Services.Socket_Layer
                 }
                 catch (Exception ex)
                 {
+                    // A call event that fails to parse rings for nothing either.
+                    GlobalVariables.Instance.InComingCall = false;
                     Logger.Instance.LogWarningMessage(_entityIdentification, "SocketService: IncomingCall" + ex.Message);
                 }
                 finally
