@@ -250,6 +250,12 @@ namespace NORVITRO.ViewModels
                 _currentParticipant.micStatus = MicStatus;
                 _currentParticipant.isHandRaise = false;
                 _currentParticipant.UserId = GlobalInstance.UserProfile?._id;
+                // The type is the one the server update sends, so an audience join is not taken
+                // for the default speaker.
+                if (IsClientProfileSupported && TaltalixCallWrapper.GetInstance() != null)
+                {
+                    _currentParticipant.participantType = TaltalixCallWrapper.GetInstance().GetParticipantType();
+                }
                 // Falls back to the hashed device id when no device UUID is set.
                 _currentParticipant.deviceId = !string.IsNullOrEmpty(GlobalInstance.DeviceUUid)
                                                 ? GlobalInstance.DeviceUUid
