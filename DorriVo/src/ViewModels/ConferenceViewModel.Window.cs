@@ -694,16 +694,15 @@ namespace NORVITRO.ViewModels
             IsVideoSettingsOpened = false;
             TaltalixCallWrapper.GetInstance().IsVideoStreamDisabled = false;
             TaltalixCallWrapper.GetInstance().ShowPreview(PanelHandle(), PanelWidth(), PanelHeight(), SelectedCamera);
-            // Settings store the camera state from before they opened, and VideoMethod is treated
-            // as a toggle, so CameraStatus is set to the inverse first. The call below then flips
-            // it back to the stored value, e.g. stored true gives false here and true after
-            // VideoMethod.
-            CameraStatus = !SelfViewOnSettings;
-
             // In audience or audio-only mode the camera is not turned back on, even if it was on
-            // before settings opened.
+            // before settings opened, and CameraStatus keeps the state the camera is in.
             if (!IsAudienceMode && !LayoutVM.IsAudioOnlyMode)
             {
+                // Settings store the camera state from before they opened, and VideoMethod is treated
+                // as a toggle, so CameraStatus is set to the inverse first. The call below then flips
+                // it back to the stored value, e.g. stored true gives false here and true after
+                // VideoMethod.
+                CameraStatus = !SelfViewOnSettings;
                 await VideoMethod();
             }
         }
