@@ -956,6 +956,17 @@ namespace NORVITRO.ViewModels.Conference.Layout
 
 
 
+            // An offset past the end of the list resets to the first page.
+            if (contactsOffset >= orderedParticipantsTmp.Count)
+
+            {
+
+                contactsOffset = 0;
+
+            }
+
+
+
             // Window share is always on the first remote position if required.
 
             if (contactsOffset == 0 && windowShareImplemented)
@@ -963,17 +974,6 @@ namespace NORVITRO.ViewModels.Conference.Layout
             {
 
                 res.Add(new WindowShareAssignment(windowShareRemoteUser, remoteWindowShare));
-
-            }
-
-
-
-            // An offset past the end of the list resets to the first page.
-            if (contactsOffset >= orderedParticipantsTmp.Count)
-
-            {
-
-                contactsOffset = 0;
 
             }
 

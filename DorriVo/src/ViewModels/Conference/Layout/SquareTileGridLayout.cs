@@ -522,17 +522,17 @@ namespace NORVITRO.ViewModels.Conference.Layout
             string windowShareId = null;
             IDorriVoRemoteWindowShare windowShare = null;
             bool hasWindowShare = context.GetRemoteWindowShare(ref windowShareId, ref windowShare);
+            // An offset past the end of the list wraps back to the first page.
+            if (contactsOffset >= listOfOrderedParticipants.Count)
+            {
+                contactsOffset = 0;
+            }
+            
             // The window share is added only on the first page and never in manual audio-only
             // mode.
             if (contactsOffset == 0 && hasWindowShare && !_context.IsManualAudioOnlyMode())
             {
                 assignments.Add(new WindowShareAssignment(windowShareId, windowShare));
-            }
-            
-            // An offset past the end of the list wraps back to the first page.
-            if (contactsOffset >= listOfOrderedParticipants.Count)
-            {
-                contactsOffset = 0;
             }
             
             if (contactsOffset != 0)
