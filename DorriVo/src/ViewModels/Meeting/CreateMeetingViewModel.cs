@@ -2174,12 +2174,12 @@ namespace NORVITRO.ViewModels.Meeting
                     break;
                 case "monthly":
                     IsMonthly = true;
-                    // OnDayCheck is set before OnDayMonthly because OnDayCheck resets the day to
-                    // the start date's day. The server's dateInMonth must be applied afterwards to
-                    // survive.
+                    // OnDayCheck and RrecurringTypes (through IsMonthly) are set before OnDayMonthly
+                    // because both reset the day to the start date's day. The server's dateInMonth
+                    // must be applied afterwards to survive.
                     OnDayCheck = true;
-                    OnDayMonthly = meetingDetail.repeatOptions.dateInMonth.ToString();
                     RrecurringTypes = RecurringTypes.Monthly;
+                    OnDayMonthly = meetingDetail.repeatOptions.dateInMonth.ToString();
                     break;
             }
 
