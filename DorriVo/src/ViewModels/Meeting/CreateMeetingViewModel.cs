@@ -1698,7 +1698,7 @@ namespace NORVITRO.ViewModels.Meeting
             {
                 if (isForCoHost)
                 {
-                    GlobalSearchNodeListForCoHost = globalSearchResponse;
+                    GlobalSearchNodeListForCoHost = globalSearchResponse ?? new ObservableCollection<GlobalSearchDisplayDto>();
                     NoContactFound = GlobalSearchNodeListForCoHost.Count == 0;
                     IsSearchpanelOpen = NoContactFound || GlobalSearchNodeListForCoHost.Any();
                     return;
