@@ -815,7 +815,7 @@ namespace NORVITRO.ViewModels.Webinar
       IsAddTagEnable = true;
       IsTagPanelOpen = false;
       TagBorderBrush = Constants.ValidBorderBrush;
-      // A date-only reset keeps registration, ticker, thank-you, category and tag settings. Only a
+      // A date-only reset keeps registration, ticker, thank-you, category, tag and publish-type settings. Only a
       // full reset restores their defaults.
       if (!isDateReset)
       {
@@ -831,6 +831,8 @@ namespace NORVITRO.ViewModels.Webinar
         // through the setter.
         SelectedCategory = GlobalInstance.EventCategoryTypes?.FirstOrDefault();
         SelectedTags = new ObservableCollection<Searchtags>();
+        IsPrivate = true;
+        IsLimited = IsPublic = false;
       }
     }
 
