@@ -324,7 +324,11 @@ public class ToolBar : SkinMain
     private async Task OpenMonitor(List<StudentViewDto> list)
     {
         // Uses the window created by the most recent question, rush, whiteboard, timer or draw
-        // event.
+        // event. A roll call that arrives when that window is not open is dropped.
+        if (webForm == null || webForm.IsDisposed)
+        {
+            return;
+        }
         await webForm.OpenMonitor(list, IsShowMenu: true, IsCameraOn: true);
     }
 

@@ -136,6 +136,25 @@ namespace DolphinClass.Velsatec.WinForm.Tests
             });
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void OpenMonitorWithNoWindowOpenIsDropped(bool drawClosed)
+        {
+            TestProgram.WhileRunning(() =>
+            {
+                var toolBar = BeginClassOnToolBar();
+                if (drawClosed)
+                {
+                    Handle(toolBar, "LuckyDraw", Students());
+                    TestProgram.Until(() => Application.OpenForms["luckyDraw"] != null);
+                    toolBar.Invoke(new Action(() => Application.OpenForms["luckyDraw"].Close()));
+                }
+
+                Assert.True(Handle(toolBar, "OpenMonitor", Students()).Wait(5000));
+            });
+        }
+
         [Fact]
         public void EndChatClosesTheChatWindow()
         {
@@ -239,9 +258,9 @@ namespace DolphinClass.Velsatec.WinForm.Tests
             }
         }
 
-        private static void Handle(ToolBar toolBar, string handler, params object[] args)
+        private static System.Threading.Tasks.Task Handle(ToolBar toolBar, string handler, params object[] args)
         {
-            typeof(ToolBar).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(toolBar, args);
+            return (System.Threading.Tasks.Task)typeof(ToolBar).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(toolBar, args);
         }
 
         private static System.Collections.Generic.List<StudentViewDto> Students()
