@@ -2940,10 +2940,10 @@ namespace NORVITRO.ViewModels.Meeting
                 TimeSpan startTime = meetingFormData.StartDate.TimeOfDay;
 
                 // The order matters. First, a start day past the chosen day moves to that day of
-                // the next month. Next, a chosen day beyond the month length clamps to the month's
-                // last day. The last step only acts when both of its conditions still hold. For
-                // example, day 10 chosen with a start on the 20th gives the 10th of next month;
-                // day 31 chosen in a 30-day month gives the 30th.
+                // the next month (or its last day, if shorter). Next, a chosen day beyond the
+                // month length clamps to the month's last day. The last step only acts when both
+                // of its conditions still hold. For example, day 10 chosen with a start on the
+                // 20th gives the 10th of next month; day 31 chosen in a 30-day month gives the 30th.
                 SetSartDateOnDayMonthly(meetingFormData, startTime);
                 SetSetSartDateLastDaysInMonth(meetingFormData, startTime, lastDaysInMonth);
                 SetSartDateOnYear(meetingFormData, startTime, lastDaysInMonth);
@@ -3009,11 +3009,12 @@ namespace NORVITRO.ViewModels.Meeting
         private void SetSartDateOnDayMonthly(MeetingFormData meetingFormData, TimeSpan startTime)
         {
             // Example: a start on the 25th with OnDayMonthly "5" becomes the 5th of the next
-            // month, at the same time of day.
+            // month, at the same time of day. A chosen day beyond the next month's length clamps
+            // to its last day (a start on 31 January with day 30 becomes 28 or 29 February).
             if (meetingFormData.StartDate.Day > Convert.ToInt32(OnDayMonthly))
             {
                 meetingFormData.StartDate = meetingFormData.StartDate.AddMonths(1);
-                meetingFormData.StartDate = new DateTime(meetingFormData.StartDate.Year, meetingFormData.StartDate.Month, Convert.ToInt32(OnDayMonthly)) + startTime;
+                meetingFormData.StartDate = new DateTime(meetingFormData.StartDate.Year, meetingFormData.StartDate.Month, Math.Min(Convert.ToInt32(OnDayMonthly), DateTime.DaysInMonth(meetingFormData.StartDate.Year, meetingFormData.StartDate.Month))) + startTime;
             }
         }
 
