@@ -3343,7 +3343,7 @@ namespace NORVITRO.ViewModels.Meeting
         {
             SelectedUsers = SelectedUsers ?? new ObservableCollection<SelectedParticipantDto>();
 
-            foreach (var item in Users)
+            foreach (var item in Users ?? new List<string>())
             {
                 if (SelectedUsers?.Count >= GlobalInstance.UserProfile.copyPasteMailLimit)
                 {
