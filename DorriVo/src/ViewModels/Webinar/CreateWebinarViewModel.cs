@@ -1220,13 +1220,13 @@ namespace NORVITRO.ViewModels.Webinar
       try
       {
         meetingDetail.melriTo = new MelriTo();
-        // This throws if no category or attendee count is selected. The catch logs it, leaving
-        // melriTo partly filled.
+        // This throws if no category is selected (validation requires one). The catch logs it,
+        // leaving melriTo partly filled. The attendee count is optional and is left null.
         meetingDetail.melriTo.eventType = SelectedCategory.displayName;
         var tagsList = new List<string>();
         _selectedTags?.ToList().ForEach(t => tagsList.Add(t.Name));
         meetingDetail.melriTo.tags = tagsList;
-        meetingDetail.melriTo.expectedAttendeeCount = SelectedAttendeeCount.expectedCount;
+        meetingDetail.melriTo.expectedAttendeeCount = SelectedAttendeeCount?.expectedCount;
         if (IsPrivate)
         {
           meetingDetail.melriTo.publishType = Constants.Private;
