@@ -156,8 +156,8 @@ namespace DorriVo.ModelLayer.Chat
                 _chatsMoreRecords = false;
             }
 
-            // The loader starts only if more pages exist and it has not already been started.
-            // _chatsBackgroundStarted is never cleared here, only by ResetValues.
+            // The loader starts only if more pages exist and it is not already running.
+            // _chatsBackgroundStarted is cleared when a run's paging ends and by ResetValues.
             StartChatMessagesLoader();
 
             return new ObservableCollection<ChatThreadDto>((_chatList.
@@ -2552,6 +2552,8 @@ namespace DorriVo.ModelLayer.Chat
                         _chatsMoreRecords = false;
                     }
                 }
+
+                _chatsBackgroundStarted = false;
             });
         }
 
