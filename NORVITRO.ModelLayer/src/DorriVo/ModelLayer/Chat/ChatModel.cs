@@ -2527,7 +2527,8 @@ namespace DorriVo.ModelLayer.Chat
             _chatsBackgroundStarted = true;
             // Dispatcher.Invoke runs this async lambda on the UI thread and returns at the
             // lambda's first await. DoWork therefore ends early, and RunWorkerCompleted can fire
-            // while later pages are still being fetched on the UI thread.
+            // while later pages are still being fetched on the UI thread, so the lambda sends the
+            // chat list's refresh itself once paging ends.
             Application.Current.Dispatcher.Invoke(async () =>
             {
                 // Paging stops when the server reports no more threads, when a page throws, or
@@ -2554,6 +2555,7 @@ namespace DorriVo.ModelLayer.Chat
                 }
 
                 _chatsBackgroundStarted = false;
+                Messenger.Default.Send(new HistoryRefresh(false, "chatMessages"));
             });
         }
 
