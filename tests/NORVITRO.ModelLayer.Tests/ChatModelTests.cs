@@ -123,6 +123,18 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task ScrollingTheThreadListAsksForItsNextPageWhateverHistoryPageIsOpen()
+        {
+            _server.Reply(200, "{\"totalCount\":0,\"messages\":[]}");
+            await _model.GetChatHistoryByThreadId(null, new ChatRelatedDetails { ChatThreadId = "t-1" }, 3);
+
+            await _model.ScrollThreadMethod();
+
+            Assert.Equal("/api/chat/thread?limit=100&offset=100", _server.Requests.Last().Path);
+            Assert.Equal(3, _model.HistoryCurrentPage);
+        }
+
+        [Fact]
         public async Task InCallChatThreadIsTheMeetingsThread()
         {
             BaseGlobalVariables.Instance.RoomDetails = new CallRoomDetailsModel { dorrivoId = "dv-1" };

@@ -66,6 +66,7 @@ namespace DorriVo.ModelLayer.Chat
         /// </summary>
         private int _chatsCurrentPage = -1;
         private bool _chatsMoreRecords = true;
+        private int _threadScrollPage;
 
 
         private static readonly IEntityIdentification _entityIdentification = new EntityIdentification
@@ -965,8 +966,8 @@ namespace DorriVo.ModelLayer.Chat
             // without error.
             if ((serviceResult?.Data ?? false) && !serviceResult.HasError)
             {
-                // The refetch uses HistoryCurrentPage, which the history and scroll methods also
-                // move.
+                // The refetch uses HistoryCurrentPage, which the history and message scroll
+                // methods also move.
                 ServiceResult<ChatThreadMessageResponse> resultByThreadId = await _chatService.GetChatMessagesByThreadId(currentThreadId, HistoryCurrentPage, GAConstants.GA_Chat, GAConstants.GA_ChatHistory).ConfigureAwait(false);
                 ChatThreadMessageResponse result = await _serviceUtility.ParseResult(resultByThreadId, dialogService, false).ConfigureAwait(false);
                 MarkSelectedChatThreadAsRead(currentThreadId, selectedChatThread, result);
@@ -2478,10 +2479,10 @@ namespace DorriVo.ModelLayer.Chat
         {
             try
             {
-                // Thread scrolling shares HistoryCurrentPage with message history, so either one
-                // moves the page the other sends.
-                HistoryCurrentPage = ++HistoryCurrentPage;
-                return await _chatService.GetChatThreads(HistoryCurrentPage, GAConstants.GA_Chat, GAConstants.GA_ChatData);
+                // Thread scrolling keeps its own page, apart from message history's
+                // HistoryCurrentPage.
+                _threadScrollPage++;
+                return await _chatService.GetChatThreads(_threadScrollPage, GAConstants.GA_Chat, GAConstants.GA_ChatData);
             }
             catch (Exception ex)
             {
@@ -2509,6 +2510,7 @@ namespace DorriVo.ModelLayer.Chat
                 _chatList = null;
 
                 _chatsCurrentPage = -1;
+                _threadScrollPage = 0;
                 _chatsBackgroundStarted = false;
                 _chatsMoreRecords = true;
             }
