@@ -111,6 +111,20 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task HistoryPageHoldingOnlyAJoinNoticeWithAttachmentsOffStillComesBack()
+        {
+            // A join notice carries only a system component; it adds no day group, so WPF isn't reached.
+            _server.Reply(200, "{\"totalCount\":1,\"messages\":[{\"_id\":\"m-1\",\"type\":\"system\",\"systemComponent\":{\"message\":\"UnitTest joined\"}}]}");
+            _serviceUtility.Setup(s => s.ParseResult(It.IsAny<ServiceResult<ChatThreadMessageResponse>>(), It.IsAny<IDialogService>(), It.IsAny<bool>()))
+                .Returns((ServiceResult<ChatThreadMessageResponse> r, IDialogService d, bool p) => Task.FromResult(r.Data));
+
+            var history = await _model.GetChatHistoryByThreadId(null, new ChatRelatedDetails { ChatThreadId = "t-1" });
+
+            Assert.Equal(1, history.TotalMessageCount);
+            Assert.Equal("m-1", history.MessageList.Single()._id);
+        }
+
+        [Fact]
         public async Task ScrollingUpAsksForTheThreadsNextPage()
         {
             // As the chat view models' scroll to the top sends it once pages 0 and 1 are shown.

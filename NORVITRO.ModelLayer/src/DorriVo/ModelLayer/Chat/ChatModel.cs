@@ -1089,9 +1089,9 @@ namespace DorriVo.ModelLayer.Chat
             var query = chatHistoryParameters.Result.messages.AsQueryable();
             if (!chatHistoryParameters.IsChatAttachmentEnable)
             {
-                // With attachments disabled, only messages with non-empty text contribute day
-                // groups.
-                query = query.Where(x => x.messageComponent.text != string.Empty);
+                // With attachments disabled, only messages with a message component and non-empty
+                // text contribute day groups.
+                query = query.Where(x => x.messageComponent != null && x.messageComponent.text != string.Empty);
             }
 
             // Dates are visited newest first. Each visit adds one day's messages, and the groups
