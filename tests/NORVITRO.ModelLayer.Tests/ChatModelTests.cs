@@ -207,6 +207,19 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task PrivateChatPickerRefreshedWithNoOneRemovedOffersTheListsFirstEntry()
+        {
+            BaseGlobalVariables.Instance.AppConfig = new AppConfig { isPrivateChatEnabled = true };
+            _server.Reply(200, "[{\"member\":\"u-2\",\"memberInfo\":{\"_id\":\"u-2\",\"name\":\"UnitTest\",\"lname\":\"\"}}]");
+            var list = new ObservableCollection<MemberInfo> { new MemberInfo { _id = "t-1", name = "All", participantName = "All" },
+                new MemberInfo { _id = "u-2", name = "UnitTest", lname = "", participantName = "UnitTest " } };
+
+            var picker = await _model.GetParticipantForPvtChat("t-1", list, false);
+
+            Assert.Same(list[0], picker.SelectedPrivateParticipant);
+        }
+
+        [Fact]
         public void AttachmentFromAProtectedTenantElsewhereIsWithheld()
         {
             BaseGlobalVariables.Instance.AppConfig = new AppConfig { isFileDataProtectionEnabled = true };

@@ -2228,7 +2228,7 @@ namespace DorriVo.ModelLayer.Chat
         public async Task<ParticipantForPrivateChatModel> GetParticipantForPvtChat(string groupThreadId, ObservableCollection<MemberInfo> chatParticipantList, bool isParticipantDropDownOpen)
         {
             ParticipantForPrivateChatModel multipleParticipantDetails = new();
-            MemberInfo selectedPrivateParticipant = new();
+            MemberInfo selectedPrivateParticipant = null;
             string selectedParticipantName = string.Empty;
             try
             {
