@@ -559,7 +559,7 @@ namespace DorriVo.ModelLayer.Chat
             // text and no recordings, and attachments are either disabled or absent. A message
             // that has attachments is kept only while attachments are enabled.
             return string.IsNullOrEmpty(messageDetail.systemComponent?.message) && string.IsNullOrEmpty(messageDetail.messageComponent?.text) &&
-                                       messageDetail.systemComponent.recordingUrl.Count <= 0 && (!isChatAttachmentEnable ||
+                                       (messageDetail.systemComponent?.recordingUrl?.Count ?? 0) <= 0 && (!isChatAttachmentEnable ||
                                         !messageDetail.messageComponent.attachments.Any());
         }
 
@@ -734,9 +734,10 @@ namespace DorriVo.ModelLayer.Chat
 
         private void UpdateRecordingDetails(Message messageDetail, ChatDetailsViewModel model)
         {
-            // Only an explicitly empty recording list skips this. The first recording's details
-            // mark the card as a recording and set IsSender.
-            if (messageDetail.systemComponent?.recordingUrl?.Count == 0)
+            // A message without recordings (no system component, or an empty or missing list)
+            // skips this. The first recording's details mark the card as a recording and set
+            // IsSender.
+            if ((messageDetail.systemComponent?.recordingUrl?.Count ?? 0) == 0)
             {
                 return;
             }
