@@ -111,6 +111,20 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task HistoryPageHoldingOnlyAJoinNoticeWithAttachmentsOffStillComesBack()
+        {
+            // A join notice carries only a system component; it adds no day group, so WPF isn't reached.
+            _server.Reply(200, "{\"totalCount\":1,\"messages\":[{\"_id\":\"m-1\",\"type\":\"system\",\"systemComponent\":{\"message\":\"UnitTest joined\"}}]}");
+            _serviceUtility.Setup(s => s.ParseResult(It.IsAny<ServiceResult<ChatThreadMessageResponse>>(), It.IsAny<IDialogService>(), It.IsAny<bool>()))
+                .Returns((ServiceResult<ChatThreadMessageResponse> r, IDialogService d, bool p) => Task.FromResult(r.Data));
+
+            var history = await _model.GetChatHistoryByThreadId(null, new ChatRelatedDetails { ChatThreadId = "t-1" });
+
+            Assert.Equal(1, history.TotalMessageCount);
+            Assert.Equal("m-1", history.MessageList.Single()._id);
+        }
+
+        [Fact]
         public async Task ScrollingUpAsksForTheThreadsNextPage()
         {
             // As the chat view models' scroll to the top sends it once pages 0 and 1 are shown.
@@ -202,6 +216,19 @@ namespace NORVITRO.ModelLayer.Tests
 
             Assert.Equal("GET /api/chat/thread/t-1/getsortedmembers?dorrivoId=", _server.Requests.Single().Method + " " + _server.Requests.Single().Path);
             Assert.Null(picker);
+        }
+
+        [Fact]
+        public async Task PrivateChatPickerRefreshedWithNoOneRemovedOffersTheListsFirstEntry()
+        {
+            BaseGlobalVariables.Instance.AppConfig = new AppConfig { isPrivateChatEnabled = true };
+            _server.Reply(200, "[{\"member\":\"u-2\",\"memberInfo\":{\"_id\":\"u-2\",\"name\":\"UnitTest\",\"lname\":\"\"}}]");
+            var list = new ObservableCollection<MemberInfo> { new MemberInfo { _id = "t-1", name = "All", participantName = "All" },
+                new MemberInfo { _id = "u-2", name = "UnitTest", lname = "", participantName = "UnitTest " } };
+
+            var picker = await _model.GetParticipantForPvtChat("t-1", list, false);
+
+            Assert.Same(list[0], picker.SelectedPrivateParticipant);
         }
 
         [Fact]

@@ -560,7 +560,7 @@ namespace DorriVo.ModelLayer.Chat
             // text and no recordings, and attachments are either disabled or absent. A message
             // that has attachments is kept only while attachments are enabled.
             return string.IsNullOrEmpty(messageDetail.systemComponent?.message) && string.IsNullOrEmpty(messageDetail.messageComponent?.text) &&
-                                       messageDetail.systemComponent.recordingUrl.Count <= 0 && (!isChatAttachmentEnable ||
+                                       (messageDetail.systemComponent?.recordingUrl?.Count ?? 0) <= 0 && (!isChatAttachmentEnable ||
                                         !messageDetail.messageComponent.attachments.Any());
         }
 
@@ -735,9 +735,10 @@ namespace DorriVo.ModelLayer.Chat
 
         private void UpdateRecordingDetails(Message messageDetail, ChatDetailsViewModel model)
         {
-            // Only an explicitly empty recording list skips this. The first recording's details
-            // mark the card as a recording and set IsSender.
-            if (messageDetail.systemComponent?.recordingUrl?.Count == 0)
+            // A message without recordings (no system component, or an empty or missing list)
+            // skips this. The first recording's details mark the card as a recording and set
+            // IsSender.
+            if ((messageDetail.systemComponent?.recordingUrl?.Count ?? 0) == 0)
             {
                 return;
             }
@@ -1090,9 +1091,9 @@ namespace DorriVo.ModelLayer.Chat
             var query = chatHistoryParameters.Result.messages.AsQueryable();
             if (!chatHistoryParameters.IsChatAttachmentEnable)
             {
-                // With attachments disabled, only messages with non-empty text contribute day
-                // groups.
-                query = query.Where(x => x.messageComponent.text != string.Empty);
+                // With attachments disabled, only messages with a message component and non-empty
+                // text contribute day groups.
+                query = query.Where(x => x.messageComponent != null && x.messageComponent.text != string.Empty);
             }
 
             // Dates are visited newest first. Each visit adds one day's messages, and the groups
@@ -2229,7 +2230,7 @@ namespace DorriVo.ModelLayer.Chat
         public async Task<ParticipantForPrivateChatModel> GetParticipantForPvtChat(string groupThreadId, ObservableCollection<MemberInfo> chatParticipantList, bool isParticipantDropDownOpen)
         {
             ParticipantForPrivateChatModel multipleParticipantDetails = new();
-            MemberInfo selectedPrivateParticipant = new();
+            MemberInfo selectedPrivateParticipant = null;
             string selectedParticipantName = string.Empty;
             try
             {
