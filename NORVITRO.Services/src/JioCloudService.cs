@@ -367,8 +367,8 @@ namespace NORVITRO.Services
 
         /// <summary>
         /// Downloads the file bytes. When a response arrives, the parsed result is returned.
-        /// Otherwise, including after an exception, the method always returns null, even though the
-        /// error fields were set on result.
+        /// Otherwise, including after an exception, the result is returned with its error fields
+        /// set.
         /// </summary>
         public async Task<FileSharingResponseModel> downloadFile(string downloadFileUrl, string requestHash, string timeStamp, string dorrivoId, string eventCategory, string eventAction, CancellationToken token)
         {
@@ -413,7 +413,7 @@ namespace NORVITRO.Services
 
             Logger.Instance.Info(_entityIdentification, "Log file downloading End", false, nameof(downloadFile));
 
-            return null;
+            return result;
         }
 
         /// <summary>

@@ -141,6 +141,15 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task DownloadStoppedByItsTokenReportsTheFailure()
+        {
+            var result = await new TaltalixCloudService(_client, new Mock<IServiceUtility>().Object).downloadFile(_server.Url + "f/k-1", "h", "1", "t-1", "c", "a",
+                new CancellationToken(true));
+
+            Assert.True(result.HasError);
+        }
+
+        [Fact]
         public async Task DownloadSavesTheFileAndANameTakenAlreadyGetsANumberedCopy()
         {
             _server.Reply(200, "{}").Reply(200, "first").Reply(200, "{}").Reply(200, "second");
