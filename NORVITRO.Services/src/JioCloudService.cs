@@ -718,9 +718,7 @@ namespace NORVITRO.Services
 
                 HttpResponseMessage response = await httpClient.SendAsync(postRequest);
 
-                // A 200 sets Data to true here, and then the status switch below runs on the same
-                // response. For a 200 that switch takes its default branch, which parses the body
-                // as an error and sets HasError while Data stays true.
+                // A 200 sets Data to true here. Any other status goes to the status switch below.
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
                     var responseBody = await response.Content.ReadAsStringAsync();
@@ -728,8 +726,10 @@ namespace NORVITRO.Services
                     result.Data = true;
                     _serviceUtility.GoogleAnalytics(HitType.Event, eventCategory, eventAction, payLoad.ToString(), uri, eventCategory);
                 }
-                // This runs for every status, including the 200 handled above.
-                result = await ParseDeleteChatAttachmentResponseAsync(response, result, uri, eventCategory, eventAction, payLoad.ToString());
+                else
+                {
+                    result = await ParseDeleteChatAttachmentResponseAsync(response, result, uri, eventCategory, eventAction, payLoad.ToString());
+                }
                 if (result.Data)
                 {
                     return result;

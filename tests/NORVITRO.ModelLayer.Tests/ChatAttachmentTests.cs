@@ -150,6 +150,22 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task AttachmentDeletedWithA200IsASuccessWithNoError()
+        {
+            Constants.TaltalixCloudBaseEndPoint = _server.Url;
+            BaseGlobalVariables.Instance.AuthorizationToken = "auth-1";
+            BaseGlobalVariables.Instance.DeviceUUid = "device-1";
+            _server.Reply(200, "{\"message\":\"moved to trash\"}");
+
+            var result = await new TaltalixCloudService(_client, new Mock<IServiceUtility>().Object).DeleteChatAttachment(
+                new FileDeleteModel { ObjectKey = "k-1", DorriVoId = "t-1", RequestHash = "h", CurrentTime = 1 }, "c", "a");
+
+            Assert.Equal("/nms/meeting/trash", _server.Requests.Last().Path);
+            Assert.True(result.Data);
+            Assert.False(result.HasError);
+        }
+
+        [Fact]
         public async Task DownloadSavesTheFileAndANameTakenAlreadyGetsANumberedCopy()
         {
             _server.Reply(200, "{}").Reply(200, "first").Reply(200, "{}").Reply(200, "second");
