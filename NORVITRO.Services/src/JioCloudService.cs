@@ -567,6 +567,7 @@ namespace NORVITRO.Services
                 Logger.Instance.Info(_entityIdentification, "Log Chunked File upload error", false, nameof(ChunkedUpload));
                 Logger.Instance.Error(_entityIdentification, eventCategory, eventAction, ex, null, nameof(ChunkedUpload));
                 _serviceUtility.TrackGAEvent(eventCategory, eventAction);
+                responseDetails.HasError = true;
             }
 
             Logger.Instance.Info(_entityIdentification, "Log Chunked File upload End", false, nameof(ChunkedUpload));
@@ -772,7 +773,7 @@ namespace NORVITRO.Services
         private FileUploadResponseModel ParseDefaultResponse(IRestResponse response, string uri)
         {
             // An empty or non-JSON body either gives null here or throws. A throw is caught in
-            // ChunkedUpload, which then returns an empty result with no error flag.
+            // ChunkedUpload, which then returns an empty result with the error flag set.
             var result = JsonConvert.DeserializeObject<FileUploadResponseModel>(response.Content);
 
             if (result == null)

@@ -123,6 +123,19 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task ChunkAnsweredWithAGatewayErrorPageFailsTheUpload()
+        {
+            var file = Path.Combine(_folder, "big.bin");
+            File.WriteAllText(file, "chunk body");
+            _server.Reply(502, "<html>Bad Gateway</html>");
+
+            var result = await new TaltalixCloudService(_client, new Mock<IServiceUtility>().Object).ChunkedUpload(
+                new ChunkedFileRequestModel { filePath = file, ChatThreadId = "t-1", chunkSize = 10, transactionId = "tx-1" }, "c", "a", CancellationToken.None);
+
+            Assert.True(result.HasError);
+        }
+
+        [Fact]
         public async Task ShareRefusedForAnExpiredSessionIsSentAgainWithAHashKeyedByTheNewSession()
         {
             Constants.TaltalixCloudBaseEndPoint = _server.Url;
