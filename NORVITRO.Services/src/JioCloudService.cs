@@ -367,8 +367,8 @@ namespace NORVITRO.Services
 
         /// <summary>
         /// Downloads the file bytes. When a response arrives, the parsed result is returned.
-        /// Otherwise, including after an exception, the method always returns null, even though the
-        /// error fields were set on result.
+        /// Otherwise, including after an exception, the result is returned with its error fields
+        /// set.
         /// </summary>
         public async Task<FileSharingResponseModel> downloadFile(string downloadFileUrl, string requestHash, string timeStamp, string dorrivoId, string eventCategory, string eventAction, CancellationToken token)
         {
@@ -413,7 +413,7 @@ namespace NORVITRO.Services
 
             Logger.Instance.Info(_entityIdentification, "Log file downloading End", false, nameof(downloadFile));
 
-            return null;
+            return result;
         }
 
         /// <summary>
@@ -567,6 +567,7 @@ namespace NORVITRO.Services
                 Logger.Instance.Info(_entityIdentification, "Log Chunked File upload error", false, nameof(ChunkedUpload));
                 Logger.Instance.Error(_entityIdentification, eventCategory, eventAction, ex, null, nameof(ChunkedUpload));
                 _serviceUtility.TrackGAEvent(eventCategory, eventAction);
+                responseDetails.HasError = true;
             }
 
             Logger.Instance.Info(_entityIdentification, "Log Chunked File upload End", false, nameof(ChunkedUpload));
@@ -718,9 +719,7 @@ namespace NORVITRO.Services
 
                 HttpResponseMessage response = await httpClient.SendAsync(postRequest);
 
-                // A 200 sets Data to true here, and then the status switch below runs on the same
-                // response. For a 200 that switch takes its default branch, which parses the body
-                // as an error and sets HasError while Data stays true.
+                // A 200 sets Data to true here. Any other status goes to the status switch below.
                 if (response != null && response.IsSuccessStatusCode && response.StatusCode == HttpStatusCode.OK)
                 {
                     var responseBody = await response.Content.ReadAsStringAsync();
@@ -728,8 +727,10 @@ namespace NORVITRO.Services
                     result.Data = true;
                     _serviceUtility.GoogleAnalytics(HitType.Event, eventCategory, eventAction, payLoad.ToString(), uri, eventCategory);
                 }
-                // This runs for every status, including the 200 handled above.
-                result = await ParseDeleteChatAttachmentResponseAsync(response, result, uri, eventCategory, eventAction, payLoad.ToString());
+                else
+                {
+                    result = await ParseDeleteChatAttachmentResponseAsync(response, result, uri, eventCategory, eventAction, payLoad.ToString());
+                }
                 if (result.Data)
                 {
                     return result;
@@ -772,7 +773,7 @@ namespace NORVITRO.Services
         private FileUploadResponseModel ParseDefaultResponse(IRestResponse response, string uri)
         {
             // An empty or non-JSON body either gives null here or throws. A throw is caught in
-            // ChunkedUpload, which then returns an empty result with no error flag.
+            // ChunkedUpload, which then returns an empty result with the error flag set.
             var result = JsonConvert.DeserializeObject<FileUploadResponseModel>(response.Content);
 
             if (result == null)

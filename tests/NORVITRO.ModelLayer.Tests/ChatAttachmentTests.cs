@@ -123,6 +123,19 @@ namespace NORVITRO.ModelLayer.Tests
         }
 
         [Fact]
+        public async Task ChunkAnsweredWithAGatewayErrorPageFailsTheUpload()
+        {
+            var file = Path.Combine(_folder, "big.bin");
+            File.WriteAllText(file, "chunk body");
+            _server.Reply(502, "<html>Bad Gateway</html>");
+
+            var result = await new TaltalixCloudService(_client, new Mock<IServiceUtility>().Object).ChunkedUpload(
+                new ChunkedFileRequestModel { filePath = file, ChatThreadId = "t-1", chunkSize = 10, transactionId = "tx-1" }, "c", "a", CancellationToken.None);
+
+            Assert.True(result.HasError);
+        }
+
+        [Fact]
         public async Task ShareRefusedForAnExpiredSessionIsSentAgainWithAHashKeyedByTheNewSession()
         {
             Constants.TaltalixCloudBaseEndPoint = _server.Url;
@@ -138,6 +151,31 @@ namespace NORVITRO.ModelLayer.Tests
 
             var resent = _server.Requests.Last();
             Assert.Equal(ServiceUtility.GetStringSha256Hash("jc-1#dv-1#" + resent.Headers["X-Current-Timestamp"], "session-2"), resent.Headers["X-Request-Hash"]);
+        }
+
+        [Fact]
+        public async Task DownloadStoppedByItsTokenReportsTheFailure()
+        {
+            var result = await new TaltalixCloudService(_client, new Mock<IServiceUtility>().Object).downloadFile(_server.Url + "f/k-1", "h", "1", "t-1", "c", "a",
+                new CancellationToken(true));
+
+            Assert.True(result.HasError);
+        }
+
+        [Fact]
+        public async Task AttachmentDeletedWithA200IsASuccessWithNoError()
+        {
+            Constants.TaltalixCloudBaseEndPoint = _server.Url;
+            BaseGlobalVariables.Instance.AuthorizationToken = "auth-1";
+            BaseGlobalVariables.Instance.DeviceUUid = "device-1";
+            _server.Reply(200, "{\"message\":\"moved to trash\"}");
+
+            var result = await new TaltalixCloudService(_client, new Mock<IServiceUtility>().Object).DeleteChatAttachment(
+                new FileDeleteModel { ObjectKey = "k-1", DorriVoId = "t-1", RequestHash = "h", CurrentTime = 1 }, "c", "a");
+
+            Assert.Equal("/nms/meeting/trash", _server.Requests.Last().Path);
+            Assert.True(result.Data);
+            Assert.False(result.HasError);
         }
 
         [Fact]
